@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using Smart_SMS.AppHub;
 using Smart_SMS.ContactDisplay;
 using Smart_SMS.Database;
-using Smart_SMS.GreenWebLink;
 using Smart_SMS.HelperClass;
 using Smart_SMS.ImageFeed;
 using Smart_SMS.ListItemViews;

@@ -1,0 +1,14 @@
+// Stand-in for Mono.Android's Android.Database.Sqlite.DatabaseOpenFlags: how SQLiteDatabase.OpenDatabase opens a file.
+using System;
+
+namespace Android.Database.Sqlite
+{
+    [Flags]
+    public enum DatabaseOpenFlags
+    {
+        OpenReadwrite = 0,
+        OpenReadonly = 1,
+        NoLocalizedCollators = 16,
+        CreateIfNecessary = 268435456
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Xamarin.Essentials.Connectivity: whether the device is online (a setting of the device).
+namespace Xamarin.Essentials
+{
+    public enum NetworkAccess
+    {
+        Unknown = 0,
+        None = 1,
+        Local = 2,
+        ConstrainedInternet = 3,
+        Internet = 4,
+    }
+
+    public static partial class Connectivity
+    {
+        public static NetworkAccess NetworkAccess => Android.Device.Online ? NetworkAccess.Internet : NetworkAccess.None;
+    }
+}
