@@ -40,7 +40,7 @@ using Debug = System.Diagnostics.Debug;
 
 namespace Smart_SMS
 {
-    public class App
+    public partial class App
     {
         public static HelperClass.OfferClass Offer;
 
@@ -814,9 +814,9 @@ namespace Smart_SMS
 
             try
             {
-                accessibilityEnabled = Settings.Secure.GetInt(Application.Context.ContentResolver, Android.Provider.Settings.Secure.AccessibilityEnabled);
+                accessibilityEnabled = Android.Provider.Settings.Secure.GetInt(Application.Context.ContentResolver, Android.Provider.Settings.Secure.AccessibilityEnabled);
             }
-            catch (Settings.SettingNotFoundException e)
+            catch (Android.Provider.Settings.SettingNotFoundException e)
             {
                 LogError(e);
             }
@@ -825,7 +825,7 @@ namespace Smart_SMS
 
             if (accessibilityEnabled == 1)
             {
-                String settingValue = Settings.Secure.GetString(Application.Context.ContentResolver, Android.Provider.Settings.Secure.EnabledAccessibilityServices);
+                String settingValue = Android.Provider.Settings.Secure.GetString(Application.Context.ContentResolver, Android.Provider.Settings.Secure.EnabledAccessibilityServices);
 
                 if (settingValue != null)
                 {

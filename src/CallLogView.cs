@@ -6,6 +6,7 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
 using Android.Provider;
+using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Java.IO;

@@ -34,7 +34,6 @@ using Newtonsoft.Json;
 using Smart_SMS.AboutPage;
 using Smart_SMS.Activities;
 using Smart_SMS.ContactDisplay;
-using Smart_SMS.CreatePersonal;
 using Smart_SMS.Database;
 using Smart_SMS.HelperClass;
 using Smart_SMS.ListItemViews;

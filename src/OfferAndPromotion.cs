@@ -91,7 +91,7 @@ namespace Smart_SMS
                 }
 
                 // Assumes Alrovel is present; a null there also falls into the catch.
-                SupportActionBar.Title = Offer.Alrovel.Title;
+                SupportActionBar.Title = Offer.Blsms.Title;
 
                 // Apply returns an options object; these calls rely on it also changing myOptions
                 // in place.
@@ -103,21 +103,21 @@ namespace Smart_SMS
                 // a key.
                 myOptions.Apply(RequestOptions.SignatureOf(new Com.Bumptech.Glide.Signature.ObjectKey(DateTime.Now.Millisecond)));
 
-                Glide.With(this).Load(Offer.Alrovel.Imageurl.ToString()).Apply(myOptions).Into(OnlineImages);
-                ButtonOneText.Text = Offer.Alrovel.Button1Text.ToUpper();
-                ButtonTwoText.Text = Offer.Alrovel.Button2Text.ToUpper();
+                Glide.With(this).Load(Offer.Blsms.Imageurl.ToString()).Apply(myOptions).Into(OnlineImages);
+                ButtonOneText.Text = Offer.Blsms.Button1Text.ToUpper();
+                ButtonTwoText.Text = Offer.Blsms.Button2Text.ToUpper();
                 // Any value other than "N", including null or "n", shows the button.
-                if (Offer.Alrovel.Showbutton1 == "N")
+                if (Offer.Blsms.Showbutton1 == "N")
                     ButtonOne.Visibility = ViewStates.Gone;
                 else
                     ButtonOne.Visibility = ViewStates.Visible;
-                if (Offer.Alrovel.Showbutton2 == "N")
+                if (Offer.Blsms.Showbutton2 == "N")
                     ButtonTwo.Visibility = ViewStates.Gone;
                 else
                     ButtonTwo.Visibility = ViewStates.Visible;
                 // For one-time offers, store today's date as yyyy-MM-dd, e.g. 2024-03-05,
                 // alongside the flag off, so the page is not shown again automatically.
-                if (Offer.Alrovel.Everytime == "N")
+                if (Offer.Blsms.Everytime == "N")
                 {
                     App.SetPrefrences("OfferPage", false);
                     App.SetPrefrences("OfferPageDate", DateTime.Now.Date.ToString("yyyy'-'MM'-'dd"));
@@ -135,7 +135,7 @@ namespace Smart_SMS
             else if (item.ItemId == Resource.Id.ActionShare)
             {
                 // Offer can still be null here if loading failed, which would throw.
-                new ShareImage(this, Offer.Alrovel.Imageurl.ToString()).Execute();
+                new ShareImage(this, Offer.Blsms.Imageurl.ToString()).Execute();
             }
             return base.OnOptionsItemSelected(item);
         }
@@ -148,16 +148,16 @@ namespace Smart_SMS
                     // Clicks before the offer loads do nothing.
                     if (Offer != null)
                     {
-                        if (Offer.Alrovel.Button1Payment == "Y")
+                        if (Offer.Blsms.Button1Payment == "Y")
                         {
                             // Keeps the URL until the user confirms on the card; the card text is
                             // built from the current user name and the offer's dialog text.
-                            PaymentUrl = Offer.Alrovel.Button1Url.ToString();
-                            ShowAlert("Dear " + App.AppUserName + ",\n\n" + Offer.Alrovel.Dialogtext);
+                            PaymentUrl = Offer.Blsms.Button1Url.ToString();
+                            ShowAlert("Dear " + App.AppUserName + ",\n\n" + Offer.Blsms.Dialogtext);
                         }
                         else
                         {
-                            Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Offer.Alrovel.Button1Url.ToString()));
+                            Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Offer.Blsms.Button1Url.ToString()));
                             StartActivity(i);
                         }
                     }
@@ -165,14 +165,14 @@ namespace Smart_SMS
                 case Resource.Id.offerbtnTwo:
                     if (Offer != null)
                     {
-                        if (Offer.Alrovel.Button2Payment == "Y")
+                        if (Offer.Blsms.Button2Payment == "Y")
                         {
-                            PaymentUrl = Offer.Alrovel.Button2Url.ToString();
-                            ShowAlert("Dear " + App.AppUserName + ",\n\n" + Offer.Alrovel.Dialogtext);
+                            PaymentUrl = Offer.Blsms.Button2Url.ToString();
+                            ShowAlert("Dear " + App.AppUserName + ",\n\n" + Offer.Blsms.Dialogtext);
                         }
                         else
                         {
-                            Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Offer.Alrovel.Button2Url.ToString()));
+                            Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Offer.Blsms.Button2Url.ToString()));
                             StartActivity(i);
                         }
                     }

@@ -691,7 +691,7 @@ namespace Smart_SMS
         public void UpdateSocialUrl(RootObject Obj, string ServerId) {
             var SqdbQuery = "UPDATE PROFILE SET FACEBOOK = ?, TWITTER = ?, YOUTUBE = ?, LINKEDIN = ?, INSTAGRAM = ? WHERE SERVERID = ?";
             App.SmartDatabse.Sqldb.ExecSQL(SqdbQuery, new Java.Lang.Object[] { Obj.Facebook, Obj.Twitter, Obj.Youtube, Obj.LinkedIn, Obj.Instagram, ServerId });
-            App.SaveSettings("ServerID", ServerId);
+            App.SaveSettings("ServerId", ServerId);
         }
         /// <summary>
         /// Show and Hide, and the template radios, are kept mutually exclusive by hand here. Each

@@ -105,7 +105,7 @@ namespace Smart_SMS
             // permission from install.
             if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
             {
-                if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone) != Permission.Granted)
+                if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone) != Android.Content.PM.Permission.Granted)
                 {
                     // The call continues in OnRequestPermissionsResult.
                     ActivityCompat.RequestPermissions(this,
@@ -200,7 +200,7 @@ namespace Smart_SMS
         {
             if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
             {
-                if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteContacts) != Permission.Granted)
+                if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteContacts) != Android.Content.PM.Permission.Granted)
                 {
                     ActivityCompat.RequestPermissions(this,
                     PERMISSIONS_WRITE_CONTACT,
@@ -256,7 +256,7 @@ namespace Smart_SMS
         /// Both branches retry the action without checking grantResults, so a denied permission
         /// still calls InsertNewContact or CompleteCall.
         /// </summary>
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
             switch (requestCode)
             {

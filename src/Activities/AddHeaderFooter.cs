@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using System.Web.Services.Protocols;
 using Android.App;
 using Android.Content;
 using Android.Net;

@@ -15,6 +15,7 @@ using Android.Support.V7.App;
 using Java.Util;
 using Com.Bumptech.Glide;
 using Android.Text;
+using Smart_SMS.Messages;
 
 using ListViewAnimations;
 

@@ -41,7 +41,7 @@ namespace Smart_SMS.AppHub
                                          Android.Resource.Color.HoloGreenLight, Android.Resource.Color.HoloOrangeLight);
 
             AppHubRecycler.SetLayoutManager(new LinearLayoutManager(this));
-            AppHubRecycler.AddItemDecoration(new MarginItemDecoration(dp: 8));
+            AppHubRecycler.AddItemDecoration(new MarginItemDecoration(SpaceHight: 8));
 
             // The null-conditional makes a null cache compare as false, so a fetch is started.
             if (App.AppHubData?.Count > 0)

@@ -11,7 +11,6 @@ using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
-using Smart_SMS.Custom;
 using Smart_SMS.Invitation;
 using static Android.App.ActionBar;
 

@@ -29,7 +29,6 @@ using Android.Support.Design.Widget;
 using Com.Bumptech.Glide.Request;
 using Com.Bumptech.Glide.Signature;
 using System.IO;
-using System.Web.Services.Description;
 using static Android.Provider.ContactsContract;
 
 

@@ -140,7 +140,7 @@ namespace Smart_SMS.HelperClass
                         // Time is the moment of editing, not a part of the chosen date.
                         var dtime = DateTime.Now.ToString("HH:mm tt");
                         var SQLQuery = "UPDATE BLACKOUT SET DATE = ?, TIME = ?, DAY = ? WHERE ID = ?";
-                        var sqldb = App.SmartDatabse.Sqldb;
+                        sqldb = App.SmartDatabse.Sqldb;
 
                         sqldb.ExecSQL(SQLQuery, new Java.Lang.Object[] { BlackOutDateText.Text, dtime, ddate, Id });
 

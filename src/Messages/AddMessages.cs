@@ -28,6 +28,7 @@ using Object = Java.Lang.Object;
 using Uri = Android.Net.Uri;
 using Android.Telephony;
 using evroren.smartsms;
+using Smart_SMS.Adapter;
 
 namespace Smart_SMS.Messages
 {
@@ -358,7 +359,7 @@ namespace Smart_SMS.Messages
                         {
                             if (CanOpenAccessibilty && CanOpenAccessibiltyAgain)
                             {
-                                Intent intent = new Intent(Settings.ActionAccessibilitySettings);
+                                Intent intent = new Intent(Android.Provider.Settings.ActionAccessibilitySettings);
                                 StartActivityForResult(intent, 2001);
                                 CanOpenAccessibiltyAgain = false;
                                 CanOpenAccessibilty = false;
@@ -459,7 +460,7 @@ namespace Smart_SMS.Messages
                         {
                             if (CanOpenAccessibilty && CanOpenAccessibiltyAgain)
                             {
-                                Intent intent = new Intent(Settings.ActionAccessibilitySettings);
+                                Intent intent = new Intent(Android.Provider.Settings.ActionAccessibilitySettings);
                                 StartActivityForResult(intent,2001);
                                 CanOpenAccessibiltyAgain = false;
                                 CanOpenAccessibilty = false;
@@ -479,7 +480,7 @@ namespace Smart_SMS.Messages
                     {
                         if (CanOpenAccessibilty && CanOpenAccessibiltyAgain)
                         {
-                            Intent intent = new Intent(Settings.ActionAccessibilitySettings);
+                            Intent intent = new Intent(Android.Provider.Settings.ActionAccessibilitySettings);
                             StartActivityForResult(intent, 2001);
                             CanOpenAccessibiltyAgain = false;
                             CanOpenAccessibilty = false;
@@ -727,16 +728,16 @@ namespace Smart_SMS.Messages
             String service = PackageName + "/" + Class.CanonicalName;
             try
             {
-                accessibilityEnabled = Settings.Secure.GetInt(ApplicationContext.ContentResolver, Android.Provider.Settings.Secure.AccessibilityEnabled);
+                accessibilityEnabled = Android.Provider.Settings.Secure.GetInt(ApplicationContext.ContentResolver, Android.Provider.Settings.Secure.AccessibilityEnabled);
             }
-            catch (Settings.SettingNotFoundException ex)
+            catch (Android.Provider.Settings.SettingNotFoundException ex)
             {
                 App.LogError(ex);
             }
             TextUtils.SimpleStringSplitter mStringColonSplitter = new TextUtils.SimpleStringSplitter(':');
             if (accessibilityEnabled == 1)
             {
-                String settingValue = Settings.Secure.GetString(ApplicationContext.ContentResolver, Settings.Secure.EnabledAccessibilityServices);
+                String settingValue = Android.Provider.Settings.Secure.GetString(ApplicationContext.ContentResolver, Android.Provider.Settings.Secure.EnabledAccessibilityServices);
                 if (settingValue != null)
                 {
                     mStringColonSplitter.SetString(settingValue);

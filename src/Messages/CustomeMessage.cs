@@ -19,7 +19,6 @@ using Newtonsoft.Json.Serialization;
 
 using Smart_SMS.Adapter;
 using Smart_SMS.HelperClass;
-using Smart_SMS.Helpers;
 
 namespace Smart_SMS.Messages
 {

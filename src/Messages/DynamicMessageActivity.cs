@@ -16,7 +16,6 @@ using Com.Bumptech.Glide;
 
 using Smart_SMS.Adapter;
 using Smart_SMS.HelperClass;
-using Smart_SMS.Helpers;
 
 namespace Smart_SMS.Messages
 {

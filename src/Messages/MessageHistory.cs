@@ -13,6 +13,7 @@ using Smart_SMS.SendMessage;
 using Android.Support.Design.Widget;
 using Android.Support.V4.App;
 using Android.Support.V4.View;
+using Smart_SMS.Adapter;
 
 namespace Smart_SMS.Messages
 {

@@ -15,6 +15,7 @@ using Android.Views.Animations;
 using Android.Widget;
 using ListViewAnimations.Widget;
 using Smart_SMS.HelperClass;
+using Smart_SMS.Adapter;
 
 namespace Smart_SMS.Messages
 {

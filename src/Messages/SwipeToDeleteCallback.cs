@@ -5,6 +5,7 @@ using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
 using Android.Support.V7.Widget.Helper;
 using Android.Views;
+using Smart_SMS.Adapter;
 
 namespace Smart_SMS.Messages
 {

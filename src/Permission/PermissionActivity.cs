@@ -450,7 +450,7 @@ namespace Smart_SMS.Permission
             {
                 if (IsSingleTon)
                 {
-                    App.MachineId = Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                    App.MachineId = Android.Provider.Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
                     App.AndroidId = App.MachineId;
                 }
@@ -471,7 +471,7 @@ namespace Smart_SMS.Permission
 
                         if (string.IsNullOrEmpty(Usedid))
                         {
-                            Usedid = Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                            Usedid = Android.Provider.Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
                             App.WriteIniFile(NoStringsAttach.Cid, Usedid);
                         }
@@ -479,7 +479,7 @@ namespace Smart_SMS.Permission
                 }
                 else
                 {
-                    Usedid = Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                    Usedid = Android.Provider.Settings.System.GetString(ContentResolver, Android.Provider.Settings.Secure.AndroidId);
 
                         App.WriteIniFile(NoStringsAttach.Cid, Usedid);
                 }

@@ -5,6 +5,7 @@ using Android.Support.V4.App;
 using Android.Telephony;
 using Smart_SMS.CallDetector;
 using Smart_SMS.SendMessage;
+using Smart_SMS;
 using System;
 using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Telephony;
 using Android.Util;
-using BLISS;
 
 using Smart_SMS;
 using Android.Net;

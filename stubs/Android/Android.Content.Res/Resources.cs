@@ -124,6 +124,68 @@ namespace Android.Content.Res
             return byId.TryGetValue(id, out found) ? found : ((string, string)?)null;
         }
     
+        static Dictionary<string, string> values;
+
+        /// <summary>
+        /// A value from the app's Resources/values*.xml (unqualified folders), by type ("string", "color", "dimen",
+        /// "bool", "integer", ...) and name; null when there is none.
+        /// </summary>
+        public static string ValueOf(string type, string name)
+        {
+            if (values == null)
+            {
+                var map = new Dictionary<string, string>(StringComparer.Ordinal);
+                string folder = System.IO.Path.Combine(Device.AppFolder, "Resources", "values");
+                if (System.IO.Directory.Exists(folder))
+                {
+                    foreach (var file in System.IO.Directory.GetFiles(folder, "*.xml"))
+                    {
+                        var root = System.Xml.Linq.XDocument.Load(file).Root;
+                        foreach (var element in root.Elements())
+                        {
+                            string key = (string)element.Attribute("name");
+                            if (key == null)
+                                continue;
+                            string kind = element.Name.LocalName == "item" ? (string)element.Attribute("type") : element.Name.LocalName;
+                            map[kind + "/" + key] = element.Value;
+                        }
+                    }
+                }
+                values = map;
+            }
+            return values.TryGetValue(type + "/" + name, out var value) ? value : null;
+        }
+
+        /// <summary>Resolves a value reference ("@string/app_name") to its text; other text is given back as it is.</summary>
+        public static string Resolve(string text)
+        {
+            if (text == null || !text.StartsWith("@") || text.IndexOf('/') < 0)
+                return text;
+            string type = text.Substring(1, text.IndexOf('/') - 1);
+            string name = text.Substring(text.IndexOf('/') + 1);
+            string value = ValueOf(type, name);
+            return value == null ? text : Unescape(value);
+        }
+
+        static string Unescape(string raw)
+        {
+            string text = raw.Trim();
+            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"')
+                text = text.Substring(1, text.Length - 2);
+            return text.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\@", "@");
+        }
+
+        public string GetString(int id)
+        {
+            var found = Describe(id);
+            if (found == null || found.Value.type != "string")
+                throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+            string value = ValueOf("string", found.Value.name);
+            if (value == null)
+                throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+            return Unescape(value);
+        }
+
         public partial class NotFoundException : Java.Lang.RuntimeException
         {
             public NotFoundException() { }

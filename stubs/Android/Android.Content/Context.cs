@@ -30,6 +30,36 @@ namespace Android.Content
 
         public virtual string PackageName => Device.PackageName;
 
+        public virtual Context ApplicationContext => Android.App.Application.Context;
+
+        /// <summary>The text of a string resource of the app.</summary>
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        #region Components
+
+        public virtual void StartActivity(Intent intent) => Device.StartActivity(this, intent, -1);
+
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+
+        public virtual ComponentName StartService(Intent service) => Device.StartService(this, service, false);
+
+        public virtual ComponentName StartForegroundService(Intent service) => Device.StartService(this, service, true);
+
+        public virtual bool StopService(Intent name) => Device.StopService(name);
+
+        public virtual void SendBroadcast(Intent intent) => Device.SendBroadcast(this, intent, Android.App.Result.Ok);
+
+        /// <summary>Registers a receiver for the broadcasts the filter matches; returns null (no sticky broadcast).</summary>
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            Device.RegisterReceiver(this, receiver, filter);
+            return null;
+        }
+
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Device.UnregisterReceiver(receiver);
+
+        #endregion
+
         public virtual Resources Resources => Resources.Instance;
 
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;

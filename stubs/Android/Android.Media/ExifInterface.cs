@@ -21,6 +21,9 @@ namespace Android.Media
         /// <summary>The tag's value as text, null when the file has none.</summary>
         public string GetAttribute(string tag) => tag == TagOrientation ? orientation : null;
 
+        /// <summary>The orientation tag of picture data held in memory (a JPEG's EXIF block), null when it has none.</summary>
+        internal static string OrientationOf(byte[] data) => data == null ? null : ReadOrientation(data);
+
         static string ReadOrientation(byte[] d)
         {
             if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Android.Net
 {
-    public partial class Uri : Java.Lang.Object
+    public partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string text;
 
@@ -12,6 +12,7 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => new Uri(uriString);
 
+        /// <summary>Appends an already encoded path segment.</summary>
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment)
         {
             string start = baseUri.ToString();
@@ -24,7 +25,7 @@ namespace Android.Net
             }
             if (!start.EndsWith("/"))
                 start += "/";
-            return new Uri(start + Encode(pathSegment) + rest);
+            return new Uri(start + pathSegment + rest);
         }
 
         /// <summary>Percent-encodes all but letters, digits and _-!.~'()*, as Android's Uri.encode.</summary>

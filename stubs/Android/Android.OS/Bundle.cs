@@ -23,15 +23,11 @@ namespace Android.OS
                 PutAll(b);
         }
 
-        public int Size() => values.Count;
-
         public bool IsEmpty => values.Count == 0;
 
         public ICollection<string> KeySet() => new List<string>(values.Keys);
 
         public bool ContainsKey(string key) => key != null && values.ContainsKey(key);
-
-        public void Remove(string key) => values.Remove(key);
 
         public void PutAll(Bundle bundle)
         {
@@ -49,13 +45,7 @@ namespace Android.OS
 
         public void PutInt(string key, int value) => values[key] = value;
 
-        public void PutLong(string key, long value) => values[key] = value;
-
-        public void PutBoolean(string key, bool value) => values[key] = value;
-
         public void PutStringArray(string key, string[] value) => values[key] = value;
-
-        public void PutParcelable(string key, IParcelable value) => values[key] = value;
 
         /// <summary>The string under a key; a value of another type gives null (Android logs the mismatch).</summary>
         public string GetString(string key) => GetValue(key) as string;
@@ -63,10 +53,6 @@ namespace Android.OS
         public string GetString(string key, string defaultValue) => GetString(key) ?? defaultValue;
 
         public int GetInt(string key, int defaultValue = 0) => GetValue(key) is int i ? i : defaultValue;
-
-        public long GetLong(string key, long defaultValue = 0) => GetValue(key) is long l ? l : defaultValue;
-
-        public bool GetBoolean(string key, bool defaultValue = false) => GetValue(key) is bool b ? b : defaultValue;
 
         public string[] GetStringArray(string key) => GetValue(key) as string[];
 

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Util.Log and AndroidException: logcat, written to the device's log.
+// Stand-in for Mono.Android's Android.Util.Log, AndroidException and AndroidRuntimeException: logcat, written to the device's log.
 namespace Android.Util
 {
     public static partial class Log
@@ -16,5 +16,14 @@ namespace Android.Util
     {
         public AndroidException() { }
         public AndroidException(string name) : base(name) { }
+    }
+}
+
+namespace Android.Util
+{
+    public partial class AndroidRuntimeException : Java.Lang.RuntimeException
+    {
+        public AndroidRuntimeException() { }
+        public AndroidRuntimeException(string name) : base(name) { }
     }
 }

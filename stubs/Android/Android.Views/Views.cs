@@ -1,12 +1,34 @@
-// Stand-in for Mono.Android's Android.Views.View: the base of everything on the screen.
+// Stand-in for Mono.Android's Android.Views basics the app's components need: ContextThemeWrapper, SoftInput.
+using System;
 using Android.Content;
 
 namespace Android.Views
 {
-    public partial class View : Java.Lang.Object
+    public partial class ContextThemeWrapper : ContextWrapper
     {
-        public View(Context context) { Context = context; }
+        public ContextThemeWrapper() : base((Context)null) { }
 
-        public Context Context { get; }
+        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { ThemeResId = themeResId; }
+
+        protected ContextThemeWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int ThemeResId { get; private set; }
+
+        public virtual void SetTheme(int resid) => ThemeResId = resid;
+    }
+
+    [Flags]
+    public enum SoftInput
+    {
+        StateUnspecified = 0,
+        StateUnchanged = 1,
+        StateHidden = 2,
+        StateAlwaysHidden = 3,
+        StateVisible = 4,
+        StateAlwaysVisible = 5,
+        AdjustUnspecified = 0,
+        AdjustResize = 16,
+        AdjustPan = 32,
+        AdjustNothing = 48,
     }
 }

@@ -50,8 +50,26 @@ namespace Android
         public static string Model = "Stand-in Phone";
         public static string AndroidId = "5f2d8e1c9a7b3d40";
 
-        /// <summary>Locale of the phone: en-GB (day-first dates, 24-hour clock).</summary>
-        public static System.Globalization.CultureInfo Locale = new System.Globalization.CultureInfo("en-GB");
+        /// <summary>Locale of the phone: en-GB (day-first dates, 24-hour clock). Setting it makes it the culture of
+        /// the main thread and of threads that set none.</summary>
+        public static System.Globalization.CultureInfo Locale
+        {
+            get => locale;
+            set
+            {
+                locale = value;
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = value;
+                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = value;
+                if (mainLoop != null)
+                    Post(() => System.Globalization.CultureInfo.CurrentCulture = value);
+            }
+        }
+        static System.Globalization.CultureInfo locale;
+
+        static Device()
+        {
+            Locale = new System.Globalization.CultureInfo("en-GB");
+        }
 
         #region Permissions
 
@@ -97,10 +115,10 @@ namespace Android
 
         public static void Install(string packageName, string versionName = "1.0", int versionCode = 1)
         {
-            lock (Gate) InstalledPackages[packageName] = new PackageEntry { PackageName = packageName, VersionName = versionName, VersionCode = versionCode };
+            lock (InstalledPackages) InstalledPackages[packageName] = new PackageEntry { PackageName = packageName, VersionName = versionName, VersionCode = versionCode };
         }
 
-        public static void Uninstall(string packageName) { lock (Gate) InstalledPackages.Remove(packageName); }
+        public static void Uninstall(string packageName) { lock (InstalledPackages) InstalledPackages.Remove(packageName); }
 
         public partial class Sim
         {
@@ -273,8 +291,8 @@ namespace Android
         }
 
         /// <summary>
-        /// Waits until the main thread has nothing due and the app's background work has settled: no queued item,
-        /// no running item, and no task the app started still pending (up to the timeout).
+        /// Waits until the main thread has nothing due and the app's background work has settled: no queued item, no
+        /// running item, no AsyncTask and no async void method of the app still running (up to the timeout).
         /// </summary>
         public static bool WaitIdle(TimeSpan? timeout = null)
         {
@@ -349,6 +367,8 @@ namespace Android
             void Work()
             {
                 SynchronizationContext.SetSynchronizationContext(Context);
+                System.Globalization.CultureInfo.CurrentCulture = Locale;
+                System.Globalization.CultureInfo.CurrentUICulture = Locale;
                 while (true)
                 {
                     Action action;
@@ -416,13 +436,23 @@ namespace Android
             }
 
             public override SynchronizationContext CreateCopy() => this;
+
+            // An async void method of the app counts as work in progress until it ends (WaitIdle waits for it).
+            public override void OperationStarted() => Interlocked.Increment(ref busyWork);
+
+            public override void OperationCompleted() => Interlocked.Decrement(ref busyWork);
         }
 
         #endregion
 
-        /// <summary>Puts the phone back as new: fresh state (the data folder is kept unless given anew).</summary>
+        /// <summary>Puts the phone back as new: the app's process stopped, every state forgotten (the data folder is kept
+        /// unless given anew; the app's own static fields stay).</summary>
         public static void ResetState()
         {
+            StopApp();
+            lock (alarms) alarms.Clear();
+            lock (shade) shade.Clear();
+            lock (channels) channels.Clear();
             lock (Gate)
             {
                 granted.Clear();
@@ -433,8 +463,9 @@ namespace Android
                 UncaughtExceptions.Clear();
                 SecureSettings.Clear();
                 SystemSettings.Clear();
-                InstalledPackages.Clear();
+                refused.Clear();
             }
+            lock (InstalledPackages) InstalledPackages.Clear();
             Reset?.Invoke();
         }
 

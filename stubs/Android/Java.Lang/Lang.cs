@@ -37,7 +37,6 @@ namespace Java.Lang
         public override string ToString() => value.ToString();
         public override bool Equals(object obj) => obj is Integer i && i.value == value;
         public override int GetHashCode() => value;
-        public static int ParseInt(string text) => int.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public sealed partial class Long : Object
@@ -98,9 +97,5 @@ namespace Java.Lang
     public static partial class JavaSystem
     {
         public static long CurrentTimeMillis() => Android.Device.CurrentTimeMillis;
-
-        public static void Exit(int status) => Android.Device.AddRecord("exit", status.ToString());
-
-        public static string LineSeparator() => "\n";
     }
 }

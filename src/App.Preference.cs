@@ -1,0 +1,33 @@
+namespace Smart_SMS
+{
+    public partial class App
+    {
+        public static ZALROVIAAndroid.ZalroviaRegistrationMobile Zalrovia
+        {
+            // Like Bliss, each access builds a new object.
+            get
+            {
+                return new ZALROVIAAndroid.ZalroviaRegistrationMobile();
+            }
+        }
+
+        /// <summary>
+        /// Values stored in EXCEPTIONCONTACTS: EXCEPTIONTYPE (2 selected, 3 blocked) and CALLTYPEFLAG.
+        /// </summary>
+        public class Preference
+        {
+            public enum ExceptionType
+            {
+                Two = 2,
+                Three = 3
+            }
+
+            public enum CallType
+            {
+                Incoming = 1,
+                Outgoing = 2,
+                Both = 3
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+// Stand-in for Mono.Android's Android.Views.InputMethods.InputMethodManager: the phone's soft keyboard, shown for a
+// field and hidden for a window.
+using System;
+using Android.OS;
+
+namespace Android.Views.InputMethods
+{
+    [Flags]
+    public enum HideSoftInputFlags
+    {
+        None = 0,
+        ImplicitOnly = 1,
+        NotAlways = 2,
+    }
+
+    [Flags]
+    public enum ShowFlags
+    {
+        Implicit = 1,
+        Forced = 2,
+    }
+
+    public enum ImeAction
+    {
+        ImeNull = 0,
+        None = 1,
+        Go = 2,
+        Search = 3,
+        Send = 4,
+        Next = 5,
+        Done = 6,
+        Previous = 7,
+    }
+
+    public sealed partial class InputMethodManager : Java.Lang.Object
+    {
+        internal static readonly InputMethodManager Instance = new InputMethodManager();
+
+        InputMethodManager() { }
+
+        static View shownFor;
+
+        /// <summary>The field the keyboard is shown for (null when it is hidden, or its screen has gone).</summary>
+        public static View KeyboardShownFor
+        {
+            get
+            {
+                var view = shownFor;
+                if (view == null || !Device.ScreenRoots.Contains(view.RootView))
+                    return null;
+                return view;
+            }
+            private set => shownFor = value;
+        }
+
+        public bool IsActive => KeyboardShownFor != null;
+
+        public bool IsAcceptingText => KeyboardShownFor is Android.Widget.EditText;
+
+        public bool ShowSoftInput(View view, [Android.Runtime.GeneratedEnum] ShowFlags flags)
+        {
+            if (view == null || !view.IsAttachedToWindow)
+                return false;
+            KeyboardShownFor = view;
+            return true;
+        }
+
+        /// <summary>Hides the keyboard when it is shown for a field of the window the token names.</summary>
+        public bool HideSoftInputFromWindow(IBinder windowToken, [Android.Runtime.GeneratedEnum] HideSoftInputFlags flags)
+        {
+            var shown = KeyboardShownFor;
+            if (shown == null || windowToken == null || shown.WindowToken != windowToken)
+                return false;
+            KeyboardShownFor = null;
+            return true;
+        }
+
+        public void ToggleSoftInput([Android.Runtime.GeneratedEnum] ShowFlags showFlags, [Android.Runtime.GeneratedEnum] HideSoftInputFlags hideFlags)
+        {
+            if (KeyboardShownFor != null)
+                KeyboardShownFor = null;
+            else
+                KeyboardShownFor = Device.CurrentActivity?.CurrentFocus;
+        }
+    }
+}

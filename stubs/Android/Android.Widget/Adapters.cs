@@ -1,0 +1,286 @@
+// Stand-in for Mono.Android's Android.Widget adapters: IAdapter and its list and spinner forms, BaseAdapter (and its
+// generic form the app derives from), ArrayAdapter, and the wrapper a ListView puts around an adapter for its header
+// and footer views. NotifyDataSetChanged tells the views showing the adapter, which make their rows again.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Database;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public partial interface IAdapter
+    {
+        int Count { get; }
+        Java.Lang.Object GetItem(int position);
+        long GetItemId(int position);
+        View GetView(int position, View convertView, ViewGroup parent);
+        bool HasStableIds { get; }
+        bool IsEmpty { get; }
+        int ViewTypeCount { get; }
+        int GetItemViewType(int position);
+        void RegisterDataSetObserver(DataSetObserver observer);
+        void UnregisterDataSetObserver(DataSetObserver observer);
+    }
+
+    public partial interface IListAdapter : IAdapter
+    {
+        bool AreAllItemsEnabled();
+        bool IsEnabled(int position);
+    }
+
+    public partial interface ISpinnerAdapter : IAdapter
+    {
+        View GetDropDownView(int position, View convertView, ViewGroup parent);
+    }
+
+    public partial interface IWrapperListAdapter : IListAdapter
+    {
+        IListAdapter WrappedAdapter { get; }
+    }
+
+    public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    {
+        readonly List<DataSetObserver> observers = new List<DataSetObserver>();
+
+        protected BaseAdapter() { }
+
+        protected BaseAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public abstract int Count { get; }
+
+        public abstract Java.Lang.Object GetItem(int position);
+
+        public abstract long GetItemId(int position);
+
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
+
+        public virtual bool HasStableIds => false;
+
+        public virtual bool IsEmpty => Count == 0;
+
+        public virtual int ViewTypeCount => 1;
+
+        public virtual int GetItemViewType(int position) => 0;
+
+        public virtual bool AreAllItemsEnabled() => true;
+
+        public virtual bool IsEnabled(int position) => true;
+
+        public virtual void RegisterDataSetObserver(DataSetObserver observer)
+        {
+            if (observer != null && !observers.Contains(observer))
+                observers.Add(observer);
+        }
+
+        public virtual void UnregisterDataSetObserver(DataSetObserver observer) => observers.Remove(observer);
+
+        /// <summary>Tells every view showing the adapter that the data changed; they make their rows again.</summary>
+        public virtual void NotifyDataSetChanged()
+        {
+            foreach (var observer in observers.ToArray())
+                observer.OnChanged();
+        }
+
+        public virtual void NotifyDataSetInvalidated()
+        {
+            foreach (var observer in observers.ToArray())
+                observer.OnInvalidated();
+        }
+    }
+
+    public abstract partial class BaseAdapter<T> : BaseAdapter
+    {
+        protected BaseAdapter() { }
+
+        protected BaseAdapter(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public abstract T this[int position] { get; }
+
+        public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(this[position]);
+    }
+
+    /// <summary>Shows a list of objects as text: each row is the layout given, its text the object's ToString.</summary>
+    public partial class ArrayAdapter : BaseAdapter
+    {
+        readonly Context context;
+        readonly int resource;
+        readonly int fieldId;
+        int dropDownResource;
+        protected readonly IList items;
+
+        public ArrayAdapter(Context context, int resource) : this(context, resource, 0, new List<object>()) { }
+
+        public ArrayAdapter(Context context, int resource, int textViewResourceId) : this(context, resource, textViewResourceId, new List<object>()) { }
+
+        public ArrayAdapter(Context context, int resource, IList objects) : this(context, resource, 0, objects) { }
+
+        public ArrayAdapter(Context context, int resource, Java.Lang.Object[] objects) : this(context, resource, 0, new List<Java.Lang.Object>(objects)) { }
+
+        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList objects)
+        {
+            this.context = context;
+            this.resource = dropDownResource = resource;
+            fieldId = textViewResourceId;
+            items = objects is Array ? new ArrayList(objects) : objects;
+        }
+
+        public Context Context => context;
+
+        public bool NotifyOnChange { get; set; } = true;
+
+        public override int Count => items.Count;
+
+        public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(items[position]);
+
+        public override long GetItemId(int position) => position;
+
+        public void Add(Java.Lang.Object @object) => Change(() => items.Add(Unwrapped(@object)));
+
+        public void AddAll(ICollection collection) => Change(() => { foreach (var item in collection) items.Add(item); });
+
+        public void Insert(Java.Lang.Object @object, int index) => Change(() => items.Insert(index, Unwrapped(@object)));
+
+        public void Remove(Java.Lang.Object @object) => Change(() => items.Remove(Unwrapped(@object)));
+
+        public void Clear() => Change(items.Clear);
+
+        public int GetPosition(Java.Lang.Object item) => items.IndexOf(Unwrapped(item));
+
+        object Unwrapped(Java.Lang.Object value) => items is IList<Java.Lang.Object> ? value : Java.Lang.Object.Unwrap(value);
+
+        protected void Change(Action change)
+        {
+            change();
+            if (NotifyOnChange)
+                NotifyDataSetChanged();
+        }
+
+        public void SetDropDownViewResource(int resource) => dropDownResource = resource;
+
+        public override View GetView(int position, View convertView, ViewGroup parent) => ViewFromResource(position, convertView, parent, resource);
+
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => ViewFromResource(position, convertView, parent, dropDownResource);
+
+        View ViewFromResource(int position, View convertView, ViewGroup parent, int layout)
+        {
+            var view = convertView ?? LayoutInflater.From(context).Inflate(layout, parent, false);
+            TextView text;
+            if (fieldId == 0)
+                text = view as TextView ?? throw new Java.Lang.IllegalStateException("ArrayAdapter requires the resource ID to be a TextView");
+            else
+                text = view.FindViewById<TextView>(fieldId);
+            var item = items[position];
+            text.Text = item is Java.Lang.ICharSequence sequence ? sequence.ToString() : item?.ToString() ?? "null";
+            return view;
+        }
+    }
+
+    public partial class ArrayAdapter<T> : ArrayAdapter
+    {
+        public ArrayAdapter(Context context, int resource) : base(context, resource, 0, new List<T>()) { }
+
+        public ArrayAdapter(Context context, int resource, int textViewResourceId) : base(context, resource, textViewResourceId, new List<T>()) { }
+
+        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, (IList)AsList(objects)) { }
+
+        public ArrayAdapter(Context context, int resource, T[] objects) : base(context, resource, 0, new List<T>(objects)) { }
+
+        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, (IList)AsList(objects)) { }
+
+        static IList<T> AsList(IList<T> objects) => objects is IList ? objects : new List<T>(objects);
+
+        public new T GetItem(int position) => (T)items[position];
+
+        public void Add(T @object) => Change(() => items.Add(@object));
+
+        public void AddAll(ICollection<T> collection) => Change(() => { foreach (var item in collection) items.Add(item); });
+
+        public void Insert(T @object, int index) => Change(() => items.Insert(index, @object));
+
+        public void Remove(T @object) => Change(() => items.Remove(@object));
+
+        public int GetPosition(T item) => items.IndexOf(item);
+    }
+
+    /// <summary>The adapter a ListView with header or footer views shows: those views first and last, then the items.</summary>
+    public partial class HeaderViewListAdapter : Java.Lang.Object, IWrapperListAdapter
+    {
+        readonly IList<ListView.FixedViewInfo> headers, footers;
+        readonly IListAdapter adapter;
+
+        public HeaderViewListAdapter(IList<ListView.FixedViewInfo> headerViewInfos, IList<ListView.FixedViewInfo> footerViewInfos, IListAdapter adapter)
+        {
+            headers = headerViewInfos ?? new List<ListView.FixedViewInfo>();
+            footers = footerViewInfos ?? new List<ListView.FixedViewInfo>();
+            this.adapter = adapter;
+        }
+
+        public IListAdapter WrappedAdapter => adapter;
+
+        public int HeadersCount => headers.Count;
+
+        public int FootersCount => footers.Count;
+
+        int Items => adapter?.Count ?? 0;
+
+        public int Count => headers.Count + Items + footers.Count;
+
+        public bool IsEmpty => adapter == null || adapter.IsEmpty;
+
+        public bool HasStableIds => adapter != null && adapter.HasStableIds;
+
+        public int ViewTypeCount => adapter?.ViewTypeCount ?? 1;
+
+        public Java.Lang.Object GetItem(int position)
+        {
+            if (position < headers.Count)
+                return headers[position].Data;
+            int adjusted = position - headers.Count;
+            if (adjusted < Items)
+                return adapter.GetItem(adjusted);
+            return footers[adjusted - Items].Data;
+        }
+
+        public long GetItemId(int position)
+        {
+            int adjusted = position - headers.Count;
+            return adjusted >= 0 && adjusted < Items ? adapter.GetItemId(adjusted) : -1;
+        }
+
+        public int GetItemViewType(int position)
+        {
+            int adjusted = position - headers.Count;
+            return adjusted >= 0 && adjusted < Items ? adapter.GetItemViewType(adjusted) : -2;
+        }
+
+        public View GetView(int position, View convertView, ViewGroup parent)
+        {
+            if (position < headers.Count)
+                return headers[position].View;
+            int adjusted = position - headers.Count;
+            if (adjusted < Items)
+                return adapter.GetView(adjusted, convertView, parent);
+            return footers[adjusted - Items].View;
+        }
+
+        public bool AreAllItemsEnabled() => adapter == null || adapter.AreAllItemsEnabled();
+
+        public bool IsEnabled(int position)
+        {
+            if (position < headers.Count)
+                return headers[position].IsSelectable;
+            int adjusted = position - headers.Count;
+            if (adjusted < Items)
+                return adapter.IsEnabled(adjusted);
+            return footers[adjusted - Items].IsSelectable;
+        }
+
+        public void RegisterDataSetObserver(DataSetObserver observer) => adapter?.RegisterDataSetObserver(observer);
+
+        public void UnregisterDataSetObserver(DataSetObserver observer) => adapter?.UnregisterDataSetObserver(observer);
+    }
+}

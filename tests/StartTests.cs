@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android;
+using Android.Database;
+using Smart_SMS;
+using Xunit;
+
+namespace SmartSms.Tests
+{
+    /// <summary>J1: the app's own start on a fresh phone, driven through the Device program's commands.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void StartAsksPermissionsAndShowsVerifyAccountWhenTheLicenceIsRefused()
+        {
+            Device.ResetState();
+            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-start-" + Guid.NewGuid().ToString("N"));
+            App.SmartDatabse?.CloseDatabase();
+            App.SmartDatabse = null;
+            Phone.Console.Forget();
+
+            Phone.Console.Execute("start");
+            Assert.IsType<Smart_SMS.Permission.PermissionActivity>(Device.CurrentActivity);
+            Assert.False(Device.IsGranted(Manifest.Permission.ReadCallLog));
+
+            string screen = Phone.Console.Execute("click AllowButton") + Phone.Console.Execute("screen");
+
+            Assert.IsType<VerifyAccount>(Device.CurrentActivity);
+            Assert.Contains("VerifyAccount", screen);
+            Assert.DoesNotContain("uncaught", screen);
+            Assert.True(Device.IsGranted(Manifest.Permission.ReadCallLog));
+            Assert.True(Device.IsGranted(Manifest.Permission.SendSms));
+            // Splash and the permission screen keep no history.
+            Assert.Single(Device.Activities);
+
+            foreach (var folder in new[] { App.AppDatabaseDirectory, App.AppBackupDatabaseDirectory, App.AppProfileDirectory, App.LogFileFolder })
+            {
+                Assert.StartsWith(Device.DataFolder, folder);
+                Assert.True(Directory.Exists(folder), folder);
+            }
+            Assert.True(File.Exists(Path.Combine(App.AppDatabaseDirectory, "smart_sms.db")));
+            ICursor Cursor = App.SmartDatabse.Sqldb.RawQuery("SELECT * FROM SETTINGS", null);
+            string[] Columns = Cursor.GetColumnNames();
+            Assert.Equal(1, Cursor.Count);
+            Cursor.Close();
+            Assert.Equal("SMARTSERVICE", Columns.First());
+            Assert.Contains("WEBLINKURL", Columns);
+
+            Assert.Contains(Device.RegisteredReceivers, r => r.receiver is evroren.smartsms.CallBroadCastReciever
+                && r.filter.HasAction("android.intent.action.PHONE_STATE") && r.filter.HasAction("android.intent.action.NEW_OUTGOING_CALL"));
+        }
+    }
+}
