@@ -612,7 +612,10 @@ namespace Android.Widget
             AddView(row, row.LayoutParameters as AbsListViewLayoutParams ?? new AbsListViewLayoutParams(row.LayoutParameters));
         }
 
-        /// <summary>A tap on an item's row: a row that takes clicks itself gets the tap, else the list's item click.</summary>
+        /// <summary>
+        /// A tap on an item's row: a row that takes clicks itself gets the tap; a row holding a focusable view (a
+        /// button, a check box) gets no item click, as on Android; else the list's item click.
+        /// </summary>
         public override bool TapRow(int row)
         {
             if (row < 0 || row >= rows.Count || !IsShown)
@@ -620,11 +623,23 @@ namespace Android.Widget
             var view = rows[row];
             if (view.Clickable || view.HasOnClickListeners)
                 return view.Tap();
+            if (HasFocusableInside(view))
+                return true;
             int position = headers.Count + row;
             if (plainAdapter != null && !plainAdapter.IsEnabled(row))
                 return false;
             PerformItemClick(view, position, plainAdapter?.GetItemId(row) ?? InvalidRowId);
             return true;
+        }
+
+        static bool HasFocusableInside(View view)
+        {
+            if (!(view is ViewGroup group))
+                return false;
+            foreach (var child in group.Children)
+                if (child.Visibility == ViewStates.Visible && (child.Focusable || HasFocusableInside(child)))
+                    return true;
+            return false;
         }
 
         /// <summary>A long press on an item's row.</summary>

@@ -17,17 +17,16 @@ namespace Android.Widget
 
         public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
-            MakeButton();
-            if (attrs != null)
-                Clickable = attrs.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true);
+            MakeButton(attrs);
         }
 
         protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        void MakeButton()
+        /// <summary>A button takes clicks and focus unless its attributes say otherwise.</summary>
+        void MakeButton(IAttributeSet attrs = null)
         {
-            Clickable = true;
-            Focusable = true;
+            Clickable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true) ?? true;
+            Focusable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true) ?? true;
         }
     }
 

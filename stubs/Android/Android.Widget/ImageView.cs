@@ -128,16 +128,17 @@ namespace Android.Widget
     {
         public ImageButton(Context context) : base(context) { MakeButton(); }
 
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { MakeButton(); }
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { MakeButton(attrs); }
 
-        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { MakeButton(); }
+        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { MakeButton(attrs); }
 
         protected ImageButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        void MakeButton()
+        /// <summary>An image button takes clicks and focus unless its attributes say otherwise.</summary>
+        void MakeButton(IAttributeSet attrs = null)
         {
-            Clickable = true;
-            Focusable = true;
+            Clickable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true) ?? true;
+            Focusable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true) ?? true;
         }
     }
 
