@@ -218,7 +218,7 @@ namespace Smart_SMS
 
             // Only the first matching row is read, so if several rows share the Id the first one
             // wins.
-            var contacts = ContentResolver.Query(Phone.ContentUri, new[] { ContactsContract.Data.InterfaceConsts.LookupKey }, ContactsContract.Data.InterfaceConsts.Id + " = ?", new[] { ContactId }, null);
+            var contacts = ContentResolver.Query(Phone.ContentUri, new[] { ContactsContract.Data.InterfaceConsts.LookupKey }, ContactsContract.Data.InterfaceConsts.ContactId + " = ?", new[] { ContactId }, null);
             if (contacts.MoveToFirst())
                 return contacts.GetString(0);
             else

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Android;
-using Android.Database;
 using Smart_SMS;
 using Xunit;
 
@@ -27,7 +26,8 @@ namespace SmartSms.Tests
             string screen = Phone.Console.Execute("click AllowButton") + Phone.Console.Execute("screen");
 
             Assert.IsType<VerifyAccount>(Device.CurrentActivity);
-            Assert.Contains("VerifyAccount", screen);
+            Assert.Contains("VerifyAccount \"Verify Account\"", screen);
+            Assert.Contains("EditText #MobileNumber", screen);
             Assert.DoesNotContain("uncaught", screen);
             Assert.True(Device.IsGranted(Manifest.Permission.ReadCallLog));
             Assert.True(Device.IsGranted(Manifest.Permission.SendSms));
@@ -40,12 +40,10 @@ namespace SmartSms.Tests
                 Assert.True(Directory.Exists(folder), folder);
             }
             Assert.True(File.Exists(Path.Combine(App.AppDatabaseDirectory, "smart_sms.db")));
-            ICursor Cursor = App.SmartDatabse.Sqldb.RawQuery("SELECT * FROM SETTINGS", null);
-            string[] Columns = Cursor.GetColumnNames();
-            Assert.Equal(1, Cursor.Count);
-            Cursor.Close();
-            Assert.Equal("SMARTSERVICE", Columns.First());
-            Assert.Contains("WEBLINKURL", Columns);
+            string tables = Phone.Console.Execute("sql SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name");
+            foreach (var table in new[] { "CALLLOG", "EXCEPTIONCONTACTS", "MESSAGELOG", "MESSAGES", "PROFILE", "SETTINGS" })
+                Assert.Contains("  " + table + "\n", tables);
+            Assert.Contains("(1 row)", Phone.Console.Execute("sql SELECT * FROM SETTINGS"));
 
             Assert.Contains(Device.RegisteredReceivers, r => r.receiver is evroren.smartsms.CallBroadCastReciever
                 && r.filter.HasAction("android.intent.action.PHONE_STATE") && r.filter.HasAction("android.intent.action.NEW_OUTGOING_CALL"));

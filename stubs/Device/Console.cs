@@ -26,6 +26,9 @@ namespace Phone
   check <id>                    tap a check box, switch or radio button
   item <listId> <row> [<childId>]  tap a row of a list (or a view in it)
   swipe <listId> <row> left|right  swipe a row of a list
+  pull <id>                     pull a list down to refresh it
+  scroll <listId> <rows>|end    scroll a list down (or up with -rows)
+  link <webViewId> <text>       tap the link of a web page whose address holds the text
   menu <itemId>                 pick an item of the options menu (or of a drawer or bottom bar)
   dialog <button text>          press a button of the dialog on screen (or the snackbar's action)
   back                          press Back
@@ -35,9 +38,11 @@ namespace Phone
   clock +<minutes>              move the phone's clock on (due alarms fire)
   notifications                 the notification shade
   tap <notification> [action]   tap a notification (by id or title) or one of its actions
+  dismiss <notification>        swipe a notification away (by id or title)
   outbox                        the SMS sent
   contact <name> <number>       add a contact
   clip <text>                   copy text to the clipboard
+  accessibility on|off          turn the app's accessibility service on or off in the settings
   picture <file>                add a picture to the gallery
   push <key=value>...           a Firebase data message
   sql <statement>               run SQL on the app's database (rows for a query)";
@@ -198,6 +203,9 @@ namespace Phone
                 case "check": return Check(rest);
                 case "item": return Item(rest);
                 case "swipe": return Swipe(rest);
+                case "pull": return Pull(rest);
+                case "link": return Link(rest);
+                case "scroll": return Scroll(rest);
                 case "menu": return Menu(rest);
                 case "dialog": return DialogButton(rest);
                 case "back":
@@ -211,11 +219,13 @@ namespace Phone
                 case "clock": return Clock(rest);
                 case "notifications": return Notifications();
                 case "tap": return Tap(rest);
+                case "dismiss": return Dismiss(rest);
                 case "outbox": return Outbox();
                 case "contact": return Contact(rest);
                 case "clip":
                     Device.ClipboardText = Need(rest, "clip <text>");
                     return "";
+                case "accessibility": return Accessibility(rest);
                 case "picture":
                     return "  gallery: " + Device.AddGalleryPicture(Path.GetFullPath(Need(rest, "picture <file>")));
                 case "push": return Push(rest);
@@ -306,6 +316,35 @@ namespace Phone
             if (posted == null)
                 throw new CommandException("no notification " + which);
             Device.TapNotification(posted.Id, action.Length == 0 ? null : action);
+            return "";
+        }
+
+        static string Dismiss(string rest)
+        {
+            string wanted = Need(rest, "dismiss <notification>");
+            var list = Device.Notifications;
+            var posted = int.TryParse(wanted.TrimStart('#'), out int id) ? list.LastOrDefault(n => n.Id == id)
+                : list.LastOrDefault(n => Same(n.Notification.ContentTitle, wanted) || Same(n.Notification.ContentText, wanted));
+            if (posted == null)
+                throw new CommandException("no notification " + wanted);
+            Device.DismissNotification(posted.Id);
+            return "";
+        }
+
+        static string Accessibility(string rest)
+        {
+            string state = Need(rest, "accessibility on|off");
+            if (state != "on" && state != "off")
+                throw new CommandException("accessibility on|off");
+            var services = Device.Components.Where(c => c.Kind == "service" && c.Type != null
+                && typeof(Android.AccessibilityServices.AccessibilityService).IsAssignableFrom(c.Type)).ToList();
+            if (services.Count == 0)
+                throw new CommandException("the app has no accessibility service");
+            foreach (var service in services)
+                if (state == "on")
+                    Device.EnableAccessibilityService(service.Type);
+                else
+                    Device.DisableAccessibilityService(service.Type);
             return "";
         }
 

@@ -31,9 +31,22 @@ namespace Phone
                 text.Append("(home screen: no activity of the app)\n");
             else
             {
-                text.Append(Device.Run(() => activity.GetType().Name + " \"" + OneLine(activity.Title) + "\"")).Append('\n');
-                foreach (var line in Device.DescribeScreen().Replace("\r", "").Split('\n').Where(l => l.Length > 0))
-                    text.Append("  ").Append(line).Append('\n');
+                text.Append(Device.Run(() =>
+                {
+                    var views = new StringBuilder();
+                    views.Append(activity.GetType().Name).Append(" \"").Append(OneLine(activity.Title)).Append("\"\n");
+                    var roots = Roots();
+                    for (int i = 0; i < roots.Count; i++)
+                    {
+                        if (i > 0)
+                            views.Append("dialog:\n");
+                        Tree(roots[i], 1, views);
+                    }
+                    var keyboard = Android.Views.InputMethods.InputMethodManager.KeyboardShownFor;
+                    if (keyboard != null)
+                        views.Append("keyboard up for ").Append(LayoutInflater.NameOfId(keyboard.Id) ?? keyboard.GetType().Name).Append('\n');
+                    return views.ToString();
+                }));
                 text.Append(Menus(activity));
             }
             var snackbar = Snackbar.Showing;
@@ -47,6 +60,67 @@ namespace Phone
                 text.Append("toast: \"").Append(OneLine(toast.Text)).Append("\"\n");
             toastsSeen = toasts.Count;
             return text.ToString();
+        }
+
+        /// <summary>The windows one sees (on the main thread): the activity in front, then the dialogs over it (a dialog of
+        /// an activity further down the stack stays behind the one in front).</summary>
+        static List<View> Roots()
+        {
+            var front = Device.CurrentActivity;
+            var roots = new List<View>();
+            if (front == null)
+                return roots;
+            roots.Add(front.Window.DecorView);
+            foreach (var window in Device.ShownWindows)
+            {
+                var owner = ActivityOf(window.Context);
+                if (owner == null || owner == front)
+                    roots.Add(window.DecorView);
+            }
+            return roots;
+        }
+
+        static Activity ActivityOf(Android.Content.Context context)
+        {
+            for (int i = 0; i < 10 && context != null; i++)
+            {
+                if (context is Activity activity)
+                    return activity;
+                context = (context as Android.Content.ContextWrapper)?.BaseContext;
+            }
+            return null;
+        }
+
+        /// <summary>A view and those in it, one a line, indented by depth; the rows of a list marked with their position
+        /// (what "item" and "swipe" take). Plain containers without an id are left out (their views are not).</summary>
+        static void Tree(View view, int depth, StringBuilder text)
+        {
+            if (view.Visibility == ViewStates.Gone)
+                return;
+            string line = Device.DescribeView(view);
+            if (line != null)
+                text.Append(' ', depth * 2).Append(OneLine(line)).Append('\n');
+            int inner = line != null ? depth + 1 : depth;
+            if (view is Android.Webkit.WebView web && web.PageHtml != null)
+                text.Append(' ', inner * 2).Append("page: ").Append(OneLine(web.PageText)).Append('\n')
+                    .Append(' ', inner * 2).Append("links: ").Append(string.Join(" ", web.Links)).Append('\n');
+            if (!(view is ViewGroup group))
+                return;
+            List<View> rows = view is RecyclerView list ? list.Holders.Select(h => h.ItemView).ToList()
+                : view is ListView listView ? listView.ItemRows.ToList() : null;
+            foreach (var child in group.Children.ToList())
+            {
+                int row = rows?.IndexOf(child) ?? -1;
+                if (row >= 0)
+                {
+                    if (child.Visibility == ViewStates.Gone)
+                        continue;
+                    text.Append(' ', inner * 2).Append("row ").Append(row).Append(":\n");
+                    Tree(child, inner + 1, text);
+                }
+                else
+                    Tree(child, inner, text);
+            }
         }
 
         /// <summary>The items one can pick with "menu": the options menu, then the drawers' and bottom bars' items.</summary>
@@ -100,7 +174,7 @@ namespace Phone
                     foreach (var child in group.Children.ToList())
                         Walk(child);
             }
-            foreach (var root in Device.ScreenRoots)
+            foreach (var root in Roots())
                 Walk(root);
             return found;
         }
@@ -173,6 +247,44 @@ namespace Phone
             return "";
         }
 
+        static string Pull(string rest)
+        {
+            string id = Need(rest, "pull <id>");
+            if (!(Find(id) is Android.Support.V4.Widget.SwipeRefreshLayout layout))
+                throw new CommandException(id + " does not pull to refresh");
+            layout.PullToRefresh();
+            return "";
+        }
+
+        static string Link(string rest)
+        {
+            string id = FirstWord(Need(rest, "link <webViewId> <text>"), out string wanted);
+            if (!(Find(id) is Android.Webkit.WebView web))
+                throw new CommandException(id + " is no web view");
+            string url = Device.Run(() => web.Links.FirstOrDefault(l => l.Contains(wanted, StringComparison.OrdinalIgnoreCase)))
+                ?? throw new CommandException("no link with " + wanted + " on the page");
+            Device.Run(() => web.FollowLink(url));
+            return "  link: " + url;
+        }
+
+        static string Scroll(string rest)
+        {
+            var words = Need(rest, "scroll <listId> <rows>|end").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            int rows = 0;
+            if (words.Length != 2 || (words[1] != "end" && !int.TryParse(words[1], out rows)))
+                throw new CommandException("usage: scroll <listId> <rows>|end");
+            if (!(Find(words[0]) is RecyclerView list))
+                throw new CommandException(words[0] + " is no list that scrolls");
+            Device.Run(() =>
+            {
+                if (words[1] == "end")
+                    list.ScrollToEnd();
+                else
+                    list.ScrollRows(rows);
+            });
+            return "";
+        }
+
         static string Menu(string rest)
         {
             string id = Need(rest, "menu <itemId>");
@@ -204,7 +316,7 @@ namespace Phone
         static string DialogButton(string rest)
         {
             string wanted = Need(rest, "dialog <button text>").Trim('"');
-            var roots = Device.Run(() => Device.ScreenRoots);
+            var roots = Device.Run(Roots);
             // Dialog windows first, top down; the activity's own window last.
             for (int i = roots.Count - 1; i >= 1; i--)
                 if (PressByText(roots[i], wanted))

@@ -20,6 +20,7 @@ namespace evroren.smartsms
         public override void OnCreate()
         {
             base.OnCreate();
+            Thread.DefaultUncaughtExceptionHandler = new TopExceptionHandler();
 
             AppContext = ApplicationContext;
             // The callback returns true only when there were no SSL policy errors, so any

@@ -1,8 +1,6 @@
-// Stand-in for Mono.Android's Android.Animation: property animators (ObjectAnimator, ValueAnimator) and their listeners.
-// Nothing is drawn, so a started animator runs to its end on the next turn of the main thread: the animated property
-// takes its last value and the listeners hear the start and the end.
+// Stand-in for Mono.Android's Android.Animation: ObjectAnimator, the ValueAnimator it is, and the interpolator type.
+// Nothing is drawn, so a started animator ends on the next turn of the main thread, leaving its property at the last value.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace Android.Animation
@@ -14,15 +12,9 @@ namespace Android.Animation
 
     public abstract partial class Animator : Java.Lang.Object
     {
-        readonly List<IAnimatorListener> listeners = new List<IAnimatorListener>();
-
         public virtual long Duration { get; set; } = 300;
 
-        public virtual long StartDelay { get; set; }
-
         public virtual bool IsRunning { get; protected set; }
-
-        public virtual bool IsStarted { get; protected set; }
 
         public virtual Animator SetDuration(long duration)
         {
@@ -30,31 +22,10 @@ namespace Android.Animation
             return this;
         }
 
-        public virtual void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
-
-        public ITimeInterpolator Interpolator { get; set; }
-
-        public void AddListener(IAnimatorListener listener) => listeners.Add(listener);
-
-        public void RemoveListener(IAnimatorListener listener) => listeners.Remove(listener);
-
-        public void RemoveAllListeners() => listeners.Clear();
-
-        public event EventHandler AnimationStart;
-
-        public event EventHandler AnimationEnd;
-
-        public event EventHandler AnimationCancel;
-
-        public event EventHandler AnimationRepeat;
-
         /// <summary>Starts now and ends on the next turn of the main thread.</summary>
         public virtual void Start()
         {
-            IsStarted = IsRunning = true;
-            foreach (var listener in listeners.ToArray())
-                listener.OnAnimationStart(this);
-            AnimationStart?.Invoke(this, EventArgs.Empty);
+            IsRunning = true;
             Device.Post(() =>
             {
                 if (IsRunning)
@@ -64,57 +35,23 @@ namespace Android.Animation
 
         public virtual void End()
         {
-            if (!IsStarted)
+            if (!IsRunning)
                 return;
+            IsRunning = false;
             OnEnd();
-            IsStarted = IsRunning = false;
-            foreach (var listener in listeners.ToArray())
-                listener.OnAnimationEnd(this);
-            AnimationEnd?.Invoke(this, EventArgs.Empty);
         }
 
-        public virtual void Cancel()
-        {
-            if (!IsStarted)
-                return;
-            foreach (var listener in listeners.ToArray())
-                listener.OnAnimationCancel(this);
-            AnimationCancel?.Invoke(this, EventArgs.Empty);
-            End();
-        }
+        public virtual void Cancel() => IsRunning = false;
 
-        /// <summary>What the animator leaves behind when it ends (the animated value at its end).</summary>
+        /// <summary>What the animator leaves behind when it ends.</summary>
         protected virtual void OnEnd() { }
-
-        public partial interface IAnimatorListener
-        {
-            void OnAnimationStart(Animator animation);
-            void OnAnimationEnd(Animator animation);
-            void OnAnimationCancel(Animator animation);
-            void OnAnimationRepeat(Animator animation);
-        }
-    }
-
-    public abstract partial class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
-    {
-        public virtual void OnAnimationStart(Animator animation) { }
-        public virtual void OnAnimationEnd(Animator animation) { }
-        public virtual void OnAnimationCancel(Animator animation) { }
-        public virtual void OnAnimationRepeat(Animator animation) { }
     }
 
     public partial class ValueAnimator : Animator
     {
-        float[] floatValues = new float[0];
-        int[] intValues;
+        float[] values = new float[0];
 
-        public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator { floatValues = values };
-
-        public static ValueAnimator OfInt(params int[] values) => new ValueAnimator { intValues = values };
-
-        public void SetFloatValues(params float[] values) { floatValues = values; intValues = null; }
-
-        public void SetIntValues(params int[] values) { intValues = values; floatValues = null; }
+        public void SetFloatValues(params float[] values) => this.values = values ?? new float[0];
 
         public override ValueAnimator SetDuration(long duration)
         {
@@ -122,64 +59,18 @@ namespace Android.Animation
             return this;
         }
 
-        /// <summary>The value now: the last value once ended, the first before.</summary>
-        public Java.Lang.Object AnimatedValue
-        {
-            get
-            {
-                bool ended = animatedFraction >= 1f;
-                if (intValues != null && intValues.Length > 0)
-                    return ended ? intValues[intValues.Length - 1] : intValues[0];
-                if (floatValues != null && floatValues.Length > 0)
-                    return ended ? floatValues[floatValues.Length - 1] : floatValues[0];
-                return null;
-            }
-        }
+        /// <summary>The last value, once the animator has ended; the first before.</summary>
+        public Java.Lang.Object AnimatedValue => values.Length == 0 ? null : (Java.Lang.Object)(ended ? values[values.Length - 1] : values[0]);
 
-        float animatedFraction;
-
-        public float AnimatedFraction => animatedFraction;
-
-        public int RepeatCount { get; set; }
-
-        public ValueAnimatorRepeatMode RepeatMode { get; set; } = ValueAnimatorRepeatMode.Restart;
-
-        public event EventHandler<AnimatorUpdateEventArgs> Update;
-
-        readonly List<IAnimatorUpdateListener> updateListeners = new List<IAnimatorUpdateListener>();
-
-        public void AddUpdateListener(IAnimatorUpdateListener listener) => updateListeners.Add(listener);
+        bool ended;
 
         public override void Start()
         {
-            animatedFraction = 0f;
+            ended = false;
             base.Start();
         }
 
-        protected override void OnEnd()
-        {
-            animatedFraction = 1f;
-            foreach (var listener in updateListeners.ToArray())
-                listener.OnAnimationUpdate(this);
-            Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
-        }
-
-        public partial interface IAnimatorUpdateListener
-        {
-            void OnAnimationUpdate(ValueAnimator animation);
-        }
-
-        public partial class AnimatorUpdateEventArgs : EventArgs
-        {
-            public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
-            public ValueAnimator Animation { get; }
-        }
-    }
-
-    public enum ValueAnimatorRepeatMode
-    {
-        Restart = 1,
-        Reverse = 2,
+        protected override void OnEnd() => ended = true;
     }
 
     /// <summary>Animates a named property of an object ("translationX" sets TranslationX).</summary>
@@ -196,13 +87,6 @@ namespace Android.Animation
             return animator;
         }
 
-        public static ObjectAnimator OfInt(Java.Lang.Object target, string propertyName, params int[] values)
-        {
-            var animator = new ObjectAnimator { Target = target, PropertyName = propertyName };
-            animator.SetIntValues(values);
-            return animator;
-        }
-
         public override ObjectAnimator SetDuration(long duration)
         {
             Duration = duration;
@@ -212,20 +96,13 @@ namespace Android.Animation
         protected override void OnEnd()
         {
             base.OnEnd();
-            if (Target == null || string.IsNullOrEmpty(PropertyName))
+            object value = Java.Lang.Object.Unwrap(AnimatedValue);
+            if (Target == null || string.IsNullOrEmpty(PropertyName) || value == null)
                 return;
             string name = char.ToUpperInvariant(PropertyName[0]) + PropertyName.Substring(1);
             var property = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-            object value = Java.Lang.Object.Unwrap(AnimatedValue);
             if (property != null && property.CanWrite)
                 property.SetValue(Target, Convert.ChangeType(value, property.PropertyType));
-            else
-            {
-                var setter = Target.GetType().GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Instance);
-                var parameters = setter?.GetParameters();
-                if (parameters != null && parameters.Length == 1)
-                    setter.Invoke(Target, new[] { Convert.ChangeType(value, parameters[0].ParameterType) });
-            }
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Android.Content
         static readonly bool downloadServiceRegistered = RegisterSystemService(DownloadService, c => Android.App.DownloadManager.Instance);
         static readonly bool powerServiceRegistered = RegisterSystemService(PowerService, c => new Android.OS.PowerManager());
         static readonly bool batteryDialogInstalled = Device.InstallBatteryDialog();
+        static readonly bool contactsEditorInstalled = Device.InstallContactsEditor();
 
         /// <summary>Opens a file of the app's private files folder (FilesDir) for reading; a name with a path separator is
         /// refused, a missing file is a FileNotFoundException.</summary>

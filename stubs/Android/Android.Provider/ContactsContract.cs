@@ -40,6 +40,7 @@ namespace Android.Provider
             public static partial class InterfaceConsts
             {
                 public const string Id = "_id";
+                public const string ContactId = "contact_id";
                 public const string LookupKey = "lookup";
                 public const string Mimetype = "mimetype";
                 public const string RawContactId = "raw_contact_id";

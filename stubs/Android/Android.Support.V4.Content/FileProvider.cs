@@ -9,7 +9,7 @@ using Android.Content;
 
 namespace Android.Support.V4.Content
 {
-    public partial class FileProvider : Java.Lang.Object /*TEMP ContentProvider*/
+    public partial class FileProvider : ContentProvider
     {
         static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 

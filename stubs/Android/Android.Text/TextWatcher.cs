@@ -117,10 +117,7 @@ namespace Android.Text
 
             public string Name { get; }
 
-            public static TruncateAt Start { get; } = new TruncateAt("START");
-            public static TruncateAt Middle { get; } = new TruncateAt("MIDDLE");
             public static TruncateAt End { get; } = new TruncateAt("END");
-            public static TruncateAt Marquee { get; } = new TruncateAt("MARQUEE");
 
             public override string ToString() => Name;
         }

@@ -20,18 +20,6 @@ namespace Android.Views.InputMethods
         Forced = 2,
     }
 
-    public enum ImeAction
-    {
-        ImeNull = 0,
-        None = 1,
-        Go = 2,
-        Search = 3,
-        Send = 4,
-        Next = 5,
-        Done = 6,
-        Previous = 7,
-    }
-
     public sealed partial class InputMethodManager : Java.Lang.Object
     {
         internal static readonly InputMethodManager Instance = new InputMethodManager();
@@ -53,10 +41,6 @@ namespace Android.Views.InputMethods
             private set => shownFor = value;
         }
 
-        public bool IsActive => KeyboardShownFor != null;
-
-        public bool IsAcceptingText => KeyboardShownFor is Android.Widget.EditText;
-
         public bool ShowSoftInput(View view, [Android.Runtime.GeneratedEnum] ShowFlags flags)
         {
             if (view == null || !view.IsAttachedToWindow)
@@ -73,14 +57,6 @@ namespace Android.Views.InputMethods
                 return false;
             KeyboardShownFor = null;
             return true;
-        }
-
-        public void ToggleSoftInput([Android.Runtime.GeneratedEnum] ShowFlags showFlags, [Android.Runtime.GeneratedEnum] HideSoftInputFlags hideFlags)
-        {
-            if (KeyboardShownFor != null)
-                KeyboardShownFor = null;
-            else
-                KeyboardShownFor = Device.CurrentActivity?.CurrentFocus;
         }
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for Mono.Android's Android.Views.LayoutInflater: builds views from the layout XML in the app's output
-// Resources/layout/<Name>.xml. Element names map to stand-in classes (plain names to Android.Widget, Android.Views and
-// Android.Webkit; Java names such as android.support.v7.widget.RecyclerView to the C# type with capitalised package
-// segments; the app's own classes by their namespace); ids resolve through the generated Resource class.
+// Stand-in for Mono.Android's Android.Views.LayoutInflater: builds views from the app's Resources/layout XML, element
+// names mapped to stand-in or app classes (android.support.v7.widget.X -> Android.Support.V7.Widget.X), ids via Resource.
 using System;
 using System.Collections.Generic;
 using System.IO;

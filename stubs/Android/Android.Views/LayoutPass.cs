@@ -1,7 +1,5 @@
-// Part of the stand-in for Mono.Android's Android.Views: the layout pass of a window. Views get frames from their
-// layout params in a plain way (match_parent fills, fixed sizes stay, other views get a line; vertical LinearLayouts
-// and lists stack, horizontal ones share out their width by weight), so positions and sizes the app reads make sense. Each
-// view shown gets Layout (and so OnLayout, where lists make their rows) as on Android.
+// Part of the stand-in for Mono.Android's Android.Views: a window's layout pass. Views get plain frames from their layout
+// params, and Layout (so OnLayout, where lists make their rows) as on Android; nothing is measured for real.
 using Android.Widget;
 
 namespace Android.Views
@@ -21,9 +19,7 @@ namespace Android.Views
 
         static void PlaceChildren(ViewGroup group)
         {
-            int left = group.PaddingLeft, top = group.PaddingTop;
-            int width = System.Math.Max(0, group.Width - group.PaddingLeft - group.PaddingRight);
-            int height = System.Math.Max(0, group.Height - group.PaddingTop - group.PaddingBottom);
+            int left = 0, top = 0, width = group.Width, height = group.Height;
             var children = new System.Collections.Generic.List<View>(group.Children);
             if (group is LinearLayout linear && linear.Orientation == Orientation.Vertical || group is AbsListView)
             {
@@ -134,7 +130,7 @@ namespace Android.Views
                 total += h;
                 tallest = System.Math.Max(tallest, h);
             }
-            return group.PaddingTop + group.PaddingBottom + (stacked ? total : tallest);
+            return stacked ? total : tallest;
         }
     }
 }

@@ -59,9 +59,6 @@ namespace Android.Views
             string tag = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "tag");
             if (tag != null)
                 Tag = Android.Content.Res.Resources.Resolve(tag);
-            string description = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "contentDescription");
-            if (description != null)
-                ContentDescription = Android.Content.Res.Resources.Resolve(description);
             int background = attrs.GetAttributeResourceValue(LayoutInflater.AndroidNamespace, "background", 0);
             if (background != 0)
                 backgroundResource = background;
@@ -126,19 +123,13 @@ namespace Android.Views
 
         public virtual bool Clickable { get; set; }
 
-        public virtual bool LongClickable { get; set; }
-
         public virtual bool Focusable { get; set; }
 
         public virtual bool FocusableInTouchMode { get; set; }
 
         public virtual bool Selected { get; set; }
 
-        public virtual bool Activated { get; set; }
-
         public virtual bool Pressed { get; set; }
-
-        public virtual string ContentDescription { get; set; }
 
         public virtual float Alpha { get; set; } = 1f;
 
@@ -150,13 +141,7 @@ namespace Android.Views
 
         public virtual float TranslationY { get; set; }
 
-        public virtual float Rotation { get; set; }
-
-        public virtual float Elevation { get; set; }
-
         public virtual bool VerticalScrollBarEnabled { get; set; } = true;
-
-        public virtual bool HorizontalScrollBarEnabled { get; set; } = true;
 
         #endregion
 
@@ -181,10 +166,6 @@ namespace Android.Views
         public View FindViewById(int id) => id == NoId ? null : FindViewTraversal(id);
 
         protected internal virtual View FindViewTraversal(int id) => id == Id ? this : null;
-
-        public View FindViewWithTag(Java.Lang.Object tag) => FindViewWithTagTraversal(tag);
-
-        protected internal virtual View FindViewWithTagTraversal(Java.Lang.Object tag) => tag != null && tag.Equals(Tag) ? this : null;
 
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 
@@ -214,10 +195,6 @@ namespace Android.Views
 
         public int Height => bottom - top;
 
-        public int MeasuredWidth => Width;
-
-        public int MeasuredHeight => Height;
-
         public void Layout(int l, int t, int r, int b)
         {
             bool changed = l != left || t != top || r != right || b != bottom;
@@ -232,14 +209,6 @@ namespace Android.Views
 
         protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
 
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
-
-        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
-        {
-            right = left + measuredWidth;
-            bottom = top + measuredHeight;
-        }
-
         /// <summary>Where the view is on the screen: its frame offset by every view above it.</summary>
         public void GetLocationOnScreen(int[] location)
         {
@@ -253,34 +222,8 @@ namespace Android.Views
             location[1] = y;
         }
 
-        public int PaddingLeft { get; private set; }
-
-        public int PaddingTop { get; private set; }
-
-        public int PaddingRight { get; private set; }
-
-        public int PaddingBottom { get; private set; }
-
-        public virtual void SetPadding(int left, int top, int right, int bottom)
-        {
-            PaddingLeft = left;
-            PaddingTop = top;
-            PaddingRight = right;
-            PaddingBottom = bottom;
-        }
-
-        public virtual int MinimumHeight { get; set; }
-
-        public virtual int MinimumWidth { get; set; }
-
-        public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
-
-        public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
-
         /// <summary>Nothing is drawn: the view's state is what the screen shows.</summary>
         public virtual void Invalidate() { }
-
-        public void PostInvalidate() { }
 
         public virtual void Draw(Android.Graphics.Canvas canvas) => OnDraw(canvas);
 
@@ -302,8 +245,6 @@ namespace Android.Views
                 AttachedWindow?.PerformLayout();
             });
         }
-
-        public bool IsLayoutRequested => RootView.layoutPending;
 
         internal void PerformFinishInflate() => OnFinishInflate();
 
@@ -328,17 +269,6 @@ namespace Android.Views
             set { background = value; backgroundResource = 0; }
         }
 
-        /// <summary>The drawable resource set as the background (0 when none or set otherwise).</summary>
-        public int BackgroundResource => backgroundResource;
-
-        public virtual void SetBackgroundResource(int resid)
-        {
-            backgroundResource = resid;
-            background = null;
-        }
-
-        public virtual void SetBackgroundDrawable(Drawable d) => Background = d;
-
         public virtual void SetBackgroundColor(Android.Graphics.Color color) => Background = new ColorDrawable(color);
 
         #endregion
@@ -346,10 +276,7 @@ namespace Android.Views
         #region Listeners and events
 
         internal IOnClickListener onClickListener;
-        internal IOnLongClickListener onLongClickListener;
         internal IOnTouchListener onTouchListener;
-        internal IOnFocusChangeListener onFocusChangeListener;
-        internal IOnKeyListener onKeyListener;
 
         public virtual void SetOnClickListener(IOnClickListener l)
         {
@@ -358,75 +285,51 @@ namespace Android.Views
             onClickListener = l;
         }
 
-        public virtual void SetOnLongClickListener(IOnLongClickListener l)
-        {
-            if (!LongClickable)
-                LongClickable = true;
-            onLongClickListener = l;
-        }
-
         public virtual void SetOnTouchListener(IOnTouchListener l) => onTouchListener = l;
-
-        public virtual void SetOnFocusChangeListener(IOnFocusChangeListener l) => onFocusChangeListener = l;
-
-        public virtual void SetOnKeyListener(IOnKeyListener l) => onKeyListener = l;
 
         public bool HasOnClickListeners => onClickListener != null;
 
+        // As in Xamarin: an event's handlers share one listener object; setting another listener drops them.
         public event EventHandler Click
         {
-            add => Implementor<ClickImplementor>(ref onClickListener, () => { var i = new ClickImplementor(); SetOnClickListener(i); return i; }).Handlers += value;
-            remove { if (onClickListener is ClickImplementor i) i.Handlers -= value; }
-        }
-
-        public event EventHandler<LongClickEventArgs> LongClick
-        {
-            add => Implementor<LongClickImplementor>(ref onLongClickListener, () => { var i = new LongClickImplementor(); SetOnLongClickListener(i); return i; }).Handlers += value;
-            remove { if (onLongClickListener is LongClickImplementor i) i.Handlers -= value; }
+            add
+            {
+                if (!(onClickListener is ClickImplementor implementor))
+                {
+                    implementor = new ClickImplementor();
+                    SetOnClickListener(implementor);
+                }
+                implementor.Handlers += value;
+            }
+            remove
+            {
+                if (onClickListener is ClickImplementor implementor)
+                    implementor.Handlers -= value;
+            }
         }
 
         public event EventHandler<TouchEventArgs> Touch
         {
-            add => Implementor<TouchImplementor>(ref onTouchListener, () => { var i = new TouchImplementor(); SetOnTouchListener(i); return i; }).Handlers += value;
-            remove { if (onTouchListener is TouchImplementor i) i.Handlers -= value; }
+            add
+            {
+                if (!(onTouchListener is TouchImplementor implementor))
+                {
+                    implementor = new TouchImplementor();
+                    SetOnTouchListener(implementor);
+                }
+                implementor.Handlers += value;
+            }
+            remove
+            {
+                if (onTouchListener is TouchImplementor implementor)
+                    implementor.Handlers -= value;
+            }
         }
-
-        public event EventHandler<FocusChangeEventArgs> FocusChange
-        {
-            add => Implementor<FocusChangeImplementor>(ref onFocusChangeListener, () => { var i = new FocusChangeImplementor(); SetOnFocusChangeListener(i); return i; }).Handlers += value;
-            remove { if (onFocusChangeListener is FocusChangeImplementor i) i.Handlers -= value; }
-        }
-
-        public event EventHandler<KeyEventArgs> KeyPress
-        {
-            add => Implementor<KeyImplementor>(ref onKeyListener, () => { var i = new KeyImplementor(); SetOnKeyListener(i); return i; }).Handlers += value;
-            remove { if (onKeyListener is KeyImplementor i) i.Handlers -= value; }
-        }
-
-        // As in Xamarin: the events share one listener object; setting another listener drops their handlers.
-        static T Implementor<T>(ref IOnClickListener slot, Func<T> make) where T : class => slot as T ?? make();
-        static T Implementor<T>(ref IOnLongClickListener slot, Func<T> make) where T : class => slot as T ?? make();
-        static T Implementor<T>(ref IOnTouchListener slot, Func<T> make) where T : class => slot as T ?? make();
-        static T Implementor<T>(ref IOnFocusChangeListener slot, Func<T> make) where T : class => slot as T ?? make();
-        static T Implementor<T>(ref IOnKeyListener slot, Func<T> make) where T : class => slot as T ?? make();
 
         sealed class ClickImplementor : Java.Lang.Object, IOnClickListener
         {
             public EventHandler Handlers;
             public void OnClick(View v) => Handlers?.Invoke(v, EventArgs.Empty);
-        }
-
-        sealed class LongClickImplementor : Java.Lang.Object, IOnLongClickListener
-        {
-            public EventHandler<LongClickEventArgs> Handlers;
-            public bool OnLongClick(View v)
-            {
-                if (Handlers == null)
-                    return false;
-                var e = new LongClickEventArgs(true);
-                Handlers(v, e);
-                return e.Handled;
-            }
         }
 
         sealed class TouchImplementor : Java.Lang.Object, IOnTouchListener
@@ -442,33 +345,9 @@ namespace Android.Views
             }
         }
 
-        sealed class FocusChangeImplementor : Java.Lang.Object, IOnFocusChangeListener
-        {
-            public EventHandler<FocusChangeEventArgs> Handlers;
-            public void OnFocusChange(View v, bool hasFocus) => Handlers?.Invoke(v, new FocusChangeEventArgs(hasFocus));
-        }
-
-        sealed class KeyImplementor : Java.Lang.Object, IOnKeyListener
-        {
-            public EventHandler<KeyEventArgs> Handlers;
-            public bool OnKey(View v, Keycode keyCode, KeyEvent e)
-            {
-                if (Handlers == null)
-                    return false;
-                var args = new KeyEventArgs(true, keyCode, e);
-                Handlers(v, args);
-                return args.Handled;
-            }
-        }
-
         public partial interface IOnClickListener
         {
             void OnClick(View v);
-        }
-
-        public partial interface IOnLongClickListener
-        {
-            bool OnLongClick(View v);
         }
 
         public partial interface IOnTouchListener
@@ -476,41 +355,11 @@ namespace Android.Views
             bool OnTouch(View v, MotionEvent e);
         }
 
-        public partial interface IOnFocusChangeListener
-        {
-            void OnFocusChange(View v, bool hasFocus);
-        }
-
-        public partial interface IOnKeyListener
-        {
-            bool OnKey(View v, [Android.Runtime.GeneratedEnum] Keycode keyCode, KeyEvent e);
-        }
-
-        public partial class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
-
         public partial class TouchEventArgs : EventArgs
         {
             public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
             public bool Handled { get; set; }
             public MotionEvent Event { get; }
-        }
-
-        public partial class FocusChangeEventArgs : EventArgs
-        {
-            public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
-            public bool HasFocus { get; }
-        }
-
-        public partial class KeyEventArgs : EventArgs
-        {
-            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e) { Handled = handled; KeyCode = keyCode; Event = e; }
-            public bool Handled { get; set; }
-            public Keycode KeyCode { get; }
-            public KeyEvent Event { get; }
         }
 
         #endregion
@@ -526,14 +375,6 @@ namespace Android.Views
             listener.OnClick(this);
             return true;
         }
-
-        public virtual bool PerformLongClick()
-        {
-            var listener = onLongClickListener;
-            return listener != null && listener.OnLongClick(this);
-        }
-
-        public bool CallOnClick() => PerformClick();
 
         /// <summary>
         /// A finger's tap: the touch down and up go to the view (its touch listener first, then OnTouchEvent, which
@@ -553,14 +394,6 @@ namespace Android.Views
             return true;
         }
 
-        /// <summary>A press held until it counts as a long click.</summary>
-        public bool LongPress()
-        {
-            if (!IsShown || !Enabled)
-                return false;
-            return PerformLongClick();
-        }
-
         public virtual bool DispatchTouchEvent(MotionEvent e)
         {
             var listener = onTouchListener;
@@ -572,7 +405,7 @@ namespace Android.Views
         /// <summary>A clickable view takes the focus it can on the press and clicks when the finger lifts.</summary>
         public virtual bool OnTouchEvent(MotionEvent e)
         {
-            bool clickable = Clickable || LongClickable;
+            bool clickable = Clickable;
             if (!Enabled)
                 return clickable;
             if (!clickable)
@@ -600,18 +433,6 @@ namespace Android.Views
             }
             return true;
         }
-
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            var listener = onKeyListener;
-            if (listener != null && Enabled && listener.OnKey(this, e.KeyCode, e))
-                return true;
-            return e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e);
-        }
-
-        public virtual bool OnKeyDown([Android.Runtime.GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
-
-        public virtual bool OnKeyUp([Android.Runtime.GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
 
         #endregion
 
@@ -661,10 +482,7 @@ namespace Android.Views
             OnFocusChanged(false, FocusSearchDirection.Down);
         }
 
-        protected virtual void OnFocusChanged(bool gainFocus, [Android.Runtime.GeneratedEnum] FocusSearchDirection direction)
-        {
-            onFocusChangeListener?.OnFocusChange(this, gainFocus);
-        }
+        protected virtual void OnFocusChanged(bool gainFocus, [Android.Runtime.GeneratedEnum] FocusSearchDirection direction) { }
 
         /// <summary>Called when the view leaves a tree: the focus it held there goes.</summary>
         internal void ForgetFocusIn(View oldRoot)
@@ -691,17 +509,11 @@ namespace Android.Views
             return true;
         }
 
-        public bool Post(Java.Lang.IRunnable action) => Post(action.Run);
-
         public bool PostDelayed(Action action, long delayMillis)
         {
             Device.PostDelayed(action, TimeSpan.FromMilliseconds(delayMillis));
             return true;
         }
-
-        public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) => PostDelayed(action.Run, delayMillis);
-
-        public Android.OS.Handler Handler => new Android.OS.Handler(Android.OS.Looper.MainLooper);
 
         #endregion
 

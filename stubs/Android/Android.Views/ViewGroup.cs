@@ -32,8 +32,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 
-        public int IndexOfChild(View child) => children.IndexOf(child);
-
         /// <summary>The children in order (what the screen walks).</summary>
         public IReadOnlyList<View> Children => children;
 
@@ -116,28 +114,8 @@ namespace Android.Views
             return null;
         }
 
-        protected internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
-        {
-            if (tag != null && tag.Equals(Tag))
-                return this;
-            foreach (var child in children)
-            {
-                var found = child.FindViewWithTagTraversal(tag);
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
-
-        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
-
-        public bool ClipToPadding { get; set; } = true;
-
-        public bool ClipChildren { get; set; } = true;
-
         public partial class LayoutParams : Java.Lang.Object
         {
-            public const int FillParent = -1;
             public const int MatchParent = -1;
             public const int WrapContent = -2;
 

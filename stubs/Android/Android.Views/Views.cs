@@ -8,13 +8,7 @@ namespace Android.Views
     {
         public ContextThemeWrapper() : base((Context)null) { }
 
-        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { ThemeResId = themeResId; }
-
         protected ContextThemeWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int ThemeResId { get; private set; }
-
-        public virtual void SetTheme(int resid) => ThemeResId = resid;
     }
 
     [Flags]

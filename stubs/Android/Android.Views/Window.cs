@@ -1,25 +1,10 @@
 // Stand-in for Mono.Android's Android.Views.Window: what an activity or dialog shows, holding its view tree (the decor
 // view with the content frame, id android:id/content) and its soft-input mode.
-using System;
 using Android.Content;
 using Android.Widget;
 
 namespace Android.Views
 {
-    [Flags]
-    public enum WindowManagerFlags
-    {
-        KeepScreenOn = 128,
-        Fullscreen = 1024,
-        DrawsSystemBarBackgrounds = -2147483648,
-        TranslucentStatus = 67108864,
-        TranslucentNavigation = 134217728,
-        Secure = 8192,
-        ShowWhenLocked = 524288,
-        TurnScreenOn = 2097152,
-        DismissKeyguard = 4194304,
-    }
-
     public partial class Window : Java.Lang.Object
     {
         sealed class WindowToken : Java.Lang.Object, Android.OS.IBinder
@@ -51,14 +36,6 @@ namespace Android.Views
 
         public void SetSoftInputMode([Android.Runtime.GeneratedEnum] SoftInput mode) => SoftInputMode = mode;
 
-        public WindowManagerFlags Flags { get; private set; }
-
-        public void AddFlags([Android.Runtime.GeneratedEnum] WindowManagerFlags flags) => Flags |= flags;
-
-        public void ClearFlags([Android.Runtime.GeneratedEnum] WindowManagerFlags flags) => Flags &= ~flags;
-
-        public void SetFlags([Android.Runtime.GeneratedEnum] WindowManagerFlags flags, [Android.Runtime.GeneratedEnum] WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-
         public void SetContentView(View view)
         {
             ContentParent.RemoveAllViews();
@@ -78,24 +55,10 @@ namespace Android.Views
         /// <summary>The view holding the focus in the window, null when none does.</summary>
         public View CurrentFocus => DecorView.FindFocus();
 
-        public Android.Graphics.Drawables.Drawable BackgroundDrawable { get; private set; }
-
-        public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable drawable) => BackgroundDrawable = drawable;
-
-        public void SetBackgroundDrawableResource(int resId) => BackgroundDrawable = Android.Graphics.Drawables.Drawable.FromResource(Context, resId);
-
-        public void SetLayout(int width, int height)
-        {
-            DecorView.LayoutParameters = new ViewGroup.LayoutParams(width, height);
-        }
-
         /// <summary>Lays the window's views out (see LayoutPass); the views ask for it when they change.</summary>
         internal void PerformLayout()
         {
-            var wanted = DecorView.LayoutParameters;
-            int width = wanted != null && wanted.Width > 0 ? wanted.Width : Device.ScreenWidth;
-            int height = wanted != null && wanted.Height > 0 ? wanted.Height : Device.ScreenHeight;
-            LayoutPass.Run(DecorView, 0, 0, width, height);
+            LayoutPass.Run(DecorView, 0, 0, Device.ScreenWidth, Device.ScreenHeight);
         }
 
         /// <summary>Whether a window of its own (a dialog's) is on the screen.</summary>

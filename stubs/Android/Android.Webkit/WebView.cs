@@ -1,8 +1,5 @@
-// Stand-in for Mono.Android's Android.Webkit: WebView, its settings and the WebViewClient the app gives it. A load is
-// recorded (kind "webview"), fetched over HTTP like a browser would (through the process's proxy) and told to the
-// client as on Android: OnPageStarted, OnReceivedError when the page cannot be had, OnPageFinished. Nothing is
-// rendered; the page's text and links can be read, and the device can follow a link, which asks the client's
-// ShouldOverrideUrlLoading first.
+// Stand-in for Mono.Android's Android.Webkit: WebView, its settings and client. A load is recorded, fetched over HTTP and
+// told to the client as on Android (started, error, finished); nothing is rendered, the page's text and links can be read.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -21,15 +18,6 @@ namespace Android.Webkit
         AlwaysAllow = 0,
         NeverAllow = 1,
         CompatibilityMode = 2,
-    }
-
-    public enum CacheModes
-    {
-        Default = -1,
-        Normal = 0,
-        CacheElseNetwork = 1,
-        NoCache = 2,
-        CacheOnly = 3,
     }
 
     public enum ClientError
@@ -56,19 +44,13 @@ namespace Android.Webkit
         }
 
         public bool JavaScriptEnabled { get; set; }
-        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-        public bool DomStorageEnabled { get; set; }
         public bool BuiltInZoomControls { get; set; }
         public bool DisplayZoomControls { get; set; } = true;
         public ZoomDensity DefaultZoom { get; set; } = ZoomDensity.Medium;
         public bool LoadWithOverviewMode { get; set; }
         public bool UseWideViewPort { get; set; }
-        public bool AllowFileAccess { get; set; } = true;
         public MixedContentHandling MixedContentMode { get; set; } = MixedContentHandling.NeverAllow;
-        public CacheModes CacheMode { get; set; } = CacheModes.Default;
         public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android 9; Stand-in Phone) AppleWebKit/537.36 (KHTML, like Gecko) Version/4.0 Chrome/74.0.3729.136 Mobile Safari/537.36";
-        public bool SupportZoom { get; private set; } = true;
-        public void SetSupportZoom(bool support) => SupportZoom = support;
     }
 
     public partial interface IWebResourceRequest
@@ -76,9 +58,6 @@ namespace Android.Webkit
         Android.Net.Uri Url { get; }
         bool IsForMainFrame { get; }
         bool IsRedirect { get; }
-        bool HasGesture { get; }
-        string Method { get; }
-        IDictionary<string, string> RequestHeaders { get; }
     }
 
     sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
@@ -86,9 +65,6 @@ namespace Android.Webkit
         public Android.Net.Uri Url { get; set; }
         public bool IsForMainFrame { get; set; } = true;
         public bool IsRedirect { get; set; }
-        public bool HasGesture { get; set; }
-        public string Method { get; set; } = "GET";
-        public IDictionary<string, string> RequestHeaders { get; set; } = new Dictionary<string, string>();
     }
 
     public partial class WebResourceError : Java.Lang.Object
@@ -102,8 +78,6 @@ namespace Android.Webkit
         public ClientError ErrorCode { get; }
 
         public string Description { get; }
-
-        public Java.Lang.ICharSequence DescriptionFormatted => new Java.Lang.String(Description);
     }
 
     /// <summary>What the app is told of a web view's loads; the defaults do what Android's do (nothing).</summary>
@@ -129,13 +103,6 @@ namespace Android.Webkit
         public virtual void OnReceivedError(WebView view, [Android.Runtime.GeneratedEnum] ClientError errorCode, string description, string failingUrl) { }
     }
 
-    public partial class WebChromeClient : Java.Lang.Object
-    {
-        public virtual void OnProgressChanged(WebView view, int newProgress) { }
-
-        public virtual void OnReceivedTitle(WebView view, string title) { }
-    }
-
     public partial class WebView : ViewGroup
     {
         public WebView(Context context) : base(context) { Focusable = true; }
@@ -148,27 +115,18 @@ namespace Android.Webkit
 
         static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
-        readonly List<string> history = new List<string>();
         int loadNumber;
 
         public WebSettings Settings { get; } = new WebSettings();
 
         public WebViewClient WebViewClient { get; private set; } = new WebViewClient();
 
-        public WebChromeClient WebChromeClient { get; private set; }
-
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client ?? new WebViewClient();
-
-        public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
 
         /// <summary>The page shown (or being loaded).</summary>
         public string Url { get; private set; }
 
-        public string OriginalUrl { get; private set; }
-
         public string Title { get; private set; }
-
-        public int Progress { get; private set; }
 
         /// <summary>The HTML of the page shown (null while none).</summary>
         public string PageHtml { get; private set; }
@@ -180,40 +138,20 @@ namespace Android.Webkit
 
         public void SetInitialScale(int scaleInPercent) => InitialScale = scaleInPercent;
 
-        public void LoadUrl(string url) => Load(url, false, false);
-
-        public void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => Load(url, false, false);
-
-        public void LoadData(string data, string mimeType, string encoding) => Show("data:" + (mimeType ?? "text/html") + "," + data, data, 0);
-
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
-            => Show(baseUrl ?? "about:blank", data, 0);
-
-        public void Reload()
+        public void LoadUrl(string url)
         {
-            if (Url != null)
-                Load(Url, false, true);
+            int number = ++loadNumber;
+            Device.AddRecord("webview", url, this);
+            Device.Post(() => Start(url, number));
         }
 
-        public void StopLoading() => loadNumber++;
-
-        public bool CanGoBack() => history.Count > 1;
-
-        public void GoBack()
+        /// <summary>Shows the given page text in place of what was loaded (a data: URL).</summary>
+        public void LoadData(string data, string mimeType, string encoding)
         {
-            if (!CanGoBack())
-                return;
-            history.RemoveAt(history.Count - 1);
-            string previous = history[history.Count - 1];
-            history.RemoveAt(history.Count - 1);
-            Load(previous, false, false);
+            int number = ++loadNumber;
+            string url = "data:" + (mimeType ?? "text/html") + "," + data;
+            Device.Post(() => Start(url, number));
         }
-
-        public void ClearHistory() => history.Clear();
-
-        public void ClearCache(bool includeDiskFiles) { }
-
-        public void Destroy() => loadNumber++;
 
         /// <summary>
         /// The device taps a link on the page: the client may take it (ShouldOverrideUrlLoading); else it loads here.
@@ -221,10 +159,10 @@ namespace Android.Webkit
         /// </summary>
         public bool FollowLink(string url)
         {
-            var request = new WebResourceRequest { Url = Android.Net.Uri.Parse(url), HasGesture = true };
+            var request = new WebResourceRequest { Url = Android.Net.Uri.Parse(url) };
             if (WebViewClient.ShouldOverrideUrlLoading(this, request))
                 return true;
-            Load(url, true, false);
+            LoadUrl(url);
             return false;
         }
 
@@ -262,23 +200,13 @@ namespace Android.Webkit
             return link;
         }
 
-        void Load(string url, bool gesture, bool reload)
-        {
-            int number = ++loadNumber;
-            Device.AddRecord("webview", url, this);
-            Device.Post(() => Start(url, number, gesture));
-        }
-
-        void Start(string url, int number, bool gesture)
+        void Start(string url, int number)
         {
             if (number != loadNumber)
                 return;
             Url = url;
-            if (OriginalUrl == null)
-                OriginalUrl = url;
             PageHtml = null;
             PageStatus = 0;
-            Progress = 10;
             WebViewClient.OnPageStarted(this, url, null);
             string scheme = url.Contains(":") ? url.Substring(0, url.IndexOf(':')).ToLowerInvariant() : "";
             if (scheme == "about" || scheme == "data")
@@ -368,24 +296,7 @@ namespace Android.Webkit
             PageStatus = status;
             var title = html == null ? null : Regex.Match(html, "<title[^>]*>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             Title = title != null && title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value.Trim()) : url;
-            if (history.Count == 0 || history[history.Count - 1] != url)
-                history.Add(url);
-            Progress = 100;
-            WebChromeClient?.OnProgressChanged(this, 100);
             WebViewClient.OnPageFinished(this, url);
-        }
-
-        void Show(string url, string html, int status)
-        {
-            int number = ++loadNumber;
-            Device.Post(() =>
-            {
-                if (number != loadNumber)
-                    return;
-                Url = url;
-                WebViewClient.OnPageStarted(this, url, null);
-                Finish(url, number, html, status);
-            });
         }
 
         public override string ToString() => base.ToString() + " " + Url;

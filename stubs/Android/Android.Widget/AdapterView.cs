@@ -1,6 +1,5 @@
-// Stand-in for Mono.Android's Android.Widget adapter views: AdapterView, AbsListView, ListView (with header and footer
-// views) and Spinner. A list realises every item through its adapter when it is laid out (the turn after a change,
-// as on Android), again after NotifyDataSetChanged, so the rows can be read and tapped.
+// Stand-in for Mono.Android's Android.Widget adapter views (AdapterView, AbsListView, ListView, Spinner): a list makes a
+// row for every item through its adapter when laid out, again after NotifyDataSetChanged, so rows can be read and tapped.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -65,11 +64,7 @@ namespace Android.Widget
 
         public int Count => adapter?.Count ?? 0;
 
-        public Java.Lang.Object GetItemAtPosition(int position) => adapter == null || position < 0 ? null : adapter.GetItem(position);
-
         public long GetItemIdAtPosition(int position) => adapter == null || position < 0 ? InvalidRowId : adapter.GetItemId(position);
-
-        public View EmptyView { get; set; }
 
         #region Item click
 
@@ -131,73 +126,6 @@ namespace Android.Widget
 
         #endregion
 
-        #region Item long click
-
-        IOnItemLongClickListener onItemLongClickListener;
-
-        public IOnItemLongClickListener OnItemLongClickListener
-        {
-            get => onItemLongClickListener;
-            set
-            {
-                if (!LongClickable)
-                    LongClickable = true;
-                onItemLongClickListener = value;
-            }
-        }
-
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick
-        {
-            add
-            {
-                if (!(onItemLongClickListener is ItemLongClickImplementor implementor))
-                {
-                    implementor = new ItemLongClickImplementor();
-                    OnItemLongClickListener = implementor;
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onItemLongClickListener is ItemLongClickImplementor implementor)
-                    implementor.Handlers -= value;
-            }
-        }
-
-        /// <summary>A long press on a row; true when the app handled it.</summary>
-        public bool PerformItemLongClick(View view, int position, long id)
-            => onItemLongClickListener != null && onItemLongClickListener.OnItemLongClick(this, view, position, id);
-
-        sealed class ItemLongClickImplementor : Java.Lang.Object, IOnItemLongClickListener
-        {
-            public EventHandler<ItemLongClickEventArgs> Handlers;
-            public bool OnItemLongClick(AdapterView parent, View view, int position, long id)
-            {
-                if (Handlers == null)
-                    return false;
-                var e = new ItemLongClickEventArgs(true, parent, view, position, id);
-                Handlers(parent, e);
-                return e.Handled;
-            }
-        }
-
-        public partial interface IOnItemLongClickListener
-        {
-            bool OnItemLongClick(AdapterView parent, View view, int position, long id);
-        }
-
-        public partial class ItemLongClickEventArgs : EventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) { Handled = handled; Parent = parent; View = view; Position = position; Id = id; }
-            public bool Handled { get; set; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-
-        #endregion
-
         #region Item selected
 
         IOnItemSelectedListener onItemSelectedListener;
@@ -208,55 +136,10 @@ namespace Android.Widget
             set => onItemSelectedListener = value;
         }
 
-        public event EventHandler<ItemSelectedEventArgs> ItemSelected
-        {
-            add => SelectedImplementor().Selected += value;
-            remove => SelectedImplementor().Selected -= value;
-        }
-
-        public event EventHandler<NothingSelectedEventArgs> NothingSelected
-        {
-            add => SelectedImplementor().Nothing += value;
-            remove => SelectedImplementor().Nothing -= value;
-        }
-
-        ItemSelectedImplementor SelectedImplementor()
-        {
-            if (!(onItemSelectedListener is ItemSelectedImplementor implementor))
-            {
-                implementor = new ItemSelectedImplementor();
-                onItemSelectedListener = implementor;
-            }
-            return implementor;
-        }
-
-        sealed class ItemSelectedImplementor : Java.Lang.Object, IOnItemSelectedListener
-        {
-            public EventHandler<ItemSelectedEventArgs> Selected;
-            public EventHandler<NothingSelectedEventArgs> Nothing;
-            public void OnItemSelected(AdapterView parent, View view, int position, long id) => Selected?.Invoke(parent, new ItemSelectedEventArgs(parent, view, position, id));
-            public void OnNothingSelected(AdapterView parent) => Nothing?.Invoke(parent, new NothingSelectedEventArgs(parent));
-        }
-
         public partial interface IOnItemSelectedListener
         {
             void OnItemSelected(AdapterView parent, View view, int position, long id);
             void OnNothingSelected(AdapterView parent);
-        }
-
-        public partial class ItemSelectedEventArgs : EventArgs
-        {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-
-        public partial class NothingSelectedEventArgs : EventArgs
-        {
-            public NothingSelectedEventArgs(AdapterView parent) { Parent = parent; }
-            public AdapterView Parent { get; }
         }
 
         int selectedPosition = InvalidPosition;
@@ -266,8 +149,6 @@ namespace Android.Widget
         public virtual int SelectedItemPosition => selectedPosition;
 
         public virtual long SelectedItemId => GetItemIdAtPosition(selectedPosition);
-
-        public virtual Java.Lang.Object SelectedItem => GetItemAtPosition(selectedPosition);
 
         public virtual View SelectedView => null;
 
@@ -329,13 +210,6 @@ namespace Android.Widget
         Fling = 2,
     }
 
-    public enum ChoiceMode
-    {
-        None = 0,
-        Single = 1,
-        Multiple = 2,
-    }
-
     public abstract partial class AbsListView : AdapterView<IListAdapter>
     {
         protected AbsListView(Context context) : base(context) { }
@@ -345,55 +219,6 @@ namespace Android.Widget
         protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         protected AbsListView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool TextFilterEnabled { get; set; }
-
-        public bool FastScrollEnabled { get; set; }
-
-        public bool SmoothScrollbarEnabled { get; set; } = true;
-
-        public ChoiceMode ChoiceMode { get; set; }
-
-        readonly HashSet<int> checkedPositions = new HashSet<int>();
-
-        public int CheckedItemPosition
-        {
-            get
-            {
-                if (ChoiceMode == ChoiceMode.Single)
-                    foreach (int position in checkedPositions)
-                        return position;
-                return InvalidPosition;
-            }
-        }
-
-        public int CheckedItemCount => checkedPositions.Count;
-
-        public bool IsItemChecked(int position) => checkedPositions.Contains(position);
-
-        public void SetItemChecked(int position, bool value)
-        {
-            if (ChoiceMode == ChoiceMode.None)
-                return;
-            if (ChoiceMode == ChoiceMode.Single && value)
-                checkedPositions.Clear();
-            if (value)
-                checkedPositions.Add(position);
-            else
-                checkedPositions.Remove(position);
-        }
-
-        public void ClearChoices() => checkedPositions.Clear();
-
-        /// <summary>In a choice mode a tap on an item checks it first, as on Android.</summary>
-        public override bool PerformItemClick(View view, int position, long id)
-        {
-            if (ChoiceMode == ChoiceMode.Multiple)
-                SetItemChecked(position, !IsItemChecked(position));
-            else if (ChoiceMode == ChoiceMode.Single)
-                SetItemChecked(position, true);
-            return base.PerformItemClick(view, position, id);
-        }
 
         #region Scrolling
 
@@ -445,8 +270,6 @@ namespace Android.Widget
             listener.OnScrollStateChanged(this, ScrollState.Idle);
         }
 
-        public void SmoothScrollToPosition(int position) { }
-
         sealed class ScrollListenerImplementor : Java.Lang.Object, IOnScrollListener
         {
             public EventHandler<ScrollEventArgs> ScrollHandlers;
@@ -483,10 +306,6 @@ namespace Android.Widget
         }
 
         #endregion
-
-        public int FirstVisiblePosition => 0;
-
-        public int LastVisiblePosition => Count - 1;
     }
 
     public partial class ListView : AbsListView
@@ -542,29 +361,7 @@ namespace Android.Widget
                 base.Adapter = Wrapped(plainAdapter);
         }
 
-        public bool RemoveHeaderView(View v)
-        {
-            bool removed = headers.Remove(v);
-            if (removed && plainAdapter != null)
-                base.Adapter = Wrapped(plainAdapter);
-            return removed;
-        }
-
-        public bool RemoveFooterView(View v)
-        {
-            bool removed = footers.Remove(v);
-            if (removed && plainAdapter != null)
-                base.Adapter = Wrapped(plainAdapter);
-            return removed;
-        }
-
         public int HeaderViewsCount => headers.Count;
-
-        public int FooterViewsCount => footers.Count;
-
-        public Android.Graphics.Drawables.Drawable Divider { get; set; }
-
-        public int DividerHeight { get; set; }
 
         /// <summary>The views of the adapter's items as last laid out, item 0 first (header views not counted).</summary>
         public IReadOnlyList<View> ItemRows => rows;
@@ -600,8 +397,6 @@ namespace Android.Widget
             }
             foreach (var footer in footers)
                 AddRow(footer);
-            if (EmptyView != null)
-                EmptyView.Visibility = count == 0 ? ViewStates.Visible : ViewStates.Gone;
             InvokeOnItemScrollListener();
         }
 
@@ -642,14 +437,6 @@ namespace Android.Widget
             return false;
         }
 
-        /// <summary>A long press on an item's row.</summary>
-        public bool LongPressRow(int row)
-        {
-            if (row < 0 || row >= rows.Count || !IsShown)
-                return false;
-            return PerformItemLongClick(rows[row], headers.Count + row, plainAdapter?.GetItemId(row) ?? InvalidRowId);
-        }
-
         sealed class AbsListViewLayoutParams : LayoutParams
         {
             public AbsListViewLayoutParams(LayoutParams source)
@@ -679,18 +466,9 @@ namespace Android.Widget
     {
         public Spinner(Context context) : base(context) { }
 
-        public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            if (attrs == null)
-                return;
-            string prompt = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "prompt");
-            if (prompt != null)
-                Prompt = Android.Content.Res.Resources.Resolve(prompt);
-        }
+        public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         protected Spinner(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public string Prompt { get; set; }
 
         View shown;
         int shownPosition = InvalidPosition;
@@ -748,19 +526,6 @@ namespace Android.Widget
                 return false;
             SetSelection(row);
             return true;
-        }
-
-        /// <summary>The texts the drop-down offers, each item's drop-down view's text.</summary>
-        public IList<string> Choices
-        {
-            get
-            {
-                var texts = new List<string>();
-                var adapter = Adapter;
-                for (int i = 0; i < (adapter?.Count ?? 0); i++)
-                    texts.Add((adapter.GetDropDownView(i, null, this) as TextView)?.Text ?? adapter.GetItem(i)?.ToString());
-                return texts;
-            }
         }
     }
 }

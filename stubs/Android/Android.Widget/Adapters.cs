@@ -1,6 +1,5 @@
-// Stand-in for Mono.Android's Android.Widget adapters: IAdapter and its list and spinner forms, BaseAdapter (and its
-// generic form the app derives from), ArrayAdapter, and the wrapper a ListView puts around an adapter for its header
-// and footer views. NotifyDataSetChanged tells the views showing the adapter, which make their rows again.
+// Stand-in for Mono.Android's Android.Widget adapters: IAdapter and its list and spinner forms, BaseAdapter(<T>),
+// ArrayAdapter(<T>) and ListView's header wrapper; NotifyDataSetChanged makes the views showing them redo their rows.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,11 +32,6 @@ namespace Android.Widget
     public partial interface ISpinnerAdapter : IAdapter
     {
         View GetDropDownView(int position, View convertView, ViewGroup parent);
-    }
-
-    public partial interface IWrapperListAdapter : IListAdapter
-    {
-        IListAdapter WrappedAdapter { get; }
     }
 
     public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
@@ -85,11 +79,6 @@ namespace Android.Widget
                 observer.OnChanged();
         }
 
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in observers.ToArray())
-                observer.OnInvalidated();
-        }
     }
 
     public abstract partial class BaseAdapter<T> : BaseAdapter
@@ -109,28 +98,19 @@ namespace Android.Widget
         readonly Context context;
         readonly int resource;
         readonly int fieldId;
-        int dropDownResource;
-        protected readonly IList items;
-
-        public ArrayAdapter(Context context, int resource) : this(context, resource, 0, new List<object>()) { }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId) : this(context, resource, textViewResourceId, new List<object>()) { }
+        readonly IList items;
 
         public ArrayAdapter(Context context, int resource, IList objects) : this(context, resource, 0, objects) { }
-
-        public ArrayAdapter(Context context, int resource, Java.Lang.Object[] objects) : this(context, resource, 0, new List<Java.Lang.Object>(objects)) { }
 
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList objects)
         {
             this.context = context;
-            this.resource = dropDownResource = resource;
+            this.resource = resource;
             fieldId = textViewResourceId;
             items = objects is Array ? new ArrayList(objects) : objects;
         }
 
         public Context Context => context;
-
-        public bool NotifyOnChange { get; set; } = true;
 
         public override int Count => items.Count;
 
@@ -138,32 +118,7 @@ namespace Android.Widget
 
         public override long GetItemId(int position) => position;
 
-        public void Add(Java.Lang.Object @object) => Change(() => items.Add(Unwrapped(@object)));
-
-        public void AddAll(ICollection collection) => Change(() => { foreach (var item in collection) items.Add(item); });
-
-        public void Insert(Java.Lang.Object @object, int index) => Change(() => items.Insert(index, Unwrapped(@object)));
-
-        public void Remove(Java.Lang.Object @object) => Change(() => items.Remove(Unwrapped(@object)));
-
-        public void Clear() => Change(items.Clear);
-
-        public int GetPosition(Java.Lang.Object item) => items.IndexOf(Unwrapped(item));
-
-        object Unwrapped(Java.Lang.Object value) => items is IList<Java.Lang.Object> ? value : Java.Lang.Object.Unwrap(value);
-
-        protected void Change(Action change)
-        {
-            change();
-            if (NotifyOnChange)
-                NotifyDataSetChanged();
-        }
-
-        public void SetDropDownViewResource(int resource) => dropDownResource = resource;
-
         public override View GetView(int position, View convertView, ViewGroup parent) => ViewFromResource(position, convertView, parent, resource);
-
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => ViewFromResource(position, convertView, parent, dropDownResource);
 
         View ViewFromResource(int position, View convertView, ViewGroup parent, int layout)
         {
@@ -179,35 +134,8 @@ namespace Android.Widget
         }
     }
 
-    public partial class ArrayAdapter<T> : ArrayAdapter
-    {
-        public ArrayAdapter(Context context, int resource) : base(context, resource, 0, new List<T>()) { }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId) : base(context, resource, textViewResourceId, new List<T>()) { }
-
-        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, (IList)AsList(objects)) { }
-
-        public ArrayAdapter(Context context, int resource, T[] objects) : base(context, resource, 0, new List<T>(objects)) { }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, (IList)AsList(objects)) { }
-
-        static IList<T> AsList(IList<T> objects) => objects is IList ? objects : new List<T>(objects);
-
-        public new T GetItem(int position) => (T)items[position];
-
-        public void Add(T @object) => Change(() => items.Add(@object));
-
-        public void AddAll(ICollection<T> collection) => Change(() => { foreach (var item in collection) items.Add(item); });
-
-        public void Insert(T @object, int index) => Change(() => items.Insert(index, @object));
-
-        public void Remove(T @object) => Change(() => items.Remove(@object));
-
-        public int GetPosition(T item) => items.IndexOf(item);
-    }
-
     /// <summary>The adapter a ListView with header or footer views shows: those views first and last, then the items.</summary>
-    public partial class HeaderViewListAdapter : Java.Lang.Object, IWrapperListAdapter
+    public partial class HeaderViewListAdapter : Java.Lang.Object, IListAdapter
     {
         readonly IList<ListView.FixedViewInfo> headers, footers;
         readonly IListAdapter adapter;
@@ -218,12 +146,6 @@ namespace Android.Widget
             footers = footerViewInfos ?? new List<ListView.FixedViewInfo>();
             this.adapter = adapter;
         }
-
-        public IListAdapter WrappedAdapter => adapter;
-
-        public int HeadersCount => headers.Count;
-
-        public int FootersCount => footers.Count;
 
         int Items => adapter?.Count ?? 0;
 

@@ -158,46 +158,11 @@ namespace Android.Widget
     {
         public Switch(Context context) : base(context) { }
 
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            if (attrs == null)
-                return;
-            string on = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "textOn");
-            string off = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "textOff");
-            if (on != null)
-                TextOn = Android.Content.Res.Resources.Resolve(on);
-            if (off != null)
-                TextOff = Android.Content.Res.Resources.Resolve(off);
-        }
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         protected Switch(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public string TextOn { get; set; } = "ON";
-
-        public string TextOff { get; set; } = "OFF";
-
-        public bool ShowText { get; set; }
-    }
-
-    public partial class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context) { }
-
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-        protected ToggleButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public string TextOn { get; set; } = "ON";
-
-        public string TextOff { get; set; } = "OFF";
-
-        public override string Text
-        {
-            get => Checked ? TextOn : TextOff;
-            set => base.Text = value;
-        }
     }
 
     /// <summary>A group of radio buttons (its direct children): one checked at a time.</summary>
@@ -241,8 +206,6 @@ namespace Android.Widget
                 SetCheckedStateForView(id, true);
             SetCheckedId(id);
         }
-
-        public void ClearCheck() => Check(View.NoId);
 
         void SetCheckedId(int id)
         {

@@ -46,42 +46,19 @@ namespace Android.Widget
         /// <summary>The resource shown, when the picture was set from one (0 otherwise).</summary>
         public int ImageResource => imageResource;
 
-        /// <summary>The Uri shown, when the picture was set from one.</summary>
-        public Android.Net.Uri ImageUri { get; private set; }
-
-        public virtual void SetImageResource(int resId)
-        {
-            imageResource = resId;
-            drawable = null;
-            ImageUri = null;
-        }
-
         public virtual void SetImageDrawable(Drawable drawable)
         {
             imageResource = drawable?.ResourceId ?? 0;
             this.drawable = drawable;
-            ImageUri = null;
         }
 
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Context?.Resources, bm));
-
-        /// <summary>Shows the picture of a file or content Uri (decoded from the file it names).</summary>
-        public virtual void SetImageURI(Android.Net.Uri uri)
-        {
-            Bitmap bitmap = null;
-            if (uri != null && (uri.Scheme == null || uri.Scheme == "file") && uri.Path != null && System.IO.File.Exists(uri.Path))
-                bitmap = BitmapFactory.DecodeFile(uri.Path);
-            SetImageBitmap(bitmap);
-            ImageUri = uri;
-        }
 
         public bool AdjustViewBounds { get; private set; }
 
         public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
 
         ScaleType scaleType = ScaleType.FitCenter;
-
-        public ScaleType GetScaleType() => scaleType;
 
         public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType ?? throw new Java.Lang.NullPointerException();
 
@@ -94,14 +71,6 @@ namespace Android.Widget
         {
             FilterColor = color;
             FilterMode = mode;
-        }
-
-        public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
-
-        public void ClearColorFilter()
-        {
-            FilterColor = null;
-            FilterMode = null;
         }
 
         /// <summary>How the picture fits the view.</summary>
@@ -157,8 +126,6 @@ namespace Android.Widget
             string style = attrs.GetAttributeValue(null, "style") ?? "";
             bool horizontal = style.IndexOf("Horizontal", StringComparison.OrdinalIgnoreCase) >= 0;
             Indeterminate = attrs.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "indeterminate", !horizontal);
-            Max = attrs.GetAttributeIntValue(LayoutInflater.AndroidNamespace, "max", 100);
-            Progress = attrs.GetAttributeIntValue(LayoutInflater.AndroidNamespace, "progress", 0);
         }
 
         protected ProgressBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -168,34 +135,6 @@ namespace Android.Widget
         /// <summary>The tint of the spinning wheel (null when the theme's).</summary>
         public virtual Android.Content.Res.ColorStateList IndeterminateTintList { get; set; }
 
-        int max = 100, progress;
-
-        public virtual int Max
-        {
-            get => max;
-            set
-            {
-                max = Math.Max(0, value);
-                if (progress > max)
-                    progress = max;
-            }
-        }
-
-        /// <summary>The progress, kept within 0..Max (an indeterminate bar ignores it, as on Android).</summary>
-        public virtual int Progress
-        {
-            get => Indeterminate ? 0 : progress;
-            set
-            {
-                if (!Indeterminate)
-                    progress = Math.Max(0, Math.Min(max, value));
-            }
-        }
-
-        public void SetProgress(int progress, bool animate) => Progress = progress;
-
-        public void IncrementProgressBy(int diff) => Progress = progress + diff;
-
-        public override string ToString() => base.ToString() + (Indeterminate ? " (busy)" : " " + Progress + "/" + Max);
+        public override string ToString() => base.ToString() + (Indeterminate ? " (busy)" : "");
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for Mono.Android's Android.Widget.TextView and EditText: text with its hint, error, input type and
-// watchers. Every change of the text tells the watchers (before, on, after) as Android does; the device types into an
-// EditText character by character, as a keyboard does.
+// Stand-in for Mono.Android's Android.Widget.TextView and EditText: text, hint, error, input type and watchers; each
+// change tells the watchers as Android does, and the device types into a field key by key.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -44,12 +43,6 @@ namespace Android.Widget
             int maxLength = attrs.GetAttributeIntValue(ns, "maxLength", -1);
             if (maxLength >= 0)
                 filters = new IInputFilter[] { new InputFilter.LengthFilter(maxLength) };
-            maxLines = attrs.GetAttributeIntValue(ns, "maxLines", maxLines);
-            if (attrs.GetAttributeBooleanValue(ns, "singleLine", false))
-                maxLines = 1;
-            value = attrs.GetAttributeValue(ns, "textSize");
-            if (value != null)
-                textSize = ViewGroup.LayoutParams.Dimension(value);
             string[] sides = { "drawableLeft", "drawableTop", "drawableRight", "drawableBottom" };
             string[] relative = { "drawableStart", null, "drawableEnd", null };
             for (int i = 0; i < 4; i++)
@@ -100,30 +93,8 @@ namespace Android.Widget
         public virtual string Text
         {
             get => text;
-            set => SetText(value);
+            set => ReplaceText(0, text.Length, value ?? "", true);
         }
-
-        public Java.Lang.ICharSequence TextFormatted
-        {
-            get => new Java.Lang.String(text);
-            set => SetText(value?.ToString());
-        }
-
-        public void SetText(string text) => ReplaceText(0, this.text.Length, text ?? "", true);
-
-        public void SetText(Java.Lang.ICharSequence text, BufferType type) => SetText(text?.ToString());
-
-        public void SetText(string text, BufferType type) => SetText(text);
-
-        public void SetText(int resid) => SetText(Context.Resources.GetString(resid));
-
-        public void SetText(char[] text, int start, int len) => SetText(new string(text, start, len));
-
-        public void Append(string text) => ReplaceText(this.text.Length, this.text.Length, text ?? "", false);
-
-        public void Append(Java.Lang.ICharSequence text) => Append(text?.ToString());
-
-        public int Length() => text.Length;
 
         /// <summary>The text as an editable that changes this view (Android's Editable of an EditText).</summary>
         public virtual IEditable EditableText => editable ?? (editable = new EditableText(this));
@@ -208,14 +179,6 @@ namespace Android.Widget
 
         public virtual string Hint { get; set; }
 
-        public Java.Lang.ICharSequence HintFormatted
-        {
-            get => Hint == null ? null : new Java.Lang.String(Hint);
-            set => Hint = value?.ToString();
-        }
-
-        public void SetHint(int resid) => Hint = Context.Resources.GetString(resid);
-
         string error;
         bool errorWasChanged;
 
@@ -226,12 +189,10 @@ namespace Android.Widget
             set => SetError(value, null);
         }
 
-        public Drawable ErrorIcon { get; private set; }
-
+        /// <summary>Shows an error on the field (the icon is the theme's; none is drawn); null or "" clears it.</summary>
         public virtual void SetError(string error, Drawable icon)
         {
             this.error = string.IsNullOrEmpty(error) ? null : error;
-            ErrorIcon = this.error == null ? null : icon;
             errorWasChanged = true;
         }
 
@@ -245,10 +206,6 @@ namespace Android.Widget
         }
 
         IInputFilter[] filters = new IInputFilter[0];
-
-        public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? new IInputFilter[0];
-
-        public IInputFilter[] GetFilters() => filters;
 
         /// <summary>
         /// The device types characters at the cursor as a keyboard does: each key is one change the watchers hear,
@@ -364,22 +321,7 @@ namespace Android.Widget
 
         public virtual void SetMaxLines(int maxLines) => this.maxLines = maxLines;
 
-        public virtual void SetLines(int lines) => maxLines = lines;
-
-        public virtual void SetSingleLine(bool singleLine) => maxLines = singleLine ? 1 : int.MaxValue;
-
-        public void SetSingleLine() => SetSingleLine(true);
-
         public TextUtils.TruncateAt Ellipsize { get; set; }
-
-        float textSize = 14;
-
-        /// <summary>The text size in pixels (density 1, so equal to sp).</summary>
-        public float TextSize
-        {
-            get => textSize;
-            set => textSize = value;
-        }
 
         public bool CursorVisible { get; private set; } = true;
 
@@ -415,41 +357,9 @@ namespace Android.Widget
             }
         }
 
-        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
-        {
-            Drawable[] given = { left, top, right, bottom };
-            for (int i = 0; i < 4; i++)
-            {
-                compoundResources[i] = 0;
-                compound[i] = given[i];
-                if (given[i] != null && given[i].IntrinsicWidth > 0)
-                    given[i].SetBounds(0, 0, given[i].IntrinsicWidth, given[i].IntrinsicHeight);
-            }
-        }
-
-        public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom)
-        {
-            Drawable[] given = { left, top, right, bottom };
-            for (int i = 0; i < 4; i++)
-            {
-                compoundResources[i] = 0;
-                compound[i] = given[i];
-            }
-        }
-
-        /// <summary>The drawable resource ids beside the text (0 where none or set otherwise).</summary>
-        public int[] CompoundDrawableResources => (int[])compoundResources.Clone();
-
         #endregion
 
         public override string ToString() => base.ToString() + " \"" + text + "\"";
-    }
-
-    public enum BufferType
-    {
-        Normal = 0,
-        Spannable = 1,
-        Editable = 2,
     }
 
     public partial class EditText : TextView
@@ -479,7 +389,6 @@ namespace Android.Widget
             Focusable = true;
             FocusableInTouchMode = true;
             Clickable = true;
-            LongClickable = true;
             if (InputType == InputTypes.Null)
                 InputType = InputTypes.ClassText;
         }
@@ -490,7 +399,7 @@ namespace Android.Widget
             bool handled = base.OnTouchEvent(e);
             if (e.Action == MotionEventActions.Up && IsFocused && Enabled)
             {
-                Select(Length(), Length());
+                Select(Text.Length, Text.Length);
                 Android.Views.InputMethods.InputMethodManager.Instance.ShowSoftInput(this, Android.Views.InputMethods.ShowFlags.Implicit);
             }
             return handled;
@@ -498,11 +407,6 @@ namespace Android.Widget
 
         public void SetSelection(int index) => Select(index, index);
 
-        public void SetSelection(int start, int stop) => Select(start, stop);
-
-        public void SelectAll() => Select(0, Length());
-
-        public void ExtendSelection(int index) => Select(SelectionStart, index);
     }
 
     /// <summary>The text of a TextView as an IEditable: each change is a change of the view's text.</summary>

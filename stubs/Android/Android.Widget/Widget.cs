@@ -33,16 +33,9 @@ namespace Android.Widget
         {
             public LayoutParams(int width, int height) : base(width, height) { }
 
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
-
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
-            {
-                Gravity = Gravities.Parse(attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "layout_gravity"));
-            }
-
-            public GravityFlags Gravity { get; set; } = GravityFlags.NoGravity;
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
         }
     }
 
@@ -68,8 +61,6 @@ namespace Android.Widget
 
         public float WeightSum { get; set; } = -1f;
 
-        public GravityFlags Gravity { get; set; }
-
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
             => Orientation == Orientation.Horizontal
                 ? new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent)
@@ -90,33 +81,10 @@ namespace Android.Widget
                 if (attrs == null)
                     return;
                 Weight = attrs.GetAttributeFloatValue(LayoutInflater.AndroidNamespace, "layout_weight", 0f);
-                Gravity = Gravities.Parse(attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "layout_gravity"));
             }
 
             public float Weight { get; set; }
-
-            public GravityFlags Gravity { get; set; } = GravityFlags.NoGravity;
         }
-    }
-
-    public enum LayoutRules
-    {
-        LeftOf = 0,
-        RightOf = 1,
-        Above = 2,
-        Below = 3,
-        AlignBaseline = 4,
-        AlignLeft = 5,
-        AlignTop = 6,
-        AlignRight = 7,
-        AlignBottom = 8,
-        AlignParentLeft = 9,
-        AlignParentTop = 10,
-        AlignParentRight = 11,
-        AlignParentBottom = 12,
-        CenterInParent = 13,
-        CenterHorizontal = 14,
-        CenterVertical = 15,
     }
 
     public partial class RelativeLayout : ViewGroup
@@ -130,40 +98,6 @@ namespace Android.Widget
         protected RelativeLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
-
-        public new partial class LayoutParams : MarginLayoutParams
-        {
-            readonly int[] rules = new int[16];
-
-            public LayoutParams(int width, int height) : base(width, height) { }
-
-            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
-            {
-                if (attrs == null)
-                    return;
-                string[] names = { "layout_toLeftOf", "layout_toRightOf", "layout_above", "layout_below", "layout_alignBaseline", "layout_alignLeft", "layout_alignTop", "layout_alignRight", "layout_alignBottom" };
-                for (int i = 0; i < names.Length; i++)
-                {
-                    string anchor = attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, names[i]);
-                    if (anchor != null)
-                        rules[i] = LayoutInflater.ResolveId(anchor);
-                }
-                string[] flags = { "layout_alignParentLeft", "layout_alignParentTop", "layout_alignParentRight", "layout_alignParentBottom", "layout_centerInParent", "layout_centerHorizontal", "layout_centerVertical" };
-                for (int i = 0; i < flags.Length; i++)
-                    if (attrs.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, flags[i], false))
-                        rules[(int)LayoutRules.AlignParentLeft + i] = -1;
-            }
-
-            public void AddRule(LayoutRules verb) => rules[(int)verb] = -1;
-
-            public void AddRule(LayoutRules verb, int subject) => rules[(int)verb] = subject;
-
-            public void RemoveRule(LayoutRules verb) => rules[(int)verb] = 0;
-
-            public int[] GetRules() => (int[])rules.Clone();
-        }
     }
 
     public partial class ScrollView : FrameLayout
@@ -175,18 +109,6 @@ namespace Android.Widget
         public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         protected ScrollView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int ScrollY { get; private set; }
-
-        public void ScrollTo(int x, int y) => ScrollY = Math.Max(0, y);
-
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-
-        public bool FullScroll([Android.Runtime.GeneratedEnum] FocusSearchDirection direction)
-        {
-            ScrollY = direction == FocusSearchDirection.Up ? 0 : Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
-            return true;
-        }
     }
 
     public partial class HorizontalScrollView : FrameLayout

@@ -804,6 +804,7 @@ namespace Android
                 OutsideApp = null;
                 application = null;
                 Application.Context = null;
+                Java.Lang.Thread.ResetDefaultUncaughtExceptionHandler();
             });
         }
     }

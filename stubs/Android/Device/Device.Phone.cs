@@ -28,6 +28,8 @@ namespace Android
                 callState = CallState.Idle;
                 callListeners.Clear();
                 outbox.Clear();
+                SmsResultCode = Result.Ok;
+                SmsDeliveryReports = true;
                 fcmTopics.Clear();
                 fcmToken = null;
                 accessibilityServices.Clear();

@@ -1,6 +1,5 @@
-// Stand-in for the phone's screen: its size, the windows on it (the top activity's and dialogs'), and what the user
-// does to the views there: tap, type, check, pick a list row. Each action runs on the main thread and waits until the
-// app is idle again, as a person waits for the phone.
+// Stand-in for the phone's screen: its size, the windows on it (the top activity's, dialogs') and what the user does to
+// the views there (tap, type, check, pick a row, menu), each on the main thread, then waiting until the app is idle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +23,10 @@ namespace Android
             get { lock (ShownWindowsList) return new List<Window>(ShownWindowsList); }
         }
 
-        /// <summary>The views on the screen: the top activity's window first, then each dialog's above it.</summary>
+        /// <summary>
+        /// The views on the screen: the top activity's window first, then each dialog's above it (a dialog of an activity
+        /// further down stays behind the one in front).
+        /// </summary>
         public static List<View> ScreenRoots
         {
             get
@@ -34,14 +36,29 @@ namespace Android
                 if (activity != null)
                     roots.Add(activity.Window.DecorView);
                 foreach (var window in ShownWindows)
-                    roots.Add(window.DecorView);
+                {
+                    var owner = ActivityOf(window.Context);
+                    if (owner == null || owner == activity)
+                        roots.Add(window.DecorView);
+                }
                 return roots;
             }
         }
 
+        static Android.App.Activity ActivityOf(Android.Content.Context context)
+        {
+            for (int i = 0; i < 10 && context != null; i++)
+            {
+                if (context is Android.App.Activity activity)
+                    return activity;
+                context = (context as Android.Content.ContextWrapper)?.BaseContext;
+            }
+            return null;
+        }
+
         /// <summary>
-        /// The view shown with the id name ("btnSave", "android:content"), looked for from the top window down;
-        /// null when none is shown.
+        /// The view shown with the id name ("btnSave", "android:content") in the top window (a dialog over the activity
+        /// takes the touches while it shows); null when none is shown there.
         /// </summary>
         public static View FindView(string idName)
         {
@@ -51,13 +68,7 @@ namespace Android
             return Run(() =>
             {
                 var roots = ScreenRoots;
-                for (int i = roots.Count - 1; i >= 0; i--)
-                {
-                    var found = FindShown(roots[i], id);
-                    if (found != null)
-                        return found;
-                }
-                return null;
+                return roots.Count == 0 ? null : FindShown(roots[roots.Count - 1], id);
             });
         }
 
@@ -94,17 +105,9 @@ namespace Android
             return done;
         }
 
-        public static bool LongPress(string idName)
-        {
-            var view = Need(idName);
-            bool done = Run(() => view.LongPress());
-            WaitIdle();
-            return done;
-        }
-
         /// <summary>
-        /// Types into a field as a person does: taps it, clears what it holds, then types each character. Returns the
-        /// field's text after.
+        /// Types into a field as a person does: taps it, clears what it holds, then types each character (none when the
+        /// tap left the field without the focus). Returns the field's text after.
         /// </summary>
         public static string Type(string idName, string text, bool clearFirst = true)
         {
@@ -117,7 +120,9 @@ namespace Android
             WaitIdle();
             string result = Run(() =>
             {
-                if (!field.IsShown || !field.Enabled)
+                // Keys go to the focused field of the top window: a tap that opened a dialog or took no focus types nothing.
+                var roots = ScreenRoots;
+                if (!field.IsShown || !field.Enabled || !field.IsFocused || roots.Count == 0 || roots[roots.Count - 1] != field.RootView)
                     return field.Text;
                 if (clearFirst)
                     field.ClearTyped();
@@ -242,7 +247,8 @@ namespace Android
                         parts.Add("error " + Quote(label.Error));
                     break;
                 case ProgressBar bar:
-                    parts.Add(bar.Indeterminate ? "busy" : bar.Progress + "/" + bar.Max);
+                    if (bar.Indeterminate)
+                        parts.Add("busy");
                     break;
                 case ImageView image:
                     var picture = Android.Content.Res.Resources.Describe(image.ImageResource);

@@ -142,6 +142,9 @@ namespace Java.Lang
 
         public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; } = new CrashHandler();
 
+        /// <summary>A new process starts with the runtime's own handler.</summary>
+        internal static void ResetDefaultUncaughtExceptionHandler() => DefaultUncaughtExceptionHandler = new CrashHandler();
+
         /// <summary>Hands an exception nothing caught to the default handler, as the runtime does.</summary>
         public static void DispatchUncaught(System.Exception e)
         {
