@@ -242,7 +242,7 @@ namespace Smart_SMS.Adapter
             {
                 // The match is case-insensitive on the lowered text. Items with null or empty text
                 // never match a non-empty filter.
-                DynamicMessageList.AddRange(DynamicMessageSearchList.Where(x => !string.IsNullOrEmpty(x.MessageText) && x.MessageText.ToLower().Contains(FilterText)).ToList());
+                DynamicMessageList.AddRange(DynamicMessageSearchList.Where(x => x == DynamicMessageSearchList[0] || !string.IsNullOrEmpty(x.MessageText) && x.MessageText.ToLower().Contains(FilterText)).ToList());
             }
 
             NotifyDataSetChanged();

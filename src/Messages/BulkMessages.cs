@@ -184,6 +184,7 @@ namespace Smart_SMS.Messages
             {
                 case Resource.Id.ImportContact:
                     App.IsMultiColumnPicker = true;
+                    App.ResultType = 2;
                     StartActivity(typeof(NewDisplayContact));
                     break;
                 case Resource.Id.ImportMessages:

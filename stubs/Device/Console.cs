@@ -21,16 +21,17 @@ namespace Phone
   start                         launch the app as the launcher does
   open <Activity>               start one activity directly
   screen                        what the screen shows: activity, title, views, rows, dialogs, snackbar, new toasts
-  type <id> <text>              type into a text field (replaces its text)
+  type <id> <text>              type into a text field (replaces its text), or a menu item's search box
   click <id>                    tap a view
   check <id>                    tap a check box, switch or radio button
-  item <listId> <row> [<childId>]  tap a row of a list (or a view in it)
+  item <listId> <row> [<childId>]  tap a row of a list (or a view in it), or a tab
   swipe <listId> <row> left|right  swipe a row of a list
   pull <id>                     pull a list down to refresh it
   scroll <listId> <rows>|end    scroll a list down (or up with -rows)
   link <webViewId> <text>       tap the link of a web page whose address holds the text
   menu <itemId>                 pick an item of the options menu (or of a drawer or bottom bar)
   dialog <button text>          press a button of the dialog on screen (or the snackbar's action)
+  date <dd/MM/yyyy>, time <HH:mm>  pick in the date or time picker on screen and press OK
   back                          press Back
   wait <seconds>                let time pass
   call in|missed|out <number>   a call answered, missed, or dialled
@@ -41,7 +42,7 @@ namespace Phone
   dismiss <notification>        swipe a notification away (by id or title)
   outbox                        the SMS sent
   contact <name> <number>       add a contact
-  clip <text>                   copy text to the clipboard
+  clip <text>                   copy text to the clipboard (\n starts a line)
   accessibility on|off          turn the app's accessibility service on or off in the settings
   picture <file>                add a picture to the gallery
   push <key=value>...           a Firebase data message
@@ -208,6 +209,13 @@ namespace Phone
                 case "scroll": return Scroll(rest);
                 case "menu": return Menu(rest);
                 case "dialog": return DialogButton(rest);
+                case "date":
+                    Device.PickDate(DateTime.ParseExact(Need(rest, "date <dd/MM/yyyy>"), "dd/MM/yyyy", CultureInfo.InvariantCulture));
+                    return "";
+                case "time":
+                    var hm = TimeSpan.ParseExact(Need(rest, "time <HH:mm>"), @"hh\:mm", CultureInfo.InvariantCulture);
+                    Device.PickTime(hm.Hours, hm.Minutes);
+                    return "";
                 case "back":
                     Device.Back();
                     return "";
@@ -223,7 +231,7 @@ namespace Phone
                 case "outbox": return Outbox();
                 case "contact": return Contact(rest);
                 case "clip":
-                    Device.ClipboardText = Need(rest, "clip <text>");
+                    Device.ClipboardText = Need(rest, "clip <text>").Replace("\\n", "\n");
                     return "";
                 case "accessibility": return Accessibility(rest);
                 case "picture":

@@ -186,6 +186,13 @@ namespace Phone
         static string Type(string rest)
         {
             string id = FirstWord(Need(rest, "type <id> <text>"), out string text);
+            // The search box of an options menu item (its action view) takes the query.
+            var search = Device.Run(() => (Device.CurrentActivity?.OptionsMenu as Android.Views.Menu)?.FindItem(LayoutInflater.IdOfName(id))?.ActionView as SearchView);
+            if (search != null)
+            {
+                Device.Run(() => search.SetQuery(text, false));
+                return "  " + id + ": \"" + OneLine(text) + "\"";
+            }
             var view = Find(id);
             if (!(view is TextView))
                 throw new CommandException(id + " is no text field");

@@ -16,6 +16,12 @@ namespace Android.Support.Design.Widget
         static TabLayout()
         {
             Device.DescribeAs<TabLayout>(t => "tabs " + string.Join(" | ", t.tabs.ConvertAll(tab => tab.IsSelected ? "[" + tab.Text + "]" : tab.Text)));
+            Device.RowTappers[typeof(TabLayout)] = (view, row, child) =>
+            {
+                var tab = ((TabLayout)view).GetTabAt(row);
+                tab?.Select();
+                return tab != null;
+            };
         }
 
         public TabLayout(Context context) : base(context) { }

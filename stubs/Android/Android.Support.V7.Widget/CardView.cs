@@ -7,8 +7,8 @@ namespace Android.Support.V7.Widget
 {
     public partial class CardView : FrameLayout
     {
-        public CardView(Context context) : base(context) { }
+        public CardView(Context context) : base(context) { Background = new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.White); }
 
-        public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { Background ??= new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.White); }
     }
 }

@@ -302,7 +302,9 @@ namespace Android
             int quiet = 0;
             while (DateTime.UtcNow < limit)
             {
-                if (Loop.IsIdle && Interlocked.CompareExchange(ref busyWork, 0, 0) == 0)
+                // A task queued to the thread pool and not started yet (e.g. one whose continuation comes back to the
+                // main thread) counts as work too.
+                if (Loop.IsIdle && Interlocked.CompareExchange(ref busyWork, 0, 0) == 0 && ThreadPool.PendingWorkItemCount == 0)
                 {
                     // Idle twice in a row with a pause between, so continuations that hop threads are seen.
                     if (++quiet >= 3)

@@ -29,7 +29,13 @@ namespace Xamarin.Essentials
 
     public static partial class Browser
     {
-        public static Task<bool> OpenAsync(string uri, BrowserLaunchOptions options) => OpenAsync(new Uri(uri), options);
+        /// <summary>As Xamarin.Essentials: an empty address throws before anything opens.</summary>
+        public static Task<bool> OpenAsync(string uri, BrowserLaunchOptions options)
+        {
+            if (string.IsNullOrWhiteSpace(uri))
+                throw new ArgumentNullException(nameof(uri), "Uri cannot be empty.");
+            return OpenAsync(new Uri(uri), options);
+        }
 
         public static Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
         {
