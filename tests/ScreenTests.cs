@@ -284,6 +284,8 @@ namespace SmartSms.Tests
                 "#smartnotificationservice [ ]", "#smartcallset [x]", "#repeatmessage [x]", "#sentmessage [ ]",
                 "#switchoutgoingonrecieve [x]", "#allowweblinkset [x]", "#betalinkset [x]", "#smartservice [ ]" })
                 Assert.Contains(Line, Output);
+            Run("click radiosetter");
+            Assert.IsType<Smart_SMS.ContactDisplay.CallerSettings>(Device.CurrentActivity);
         }
 
         [Fact]

@@ -517,6 +517,7 @@ namespace Smart_SMS.Database
                 CallTypeFlag = Number(Cursor, "CALLTYPEFLAG"),
                 CustomMessage = Text(Cursor, "CUSMESSAGE"),
                 Flag = Number(Cursor, "FLAG"),
+                IsExisting = true,
                 Color = App.RandomColor
             });
         }

@@ -25,11 +25,6 @@ namespace Android.Content
         static readonly object Gate = new object();
         static SQLiteDatabase db;
 
-        static PhoneStore()
-        {
-            Device.Reset += Clear;
-        }
-
         public static bool Serves(string authority) => authority != null && Array.IndexOf(Authorities, authority) >= 0;
 
         static readonly string[] Schema =
