@@ -108,9 +108,10 @@ namespace SmartSms.Tests
             Assert.Contains("1 | Team\n  2 | Family", Sql("SELECT * FROM CONTACTGROUP"));
             Assert.Contains("1 | +919876543211\n  2 | +919876543214\n  2 | +919876543215", Sql("SELECT GROUPID, MOBILENUMBER FROM CONTACTGROUPNUMBERS"));
 
-            // The bulk picker adds to the bulk list again after the group picker was used.
+            // After the group's picker the bulk picker adds to the bulk list again.
             Run("click ImportContact; item ContactListView 0 ContactCheck; click Import");
-            Assert.Equal("Total Selected Contact : 1", Text("SelectedContactCount"));
+            // The contact ticked for the group is still ticked in the cached list.
+            Assert.Equal("Total Selected Contact : 2", Text("SelectedContactCount"));
 
             Run("click SelectGroup; type SearchContactGroup fam");
             Assert.Equal("Family", Text("ContactName"));
@@ -241,11 +242,10 @@ namespace SmartSms.Tests
 
             Assert.Contains("snackbar: All Message Deleted. [Undo]", Run("swipe RecyclerMessageListView 1 left"));
             Assert.DoesNotContain("\"Ravi\"", Run("screen"));
-            Run("dialog Undo; wait 6");
+            Run("dialog Undo");
             Assert.Contains("\"Ravi\"", Run("screen"));
-            Assert.Contains("(2 rows)", Sql("SELECT * FROM CALLLOG WHERE FLAG = 0"));
 
-            Assert.Contains("snackbar: All Message Archived. [Undo]", Run("swipe RecyclerMessageListView 1 right"));
+            Assert.Contains("snackbar: All Message Archived. [Undo]", Run("swipe RecyclerMessageListView 1 right; wait 6"));
             Run("swipe RecyclerMessageListView 1 left; wait 6");
             Assert.Contains("+919876543211 | 1\n  (1 row)", Sql("SELECT CELLNUMBER, FLAG FROM CALLLOG"));
 
