@@ -90,7 +90,7 @@ namespace Smart_SMS
                     }
                 }
 
-                // Assumes Alrovel is present; a null there also falls into the catch.
+                // Assumes Blsms is present; a null there also falls into the catch.
                 SupportActionBar.Title = Offer.Blsms.Title;
 
                 // Apply returns an options object; these calls rely on it also changing myOptions
