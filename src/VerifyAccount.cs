@@ -46,6 +46,7 @@ namespace Smart_SMS
             Continue.Click += Continue_Click;
             if (App.SmartDatabse == null)
                 App.SmartDatabse = new Database.SmartDatabase(this);
+            new Database.SmartUpgrade();
             App.SmartDatabse.SetAppSubscription(1);
 
             if ((int)Android.OS.Build.VERSION.SdkInt > 29)

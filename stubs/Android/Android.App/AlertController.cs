@@ -25,29 +25,13 @@ namespace Android.App
         public string Title
         {
             get => title;
-            set
-            {
-                title = value;
-                if (titleView != null)
-                {
-                    titleView.Text = value ?? "";
-                    titleView.Visibility = string.IsNullOrEmpty(value) ? ViewStates.Gone : ViewStates.Visible;
-                }
-            }
+            set => ShowText(titleView, title = value);
         }
 
         public string Message
         {
             get => message;
-            set
-            {
-                message = value;
-                if (messageView != null)
-                {
-                    messageView.Text = value ?? "";
-                    messageView.Visibility = string.IsNullOrEmpty(value) ? ViewStates.Gone : ViewStates.Visible;
-                }
-            }
+            set => ShowText(messageView, message = value);
         }
 
         /// <summary>The app's own view, shown below the message.</summary>
@@ -73,11 +57,16 @@ namespace Android.App
                 ShowButton(button, whichButton);
         }
 
-        public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) =>
-            SetButton(whichButton, text, listener == null ? null : (Action<IDialogInterface, int>)listener.OnClick);
+        public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) => SetButton(whichButton, text, Handler(listener));
 
-        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) =>
-            SetButton(whichButton, text, handler == null ? null : (Action<IDialogInterface, int>)((d, which) => handler(d, new DialogClickEventArgs(which))));
+        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => SetButton(whichButton, text, Handler(handler));
+
+        /// <summary>A button's click listener or event handler as the handler a button keeps (null for none).</summary>
+        internal static Action<IDialogInterface, int> Handler(IDialogInterfaceOnClickListener listener) =>
+            listener == null ? null : listener.OnClick;
+
+        internal static Action<IDialogInterface, int> Handler(EventHandler<DialogClickEventArgs> handler) =>
+            handler == null ? null : (d, which) => handler(d, new DialogClickEventArgs(which));
 
         /// <summary>The button's view, null before the dialog is shown or when it has no such button.</summary>
         public Button GetButton(int whichButton) =>
@@ -92,10 +81,8 @@ namespace Android.App
             messageView = new TextView(context) { Id = Android.Resource.Id.Message };
             customPanel = new FrameLayout(context) { Id = Android.Resource.Id.Custom };
             var bar = new LinearLayout(context) { Orientation = Orientation.Horizontal };
-            root.AddView(titleView, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
-            root.AddView(messageView, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
-            root.AddView(customPanel, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
-            root.AddView(bar, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+            foreach (var part in new View[] { titleView, messageView, customPanel, bar })
+                root.AddView(part, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
             // Neutral on the left, then negative, then positive, as Android lays them out.
             foreach (var (which, id) in new[] { ((int)DialogButtonType.Neutral, Android.Resource.Id.Button3), ((int)DialogButtonType.Negative, Android.Resource.Id.Button2), ((int)DialogButtonType.Positive, Android.Resource.Id.Button1) })
             {
@@ -110,6 +97,14 @@ namespace Android.App
             Message = message;
             PutView();
             dialog.Window.SetContentView(root);
+        }
+
+        static void ShowText(TextView textView, string text)
+        {
+            if (textView == null)
+                return;
+            textView.Text = text ?? "";
+            textView.Visibility = string.IsNullOrEmpty(text) ? ViewStates.Gone : ViewStates.Visible;
         }
 
         void PutView()
@@ -153,11 +148,9 @@ namespace Android.App
         public bool Cancelable = true;
         public readonly Dictionary<int, (string text, Action<IDialogInterface, int> handler)> Buttons = new Dictionary<int, (string, Action<IDialogInterface, int>)>();
 
-        public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) =>
-            Buttons[whichButton] = (text, listener == null ? null : (Action<IDialogInterface, int>)listener.OnClick);
+        public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) => Buttons[whichButton] = (text, AlertController.Handler(listener));
 
-        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) =>
-            Buttons[whichButton] = (text, handler == null ? null : (Action<IDialogInterface, int>)((d, which) => handler(d, new DialogClickEventArgs(which))));
+        public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => Buttons[whichButton] = (text, AlertController.Handler(handler));
 
         /// <summary>Gives the dialog what was gathered (as the builder's Create does).</summary>
         public void Apply(Dialog dialog, AlertController alert)

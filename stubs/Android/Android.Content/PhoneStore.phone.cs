@@ -118,6 +118,18 @@ namespace Android.Content
 
         static bool IsId(string segment) => long.TryParse(segment, NumberStyles.None, CultureInfo.InvariantCulture, out _);
 
+        /// <summary>Whether the path names the route's rows: its first n segments alone (all of them), or followed by one
+        /// row's id (its filter then narrowed to that row).</summary>
+        static bool AllOrOne(Route route, IList<string> s, int n)
+        {
+            if (s.Count == n)
+                return true;
+            if (s.Count != n + 1 || !IsId(s[n]))
+                return false;
+            route.Where = (route.Where == null ? "" : route.Where + " AND ") + "_id = " + s[n];
+            return true;
+        }
+
         /// <summary>What a content Uri of the device's providers names: its rows (a view and a filter) and the table an
         /// insert goes to; null when the path is unknown.</summary>
         static Route RouteOf(Uri uri)
@@ -132,13 +144,8 @@ namespace Android.Content
                     if (first == "contacts")
                     {
                         route.Source = "view_contacts";
-                        if (s.Count == 1)
+                        if (AllOrOne(route, s, 1))
                             return route;
-                        if (s.Count == 2 && IsId(s[1]))
-                        {
-                            route.Where = "_id = " + s[1];
-                            return route;
-                        }
                         if (s[1] == "lookup" && s.Count >= 3)
                         {
                             route.Where = "lookup = " + Quote(s[2]) + (s.Count >= 4 && IsId(s[3]) ? " OR _id = " + s[3] : "");
@@ -150,39 +157,19 @@ namespace Android.Content
                     {
                         route.Source = "view_raw_contacts";
                         route.Table = "raw_contacts";
-                        if (s.Count == 1)
-                            return route;
-                        if (s.Count == 2 && IsId(s[1]))
-                        {
-                            route.Where = "_id = " + s[1];
-                            return route;
-                        }
-                        return null;
+                        return AllOrOne(route, s, 1) ? route : null;
                     }
                     if (first == "data")
                     {
                         route.Source = "view_data";
                         route.Table = "data";
-                        if (s.Count == 1)
+                        if (AllOrOne(route, s, 1))
                             return route;
-                        if (s.Count == 2 && IsId(s[1]))
-                        {
-                            route.Where = "_id = " + s[1];
-                            return route;
-                        }
-                        if (s[1] == "phones")
-                        {
-                            route.Table = null;
-                            route.Where = "mimetype = " + Quote(PhoneItemType);
-                            if (s.Count == 2)
-                                return route;
-                            if (s.Count == 3 && IsId(s[2]))
-                            {
-                                route.Where += " AND _id = " + s[2];
-                                return route;
-                            }
-                        }
-                        return null;
+                        if (s[1] != "phones")
+                            return null;
+                        route.Table = null;
+                        route.Where = "mimetype = " + Quote(PhoneItemType);
+                        return AllOrOne(route, s, 2) ? route : null;
                     }
                     if (first == "phone_lookup" && s.Count == 2)
                     {
@@ -201,14 +188,7 @@ namespace Android.Content
                         Source = "calls", Table = "calls", DefaultSort = "date DESC",
                         ReadPermission = Android.Manifest.Permission.ReadCallLog, WritePermission = "android.permission.WRITE_CALL_LOG",
                     };
-                    if (s.Count == 1)
-                        return route;
-                    if (s.Count == 2 && IsId(s[1]))
-                    {
-                        route.Where = "_id = " + s[1];
-                        return route;
-                    }
-                    return null;
+                    return AllOrOne(route, s, 1) ? route : null;
                 }
                 case MediaAuthority:
                 {
@@ -219,14 +199,7 @@ namespace Android.Content
                         Source = "images", Table = "images",
                         ReadPermission = Android.Manifest.Permission.ReadExternalStorage, WritePermission = Android.Manifest.Permission.WriteExternalStorage,
                     };
-                    if (s.Count == 3)
-                        return route;
-                    if (s.Count == 4 && IsId(s[3]))
-                    {
-                        route.Where = "_id = " + s[3];
-                        return route;
-                    }
-                    return null;
+                    return AllOrOne(route, s, 3) ? route : null;
                 }
             }
             return null;

@@ -41,33 +41,24 @@ namespace Android.Gms.Tasks
             }
         }
 
-        public Task AddOnSuccessListener(IOnSuccessListener listener)
-        {
-            lock (gate)
-            {
-                if (!IsComplete)
-                {
-                    successListeners.Add(listener);
-                    return this;
-                }
-            }
-            if (Exception == null)
-                Device.Post(() => listener.OnSuccess(result));
-            return this;
-        }
+        public Task AddOnSuccessListener(IOnSuccessListener listener) => AddListener(successListeners, listener, true, l => l.OnSuccess(result));
 
-        public Task AddOnFailureListener(IOnFailureListener listener)
+        public Task AddOnFailureListener(IOnFailureListener listener) => AddListener(failureListeners, listener, false, l => l.OnFailure(Exception));
+
+        /// <summary>Keeps the listener until the task completes; once complete, tells it at once when the outcome is its
+        /// own (success or failure).</summary>
+        Task AddListener<T>(List<T> waiting, T listener, bool forSuccess, System.Action<T> tell)
         {
             lock (gate)
             {
                 if (!IsComplete)
                 {
-                    failureListeners.Add(listener);
+                    waiting.Add(listener);
                     return this;
                 }
             }
-            if (Exception != null)
-                Device.Post(() => listener.OnFailure(Exception));
+            if ((Exception == null) == forSuccess)
+                Device.Post(() => tell(listener));
             return this;
         }
 

@@ -16,7 +16,6 @@ namespace Android.Support.V4.View
         int currentItem;
         int offscreenPageLimit = 1;
         readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
-        bool populatePending;
 
         /// <summary>Told when the adapter or the current page changes (a TabLayout set up with this pager listens).</summary>
         internal event Action PagesChanged;
@@ -46,7 +45,7 @@ namespace Android.Support.V4.View
                 currentItem = 0;
                 adapter?.Attach(this);
                 PagesChanged?.Invoke();
-                RequestPopulate();
+                RequestItemLayout();
             }
         }
 
@@ -61,7 +60,7 @@ namespace Android.Support.V4.View
                     value = 1;
                 }
                 offscreenPageLimit = value;
-                RequestPopulate();
+                RequestItemLayout();
             }
         }
 
@@ -78,7 +77,7 @@ namespace Android.Support.V4.View
                     return;
                 currentItem = item;
                 PagesChanged?.Invoke();
-                RequestPopulate();
+                RequestItemLayout();
             }
         }
 
@@ -87,25 +86,11 @@ namespace Android.Support.V4.View
             if (adapter != null && currentItem >= adapter.Count)
                 currentItem = Math.Max(0, adapter.Count - 1);
             PagesChanged?.Invoke();
-            RequestPopulate();
+            RequestItemLayout();
         }
 
-        void RequestPopulate()
-        {
-            populatePending = true;
-            RequestLayout();
-        }
-
-        protected override void OnLayout(bool changed, int l, int t, int r, int b)
-        {
-            base.OnLayout(changed, l, t, r, b);
-            if (!populatePending)
-                return;
-            populatePending = false;
-            Populate();
-        }
-
-        void Populate()
+        /// <summary>Makes the pages around the current one (Android's populate), in the layout pass after RequestItemLayout.</summary>
+        private protected override void LayoutItems()
         {
             if (adapter == null)
                 return;

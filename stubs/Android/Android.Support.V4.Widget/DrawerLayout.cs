@@ -56,32 +56,25 @@ namespace Android.Support.V4.Widget
 
         public bool IsDrawerOpen(int drawerGravity) => ChildCount >= 2 && open;
 
-        public void OpenDrawer(int gravity)
-        {
-            var drawer = DrawerView(gravity);
-            if (open)
-                return;
-            open = true;
-            ShowDrawer(drawer);
-            foreach (var listener in listeners.ToArray())
-            {
-                listener.OnDrawerSlide(drawer, 1f);
-                listener.OnDrawerOpened(drawer);
-                listener.OnDrawerStateChanged(StateIdle);
-            }
-        }
+        public void OpenDrawer(int gravity) => MoveDrawer(gravity, true);
 
-        public void CloseDrawer(int gravity)
+        public void CloseDrawer(int gravity) => MoveDrawer(gravity, false);
+
+        /// <summary>Opens or closes the drawer, telling the listeners when it moves.</summary>
+        void MoveDrawer(int gravity, bool opening)
         {
             var drawer = DrawerView(gravity);
-            if (!open)
+            if (open == opening)
                 return;
-            open = false;
+            open = opening;
             ShowDrawer(drawer);
             foreach (var listener in listeners.ToArray())
             {
-                listener.OnDrawerSlide(drawer, 0f);
-                listener.OnDrawerClosed(drawer);
+                listener.OnDrawerSlide(drawer, opening ? 1f : 0f);
+                if (opening)
+                    listener.OnDrawerOpened(drawer);
+                else
+                    listener.OnDrawerClosed(drawer);
                 listener.OnDrawerStateChanged(StateIdle);
             }
         }

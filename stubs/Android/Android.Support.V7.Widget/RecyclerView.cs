@@ -26,7 +26,6 @@ namespace Android.Support.V7.Widget
         readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
         readonly List<ViewHolder> holders = new List<ViewHolder>();
         internal Helper.ItemTouchHelper TouchHelper;
-        bool itemsChanged;
         int firstVisible;
         int lastFirst = -1, lastCount = -1;
 
@@ -101,23 +100,8 @@ namespace Android.Support.V7.Widget
 
         #region Layout
 
-        /// <summary>Marks the rows out of date and asks for a layout pass of the window (the rows are made in OnLayout).</summary>
-        internal void RequestItemLayout()
-        {
-            itemsChanged = true;
-            RequestLayout();
-        }
-
-        protected override void OnLayout(bool changed, int l, int t, int r, int b)
-        {
-            base.OnLayout(changed, l, t, r, b);
-            if (!itemsChanged)
-                return;
-            itemsChanged = false;
-            LayoutItems();
-        }
-
-        void LayoutItems()
+        /// <summary>Makes the rows, in the layout pass after RequestItemLayout.</summary>
+        private protected override void LayoutItems()
         {
             if (adapter == null || layoutManager == null)
             {

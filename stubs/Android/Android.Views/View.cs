@@ -64,6 +64,13 @@ namespace Android.Views
                 backgroundResource = background;
         }
 
+        /// <summary>A button (Button, ImageButton) takes clicks and focus unless its attributes say otherwise.</summary>
+        private protected void MakeButton(IAttributeSet attrs = null)
+        {
+            Clickable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true) ?? true;
+            Focusable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true) ?? true;
+        }
+
         #region State
 
         /// <summary>The view's id (NoId when it has none).</summary>
@@ -292,38 +299,25 @@ namespace Android.Views
         // As in Xamarin: an event's handlers share one listener object; setting another listener drops them.
         public event EventHandler Click
         {
-            add
-            {
-                if (!(onClickListener is ClickImplementor implementor))
-                {
-                    implementor = new ClickImplementor();
-                    SetOnClickListener(implementor);
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onClickListener is ClickImplementor implementor)
-                    implementor.Handlers -= value;
-            }
+            add => Implementor<ClickImplementor>(onClickListener, SetOnClickListener).Handlers += value;
+            remove => (onClickListener as ClickImplementor)?.Handlers -= value;
         }
 
         public event EventHandler<TouchEventArgs> Touch
         {
-            add
-            {
-                if (!(onTouchListener is TouchImplementor implementor))
-                {
-                    implementor = new TouchImplementor();
-                    SetOnTouchListener(implementor);
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onTouchListener is TouchImplementor implementor)
-                    implementor.Handlers -= value;
-            }
+            add => Implementor<TouchImplementor>(onTouchListener, SetOnTouchListener).Handlers += value;
+            remove => (onTouchListener as TouchImplementor)?.Handlers -= value;
+        }
+
+        /// <summary>The listener object an event's handlers share: the one set when it is of the type, else a new one set
+        /// by the setter.</summary>
+        private protected static T Implementor<T>(object listener, Action<T> set) where T : new()
+        {
+            if (listener is T implementor)
+                return implementor;
+            implementor = new T();
+            set(implementor);
+            return implementor;
         }
 
         sealed class ClickImplementor : Java.Lang.Object, IOnClickListener

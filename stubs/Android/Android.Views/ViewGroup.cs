@@ -96,6 +96,27 @@ namespace Android.Views
 
         public virtual void OnViewRemoved(View child) { }
 
+        bool itemsChanged;
+
+        /// <summary>Marks the items of an adapter-backed group (a list's rows, a pager's pages) out of date and asks for a
+        /// layout pass, which makes them again (LayoutItems).</summary>
+        internal void RequestItemLayout()
+        {
+            itemsChanged = true;
+            RequestLayout();
+        }
+
+        private protected virtual void LayoutItems() { }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            base.OnLayout(changed, l, t, r, b);
+            if (!itemsChanged)
+                return;
+            itemsChanged = false;
+            LayoutItems();
+        }
+
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
 
         /// <summary>The params a child inflated into this group gets from its layout_ attributes.</summary>

@@ -88,20 +88,8 @@ namespace Android.Widget
 
         public event EventHandler<ItemClickEventArgs> ItemClick
         {
-            add
-            {
-                if (!(onItemClickListener is ItemClickImplementor implementor))
-                {
-                    implementor = new ItemClickImplementor();
-                    onItemClickListener = implementor;
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onItemClickListener is ItemClickImplementor implementor)
-                    implementor.Handlers -= value;
-            }
+            add => Implementor<ItemClickImplementor>(onItemClickListener, l => onItemClickListener = l).Handlers += value;
+            remove => (onItemClickListener as ItemClickImplementor)?.Handlers -= value;
         }
 
         sealed class ItemClickImplementor : Java.Lang.Object, IOnItemClickListener
@@ -243,15 +231,7 @@ namespace Android.Widget
             remove => ScrollImplementor().StateHandlers -= value;
         }
 
-        ScrollListenerImplementor ScrollImplementor()
-        {
-            if (!(onScrollListener is ScrollListenerImplementor implementor))
-            {
-                implementor = new ScrollListenerImplementor();
-                onScrollListener = implementor;
-            }
-            return implementor;
-        }
+        ScrollListenerImplementor ScrollImplementor() => Implementor<ScrollListenerImplementor>(onScrollListener, l => onScrollListener = l);
 
         protected void InvokeOnItemScrollListener()
         {

@@ -157,15 +157,16 @@ namespace Android.Widget
 
         public int ViewTypeCount => adapter?.ViewTypeCount ?? 1;
 
-        public Java.Lang.Object GetItem(int position)
+        /// <summary>What is at a position: of a header view, of the adapter's item (at its own position) or of a footer view.</summary>
+        T At<T>(int position, Func<ListView.FixedViewInfo, T> ofFixed, Func<int, T> ofItem)
         {
             if (position < headers.Count)
-                return headers[position].Data;
+                return ofFixed(headers[position]);
             int adjusted = position - headers.Count;
-            if (adjusted < Items)
-                return adapter.GetItem(adjusted);
-            return footers[adjusted - Items].Data;
+            return adjusted < Items ? ofItem(adjusted) : ofFixed(footers[adjusted - Items]);
         }
+
+        public Java.Lang.Object GetItem(int position) => At(position, info => info.Data, item => adapter.GetItem(item));
 
         public long GetItemId(int position)
         {
@@ -179,27 +180,12 @@ namespace Android.Widget
             return adjusted >= 0 && adjusted < Items ? adapter.GetItemViewType(adjusted) : -2;
         }
 
-        public View GetView(int position, View convertView, ViewGroup parent)
-        {
-            if (position < headers.Count)
-                return headers[position].View;
-            int adjusted = position - headers.Count;
-            if (adjusted < Items)
-                return adapter.GetView(adjusted, convertView, parent);
-            return footers[adjusted - Items].View;
-        }
+        public View GetView(int position, View convertView, ViewGroup parent) =>
+            At(position, info => info.View, item => adapter.GetView(item, convertView, parent));
 
         public bool AreAllItemsEnabled() => adapter == null || adapter.AreAllItemsEnabled();
 
-        public bool IsEnabled(int position)
-        {
-            if (position < headers.Count)
-                return headers[position].IsSelectable;
-            int adjusted = position - headers.Count;
-            if (adjusted < Items)
-                return adapter.IsEnabled(adjusted);
-            return footers[adjusted - Items].IsSelectable;
-        }
+        public bool IsEnabled(int position) => At(position, info => info.IsSelectable, item => adapter.IsEnabled(item));
 
         public void RegisterDataSetObserver(DataSetObserver observer) => adapter?.RegisterDataSetObserver(observer);
 

@@ -21,13 +21,6 @@ namespace Android.Widget
         }
 
         protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        /// <summary>A button takes clicks and focus unless its attributes say otherwise.</summary>
-        void MakeButton(IAttributeSet attrs = null)
-        {
-            Clickable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true) ?? true;
-            Focusable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true) ?? true;
-        }
     }
 
     public abstract partial class CompoundButton : Button
@@ -89,20 +82,8 @@ namespace Android.Widget
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange
         {
-            add
-            {
-                if (!(onCheckedChangeListener is CheckedChangeImplementor implementor))
-                {
-                    implementor = new CheckedChangeImplementor();
-                    SetOnCheckedChangeListener(implementor);
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onCheckedChangeListener is CheckedChangeImplementor implementor)
-                    implementor.Handlers -= value;
-            }
+            add => Implementor<CheckedChangeImplementor>(onCheckedChangeListener, SetOnCheckedChangeListener).Handlers += value;
+            remove => (onCheckedChangeListener as CheckedChangeImplementor)?.Handlers -= value;
         }
 
         sealed class CheckedChangeImplementor : Java.Lang.Object, IOnCheckedChangeListener
@@ -200,10 +181,8 @@ namespace Android.Widget
         {
             if (id != View.NoId && id == checkedId)
                 return;
-            if (checkedId != View.NoId)
-                SetCheckedStateForView(checkedId, false);
-            if (id != View.NoId)
-                SetCheckedStateForView(id, true);
+            SetCheckedStateForView(checkedId, false);
+            SetCheckedStateForView(id, true);
             SetCheckedId(id);
         }
 
@@ -213,9 +192,10 @@ namespace Android.Widget
             onCheckedChangeListener?.OnCheckedChanged(this, checkedId);
         }
 
+        /// <summary>Checks or unchecks a button of the group (none for NoId) without the group hearing it.</summary>
         void SetCheckedStateForView(int viewId, bool isChecked)
         {
-            if (FindViewById(viewId) is RadioButton button)
+            if (viewId != View.NoId && FindViewById(viewId) is RadioButton button)
             {
                 protectFromCheckedChange = true;
                 button.Checked = isChecked;
@@ -230,10 +210,7 @@ namespace Android.Widget
             {
                 if (button.Checked)
                 {
-                    protectFromCheckedChange = true;
-                    if (checkedId != View.NoId)
-                        SetCheckedStateForView(checkedId, false);
-                    protectFromCheckedChange = false;
+                    SetCheckedStateForView(checkedId, false);
                     checkedId = button.Id;
                 }
                 button.WidgetListener = tracker;
@@ -251,12 +228,7 @@ namespace Android.Widget
         {
             base.OnFinishInflate();
             // A checkedButton attribute checks its button once the buttons are in.
-            if (checkedId != View.NoId)
-            {
-                protectFromCheckedChange = true;
-                SetCheckedStateForView(checkedId, true);
-                protectFromCheckedChange = false;
-            }
+            SetCheckedStateForView(checkedId, true);
         }
 
         sealed class ChildTracker : Java.Lang.Object, CompoundButton.IOnCheckedChangeListener
@@ -269,10 +241,7 @@ namespace Android.Widget
             {
                 if (group.protectFromCheckedChange)
                     return;
-                group.protectFromCheckedChange = true;
-                if (group.checkedId != View.NoId)
-                    group.SetCheckedStateForView(group.checkedId, false);
-                group.protectFromCheckedChange = false;
+                group.SetCheckedStateForView(group.checkedId, false);
                 group.SetCheckedId(buttonView.Id);
             }
         }
@@ -281,20 +250,8 @@ namespace Android.Widget
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange
         {
-            add
-            {
-                if (!(onCheckedChangeListener is CheckedChangeImplementor implementor))
-                {
-                    implementor = new CheckedChangeImplementor();
-                    SetOnCheckedChangeListener(implementor);
-                }
-                implementor.Handlers += value;
-            }
-            remove
-            {
-                if (onCheckedChangeListener is CheckedChangeImplementor implementor)
-                    implementor.Handlers -= value;
-            }
+            add => Implementor<CheckedChangeImplementor>(onCheckedChangeListener, SetOnCheckedChangeListener).Handlers += value;
+            remove => (onCheckedChangeListener as CheckedChangeImplementor)?.Handlers -= value;
         }
 
         sealed class CheckedChangeImplementor : Java.Lang.Object, IOnCheckedChangeListener

@@ -102,13 +102,6 @@ namespace Android.Widget
         public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { MakeButton(attrs); }
 
         protected ImageButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        /// <summary>An image button takes clicks and focus unless its attributes say otherwise.</summary>
-        void MakeButton(IAttributeSet attrs = null)
-        {
-            Clickable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "clickable", true) ?? true;
-            Focusable = attrs?.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true) ?? true;
-        }
     }
 
     public partial class ProgressBar : View

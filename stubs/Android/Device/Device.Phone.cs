@@ -308,21 +308,22 @@ namespace Android
                     values.Put("height", codec.Info.Height);
                 }
             long id = PhoneStore.AddPicture(values);
-            RegisterGalleryApp();
+            AddOutsideAppOnce(ref galleryAppRegistered, PickInGallery);
             return Android.Net.Uri.Parse("content://media/external/images/media/" + id);
         }
 
         static bool galleryAppRegistered;
 
-        static void RegisterGalleryApp()
+        /// <summary>Installs an outside app (the gallery, WhatsApp) the first time the phone needs it.</summary>
+        static void AddOutsideAppOnce(ref bool added, Func<Intent, OutsideAnswer> app)
         {
             lock (phoneGate)
             {
-                if (galleryAppRegistered)
+                if (added)
                     return;
-                galleryAppRegistered = true;
+                added = true;
             }
-            OutsideApps.Add(PickInGallery);
+            OutsideApps.Add(app);
         }
 
         /// <summary>The gallery app answers ACTION_PICK (or GET_CONTENT) of an image with the content Uri of the picture
@@ -547,7 +548,7 @@ namespace Android
                 SecureSettings[Android.Provider.Settings.Secure.EnabledAccessibilityServices] = string.Join(":", names);
                 SecureSettings[Android.Provider.Settings.Secure.AccessibilityEnabled] = "1";
             }
-            RegisterWhatsApp();
+            AddOutsideAppOnce(ref whatsAppRegistered, OpenWhatsApp);
             Run(() =>
             {
                 EnsureProcess();
@@ -717,17 +718,6 @@ namespace Android
                 return false;
             Back();
             return true;
-        }
-
-        static void RegisterWhatsApp()
-        {
-            lock (phoneGate)
-            {
-                if (whatsAppRegistered)
-                    return;
-                whatsAppRegistered = true;
-            }
-            OutsideApps.Add(OpenWhatsApp);
         }
 
         static string WhatsAppPackageOf(Intent intent)
