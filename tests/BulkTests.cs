@@ -1,9 +1,6 @@
-using System;
-using System.IO;
 using System.Linq;
 using Android;
 using Android.App;
-using Android.Widget;
 using Smart_SMS;
 using Xunit;
 
@@ -13,34 +10,16 @@ namespace SmartSms.Tests
     /// J10-J13 on the SIM route: bulk SMS, scheduled SMS, contact groups and message history, driven through the
     /// Device program's commands from the dashboard the user reaches behind the licence check.
     /// </summary>
-    public class BulkTests
+    public class BulkTests : PhoneTest
     {
-        const string Dashboard = "start; click AllowButton; open MainActivity; back; menu dashboard";
+        const string Dashboard = Behind + "; menu dashboard";
         const string Bulk = Dashboard + "; item listView 0";
 
         public BulkTests()
         {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-bulk-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            App.IsScheduled = false;
-            App.IsDateDialogCanceled = false;
-            Phone.Console.Forget();
             Device.AddContact("Asha", "9876543210");
             Device.AddContact("Ravi", "+919876543211");
         }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        static string Text(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Text);
-
-        static string ErrorOf(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Error?.ToString());
-
-        static string[] Sent() => Device.Outbox.Select(m => m.Number + " " + m.Text).ToArray();
 
         static string Tomorrow => Device.Now.AddDays(1).ToString("dd/MM/yyyy");
 
@@ -52,30 +31,30 @@ namespace SmartSms.Tests
         public void BulkSmsGoesToEachPickedContactThroughTheSim()
         {
             Run(Bulk + "; type MessageEditText Hello all; click ImportContact; check SelecttAll");
-            Assert.Equal("2 Selected.", Text("SelectedCount"));
+            Assert.Equal("2 Selected.", TextOf("SelectedCount"));
             Assert.Contains("toast: 2 Contact(s) Added.", Run("click Import"));
-            Assert.Equal("Total Selected Contact : 2", Text("SelectedContactCount"));
+            Assert.Equal("Total Selected Contact : 2", TextOf("SelectedContactCount"));
 
             Run("click SendMessageNow");
-            Assert.Equal("2", Text("NumberHolder"));
-            Assert.Equal("1 Message(s)", Text("TotalMessageHolder"));
+            Assert.Equal("2", TextOf("NumberHolder"));
+            Assert.Equal("1 Message(s)", TextOf("TotalMessageHolder"));
             Run("click ConfirmAndSendMessage");
 
-            Assert.Equal(new[] { "+919876543210 Hello all", "+919876543211 Hello all" }, Sent());
+            Assert.Equal(new[] { "+919876543210: Hello all", "+919876543211: Hello all" }, Sent());
             Assert.All(Device.Outbox, m => Assert.Equal(0, m.SlotIndex));
             string Log = Sql("SELECT CELLNUMBER, CALLTYPE, LOG, SENTBY FROM CALLLOG ORDER BY ID");
             Assert.Contains("+919876543210 | Message Delivered | Hello all | Airtel", Log);
             Assert.Contains("+919876543211 | Message Delivered | Hello all | Airtel", Log);
             Assert.Contains("(2 rows)", Sql("SELECT * FROM MESSAGELOG WHERE MSGTYPE = 'Bulk Message' AND SENTMESSAGE = 'Hello all'"));
             Assert.Contains(Device.Notifications, n => n.Notification.ContentTitle == "Message Sent : +919876543211");
-            Assert.Equal("SEND", Text("SendText"));
+            Assert.Equal("SEND", TextOf("SendText"));
         }
 
         [Fact]
         public void ScheduledSmsIsSentAtItsTimeAndMarkedSent()
         {
             string Output = Run(Dashboard + "; item listView 1; click scheduleMessage");
-            Assert.Equal("SCHEDULE", Text("SendText"));
+            Assert.Equal("SCHEDULE", TextOf("SendText"));
             Output = Schedule(@"9876543212\n9876543213", "Meet at 5", "18:30");
 
             Assert.Contains("notification: Sms Scheduled: Sms Scheduled On " + Tomorrow + " At 18:30.", Output);
@@ -87,15 +66,15 @@ namespace SmartSms.Tests
             Assert.Equal(Device.Now.Date.AddDays(1).AddHours(18).AddMinutes(30), Alarm.FiresAt);
 
             Run("back; item listView 1");
-            Assert.Equal(Device.Now.AddDays(1).ToString("dd MMM yyyy") + " - 06:30 pm", Text("ScheduledTime"));
+            Assert.Equal(Device.Now.AddDays(1).ToString("dd MMM yyyy") + " - 06:30 pm", TextOf("ScheduledTime"));
             Assert.Empty(Device.Outbox);
 
             Output = Run("clock +2d");
-            Assert.Equal(new[] { "+919876543212 Meet at 5", "+919876543213 Meet at 5" }, Sent());
+            Assert.Equal(new[] { "+919876543212: Meet at 5", "+919876543213: Meet at 5" }, Sent());
             Assert.Contains("notification: Scheduled Message Sent: Scheduled Message Sent To 2 Number(s).", Output);
             Assert.Contains("| 1\n  (1 row)", Sql("SELECT ID, STATUS FROM SMSSCHEDULE"));
             Run("back; item listView 1; item tabs 1");
-            Assert.Equal("Meet at 5", Text("txtMessages"));
+            Assert.Equal("Meet at 5", TextOf("txtMessages"));
         }
 
         [Fact]
@@ -111,18 +90,18 @@ namespace SmartSms.Tests
             // After the group's picker the bulk picker adds to the bulk list again.
             Run("click ImportContact; item ContactListView 0 ContactCheck; click Import");
             // The contact ticked for the group is still ticked in the cached list.
-            Assert.Equal("Total Selected Contact : 2", Text("SelectedContactCount"));
+            Assert.Equal("Total Selected Contact : 2", TextOf("SelectedContactCount"));
 
             Run("click SelectGroup; type SearchContactGroup fam");
-            Assert.Equal("Family", Text("ContactName"));
+            Assert.Equal("Family", TextOf("ContactName"));
             Run("item ContactGroupListView 0 ContactCheck; type SearchContactGroup ; item ContactGroupListView 1 ContactCheck");
-            Assert.Equal("2 Selected.", Text("InviteCount"));
+            Assert.Equal("2 Selected.", TextOf("InviteCount"));
             Assert.Contains("toast: 3 Mobile Numbers Imported.", Run("click InviteNow"));
-            Assert.Equal("Selected Group(s) : Family, Team", Text("SelectedGroup"));
+            Assert.Equal("Selected Group(s) : Family, Team", TextOf("SelectedGroup"));
             Assert.Equal(new[] { "+919876543211", "+919876543214", "+919876543215" }, App.BulkItemContact.Select(c => c.Phone));
 
             Run("type MessageEditText Hi team; click SendMessageNow; click ConfirmAndSendMessage");
-            Assert.Equal(new[] { "+919876543211 Hi team", "+919876543214 Hi team", "+919876543215 Hi team" }, Sent());
+            Assert.Equal(new[] { "+919876543211: Hi team", "+919876543214: Hi team", "+919876543215: Hi team" }, Sent());
         }
 
         [Fact]
@@ -138,16 +117,16 @@ namespace SmartSms.Tests
 
             Run("item RecyclerMessageListView 1");
             Assert.IsType<Smart_SMS.Messages.MessageGroupsForSingleUsers>(Device.CurrentActivity);
-            Assert.Equal("Ravi\n+919876543211", Text("ChatProfileName"));
-            Assert.Equal("Message Delivered", Text("status"));
+            Assert.Equal("Ravi\n+919876543211", TextOf("ChatProfileName"));
+            Assert.Equal("Message Delivered", TextOf("status"));
 
             Run("click SendMessageButton");
             Assert.Equal(2, Device.Outbox.Count);
             Run("sql INSERT INTO MESSAGES(TYPEID,MESSAGES,CATEGORY,LANG,FLAG,PLANID) VALUES(1,'Happy Diwali','USER FEED','EN',0,'0'); " +
                 "click AttachFileButton; item ListMessages 0 SelectBtn");
-            Assert.Equal("Happy Diwali", Text("MessageText"));
+            Assert.Equal("Happy Diwali", TextOf("MessageText"));
             Run("click SendMessageButton");
-            Assert.Equal("+919876543211 Happy Diwali", Sent().Last());
+            Assert.Equal("+919876543211: Happy Diwali", Sent().Last());
             Assert.Contains("2 rows", Sql("SELECT * FROM CALLLOG WHERE CELLNUMBER = '+919876543211'"));
             Assert.Contains("row 1:", Run("screen"));
         }
@@ -158,7 +137,7 @@ namespace SmartSms.Tests
             Assert.Contains("toast: Nothing To Paste Yet. Copy Mobile No. First.", Run(Bulk + "; click PasteContact"));
             Run(@"clip +91 98765 43212\n12345\nabc1234567890\n\n09876543213\n9876543214; click PasteContact");
             Assert.Equal(new[] { "+919876543212", "+919876543213", "+919876543214" }, App.BulkItemContact.Select(c => c.Phone));
-            Assert.Equal("Total Selected Contact : 3", Text("SelectedContactCount"));
+            Assert.Equal("Total Selected Contact : 3", TextOf("SelectedContactCount"));
             Assert.Contains("\"Selected Mobile Numbers:\\n+919876543212,+919876543213,+919876543214\"", Run("click PasteContact"));
 
             Run("dialog OK; click CreateGroup; clip 123; click PasteContact; type GroupNameText Few");
@@ -180,9 +159,9 @@ namespace SmartSms.Tests
             Assert.Equal("Set Date.", ErrorOf("DateBlock"));
             Run($"click DateBlock; dialog Cancel; click DateBlock; date {Tomorrow}; click SendMessageNow");
             Assert.Equal("Set Time.", ErrorOf("TimeBlock"));
-            Assert.Equal(Tomorrow, Text("DateBlock"));
+            Assert.Equal(Tomorrow, TextOf("DateBlock"));
             Run("check SchedulingSwitch");
-            Assert.Equal("SEND", Text("SendText"));
+            Assert.Equal("SEND", TextOf("SendText"));
             Assert.Contains("Confirm And Send", Run("click SendMessageNow"));
             Assert.Empty(Device.Outbox);
             Assert.Contains("(0 rows)", Sql("SELECT * FROM SMSSCHEDULE"));
@@ -212,7 +191,7 @@ namespace SmartSms.Tests
             Run("back; item listView 1");
             Assert.Contains("toast: Record Deleted.", Run("item recyclerView 0 DeleteSchedule"));
             Assert.Single(Device.Alarms.Where(a => a.IntervalMillis == 0));
-            Assert.Equal("Second", Text("ScheduledMessages"));
+            Assert.Equal("Second", TextOf("ScheduledMessages"));
 
             // A reboot re-arms the pending schedule.
             Run("boot");
@@ -220,7 +199,7 @@ namespace SmartSms.Tests
 
             Device.SmsResultCode = (Result)1;
             Run("clock +2d");
-            Assert.Equal(new[] { "+919876543213 Second" }, Sent());
+            Assert.Equal(new[] { "+919876543213: Second" }, Sent());
             Assert.Contains("Second | 2\n", Sql("SELECT SMS, STATUS FROM SMSSCHEDULE"));
 
             Device.SmsResultCode = Result.Ok;
@@ -252,7 +231,7 @@ namespace SmartSms.Tests
             Run("back; click imgMsgHistory; item MessageTabLayout 1");
             Assert.Contains("\"ARCHIVED SMS HISTORY\"", Run("screen"));
             Run("item RecyclerMessageListView 1");
-            Assert.Equal("Hello all", Text("smsmessage"));
+            Assert.Equal("Hello all", TextOf("smsmessage"));
             Assert.Contains("snackbar: Message Deleted. [Undo]", Run("swipe MessageRecyclerHistory 0 left"));
             Run("wait 6");
             Assert.Contains("(0 rows)", Sql("SELECT * FROM CALLLOG"));

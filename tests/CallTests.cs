@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android;
-using Android.Database;
 using evroren.smartsms;
 using Smart_SMS;
 using Xunit;
@@ -15,50 +13,14 @@ namespace SmartSms.Tests
     /// clock, clipboard, notifications. Sending begins behind the licence check (SETTINGS.IGNORECHECK = 1); without it
     /// the refusal path runs.
     /// </summary>
-    public class CallTests
+    public class CallTests : PhoneTest
     {
-        public CallTests()
-        {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-calls-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            // The call log skips an event equal to the last one; a new phone has none.
-            App.PrevNumber = null;
-            App.PrevCallType = null;
-            Phone.Console.Forget();
-        }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        /// <summary>The app started as the user finds it behind the licence check, with these settings.</summary>
-        static void BehindTheLicence(string Settings)
-        {
-            Run("start; click AllowButton; open MainActivity; back");
-            Sql("UPDATE SETTINGS SET IGNORECHECK = 1, " + Settings);
-        }
-
         /// <summary>A call in a new second: the app's notification ids and SMS request codes are the second's.</summary>
         static string Call(string Kind, string Number)
         {
             System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond + 20);
             return Phone.Console.Execute("call " + Kind + " " + Number);
         }
-
-        static List<string> Rows(string Query)
-        {
-            ICursor Cursor = App.SmartDatabse.Sqldb.RawQuery(Query, null);
-            var Rows = new List<string>();
-            for (Cursor.MoveToFirst(); !Cursor.IsAfterLast; Cursor.MoveToNext())
-                Rows.Add(string.Join("|", Enumerable.Range(0, Cursor.GetColumnNames().Length).Select(i => Cursor.GetString(i))));
-            Cursor.Close();
-            return Rows;
-        }
-
-        static List<string> Sent() => Device.Outbox.Select(m => m.Number + ": " + m.Text).ToList();
 
         static bool Running => Device.Services.Any(s => s is PersistService && s.IsForeground);
 
@@ -92,7 +54,7 @@ namespace SmartSms.Tests
         [Fact]
         public void RefusedLicenceTurnsTheServiceOffAndSendsNothing()
         {
-            Run("start; click AllowButton; open MainActivity; back");
+            Run(Behind);
             Sql("UPDATE SETTINGS SET MISSEDCALL = 1, MISSMSG = 'Sorry'");
             Assert.True(Running);
 
@@ -281,7 +243,7 @@ namespace SmartSms.Tests
         [Fact]
         public void WatchdogRestartsTheServiceWhenItIsGone()
         {
-            Run("start; click AllowButton; open MainActivity; back");
+            Run(Behind);
             var Watchdog = Device.Alarms.Single(a => a.ToString().Contains("AlarmReceiver")).Operation;
             int Receivers = Device.RegisteredReceivers.Count(r => r.receiver is CallBroadCastReciever);
 
@@ -300,7 +262,7 @@ namespace SmartSms.Tests
         [Fact]
         public void CopiedNumberOffersAWhatsAppChat()
         {
-            Run("start; click AllowButton; open MainActivity; back");
+            Run(Behind);
 
             // A 10-digit number, one with 0 or +91 before it; other text is left alone.
             foreach (var (Copied, Shown) in new[] { ("98765 43210", "+91 98765 43210"), ("098765 43211", "+91 98765 43211"), ("+91 98765 43212", "+91 98765 43212") })

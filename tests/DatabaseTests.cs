@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Android;
 using Android.Content;
 using Android.Database;
 using Smart_SMS;
@@ -14,7 +15,7 @@ namespace SmartSms.Tests
     /// The app's database through its own code: SmartDatabase on a fresh file in a temp folder,
     /// SmartUpgrade, and the lists the screens read.
     /// </summary>
-    public class DatabaseTests : IDisposable
+    public class DatabaseTests : PhoneTest, IDisposable
     {
         static readonly string[] BaseSettings = {
             "SMARTSERVICE", "MESSAGESERVICE", "SENDTYPE", "SIMTYPE", "REPEATMODE", "NOTIFICATION", "CALLNOTIFICATION",
@@ -24,13 +25,11 @@ namespace SmartSms.Tests
             "NOTIFYSMSSENT", "SECURITYLOCK", "SECURITYLOCKPIN", "PRSIM", "HEADERTEXT", "FOOTERTEXT", "HYBRIDSIM",
             "DYNAMICMSG", "SENTVIA", "IFASK", "SUBTYPE", "ISPICKED", "PRWHP", "IGNORECHECK" };
 
-        readonly string Folder;
-        readonly Context Con = Android.App.Application.Context;
+        static Context Con => Android.App.Application.Context;
 
         public DatabaseTests()
         {
-            Folder = Path.Combine(Path.GetTempPath(), "smartsms-db-" + Guid.NewGuid().ToString("N"));
-            App.AppDatabaseDirectory = Folder;
+            App.AppDatabaseDirectory = Device.DataFolder;
             App.SmartDatabse = new SmartDatabase(Con);
         }
 
@@ -38,20 +37,10 @@ namespace SmartSms.Tests
         {
             App.SmartDatabse.CloseDatabase();
             App.SmartDatabse = null;
-            Directory.Delete(Folder, true);
+            Directory.Delete(Device.DataFolder, true);
         }
 
-        static List<string> Query(string Sql, params string[] Args)
-        {
-            ICursor Cursor = App.SmartDatabse.Sqldb.RawQuery(Sql, Args);
-            var Rows = new List<string>();
-            for (Cursor.MoveToFirst(); !Cursor.IsAfterLast; Cursor.MoveToNext())
-                Rows.Add(string.Join("|", Enumerable.Range(0, Cursor.GetColumnNames().Length).Select(i => Cursor.GetString(i))));
-            Cursor.Close();
-            return Rows;
-        }
-
-        static List<string> Tables() => Query("SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' ORDER BY name");
+        static List<string> Tables() => Rows("SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' ORDER BY name");
 
         static string[] Columns(string Table)
         {
@@ -61,16 +50,16 @@ namespace SmartSms.Tests
             return Names;
         }
 
-        static List<string> Schema() => Query("SELECT type, name, sql FROM sqlite_master ORDER BY name")
-            .Concat(Query("SELECT COUNT(*) FROM SETTINGS")).ToList();
+        static List<string> Schema() => Rows("SELECT type, name, sql FROM sqlite_master ORDER BY name")
+            .Concat(Rows("SELECT COUNT(*) FROM SETTINGS")).ToList();
 
         [Fact]
         public void NewDatabaseHasBaseTablesAndOneSettingsRow()
         {
-            Assert.True(File.Exists(Path.Combine(Folder, "smart_sms.db")));
+            Assert.True(File.Exists(Path.Combine(Device.DataFolder, "smart_sms.db")));
             Assert.Equal(new[] { "CALLLOG", "EXCEPTIONCONTACTS", "MESSAGELOG", "MESSAGES", "PROFILE", "SETTINGS" }, Tables());
             Assert.Equal(BaseSettings, Columns("SETTINGS"));
-            Assert.Equal(new[] { "1" }, Query("SELECT COUNT(*) FROM SETTINGS"));
+            Assert.Equal(new[] { "1" }, Rows("SELECT COUNT(*) FROM SETTINGS"));
             Assert.Equal(0, App.SmartDatabse.DatabaseVersion);
 
             var Before = Schema();
@@ -95,7 +84,7 @@ namespace SmartSms.Tests
             Assert.Contains("INDYNAMIC", Columns("HEADERFOOTER"));
             Assert.Contains("DBID", Columns("DYNAMIC"));
             Assert.Contains("IMAGECAPTION", Columns("IMAGES"));
-            Assert.Equal(new[] { "1" }, Query("SELECT COUNT(*) FROM SETTINGS"));
+            Assert.Equal(new[] { "1" }, Rows("SELECT COUNT(*) FROM SETTINGS"));
 
             var After = Schema();
             App.SmartDatabse = new SmartDatabase(Con);

@@ -1,9 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
 using Android;
-using Android.Widget;
-using Smart_SMS;
 using Xunit;
 
 namespace SmartSms.Tests
@@ -13,49 +9,17 @@ namespace SmartSms.Tests
     /// download is in WebTests), driven through the Device program's commands from AddMessages, which lies behind the
     /// licence check (SETTINGS.IGNORECHECK = 1).
     /// </summary>
-    public class MessageSetupTests
+    public class MessageSetupTests : PhoneTest
     {
-        const string Behind = "start; click AllowButton; open MainActivity; back; sql UPDATE SETTINGS SET IGNORECHECK = 1";
-
-        public MessageSetupTests()
-        {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-msg-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            App.MessageType = null;
-            App.CaptionEditText = null;
-            App.PrevNumber = null;
-            App.PrevCallType = null;
-            Phone.Console.Forget();
-        }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        /// <summary>One column of the SETTINGS row.</summary>
-        static string Setting(string Column) => Sql("SELECT " + Column + " FROM SETTINGS").Split('\n')[1].Trim();
-
-        static string TextOf(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Text);
-
         static void Library(params string[] Texts) =>
             Sql("INSERT INTO MESSAGES(TYPEID,MESSAGES,CATEGORY,LANG,FLAG) VALUES " + string.Join(",", Texts.Select(t => $"(0,'{t}','USER FEED','EN',0)")));
-
-        string Picture(string Name, byte Red)
-        {
-            string File = Path.Combine(Directory.CreateDirectory(Device.DataFolder + "-pictures").FullName, Name);
-            System.IO.File.WriteAllBytes(File, Server.Png.Solid(8, 8, Red, 0, 0));
-            return File;
-        }
 
         #region Jobs
 
         [Fact]
         public void AssignedMissedCallMessageAnswersTheCall()
         {
-            string Output = Run(Behind + "; open AddMessages; check MissedCallOn; type MissedCallText Sorry I missed your call; back");
+            string Output = Run(Licensed + "; open AddMessages; check MissedCallOn; type MissedCallText Sorry I missed your call; back");
             Assert.DoesNotContain("uncaught", Output);
             Assert.Equal("1", Setting("MISSEDCALL"));
             Assert.Equal("Sorry I missed your call", Setting("MISSMSG"));
@@ -67,13 +31,13 @@ namespace SmartSms.Tests
             Assert.Contains("Button #ButtonMissedCallEdit \"EDIT\"", Screen);
 
             Run("back; call missed 9000000001");
-            Assert.Equal(new[] { "+919000000001: Sorry I missed your call" }, Device.Outbox.Select(m => m.Number + ": " + m.Text));
+            Assert.Equal(new[] { "+919000000001: Sorry I missed your call" }, Sent());
         }
 
         [Fact]
         public void HeaderAndFooterWrapTheMessage()
         {
-            Run(Behind + "; sql UPDATE SETTINGS SET INMSG = 'We are closed today'");
+            Run(Licensed + "; sql UPDATE SETTINGS SET INMSG = 'We are closed today'");
             string Output = Run("open AddMessages; click btnAddHeaderFooter; type headerInput Dear Customer; type footerInput Team Shop; " +
                 "check dynamic_no; click bt_save");
 
@@ -92,7 +56,7 @@ namespace SmartSms.Tests
         [Fact]
         public void DynamicMessagesAreImportedFromTheLibraryBySearch()
         {
-            Run(Behind);
+            Run(Licensed);
             Library("Apple reply", "Banana reply", "Cherry text");
             Run("open AddMessages; check DynamicMessage; click btnAddIncomingDynamic; click ImportNewDynamic");
             Assert.IsType<Smart_SMS.Messages.SelectDynamicMessage>(Device.CurrentActivity);
@@ -116,9 +80,9 @@ namespace SmartSms.Tests
         [Fact]
         public void LibraryMessageIsAddedEditedAndPickedForOutgoingCalls()
         {
-            Run(Behind + "; open AddMessages; click OutgoingCallMessage; click AddMessage; click SaveMessag");
+            Run(Licensed + "; open AddMessages; click OutgoingCallMessage; click AddMessage; click SaveMessag");
             Assert.IsType<Smart_SMS.Messages.MessageTemplete>(Device.CurrentActivity);
-            Assert.Equal("Enter Messages, Please?", Device.Run(() => ((TextView)Device.FindView("EditText")).Error?.ToString()));
+            Assert.Equal("Enter Messages, Please?", ErrorOf("EditText"));
 
             Assert.Contains("toast: Message Has Been Saved.", Run("type EditText Back in five minutes; click SaveMessag"));
             Assert.Contains("  Back in five minutes | USER FEED\n", Sql("SELECT MESSAGES, CATEGORY FROM MESSAGES"));
@@ -142,7 +106,7 @@ namespace SmartSms.Tests
         [Fact]
         public void EachControlWritesItsSettingAndIsReadBackOnResume()
         {
-            Run(Behind + "; accessibility on; open AddMessages");
+            Run(Licensed + "; accessibility on; open AddMessages");
             var Steps = new[]
             {
                 ("IncomingCallOn", "INCOMINGCALL", "1"), ("OutgoingCallOn", "OUTGOINGCALL", "1"), ("MissedCallOn", "MISSEDCALL", "1"),
@@ -172,7 +136,7 @@ namespace SmartSms.Tests
         [Fact]
         public void MessageIsSavedByEditOrLeavingAndClearedByDelete()
         {
-            Run(Behind + "; sql UPDATE SETTINGS SET INMSG = 'Hello', OUTMSG = '" + new string('a', 161) + "'; open AddMessages");
+            Run(Licensed + "; sql UPDATE SETTINGS SET INMSG = 'Hello', OUTMSG = '" + new string('a', 161) + "'; open AddMessages");
             Assert.Equal("1 Message(s)", TextOf("msglengthincoming"));
             Assert.Equal("2 Message(s)", TextOf("msglengthoutgoing"));
 
@@ -198,7 +162,7 @@ namespace SmartSms.Tests
         [Fact]
         public void WhatsAppOpensTheAccessibilitySettingsOnlyOnceWhileTheServiceIsOff()
         {
-            string Output = Run(Behind + "; open AddMessages; check SentViaWhatsapp");
+            string Output = Run(Licensed + "; open AddMessages; check SentViaWhatsapp");
             Assert.Contains("intent: Intent { act=android.settings.ACCESSIBILITY_SETTINGS }", Output);
             Assert.Equal("1", Setting("SENTVIA"));
 
@@ -215,7 +179,7 @@ namespace SmartSms.Tests
         [Fact]
         public void ImagesArePickedPerCallTypeCaptionedAndDeleted()
         {
-            Run(Behind);
+            Run(Licensed);
             Library("Visit our new shop");
             Run($"picture {Picture("a.png", 200)}; open AddMessages; check ImageMessage; click btnAddMissedImages");
             Run($"picture {Picture("b.png", 100)}; click btnAddMissedImages");
@@ -241,7 +205,7 @@ namespace SmartSms.Tests
         [Fact]
         public void HeaderFooterNeedsOneTextAndDeletesEachPart()
         {
-            string Output = Run(Behind + "; open AddMessages; click btnAddHeaderFooter; click bt_save");
+            string Output = Run(Licensed + "; open AddMessages; click btnAddHeaderFooter; click bt_save");
             Assert.Contains("toast: Nothing To Save Here.", Output);
             Assert.IsType<Smart_SMS.Activities.AddHeaderFooter>(Device.CurrentActivity);
             Assert.Contains("(0 rows)", Sql("SELECT * FROM HEADERFOOTER"));
@@ -274,7 +238,7 @@ namespace SmartSms.Tests
         [Fact]
         public void DeletedDynamicMessageIsGoneAfterFiveSecondsUnlessUndone()
         {
-            Run(Behind + "; sql INSERT INTO DYNAMIC(DBID, MESSAGE, TYPES) VALUES (1, 'Apple reply', 2), (2, 'Banana reply', 2)");
+            Run(Licensed + "; sql INSERT INTO DYNAMIC(DBID, MESSAGE, TYPES) VALUES (1, 'Apple reply', 2), (2, 'Banana reply', 2)");
             string Output = Run("open AddMessages; check DynamicMessage; click btnAddOutgoingDynamic; item DynamicRecycler 1 ContentDelete");
             Assert.Contains("snackbar: Message Has Been Deleted. [Undo]", Output);
             Assert.DoesNotContain("Apple reply", Run("screen"));
@@ -293,7 +257,7 @@ namespace SmartSms.Tests
         [Fact]
         public void ImportListsOnlyMessagesNotYetInTheCallTypesList()
         {
-            Run(Behind);
+            Run(Licensed);
             Library("Apple reply", "Banana reply");
             Sql("INSERT INTO DYNAMIC(DBID, MESSAGE, TYPES) VALUES (1, 'Apple reply', 3)");
             string Screen = Run("open AddMessages; check DynamicMessage; click btnAddMissedDynamic; click ImportNewDynamic; screen");

@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
 using Android;
-using Android.Widget;
 using Smart_SMS;
 using Xunit;
 
@@ -13,29 +10,8 @@ namespace SmartSms.Tests
     /// J16 security PIN), driven through the Device program's commands. What lies behind the licence check begins
     /// with the screen started directly; the registration screens show the licence stand-ins' refusals.
     /// </summary>
-    public class ScreenTests
+    public class ScreenTests : PhoneTest
     {
-        const string Behind = "start; click AllowButton; open MainActivity; back";
-
-        public ScreenTests()
-        {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-screen-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            App.OpenWebUrl = "";
-            App.OtpTimer = "00:30";
-            App.ServiceMessage = null;
-            Phone.Console.Forget();
-        }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        static string ErrorOf(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Error?.ToString());
-
         static bool Shown(string Id) => Device.FindView(Id) != null;
 
         static void AddCall(string Date, string Time, string Number, string Type, string Log = "") =>
@@ -57,8 +33,8 @@ namespace SmartSms.Tests
             Assert.Contains("in front: RegisterApplication", Output);
             Assert.IsType<RegisterApplication>(Device.CurrentActivity);
             // The refused price leaves the price fields empty.
-            Assert.Equal("", Device.Run(() => ((EditText)Device.FindView("txtOriginalPrice")).Text));
-            Assert.Equal("Buy", Device.Run(() => ((Button)Device.FindView("btnBuy")).Text));
+            Assert.Equal("", TextOf("txtOriginalPrice"));
+            Assert.Equal("Buy", TextOf("btnBuy"));
 
             Output = Run("click btnRegisterOnline");
             Assert.IsType<Smart_SMS.Activities.NewRegistration>(Device.CurrentActivity);
@@ -78,7 +54,7 @@ namespace SmartSms.Tests
             // The OTP screen waits for its SMS; the countdown's end lets the user type the key.
             App.OtpTimer = "00:01";
             Run("open RegisterOtp; wait 3");
-            Assert.Equal("BLSMS-", Device.Run(() => ((EditText)Device.FindView("txtKeyNumber")).Text));
+            Assert.Equal("BLSMS-", TextOf("txtKeyNumber"));
             Assert.True(Shown("btnRegisterNow"));
             Assert.Equal("00:30", App.OtpTimer);
 
@@ -183,7 +159,7 @@ namespace SmartSms.Tests
         public void MainScreenMenusAndButtonsOpenTheirScreens()
         {
             App.OpenWebUrl = "https://offers.example/deal";
-            string Output = Run("start; click AllowButton; open MainActivity");
+            string Output = Run(OpenMain);
             Assert.Contains("dat=https://offers.example/deal", Output);
             Assert.Equal("", App.OpenWebUrl);
             Run("back; back");
@@ -334,7 +310,7 @@ namespace SmartSms.Tests
         public void SecurityPinLocksOpensAndUnlocksSettings()
         {
             Run(Behind + "; click fab; click previewseclock_");
-            Assert.Contains("Make Sure To Enter Some Strong Pin Code.", Device.Run(() => ((TextView)Device.FindView("textAlert")).Text));
+            Assert.Contains("Make Sure To Enter Some Strong Pin Code.", TextOf("textAlert"));
             string Output = Run("type InputPasswordText 24680; menu SecurityOkay; type InputPasswordText 24680; menu SecurityOkay");
             Assert.Contains("toast: Security Lock Has Been Added.", Output);
             Assert.Contains("1 | 24680", Sql("SELECT SECURITYLOCK, SECURITYLOCKPIN FROM SETTINGS"));
@@ -359,7 +335,7 @@ namespace SmartSms.Tests
             Run(Behind + "; click fab; click previewseclock_");
             Assert.Contains("toast: Please Enter The Pin To Continue.", Run("menu SecurityOkay"));
             Run("type InputPasswordText 1111; menu SecurityOkay");
-            Assert.Contains("Enter Your Pin Again", Device.Run(() => ((TextView)Device.FindView("textAlert")).Text));
+            Assert.Contains("Enter Your Pin Again", TextOf("textAlert"));
             Assert.Contains("toast: Pin Does Not Match.", Run("type InputPasswordText 2222; menu SecurityOkay"));
             Assert.Contains("0 | NULL", Sql("SELECT SECURITYLOCK, IFNULL(SECURITYLOCKPIN, 'NULL') FROM SETTINGS"));
             // The first PIN stands: a matching second entry locks.

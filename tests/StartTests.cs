@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Linq;
 using Android;
 using Smart_SMS;
 using Xunit;
@@ -8,17 +6,11 @@ using Xunit;
 namespace SmartSms.Tests
 {
     /// <summary>J1: the app's own start on a fresh phone, driven through the Device program's commands.</summary>
-    public class StartTests
+    public class StartTests : PhoneTest
     {
         [Fact]
         public void StartAsksPermissionsAndShowsVerifyAccountWhenTheLicenceIsRefused()
         {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-start-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            Phone.Console.Forget();
-
             Phone.Console.Execute("start");
             Assert.IsType<Smart_SMS.Permission.PermissionActivity>(Device.CurrentActivity);
             Assert.False(Device.IsGranted(Manifest.Permission.ReadCallLog));
@@ -41,9 +33,11 @@ namespace SmartSms.Tests
             }
             Assert.True(File.Exists(Path.Combine(App.AppDatabaseDirectory, "smart_sms.db")));
             string tables = Phone.Console.Execute("sql SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name");
-            foreach (var table in new[] { "CALLLOG", "EXCEPTIONCONTACTS", "MESSAGELOG", "MESSAGES", "PROFILE", "SETTINGS" })
+            foreach (var table in new[] { "BLACKOUT", "CALLLOG", "EXCEPTIONCONTACTS", "MESSAGELOG", "MESSAGES", "PROFILE", "SETTINGS", "SMSSCHEDULE" })
                 Assert.Contains("  " + table + "\n", tables);
-            Assert.Contains("(1 row)", Phone.Console.Execute("sql SELECT * FROM SETTINGS"));
+            // Upgraded to the app's version: the subscription flag VerifyAccount sets is there.
+            Assert.Equal(App.DatabaseVersion, App.SmartDatabse.DatabaseVersion);
+            Assert.Contains("  1 | 0\n  (1 row)", Phone.Console.Execute("sql SELECT SUBTYPE, IGNORECHECK FROM SETTINGS"));
 
             Assert.Contains(Device.RegisteredReceivers, r => r.receiver is evroren.smartsms.CallBroadCastReciever
                 && r.filter.HasAction("android.intent.action.PHONE_STATE") && r.filter.HasAction("android.intent.action.NEW_OUTGOING_CALL"));

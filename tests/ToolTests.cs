@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Android;
-using Android.Widget;
 using Smart_SMS;
 using Xunit;
 
@@ -13,31 +12,12 @@ namespace SmartSms.Tests
     /// J27 account screens, J28 push messages; driven through the Device program's commands from the main screen, which
     /// lies behind the licence check (started directly).
     /// </summary>
-    public class ToolTests
+    public class ToolTests : PhoneTest
     {
-        public ToolTests()
-        {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-tool-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            App.OpenWebUrl = "";
-            App.ReferralCodeToSent = null;
-            App.IsDateDialogCanceled = false;
-            Phone.Console.Forget();
-        }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        static string TextOf(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Text);
-
         /// <summary>The main screen in front, past the screens it opens over itself.</summary>
         static string Main(string Commands = "")
         {
-            string Output = Run("start; click AllowButton; open MainActivity");
+            string Output = Run(OpenMain);
             for (int i = 0; i < 5 && !(Device.CurrentActivity is MainActivity); i++)
                 Output += Run("back");
             Assert.IsType<MainActivity>(Device.CurrentActivity);
@@ -158,9 +138,7 @@ namespace SmartSms.Tests
             Assert.Contains("(0 rows)", Sql("SELECT * FROM MESSAGELOG"));
             Assert.Single(Directory.GetFiles(App.AppBackupDatabaseDirectory, "*.db"));
 
-            string Picture = Path.Combine(Device.DataFolder, "shot.png");
-            File.WriteAllBytes(Picture, Server.Png.Solid(8, 8, 200, 0, 0));
-            Output = Run("click AppFeedback; type appproblemtext It stops; picture " + Picture + "; click feed_cardimagetwo; click send_feedback");
+            Output = Run("click AppFeedback; type appproblemtext It stops; picture " + Picture("shot.png", 200) + "; click feed_cardimagetwo; click send_feedback");
             Assert.Contains("act=android.intent.action.SEND typ=image/jpeg", Output);
             Assert.Contains("STREAM=content://evroren.smartsms.fileprovider/external/DCIM/Camera/shot.png, android.intent.extra.TEXT=It stops, jid=910000000000@s.whatsapp.net", Output);
         }
@@ -280,9 +258,9 @@ namespace SmartSms.Tests
 
             // Chat on WhatsApp: the number, then the chat through the chosen app.
             Run("back; click FabWhatsApp; click ShareNow");
-            Assert.Equal("Mobile No Should Not Be Blank.", Device.Run(() => ((EditText)Device.FindView("WhatsAppNo")).Error?.ToString()));
+            Assert.Equal("Mobile No Should Not Be Blank.", ErrorOf("WhatsAppNo"));
             Run("type WhatsAppNo 98765; click ShareNow");
-            Assert.Equal("Mobile No Is Not Correct.", Device.Run(() => ((EditText)Device.FindView("WhatsAppNo")).Error?.ToString()));
+            Assert.Equal("Mobile No Is Not Correct.", ErrorOf("WhatsAppNo"));
             Device.Install("com.whatsapp");
             Output = Run("type WhatsAppNo 9876543210; check WhatsAppMessenger; click ShareNow");
             Assert.Contains("dat=https://api.whatsapp.com/send?phone=919876543210 flg=0x10000000 pkg=com.whatsapp", Output);

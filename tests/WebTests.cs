@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Android;
-using Android.Widget;
 using Smart_SMS;
 using Xunit;
 
@@ -15,18 +13,15 @@ namespace SmartSms.Tests
     /// Device program's commands with the server stand-in running in-process on the port the proxy settings name
     /// (test.sh sets SMARTSMS_SERVER_PORT, SMARTSMS_SERVER_CA, HTTP(S)_PROXY and SSL_CERT_FILE before the run).
     /// </summary>
-    public class WebTests : IDisposable
+    public class WebTests : PhoneTest, IDisposable
     {
-        const string Behind = "start; click AllowButton; open MainActivity";
         readonly Server.ServerHandle Vendor;
         readonly string Face;
 
         public WebTests()
         {
-            NewPhone();
             Vendor = StartServer();
-            Face = Path.Combine(Device.DataFolder + "-face.png");
-            File.WriteAllBytes(Face, Server.Png.Solid(40, 40, 200, 100, 50));
+            Face = Picture("face.png", 200, 100, 50, 40);
         }
 
         public void Dispose() => Vendor.Stop();
@@ -40,26 +35,6 @@ namespace SmartSms.Tests
             return Server.Program.Start(int.Parse(Port), null, Environment.GetEnvironmentVariable("SMARTSMS_SERVER_CA"));
         }
 
-        static void NewPhone()
-        {
-            Device.ResetState();
-            Device.DataFolder = Path.Combine(Path.GetTempPath(), "smartsms-web-" + Guid.NewGuid().ToString("N"));
-            App.SmartDatabse?.CloseDatabase();
-            App.SmartDatabse = null;
-            App.Offer = null;
-            App.AppHubData = null;
-            App.EditServerData = null;
-            App.FinalOpenMessageLink = "";
-            Phone.Console.Forget();
-        }
-
-        static string Run(string Commands) =>
-            string.Concat(Commands.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).Select(c => Phone.Console.Execute(c)));
-
-        static string Sql(string Query) => Phone.Console.Execute("sql " + Query);
-
-        static string ErrorOf(string Id) => Device.Run(() => ((TextView)Device.FindView(Id)).Error?.ToString());
-
         string AddProfile(string Name = "Ravi Kumar") =>
             Run($"open Profile; type fullname_edt {Name}; type mobile_number_edt 9876543210; type email_edt ravi@example.com; " +
                 $"type post_edt Senior Advisor; picture {Face}; click add_profile_photo_btn; click save_profile_btn");
@@ -69,7 +44,7 @@ namespace SmartSms.Tests
         [Fact]
         public void WeblinkProfileIsSavedOnTheServer()
         {
-            string Output = Run(Behind) + AddProfile();
+            string Output = Run(OpenMain) + AddProfile();
 
             Assert.Contains("toast: Success : Profile Has Been Updated On Server.", Output);
             Assert.Equal("Ravi Kumar", Field("1", "name"));
@@ -83,7 +58,7 @@ namespace SmartSms.Tests
         [Fact]
         public void ProfileFieldChecksStopTheSaveInFormOrder()
         {
-            Run(Behind + "; open Profile; click save_profile_btn");
+            Run(OpenMain + "; open Profile; click save_profile_btn");
             Assert.Equal("Name Should Not Be Blank.", ErrorOf("fullname_edt"));
             Run("type fullname_edt Ravi; type mobile_number_edt 98765; click save_profile_btn");
             Assert.Equal("Phone Number Should Be Correct.", ErrorOf("mobile_number_edt"));
@@ -98,7 +73,7 @@ namespace SmartSms.Tests
         [Fact]
         public void ProfileAddThenUpdateThenRestoreOnANewPhone()
         {
-            Run(Behind);
+            Run(OpenMain);
             AddProfile();
             string Output = Run("back; open Profile; type fullname_edt Ravi K Sharma; check hide_rdo; click save_profile_btn");
             Assert.Contains("toast: Success : Profile Has Been Updated On Server.", Output);
@@ -107,7 +82,7 @@ namespace SmartSms.Tests
             Assert.Null(Vendor.Profile("2"));
 
             NewPhone();
-            Assert.Contains("toast: Profile Id Need To Be Entered.", Run(Behind + "; open Profile; menu action_progress; click submit_user_id_btn"));
+            Assert.Contains("toast: Profile Id Need To Be Entered.", Run(OpenMain + "; open Profile; menu action_progress; click submit_user_id_btn"));
             Output = Run("type user_profile_id_edt 1; click submit_user_id_btn");
             Assert.Contains("toast: Success : Profile Has Been Restored.", Output);
             Assert.Contains("1 | Ravi K Sharma | 9876543210 | ravi@example.com | Senior Advisor |  | https://weblink.example/profile/?id=1 |  |  |  |  |  | 1 | 1",
@@ -119,7 +94,7 @@ namespace SmartSms.Tests
         [Fact]
         public void WeblinkContentUpdatesTagsImagesAndCard()
         {
-            string Output = Run(Behind + "; open ServerMenus");
+            string Output = Run(OpenMain + "; open ServerMenus");
             Assert.Contains("toast: Update Your Weblink Profile Once.", Output);
             Assert.IsType<Profile>(Device.CurrentActivity);
             AddProfile();
@@ -141,7 +116,7 @@ namespace SmartSms.Tests
         [Fact]
         public void EnquiryDataShowsTheWeblinksEnquiries()
         {
-            Assert.Contains("toast: Update Your Weblink Profile Once.", Run(Behind + "; open EnquiryData"));
+            Assert.Contains("toast: Update Your Weblink Profile Once.", Run(OpenMain + "; open EnquiryData"));
             AddProfile();
             Vendor.AddEnquiry("1", "Meera", "9811122233", "meera@example.com", "Need a term plan");
 
@@ -178,7 +153,7 @@ namespace SmartSms.Tests
             Flags["SHOWBUTTON2"] = "N";
             Flags["EVERYTIME"] = "Y";
             Vendor.WriteFile("offer.txt", Offer.ToJsonString());
-            string Output = Run(Behind + "; screen");
+            string Output = Run(OpenMain + "; screen");
             Assert.Contains("in front: OfferAndPromotion", Output);
             Assert.DoesNotContain("offerbtnTwo", Output);
             Assert.Contains("#offerbtnTextOne \"BUY NOW\"", Output);
@@ -220,7 +195,7 @@ namespace SmartSms.Tests
         public void MainScreenOffersTheNewReleaseAndRegistersTheFcmToken()
         {
             Vendor.AddRelease("Version", 2, "2024-06-01", "Faster replies");
-            string Output = Run(Behind + "; back; back; screen");
+            string Output = Run(OpenMain + "; back; back; screen");
             Assert.Contains("#VersionNumber \"2\"", Output);
             Assert.Contains("#ReleaseNote \"Faster replies\"", Output);
             Assert.Contains("#HeaderText \"Festive Offer: 20% Off On Yearly Plan\"", Output);
@@ -241,7 +216,7 @@ namespace SmartSms.Tests
         public void UpdateRepliesNewerSameOrEmpty()
         {
             Vendor.WriteFile("releases.json", "[]");
-            Assert.DoesNotContain("Update Now", Run(Behind));
+            Assert.DoesNotContain("Update Now", Run(OpenMain));
             Assert.DoesNotContain(Vendor.Requests, r => r.Contains("Action=Mobile"));
 
             Vendor.AddRelease("Version", 1);
@@ -258,7 +233,7 @@ namespace SmartSms.Tests
         [Fact]
         public void LibraryAndPlanDetailsComeFromTheServer()
         {
-            string Output = Run(Behind + "; open MessageTemplete; menu actionRefresh; screen");
+            string Output = Run(OpenMain + "; open MessageTemplete; menu actionRefresh; screen");
             Assert.Contains("(1 row)", Sql("SELECT * FROM MESSAGES WHERE MESSAGES LIKE '%धन्यवाद%'"));
             Assert.Contains("COUNT(*)\n  6\n", Sql("SELECT COUNT(*) FROM MESSAGES"));
             string Row = Regex.Match(Output, "row (\\d+):\\n\\s+TextView #RMessageTitle \"INSURANCE\"\\n\\s+ImageView #MsgInfo").Groups[1].Value;
@@ -275,7 +250,7 @@ namespace SmartSms.Tests
         public void OnlineGatewayGivesTheRefusedLicenceNoCredits()
         {
             Vendor.SetCredits("", 100);
-            Run(Behind + "; sql UPDATE SETTINGS SET SENTVIA = 2; open BulkMessages; clip 9876500001; click PasteContact");
+            Run(OpenMain + "; sql UPDATE SETTINGS SET SENTVIA = 2; open BulkMessages; clip 9876500001; click PasteContact");
             Run("type MessageEditText Hello from Smart SMS; click SendMessageNow; click ConfirmAndSendMessage; wait 1");
 
             Assert.Contains("+919876500001 | Message Failed | Hello from Smart SMS | Online", Sql("SELECT * FROM CALLLOG"));
@@ -286,7 +261,7 @@ namespace SmartSms.Tests
         [Fact]
         public void LicenceCheckOptOutIsRefused()
         {
-            Run(Behind);
+            Run(OpenMain);
             App.SaveSettings("ServerId", "7");
             string Output = Run("open Settings; click IgnoreLicenseCheck; screen");
 
@@ -300,7 +275,7 @@ namespace SmartSms.Tests
         public void SmsCreditsOfTheRefusedLicenceAreZero()
         {
             Vendor.SetCredits("", 100);
-            string Output = Run(Behind + "; open YourAccount; screen");
+            string Output = Run(OpenMain + "; open YourAccount; screen");
 
             Assert.Contains("EditText #SmsCredit \"0\"", Output);
             Assert.Contains(Vendor.Requests, r => r.StartsWith("GET http://credits.example/index.php?route=sms/sms&message=MARG+RT.SmsCredits%2CUserCode%3D"));
