@@ -15,7 +15,7 @@ namespace SmartSms.Tests
     public class ToolTests : PhoneTest
     {
         /// <summary>The main screen in front, past the screens it opens over itself.</summary>
-        static string Main(string Commands = "")
+        static string FromMain(string Commands = "")
         {
             string Output = Run(OpenMain);
             for (int i = 0; i < 5 && !(Device.CurrentActivity is MainActivity); i++)
@@ -35,7 +35,7 @@ namespace SmartSms.Tests
         [Fact]
         public void SelectedCallerIsAddedEditedAndDeleted()
         {
-            string Output = Main("contact Alice 9876543210; contact Bob 9123456780; menu dashboard; item listView 6");
+            string Output = FromMain("contact Alice 9876543210; contact Bob 9123456780; menu dashboard; item listView 6");
             Assert.IsType<Smart_SMS.ContactDisplay.CallerSettings>(Device.CurrentActivity);
             Assert.Equal("0", TextOf("count_type_two"));
 
@@ -62,7 +62,7 @@ namespace SmartSms.Tests
         [Fact]
         public void VacationDayIsAddedEditedAndDeleted()
         {
-            Main("menu dashboard; item listView 11");
+            FromMain("menu dashboard; item listView 11");
             Assert.IsType<Smart_SMS.Activities.BlackOutDays>(Device.CurrentActivity);
             Assert.NotNull(Device.FindView("caughtUpLayout"));
 
@@ -86,7 +86,7 @@ namespace SmartSms.Tests
         [Fact]
         public void DashboardCountsTodaysMessagesAndOpensEachFeature()
         {
-            Main($"sql INSERT INTO MESSAGELOG(DATESENT,SENTTO) VALUES('{DateTime.Now:yyyy'-'MM'-'dd}','1'),('2020-01-01','2'); menu dashboard");
+            FromMain($"sql INSERT INTO MESSAGELOG(DATESENT,SENTTO) VALUES('{DateTime.Now:yyyy'-'MM'-'dd}','1'),('2020-01-01','2'); menu dashboard");
             Assert.Equal("Total Message Sent Today : 1", TextOf("textView_header"));
 
             var Opens = new (int Row, string Screen)[] { (0, "BulkMessages"), (1, "ScheduledMessages"), (4, "Profile"), (5, "CallerSettings"),
@@ -106,7 +106,7 @@ namespace SmartSms.Tests
         [Fact]
         public void DeleteRecordsDeletesAllCalls()
         {
-            Main();
+            FromMain();
             AddCall("1", DateTime.Today);
             AddCall("2", new DateTime(2020, 5, 1));
             string Output = Run("menu nav_delete_records; click DeleteLog");
@@ -118,7 +118,7 @@ namespace SmartSms.Tests
         public void AboutSharesLogsAndDatabaseAndFeedbackGoesToWhatsApp()
         {
             Device.Install("com.whatsapp");
-            string Output = Main("menu nav_about; click SendSimLog; click SendAppLog");
+            string Output = FromMain("menu nav_about; click SendSimLog; click SendAppLog");
             Assert.Contains("toast: No Sim Log File Found.", Output);
             Assert.Contains("toast: No Error Log File Found.", Output);
 
@@ -146,7 +146,7 @@ namespace SmartSms.Tests
         [Fact]
         public void AccountScreensShowTheRefusalAndReferralInvitesContacts()
         {
-            string Output = Main("contact Bob 9123456780; menu nav_manage_account");
+            string Output = FromMain("contact Bob 9123456780; menu nav_manage_account");
             Assert.Equal("", TextOf("FullName"));
             Assert.Equal("", TextOf("Post"));
             Assert.Contains("in front: RegisterApplication", Run("click RenewNow"));
@@ -192,7 +192,7 @@ namespace SmartSms.Tests
         [Fact]
         public void CallerListsRefuseDuplicatesAndEmptyManage()
         {
-            string Output = Main("contact Alice 9876543210; contact Bob 9123456780; menu dashboard; item listView 5; click btn_manage_type3");
+            string Output = FromMain("contact Alice 9876543210; contact Bob 9123456780; menu dashboard; item listView 5; click btn_manage_type3");
             Assert.Contains("toast: Nothing To Manage. Add Some Contacts First.", Output);
 
             // Blocked callers are added at once, without call type or message; the row's Add button goes.
@@ -223,7 +223,7 @@ namespace SmartSms.Tests
         {
             var First = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             int Month = First.AddMonths(-4).Month, RangeMonth = First.AddMonths(-7).Month;
-            Main();
+            FromMain();
             AddCall("now", DateTime.Today);
             AddCall("prev", First.AddMonths(-1));
             AddCall("prev", First.AddDays(-1));
@@ -252,7 +252,7 @@ namespace SmartSms.Tests
         public void SupportScreensCheckTheirFields()
         {
             // Feedback: text first, then WhatsApp.
-            string Output = Main("menu nav_feedback; click send_feedback; type appproblemtext Help; click send_feedback");
+            string Output = FromMain("menu nav_feedback; click send_feedback; type appproblemtext Help; click send_feedback");
             Assert.Contains("toast: Say Something! Please.", Output);
             Assert.Contains("toast: WhatsApp Is Not Installed.", Output);
 

@@ -23,7 +23,6 @@ namespace Android.Widget
         protected AdapterView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         IAdapter adapter;
-        readonly Observer observer;
 
         /// <summary>The adapter as the list reads it (a header/footer wrapper when the list has those).</summary>
         protected IAdapter RawAdapter
