@@ -24,7 +24,6 @@ namespace Smart_SMS.Database
         public SQLiteDatabase Sqldb;
         public string SqldbName = "smart_sms.db";
         public string SqldbMessage = "";
-        Context CurrentContext;
 
         // SETTINGS columns in table order, without SECURITYLOCKPIN.
         static readonly string[] SettingsColumns = {
@@ -43,8 +42,6 @@ namespace Smart_SMS.Database
 
         public SmartDatabase(Context Con)
         {
-            CurrentContext = Con;
-
             bool ConfigPath = true;
             if (string.IsNullOrEmpty(App.AppDatabaseDirectory))
                 ConfigPath = App.ConfigurePath;
@@ -110,34 +107,9 @@ namespace Smart_SMS.Database
         }
 
         /// <summary>
-        /// The SETTINGS row as texts, by the index of SettingsColumns; a missing column or NULL is "".
+        /// The SETTINGS row as texts, by the index of SettingsColumns.
         /// </summary>
-        public string[] Settings
-        {
-            get
-            {
-                string[] Values = Enumerable.Repeat("", SettingsColumns.Length).ToArray();
-                try
-                {
-                    ICursor Cursor = Sqldb.RawQuery("SELECT * FROM SETTINGS", null);
-                    if (Cursor.MoveToFirst())
-                    {
-                        for (int i = 0; i < SettingsColumns.Length; i++)
-                        {
-                            int Index = Cursor.GetColumnIndex(SettingsColumns[i]);
-                            if (Index != -1) Values[i] = Cursor.GetString(Index) ?? "";
-                        }
-                    }
-                    Cursor.Close();
-                }
-                catch (Exception Ex)
-                {
-                    SqldbMessage = Ex.Message;
-                    App.LogError(Ex);
-                }
-                return Values;
-            }
-        }
+        public string[] Settings => FirstRow("SETTINGS", SettingsColumns);
 
         string SettingValue(string Column)
         {
@@ -287,6 +259,16 @@ namespace Smart_SMS.Database
             return Items;
         }
 
+        /// <summary>
+        /// The table's first row as texts, by the index of Columns; a missing column or NULL is "", and so is
+        /// every value when there is no row.
+        /// </summary>
+        string[] FirstRow(string Table, string[] Columns)
+        {
+            return ReadList("SELECT * FROM " + Table + " LIMIT 1", null, Cursor => Columns.Select(x => Text(Cursor, x)).ToArray()).FirstOrDefault()
+                ?? Enumerable.Repeat("", Columns.Length).ToArray();
+        }
+
         static string Text(ICursor Cursor, string Column)
         {
             int Index = Cursor.GetColumnIndex(Column);
@@ -426,8 +408,7 @@ namespace Smart_SMS.Database
                 }
                 catch (Exception Ex) { SqldbMessage = Ex.Message; }
 
-                bool IsDate = DateTime.TryParseExact(Group.SentOn, "yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture,
-                    System.Globalization.DateTimeStyles.None, out DateTime SentDate);
+                bool IsDate = ParseDate(Group.SentOn, out DateTime SentDate);
                 string Day = !IsDate ? Group.SentOn
                     : SentDate == DateTime.Today ? "Today"
                     : SentDate == DateTime.Today.AddDays(-1) ? "Yesterday"
@@ -450,8 +431,7 @@ namespace Smart_SMS.Database
                 new string[] { Mobile ?? "", Flag.ToString() }, Cursor =>
                 {
                     string SentOn = Text(Cursor, "DATES");
-                    if (DateTime.TryParseExact(SentOn, "yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture,
-                        System.Globalization.DateTimeStyles.None, out DateTime SentDate))
+                    if (ParseDate(SentOn, out DateTime SentDate))
                         SentOn = SentDate.ToString("dd'/'MM");
                     return new MessageSentSingle
                     {
@@ -465,6 +445,12 @@ namespace Smart_SMS.Database
                         MsgStatus = Text(Cursor, "CALLTYPE")
                     };
                 });
+        }
+
+        // CALLLOG keeps DATES as yyyy-MM-dd.
+        static bool ParseDate(string Dates, out DateTime Date)
+        {
+            return DateTime.TryParseExact(Dates, "yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out Date);
         }
 
         static string ShortTime(string Time)
@@ -746,17 +732,9 @@ namespace Smart_SMS.Database
         #region PROFILE
 
         /// <summary>
-        /// The PROFILE row by the index of ProfileColumns (see Profile.LoadProfile), "" when none.
+        /// The PROFILE row by the index of ProfileColumns (see Profile.LoadProfile).
         /// </summary>
-        public string[] Profile
-        {
-            get
-            {
-                string[] Values = Enumerable.Repeat("", ProfileColumns.Length).ToArray();
-                List<string[]> Rows = ReadList("SELECT * FROM PROFILE LIMIT 1", null, Cursor => ProfileColumns.Select(x => Text(Cursor, x)).ToArray());
-                return Rows.FirstOrDefault() ?? Values;
-            }
-        }
+        public string[] Profile => FirstRow("PROFILE", ProfileColumns);
 
         public bool ProfileDataCount => Count("SELECT COUNT(*) FROM PROFILE") > 0;
 

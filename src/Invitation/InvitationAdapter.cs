@@ -150,16 +150,8 @@ namespace Smart_SMS.Invitation
         public void OnDataChanged()
         {
             SelectedList = ContactList.Where(x => x.IsChecked).ToList();
-            if (SelectedList.Count > 0)
-            {
-                SendAction.Visibility = ViewStates.Visible;
-                InviteCount.Text = SelectedList.Count.ToString() + " Selected.";
-            }
-            else
-            {
-                SendAction.Visibility = ViewStates.Gone;
-                InviteCount.Text = "0 Selected.";
-            }
+            SendAction.Visibility = SelectedList.Count > 0 ? ViewStates.Visible : ViewStates.Gone;
+            InviteCount.Text = SelectedList.Count + " Selected.";
         }
 
         #endregion

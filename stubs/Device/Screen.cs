@@ -35,7 +35,7 @@ namespace Phone
                 {
                     var views = new StringBuilder();
                     views.Append(activity.GetType().Name).Append(" \"").Append(OneLine(activity.Title)).Append("\"\n");
-                    var roots = Roots();
+                    var roots = Device.ScreenRoots;
                     for (int i = 0; i < roots.Count; i++)
                     {
                         if (i > 0)
@@ -60,35 +60,6 @@ namespace Phone
                 text.Append("toast: \"").Append(OneLine(toast.Text)).Append("\"\n");
             toastsSeen = toasts.Count;
             return text.ToString();
-        }
-
-        /// <summary>The windows one sees (on the main thread): the activity in front, then the dialogs over it (a dialog of
-        /// an activity further down the stack stays behind the one in front).</summary>
-        static List<View> Roots()
-        {
-            var front = Device.CurrentActivity;
-            var roots = new List<View>();
-            if (front == null)
-                return roots;
-            roots.Add(front.Window.DecorView);
-            foreach (var window in Device.ShownWindows)
-            {
-                var owner = ActivityOf(window.Context);
-                if (owner == null || owner == front)
-                    roots.Add(window.DecorView);
-            }
-            return roots;
-        }
-
-        static Activity ActivityOf(Android.Content.Context context)
-        {
-            for (int i = 0; i < 10 && context != null; i++)
-            {
-                if (context is Activity activity)
-                    return activity;
-                context = (context as Android.Content.ContextWrapper)?.BaseContext;
-            }
-            return null;
         }
 
         /// <summary>A view and those in it, one a line, indented by depth; the rows of a list marked with their position
@@ -174,7 +145,7 @@ namespace Phone
                     foreach (var child in group.Children.ToList())
                         Walk(child);
             }
-            foreach (var root in Roots())
+            foreach (var root in Device.ScreenRoots)
                 Walk(root);
             return found;
         }
@@ -299,12 +270,12 @@ namespace Phone
                 id = "home";
             if (Device.CurrentActivity == null)
                 throw new CommandException("no activity on the screen");
-            if (id != "home" && LayoutInflater.IdOfName(id) == 0)
+            int itemId = LayoutInflater.IdOfName(id);
+            if (id != "home" && itemId == 0)
                 throw new CommandException("no id " + id);
             if (Device.Menu(id))
                 return "";
             // Not in the options menu: an item of a drawer panel or a bottom bar on the screen.
-            int itemId = LayoutInflater.IdOfName(id);
             bool tapped = Device.Run(() =>
             {
                 foreach (var (_, menu) in NavigationMenus())
@@ -323,7 +294,7 @@ namespace Phone
         static string DialogButton(string rest)
         {
             string wanted = Need(rest, "dialog <button text>").Trim('"');
-            var roots = Device.Run(Roots);
+            var roots = Device.CurrentActivity == null ? new List<View>() : Device.Run(() => Device.ScreenRoots);
             // Dialog windows first, top down; the activity's own window last.
             for (int i = roots.Count - 1; i >= 1; i--)
                 if (PressByText(roots[i], wanted))

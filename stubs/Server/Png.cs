@@ -1,4 +1,5 @@
 // Stands in for the vendor's stock pictures (profile images, banners, message images): plain PNGs made on first start.
+using System.Buffers.Binary;
 using System.IO.Compression;
 using System.Text;
 
@@ -46,8 +47,8 @@ namespace Server
             var packed = new MemoryStream();
             using (var z = new ZLibStream(packed, CompressionLevel.Optimal, true)) z.Write(raw.ToArray());
             var header = new byte[13];
-            header[0] = (byte)(width >> 24); header[1] = (byte)(width >> 16); header[2] = (byte)(width >> 8); header[3] = (byte)width;
-            header[4] = (byte)(height >> 24); header[5] = (byte)(height >> 16); header[6] = (byte)(height >> 8); header[7] = (byte)height;
+            BinaryPrimitives.WriteInt32BigEndian(header, width);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
             header[8] = 8; header[9] = 2;
             var png = new MemoryStream();
             png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });

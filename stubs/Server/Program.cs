@@ -7,15 +7,6 @@ namespace Server
     {
         public const int DefaultPort = 8877;
 
-        /// <summary>The hosts the app's URLs name; any other host under .example is served from its www/ folder.</summary>
-        public static readonly string[] Hosts =
-        {
-            "vendor-portal.example", "vendor-profile.example", "updates.example", "downloads.example", "vendor-services.example",
-            "offers.example", "sms-gateway.example", "credits.example", "sms-portal.example", "www.sms-portal.example",
-            "smsportal.example", "weblink.example", "profiles.example", "www.profiles.example", "profile.example",
-            "apps.example", "service.example", "vendorhost.example", "www.vendorhost.example", "vendor.example", "www.vendor.example",
-        };
-
         static bool Known(string host) =>
             host.EndsWith(".example", StringComparison.OrdinalIgnoreCase) || host == "127.0.0.1" || host == "localhost";
 
@@ -125,7 +116,6 @@ namespace Server
         public string CaPemPath => Ca.PemPath;
 
         public void SetCredits(string userCode, int credits) => Vendor.SetCredits(Store, userCode, credits);
-        public int Credits(string userCode) { lock (Store.Sync) return Vendor.Credits(Store, userCode); }
         public JsonArray SentMessages() => (JsonArray)Store.ReadJson("sent.json", new JsonArray());
         public JsonObject AddRelease(string channel, int version, string date = null, string notes = null, string mobile = null) =>
             Vendor.AddRelease(Store, channel, version, date, notes, mobile);

@@ -1,5 +1,4 @@
 // Stands in for the vendor's databases and file stores: plain files in the server's data folder.
-using System.Reflection;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;

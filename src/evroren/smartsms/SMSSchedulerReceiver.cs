@@ -51,9 +51,7 @@ namespace evroren.smartsms
         {
             int Sim = Convert.ToInt32(Schedule.SimUsed);
             // SIM 2 is slot index 1; any other value is slot 0.
-            int SimSlot = 0;
-            if (Sim == 2)
-                SimSlot = 1;
+            int SimSlot = Sim == 2 ? 1 : 0;
 
             int NotificationId = Convert.ToInt32(Schedule.ScheduleId);
             SubscriptionManager SubManager = (SubscriptionManager)CurrentContext.GetSystemService(Context.TelephonySubscriptionService);
@@ -83,22 +81,18 @@ namespace evroren.smartsms
             {
                 RequestCode += 1;
 
-                Intent SentIntent = new Intent(SMS_SENT);
-                SentIntent.PutExtra("SMS_NUMBER", Number);
-                SentIntent.PutExtra("SMS_MESSAGE", Schedule.ScheduleMessages);
-                SentIntent.PutExtra("CALL_SIM", "Scheduled Message_" + Sim);
-                SentIntent.PutExtra("SCHEDULE_ID", Schedule.ScheduleId);
+                // SentReciever reads the same extras from both.
+                IList<PendingIntent> ResultIntents(string Action)
+                {
+                    Intent StatusIntent = new Intent(Action);
+                    StatusIntent.PutExtra("SMS_NUMBER", Number);
+                    StatusIntent.PutExtra("SMS_MESSAGE", Schedule.ScheduleMessages);
+                    StatusIntent.PutExtra("CALL_SIM", "Scheduled Message_" + Sim);
+                    StatusIntent.PutExtra("SCHEDULE_ID", Schedule.ScheduleId);
+                    return new List<PendingIntent> { PendingIntent.GetBroadcast(CurrentContext, RequestCode, StatusIntent, 0) };
+                }
 
-                Intent DeliveredIntent = new Intent(SMS_DELIVERED);
-                DeliveredIntent.PutExtra("SMS_NUMBER", Number);
-                DeliveredIntent.PutExtra("SMS_MESSAGE", Schedule.ScheduleMessages);
-                DeliveredIntent.PutExtra("CALL_SIM", "Scheduled Message_" + Sim);
-                DeliveredIntent.PutExtra("SCHEDULE_ID", Schedule.ScheduleId);
-
-                IList<PendingIntent> SentIntents = new List<PendingIntent> { PendingIntent.GetBroadcast(CurrentContext, RequestCode, SentIntent, 0) };
-                IList<PendingIntent> DeliveredIntents = new List<PendingIntent> { PendingIntent.GetBroadcast(CurrentContext, RequestCode, DeliveredIntent, 0) };
-
-                Manager.SendMultipartTextMessage(Number, null, Parts, SentIntents, DeliveredIntents);
+                Manager.SendMultipartTextMessage(Number, null, Parts, ResultIntents(SMS_SENT), ResultIntents(SMS_DELIVERED));
                 WriteLog(Number, Schedule.ScheduleMessages, Sim);
             }
 

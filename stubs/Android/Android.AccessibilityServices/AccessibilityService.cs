@@ -12,27 +12,10 @@ namespace Android.AccessibilityServices
     public enum GlobalAction
     {
         Back = 1,
-        Home = 2,
-        Recents = 3,
-        Notifications = 4,
-        QuickSettings = 5,
-    }
-
-    [System.Flags]
-    public enum FeedbackFlags
-    {
-        Spoken = 1,
-        Haptic = 2,
-        Audible = 4,
-        Visual = 8,
-        Generic = 16,
-        AllMask = -1,
     }
 
     public partial class AccessibilityServiceInfo : Java.Lang.Object
     {
-        public FeedbackFlags FeedbackType { get; set; }
-
         /// <summary>The events the service hears.</summary>
         public EventTypes EventTypes { get; set; } = EventTypes.AllMask;
 

@@ -11,31 +11,9 @@ namespace Android.App
         /// <summary>The activity's window, holding its content view.</summary>
         public virtual Window Window => window ?? (window = new Window(this));
 
-        public virtual void SetContentView(int layoutResID)
-        {
-            Window.SetContentView(layoutResID);
-            OnContentChanged();
-        }
+        public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
 
-        public virtual void SetContentView(View view)
-        {
-            Window.SetContentView(view);
-            OnContentChanged();
-        }
-
-        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            view.LayoutParameters = @params;
-            SetContentView(view);
-        }
-
-        public virtual void AddContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            Window.ContentParent.AddView(view, @params);
-            OnContentChanged();
-        }
-
-        public virtual void OnContentChanged() { }
+        public virtual void SetContentView(View view) => Window.SetContentView(view);
 
         public virtual View FindViewById(int id) => Window.FindViewById(id);
 
@@ -47,16 +25,6 @@ namespace Android.App
 
         /// <summary>The view holding the focus on the activity's screen (null when none).</summary>
         public View CurrentFocus => window?.CurrentFocus;
-
-        /// <summary>The options menu is made again (the app's OnCreateOptionsMenu runs), on the next turn.</summary>
-        public virtual void InvalidateOptionsMenu()
-        {
-            Device.Post(() =>
-            {
-                if (State == ActivityState.Resumed || State == ActivityState.Started || State == ActivityState.Paused)
-                    PerformCreateOptionsMenu();
-            });
-        }
 
         /// <summary>
         /// The device taps an item of the options menu (or the up button, Android.Resource.Id.Home): the item's click

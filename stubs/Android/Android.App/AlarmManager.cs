@@ -15,22 +15,10 @@ namespace Android.App
     public partial class AlarmManager : Java.Lang.Object
     {
         public const long IntervalFifteenMinutes = 15 * 60 * 1000L;
-        public const long IntervalHalfHour = 2 * IntervalFifteenMinutes;
-        public const long IntervalHour = 2 * IntervalHalfHour;
-        public const long IntervalHalfDay = 12 * IntervalHour;
-        public const long IntervalDay = 2 * IntervalHalfDay;
 
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, 0, operation);
 
-        public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, 0, operation);
-
-        public void SetExactAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, 0, operation);
-
-        public void SetAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, 0, operation);
-
         public void SetRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, intervalMillis, operation);
-
-        public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => Device.SetAlarm(type, triggerAtMillis, intervalMillis, operation);
 
         public void Cancel(PendingIntent operation) => Device.CancelAlarm(operation);
     }

@@ -23,14 +23,7 @@ namespace Android.App
             Context = context ?? throw new Java.Lang.NullPointerException("context");
             ThemeResId = themeResId;
             Window = new Window(context);
-            OwnerActivity = ActivityOf(context);
-        }
-
-        static Activity ActivityOf(Context context)
-        {
-            while (context != null && !(context is Activity))
-                context = (context as ContextWrapper)?.BaseContext;
-            return context as Activity;
+            OwnerActivity = Device.ActivityOf(context);
         }
 
         public Context Context { get; }
@@ -77,7 +70,7 @@ namespace Android.App
         {
             if (showing)
                 return;
-            var owner = ActivityOf(Context);
+            var owner = OwnerActivity;
             if (owner == null)
                 throw new WindowManagerBadTokenException("Unable to add window -- token null is not valid; is your activity running?");
             if (owner.State == ActivityState.Destroyed)

@@ -94,8 +94,6 @@ namespace Android.App
 
         public void CreateNotificationChannel(NotificationChannel channel) => Device.CreateChannel(channel);
 
-        public NotificationChannel GetNotificationChannel(string channelId) => Device.ChannelOf(channelId);
-
         public void Notify(int id, Notification notification) => Device.PostNotification(null, id, notification);
 
         public void Notify(string tag, int id, Notification notification) => Device.PostNotification(tag, id, notification);

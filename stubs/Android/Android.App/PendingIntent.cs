@@ -18,7 +18,7 @@ namespace Android.App
 
     public sealed partial class PendingIntent : Java.Lang.Object
     {
-        enum Kind { Activity, Broadcast, Service }
+        enum Kind { Activity, Broadcast }
 
         static readonly List<PendingIntent> active = new List<PendingIntent>();
 
@@ -40,12 +40,6 @@ namespace Android.App
         public bool OneShot { get; }
 
         public bool IsCanceled { get; private set; }
-
-        public string CreatorPackage => Device.PackageName;
-
-        public bool IsActivity => kind == Kind.Activity;
-
-        public bool IsBroadcast => kind == Kind.Broadcast;
 
         static PendingIntent Get(Kind kind, int requestCode, Intent intent, PendingIntentFlags flags)
         {
@@ -75,8 +69,6 @@ namespace Android.App
 
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Broadcast, requestCode, intent, flags);
 
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, requestCode, intent, flags);
-
         public void Cancel()
         {
             IsCanceled = true;
@@ -85,10 +77,8 @@ namespace Android.App
 
         public void Send() => Send(null, Result.Ok, null);
 
-        public void Send(Result code) => Send(null, code, null);
-
-        /// <summary>Sends the intent (extras of fillInIntent added): starts the activity, broadcasts with the result code,
-        /// or starts the service.</summary>
+        /// <summary>Sends the intent (extras of fillInIntent added): starts the activity, or broadcasts with the result
+        /// code.</summary>
         public void Send(Context context, Result code, Intent fillInIntent)
         {
             if (IsCanceled)
@@ -107,9 +97,6 @@ namespace Android.App
                     break;
                 case Kind.Broadcast:
                     Device.SendBroadcast(from, intent, code);
-                    break;
-                case Kind.Service:
-                    Device.StartService(from, intent, false);
                     break;
             }
         }

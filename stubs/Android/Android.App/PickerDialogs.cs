@@ -65,8 +65,7 @@ namespace Android.App
             this.listener = listener;
             TimePicker = new TimePicker(context);
             TimePicker.SetIs24HourView(new Java.Lang.Boolean(is24HourView));
-            TimePicker.Hour = hourOfDay;
-            TimePicker.Minute = minute;
+            UpdateTime(hourOfDay, minute);
             SetView(TimePicker);
             SetButton((int)DialogButtonType.Positive, "OK", this);
             SetButton((int)DialogButtonType.Negative, "Cancel", this);

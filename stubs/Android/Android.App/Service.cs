@@ -31,7 +31,6 @@ namespace Android.App
         public Application Application => Application.Context as Application;
 
         internal int LastStartId;
-        internal StartCommandResult LastStartResult;
 
         /// <summary>Whether the service runs in the foreground (StartForeground was called and not undone).</summary>
         public bool IsForeground { get; private set; }
@@ -71,8 +70,6 @@ namespace Android.App
         {
             public ComponentName Service { get; set; }
             public bool Foreground { get; set; }
-            public bool Started { get; set; }
-            public string Process { get; set; }
         }
 
         /// <summary>The app's running services (other apps' are not listed since Android 8).</summary>
@@ -87,8 +84,6 @@ namespace Android.App
                 {
                     Service = new ComponentName(Device.PackageName, Java.Lang.Class.JavaName(service.GetType())),
                     Foreground = service.IsForeground,
-                    Started = true,
-                    Process = Device.PackageName,
                 });
             }
             return list;

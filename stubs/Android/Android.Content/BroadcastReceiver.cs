@@ -12,8 +12,6 @@ namespace Android.Content
         /// <summary>The result code of the broadcast being delivered (Ok unless the sender gave another).</summary>
         public Android.App.Result ResultCode { get; set; } = Android.App.Result.Ok;
 
-        public string ResultData { get; set; }
-
         public abstract void OnReceive(Context context, Intent intent);
     }
 }

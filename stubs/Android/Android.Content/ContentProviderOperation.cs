@@ -14,8 +14,8 @@ namespace Android.Content
 
         public static Builder NewInsert(Android.Net.Uri uri) => new Builder(uri);
 
-        /// <summary>The values of the insert, with each back reference set to the id the earlier result's Uri ends with
-        /// (or its count).</summary>
+        /// <summary>The values of the insert, with each back reference set to the id the earlier result's Uri ends
+        /// with.</summary>
         internal ContentValues ResolveValues(ContentProviderResult[] results, int index)
         {
             var values = new ContentValues();
@@ -25,8 +25,7 @@ namespace Android.Content
             {
                 if (pair.Value >= index)
                     throw new OperationApplicationException("asked for back ref " + pair.Value + " but there are only " + index + " back refs");
-                var result = results[pair.Value];
-                values.Values[pair.Key] = result.Uri != null ? long.Parse(result.Uri.LastPathSegment) : (long)(result.Count ?? 0);
+                values.Values[pair.Key] = long.Parse(results[pair.Value].Uri.LastPathSegment);
             }
             return values;
         }
@@ -58,13 +57,7 @@ namespace Android.Content
     {
         public ContentProviderResult(Android.Net.Uri uri) { Uri = uri; }
 
-        public ContentProviderResult(int count) { Count = count; }
-
         public Android.Net.Uri Uri { get; }
-
-        public int? Count { get; }
-
-        public override string ToString() => Uri != null ? "ContentProviderResult(uri=" + Uri + ")" : "ContentProviderResult(count=" + Count + ")";
     }
 
     public partial class OperationApplicationException : Android.Util.AndroidException

@@ -23,7 +23,6 @@ namespace Android.Content
         /// <summary>A query whose selection, sort (columns and direction, or SQL) and limit come in a Bundle.</summary>
         public ICursor Query(Android.Net.Uri uri, string[] projection, Bundle queryArgs, CancellationSignal cancellationSignal)
         {
-            cancellationSignal?.ThrowIfCanceled();
             string selection = queryArgs?.GetString(QueryArgSqlSelection);
             string[] selectionArgs = queryArgs?.GetStringArray(QueryArgSqlSelectionArgs);
             string sortOrder = queryArgs?.GetString(QueryArgSqlSortOrder);
@@ -42,9 +41,7 @@ namespace Android.Content
             }
             int? limit = queryArgs != null && queryArgs.ContainsKey(QueryArgLimit) ? queryArgs.GetInt(QueryArgLimit) : (int?)null;
             int? offset = queryArgs != null && queryArgs.ContainsKey(QueryArgOffset) ? queryArgs.GetInt(QueryArgOffset) : (int?)null;
-            if (uri != null && PhoneStore.Serves(uri.Authority))
-                return PhoneStore.Query(uri, projection, selection, selectionArgs, sortOrder, limit, offset);
-            return Query(uri, projection, selection, selectionArgs, sortOrder);
+            return uri != null && PhoneStore.Serves(uri.Authority) ? PhoneStore.Query(uri, projection, selection, selectionArgs, sortOrder, limit, offset) : null;
         }
 
         /// <summary>Adds a row (a raw contact, a contact's data, a call, a picture); returns its Uri.</summary>
@@ -99,19 +96,5 @@ namespace Android.Content
                 throw new Java.IO.FileNotFoundException(path + ": open failed: ENOENT (No such file or directory)");
             }
         }
-
-        internal static bool RegisterDeviceProviders()
-        {
-            foreach (var authority in PhoneStore.Authorities)
-                RegisterProvider(authority, (uri, projection, selection, selectionArgs, sortOrder) =>
-                    PhoneStore.Query(uri, projection, selection, selectionArgs, sortOrder, null, null));
-            return true;
-        }
-    }
-
-    public abstract partial class Context
-    {
-        // Context's static constructor runs these before any ContentResolver is handed out.
-        static readonly bool deviceProvidersRegistered = ContentResolver.RegisterDeviceProviders();
     }
 }

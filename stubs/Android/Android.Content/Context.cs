@@ -89,14 +89,7 @@ namespace Android.Content
 
         /// <summary>Whether the app holds a permission: the device's grant (below SDK 23 every permission is granted at
         /// install, unless the device's setting denies it).</summary>
-        public virtual Permission CheckSelfPermission(string permission)
-        {
-            if (Device.IsGranted(permission))
-                return Permission.Granted;
-            if (Device.SdkLevel < 23 && !Device.DeniedPermissions.Contains(permission))
-                return Permission.Granted;
-            return Permission.Denied;
-        }
+        public virtual Permission CheckSelfPermission(string permission) => Device.Holds(permission) ? Permission.Granted : Permission.Denied;
 
         #region System services
 
@@ -132,8 +125,6 @@ namespace Android.Content
 
         protected ContextWrapper(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public Context BaseContext { get; private set; }
-
-        protected virtual void AttachBaseContext(Context baseContext) { BaseContext = baseContext; }
+        public Context BaseContext { get; }
     }
 }

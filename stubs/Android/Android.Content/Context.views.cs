@@ -4,7 +4,6 @@ namespace Android.Content
     public abstract partial class Context
     {
         public const string LayoutInflaterService = "layout_inflater";
-        public const string WindowService = "window";
 
         static readonly bool viewServicesRegistered =
             RegisterSystemService(LayoutInflaterService, c => Android.Views.LayoutInflater.From(c))

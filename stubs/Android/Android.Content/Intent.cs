@@ -13,10 +13,8 @@ namespace Android.Content
         GrantReadUriPermission = 0x00000001,
         GrantWriteUriPermission = 0x00000002,
         ClearTask = 0x00008000,
-        ReorderToFront = 0x00020000,
         ClearTop = 0x04000000,
         NewTask = 0x10000000,
-        SingleTop = 0x20000000,
         NoHistory = 0x40000000,
     }
 
@@ -36,7 +34,6 @@ namespace Android.Content
         public const string ActionCloseSystemDialogs = "android.intent.action.CLOSE_SYSTEM_DIALOGS";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
 
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
 
@@ -271,10 +268,6 @@ namespace Android.Content
             if (!categories.Contains(category))
                 categories.Add(category);
         }
-
-        public int CountActions() => actions.Count;
-
-        public string GetAction(int index) => actions[index];
 
         public bool HasAction(string action) => action != null && actions.Contains(action);
 

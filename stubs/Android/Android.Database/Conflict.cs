@@ -4,9 +4,6 @@ namespace Android.Database.Sqlite
     public enum Conflict
     {
         None = 0,
-        Rollback = 1,
-        Abort = 2,
-        Fail = 3,
         Ignore = 4,
         Replace = 5
     }

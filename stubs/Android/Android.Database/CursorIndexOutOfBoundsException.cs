@@ -3,8 +3,6 @@ namespace Android.Database
 {
     public partial class CursorIndexOutOfBoundsException : Java.Lang.IndexOutOfBoundsException
     {
-        public CursorIndexOutOfBoundsException(string message) : base(message) { }
-
         public CursorIndexOutOfBoundsException(int index, int size) : base("Index " + index + " requested, with a size of " + size) { }
     }
 }

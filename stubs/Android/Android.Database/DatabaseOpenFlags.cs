@@ -6,9 +6,6 @@ namespace Android.Database.Sqlite
     [Flags]
     public enum DatabaseOpenFlags
     {
-        OpenReadwrite = 0,
-        OpenReadonly = 1,
-        NoLocalizedCollators = 16,
-        CreateIfNecessary = 268435456
+        OpenReadwrite = 0
     }
 }

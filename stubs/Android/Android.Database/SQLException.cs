@@ -3,8 +3,6 @@ namespace Android.Database
 {
     public partial class SQLException : Java.Lang.RuntimeException
     {
-        public SQLException() { }
-
         public SQLException(string error) : base(error) { }
     }
 }

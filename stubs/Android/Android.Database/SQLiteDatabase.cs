@@ -35,16 +35,10 @@ namespace Android.Database.Sqlite
             return new SQLiteDatabase(path, SqliteOpenMode.ReadWriteCreate);
         }
 
+        /// <summary>Opens an existing database (the only flags the app passes are OpenReadwrite).</summary>
         public static SQLiteDatabase OpenDatabase(string path, ICursorFactory factory, DatabaseOpenFlags flags)
         {
-            SqliteOpenMode mode = (flags & DatabaseOpenFlags.OpenReadonly) != 0 ? SqliteOpenMode.ReadOnly
-                : (flags & DatabaseOpenFlags.CreateIfNecessary) != 0 ? SqliteOpenMode.ReadWriteCreate : SqliteOpenMode.ReadWrite;
-            return new SQLiteDatabase(path, mode);
-        }
-
-        public bool IsOpen
-        {
-            get { lock (gate) return connection.State == System.Data.ConnectionState.Open; }
+            return new SQLiteDatabase(path, SqliteOpenMode.ReadWrite);
         }
 
         public int Version
@@ -148,18 +142,7 @@ namespace Android.Database.Sqlite
             return Run(sql, whereArgs ?? new object[0], command => command.ExecuteNonQuery());
         }
 
-        static string ConflictClause(Conflict conflict)
-        {
-            switch (conflict)
-            {
-                case Conflict.Rollback: return " OR ROLLBACK";
-                case Conflict.Abort: return " OR ABORT";
-                case Conflict.Fail: return " OR FAIL";
-                case Conflict.Ignore: return " OR IGNORE";
-                case Conflict.Replace: return " OR REPLACE";
-                default: return "";
-            }
-        }
+        static string ConflictClause(Conflict conflict) => conflict == Conflict.None ? "" : " OR " + conflict.ToString().ToUpperInvariant();
 
         static object ArgValue(Java.Lang.Object arg)
         {

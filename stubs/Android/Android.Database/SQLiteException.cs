@@ -3,8 +3,6 @@ namespace Android.Database.Sqlite
 {
     public partial class SQLiteException : SQLException
     {
-        public SQLiteException() { }
-
         public SQLiteException(string error) : base(error) { }
     }
 }

@@ -8,10 +8,6 @@ namespace Android.Gms.Common
     {
         public const int Success = 0;
         public const int ServiceMissing = 1;
-        public const int ServiceVersionUpdateRequired = 2;
-        public const int ServiceDisabled = 3;
-        public const int ServiceInvalid = 9;
-        public const int ServiceUpdating = 18;
     }
 
     public partial class GoogleApiAvailability : Java.Lang.Object
@@ -21,33 +17,11 @@ namespace Android.Gms.Common
         public virtual int IsGooglePlayServicesAvailable(Context context) =>
             Device.PlayServicesAvailable ? ConnectionResult.Success : ConnectionResult.ServiceMissing;
 
-        public bool IsUserResolvableError(int errorCode)
-        {
-            switch (errorCode)
-            {
-                case ConnectionResult.ServiceMissing:
-                case ConnectionResult.ServiceVersionUpdateRequired:
-                case ConnectionResult.ServiceDisabled:
-                case ConnectionResult.ServiceInvalid:
-                case ConnectionResult.ServiceUpdating:
-                    return true;
-                default:
-                    return false;
-            }
-        }
+        public bool IsUserResolvableError(int errorCode) => errorCode == ConnectionResult.ServiceMissing;
 
-        public string GetErrorString(int errorCode)
-        {
-            switch (errorCode)
-            {
-                case ConnectionResult.Success: return "SUCCESS";
-                case ConnectionResult.ServiceMissing: return "SERVICE_MISSING";
-                case ConnectionResult.ServiceVersionUpdateRequired: return "SERVICE_VERSION_UPDATE_REQUIRED";
-                case ConnectionResult.ServiceDisabled: return "SERVICE_DISABLED";
-                case ConnectionResult.ServiceInvalid: return "SERVICE_INVALID";
-                case ConnectionResult.ServiceUpdating: return "SERVICE_UPDATING";
-                default: return "UNKNOWN_ERROR_CODE(" + errorCode + ")";
-            }
-        }
+        public string GetErrorString(int errorCode) =>
+            errorCode == ConnectionResult.Success ? "SUCCESS"
+            : errorCode == ConnectionResult.ServiceMissing ? "SERVICE_MISSING"
+            : "UNKNOWN_ERROR_CODE(" + errorCode + ")";
     }
 }

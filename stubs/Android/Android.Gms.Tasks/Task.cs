@@ -20,26 +20,11 @@ namespace Android.Gms.Tasks
         readonly List<IOnSuccessListener> successListeners = new List<IOnSuccessListener>();
         readonly List<IOnFailureListener> failureListeners = new List<IOnFailureListener>();
         Java.Lang.Object result;
+        bool IsComplete;
 
         internal Task() { }
 
-        public bool IsComplete { get; private set; }
-
-        public bool IsSuccessful => IsComplete && Exception == null;
-
         public Java.Lang.Exception Exception { get; private set; }
-
-        public Java.Lang.Object Result
-        {
-            get
-            {
-                if (!IsComplete)
-                    throw new Java.Lang.IllegalStateException("Task is not yet complete");
-                if (Exception != null)
-                    throw new Java.Lang.RuntimeException(Exception.Message, Exception);
-                return result;
-            }
-        }
 
         public Task AddOnSuccessListener(IOnSuccessListener listener) => AddListener(successListeners, listener, true, l => l.OnSuccess(result));
 

@@ -85,6 +85,16 @@ namespace Android.Graphics
             return new Bitmap(result);
         }
 
+        /// <summary>The bitmap turned by the degrees (itself when 0).</summary>
+        internal Bitmap Rotated(int degrees)
+        {
+            if (degrees == 0)
+                return this;
+            var matrix = new Matrix();
+            matrix.PreRotate(degrees);
+            return CreateBitmap(this, 0, 0, Width, Height, matrix, true);
+        }
+
         /// <summary>Writes the bitmap to the stream in the format (quality 0-100 counts for JPEG and WEBP only).</summary>
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {

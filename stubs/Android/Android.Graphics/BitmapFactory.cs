@@ -76,7 +76,7 @@ namespace Android.Graphics
                 .FirstOrDefault(x => !x.EndsWith(".xml", StringComparison.OrdinalIgnoreCase));
         }
 
-        static Bitmap Decode(SKCodec codec, Options opts)
+        internal static Bitmap Decode(SKCodec codec, Options opts)
         {
             if (codec == null)
             {

@@ -24,6 +24,9 @@ namespace Android.Media
         /// <summary>The orientation tag of picture data held in memory (a JPEG's EXIF block), null when it has none.</summary>
         internal static string OrientationOf(byte[] data) => data == null ? null : ReadOrientation(data);
 
+        /// <summary>The turn that puts a picture with the orientation tag upright: 0, 90, 180 or 270 degrees.</summary>
+        internal static int Degrees(string orientation) => orientation == "3" ? 180 : orientation == "6" ? 90 : orientation == "8" ? 270 : 0;
+
         static string ReadOrientation(byte[] d)
         {
             if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)

@@ -1,9 +1,8 @@
-// Stand-in for Mono.Android's Android.Net.Wifi.WifiManager: whether the phone's Wi-Fi is on (it is while the device is
-// online).
+// Stand-in for Mono.Android's Android.Net.Wifi.WifiManager: the app names the namespace in a using
+// (TopExceptionHandler), so it calls no member here.
 namespace Android.Net.Wifi
 {
     public partial class WifiManager : Java.Lang.Object
     {
-        public bool IsWifiEnabled => Device.Online;
     }
 }

@@ -59,27 +59,12 @@ namespace Android.OS
         public static readonly IExecutor SerialExecutor = new OneAtATimeExecutor();
 
         volatile AsyncTaskStatus status = AsyncTaskStatus.Pending;
-        volatile bool cancelled;
-
-        public AsyncTaskStatus GetStatus() => status;
-
-        public bool IsCancelled => cancelled;
-
-        public bool Cancel(bool mayInterruptIfRunning)
-        {
-            if (status == AsyncTaskStatus.Finished)
-                return false;
-            cancelled = true;
-            return true;
-        }
 
         protected virtual void OnPreExecute() { }
 
         protected abstract Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params);
 
         protected virtual void OnPostExecute(Java.Lang.Object result) { }
-
-        protected virtual void OnCancelled() { }
 
         public AsyncTask Execute(params Java.Lang.Object[] @params) => ExecuteOnExecutor(SerialExecutor, @params);
 
@@ -110,10 +95,7 @@ namespace Android.OS
                 {
                     try
                     {
-                        if (cancelled)
-                            OnCancelled();
-                        else
-                            OnPostExecute(result);
+                        OnPostExecute(result);
                         status = AsyncTaskStatus.Finished;
                     }
                     finally

@@ -41,16 +41,12 @@ namespace Android.OS
         /// <summary>Stores a raw value (what PutExtra and the Put methods do).</summary>
         public void PutValue(string key, object value) => values[key] = value;
 
-        public void PutString(string key, string value) => values[key] = value;
-
         public void PutInt(string key, int value) => values[key] = value;
 
         public void PutStringArray(string key, string[] value) => values[key] = value;
 
         /// <summary>The string under a key; a value of another type gives null (Android logs the mismatch).</summary>
         public string GetString(string key) => GetValue(key) as string;
-
-        public string GetString(string key, string defaultValue) => GetString(key) ?? defaultValue;
 
         public int GetInt(string key, int defaultValue = 0) => GetValue(key) is int i ? i : defaultValue;
 

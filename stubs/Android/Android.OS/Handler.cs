@@ -11,8 +11,6 @@ namespace Android.OS
         static readonly Looper main = new Looper();
 
         /// <summary>The looper of the device's main thread (the only thread with one).</summary>
-        public static Looper MainLooper => main;
-
         public static Looper MyLooper() => Device.IsMainThread ? main : null;
     }
 
@@ -25,30 +23,10 @@ namespace Android.OS
                 throw new RuntimeException("Can't create handler inside thread " + Java.Lang.Thread.CurrentThread() + " that has not called Looper.prepare()");
         }
 
-        public Handler(Looper looper)
+        public bool PostDelayed(IRunnable r, long delayMillis)
         {
-            if (looper == null)
-                throw new NullPointerException("looper");
-        }
-
-        public bool Post(Action action)
-        {
-            Device.Post(action);
+            Device.PostDelayed(r.Run, TimeSpan.FromMilliseconds(System.Math.Max(0, delayMillis)));
             return true;
         }
-
-        public bool Post(IRunnable r)
-        {
-            Device.Post(r.Run);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            Device.PostDelayed(action, TimeSpan.FromMilliseconds(System.Math.Max(0, delayMillis)));
-            return true;
-        }
-
-        public bool PostDelayed(IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
     }
 }

@@ -11,15 +11,10 @@ namespace Android.Provider
         {
             public static readonly Uri ContentUri = Uri.Parse("content://call_log/calls");
 
-            public const string DefaultSortOrder = "date DESC";
-
             public const string Date = "date";
             public const string Duration = "duration";
             public const string Number = "number";
             public const string Type = "type";
-            public const string CachedName = "name";
-            public const string CachedLookupUri = "lookup_uri";
-            public const string PhoneAccountId = "subscription_id";
 
             public const int IncomingType = 1;
             public const int OutgoingType = 2;

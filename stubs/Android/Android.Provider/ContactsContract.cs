@@ -6,7 +6,6 @@ namespace Android.Provider
     public sealed partial class ContactsContract : Java.Lang.Object
     {
         public const string Authority = "com.android.contacts";
-        public static readonly Uri AuthorityUri = Uri.Parse("content://" + Authority);
 
         public sealed partial class Contacts : Java.Lang.Object
         {

@@ -10,21 +10,13 @@ namespace Android.Provider
 
         static string Read(Dictionary<string, string> table, string name)
         {
-            if (name == Secure.AndroidId && table == Device.SecureSettings)
-                lock (table)
-                    return table.TryGetValue(name, out var id) ? id : Device.AndroidId;
             lock (table)
-                return table.TryGetValue(name, out var value) ? value : null;
+                return table.TryGetValue(name, out var value) ? value
+                    : name == Secure.AndroidId && table == Device.SecureSettings ? Device.AndroidId : null;
         }
 
-        static int ReadInt(Dictionary<string, string> table, string name)
-        {
-            string value = Read(table, name);
-            int result;
-            if (value == null || !int.TryParse(value, out result))
-                throw new SettingNotFoundException(name);
-            return result;
-        }
+        static int ReadInt(Dictionary<string, string> table, string name) =>
+            int.TryParse(Read(table, name), out int result) ? result : throw new SettingNotFoundException(name);
 
         public partial class Secure : Java.Lang.Object
         {

@@ -36,9 +36,7 @@ namespace Android.Support.V4.App
         {
             Activity = host;
             OnCreate(null);
-            View = OnCreateView(LayoutInflater.From(host), container, null);
-            if (View != null && container != null)
-                container.AddView(View);
+            PerformAttachView(container);
             PerformViewCreated();
             OnStart();
         }
@@ -54,7 +52,7 @@ namespace Android.Support.V4.App
             View = null;
         }
 
-        /// <summary>The fragment gets a new view in the container.</summary>
+        /// <summary>The fragment gets a new view in the container (when it has none).</summary>
         internal void PerformAttachView(ViewGroup container)
         {
             if (View != null)

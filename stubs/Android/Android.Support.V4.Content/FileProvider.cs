@@ -11,7 +11,7 @@ namespace Android.Support.V4.Content
 {
     public partial class FileProvider : ContentProvider
     {
-        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+        static readonly XNamespace AndroidNs = Android.Views.LayoutInflater.AndroidNamespace;
 
         /// <summary>
         /// The content Uri of a file: content://authority/root-name/path-under-root. A file under none of the

@@ -13,7 +13,7 @@ namespace Android.Support.V4.View
         static readonly ConditionalWeakTable<Android.Views.View, ViewPropertyAnimatorCompat> running = new ConditionalWeakTable<Android.Views.View, ViewPropertyAnimatorCompat>();
 
         readonly Android.Views.View view;
-        readonly Dictionary<string, float> targets = new Dictionary<string, float>();
+        readonly List<Action> changes = new List<Action>();
         IViewPropertyAnimatorListener listener;
         bool started, ended;
 
@@ -22,11 +22,13 @@ namespace Android.Support.V4.View
 
         internal ViewPropertyAnimatorCompat(Android.Views.View view) { this.view = view; }
 
-        public ViewPropertyAnimatorCompat ScaleX(float value) { targets["scaleX"] = value; return this; }
+        ViewPropertyAnimatorCompat Change(Action change) { changes.Add(change); return this; }
 
-        public ViewPropertyAnimatorCompat ScaleY(float value) { targets["scaleY"] = value; return this; }
+        public ViewPropertyAnimatorCompat ScaleX(float value) => Change(() => view.ScaleX = value);
 
-        public ViewPropertyAnimatorCompat Alpha(float value) { targets["alpha"] = value; return this; }
+        public ViewPropertyAnimatorCompat ScaleY(float value) => Change(() => view.ScaleY = value);
+
+        public ViewPropertyAnimatorCompat Alpha(float value) => Change(() => view.Alpha = value);
 
         /// <summary>The easing of the values over time; only the end values are set on the stand-in.</summary>
         public ViewPropertyAnimatorCompat SetInterpolator(IInterpolator value) => this;
@@ -56,15 +58,8 @@ namespace Android.Support.V4.View
             if (ended)
                 return;
             ended = true;
-            foreach (var target in targets)
-            {
-                switch (target.Key)
-                {
-                    case "scaleX": view.ScaleX = target.Value; break;
-                    case "scaleY": view.ScaleY = target.Value; break;
-                    case "alpha": view.Alpha = target.Value; break;
-                }
-            }
+            foreach (var change in changes)
+                change();
             if (running.TryGetValue(view, out var current) && current == this)
                 running.Remove(view);
             listener?.OnAnimationEnd(view);

@@ -45,7 +45,7 @@ namespace Android.Support.V7.App
 
         #region The theme
 
-        const string AndroidNs = "http://schemas.android.com/apk/res/android";
+        const string AndroidNs = Android.Views.LayoutInflater.AndroidNamespace;
         static readonly Dictionary<Type, bool> hasActionBar = new Dictionary<Type, bool>();
 
         /// <summary>Whether the activity's theme (its attribute, else the manifest's activity or application theme) gives the window an action bar.</summary>

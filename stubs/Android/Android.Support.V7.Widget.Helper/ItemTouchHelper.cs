@@ -17,7 +17,6 @@ namespace Android.Support.V7.Widget.Helper
 
         readonly Callback callback;
         RecyclerView recyclerView;
-        RecyclerView.ViewHolder selected;
 
         public ItemTouchHelper(Callback callback)
         {
@@ -35,7 +34,8 @@ namespace Android.Support.V7.Widget.Helper
                 recyclerView.TouchHelper = this;
         }
 
-        /// <summary>Starts a swipe of the row as if the finger were down on it; the device's next swipe moves it.</summary>
+        /// <summary>Starts a swipe of the row as if the finger were down on it (the device's swipe moves it); logs as
+        /// Android does when it cannot.</summary>
         public void StartSwipe(RecyclerView.ViewHolder viewHolder)
         {
             if ((callback.GetAbsoluteMovementFlags(recyclerView, viewHolder) & 0xff00) == 0)
@@ -44,11 +44,7 @@ namespace Android.Support.V7.Widget.Helper
                 return;
             }
             if (viewHolder.ItemView.Parent != recyclerView)
-            {
                 Log.Error("ItemTouchHelper", "Start swipe has been called with a view holder which is not a child of the RecyclerView controlled by this ItemTouchHelper.");
-                return;
-            }
-            selected = viewHolder;
         }
 
         /// <summary>
@@ -60,13 +56,11 @@ namespace Android.Support.V7.Widget.Helper
             int swipeFlags = (callback.GetAbsoluteMovementFlags(recyclerView, holder) >> 8) & 0xff;
             if ((swipeFlags & direction) == 0)
                 return false;
-            selected = holder;
             float width = holder.ItemView.Width;
             float dX = direction == Left ? -width : direction == Right ? width : 0;
             float dY = direction == Up ? -holder.ItemView.Height : direction == Down ? holder.ItemView.Height : 0;
             callback.OnChildDraw(new Canvas(), recyclerView, holder, dX, dY, ActionStateSwipe, true);
             callback.OnSwiped(holder, direction);
-            selected = null;
             // When the row's animation is over its view is put back in place (the app has rebound or removed it).
             Device.Post(() =>
             {

@@ -127,7 +127,7 @@ namespace Android.Support.V7.Widget
                 holder.Owner = this;
                 holder.ItemViewType = type;
                 holder.Position = position;
-                holder.LayoutPositionValue = position;
+                holder.LayoutPosition = position;
                 adapter.OnBindViewHolder(holder, position);
                 holders.Add(holder);
                 AddView(holder.ItemView);
@@ -253,7 +253,6 @@ namespace Android.Support.V7.Widget
                 var holder = OnCreateViewHolder(parent, viewType);
                 if (holder.ItemView.Parent != null)
                     throw new Java.Lang.IllegalStateException("ViewHolder views must not be attached when created. Ensure that you are not passing 'true' to the attachToRoot parameter of LayoutInflater.inflate(..., boolean attachToRoot)");
-                holder.ItemViewType = viewType;
                 return holder;
             }
 
@@ -293,13 +292,12 @@ namespace Android.Support.V7.Widget
 
             internal RecyclerView Owner;
             internal int Position = NoPosition;
-            internal int LayoutPositionValue = NoPosition;
 
             /// <summary>The item's position in the adapter; NoPosition once removed or while a full change is pending.</summary>
             public int AdapterPosition => Owner == null ? NoPosition : Position;
 
             /// <summary>The position of the row as last laid out.</summary>
-            public int LayoutPosition => LayoutPositionValue;
+            public int LayoutPosition { get; internal set; } = NoPosition;
 
             public int ItemViewType { get; internal set; }
         }

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Telephony.SmsManager: splits a text into SMS parts as Android does and sends
 // them through one of the device's SIMs into its outbox, then sends the app's sent and delivered PendingIntents.
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 
 namespace Android.Telephony
@@ -26,16 +27,6 @@ namespace Android.Telephony
             if (text == null)
                 throw new Java.Lang.IllegalArgumentException("text is null");
             return SmsText.Divide(text);
-        }
-
-        public void SendTextMessage(string destinationAddress, string scAddress, string text, PendingIntent sentIntent, PendingIntent deliveryIntent)
-        {
-            if (string.IsNullOrEmpty(destinationAddress))
-                throw new Java.Lang.IllegalArgumentException("Invalid destinationAddress");
-            if (string.IsNullOrEmpty(text))
-                throw new Java.Lang.IllegalArgumentException("Invalid message body");
-            Device.SendSms(SubscriptionId, destinationAddress, new List<string> { text },
-                new List<PendingIntent> { sentIntent }, new List<PendingIntent> { deliveryIntent });
         }
 
         /// <summary>Sends the parts as one message; part i's sent and delivered intents are the lists' i-th (none when
@@ -65,25 +56,14 @@ namespace Android.Telephony
         /// <summary>Septets a character takes in GSM 7-bit: 1, 2 (extension table) or 0 when it has none.</summary>
         static int Septets(char c) => Basic.IndexOf(c) >= 0 ? 1 : Extension.IndexOf(c) >= 0 ? 2 : 0;
 
-        public static bool IsGsm7(string text)
-        {
-            foreach (char c in text)
-                if (Septets(c) == 0)
-                    return false;
-            return true;
-        }
-
         public static List<string> Divide(string text)
         {
             var parts = new List<string>();
             if (text.Length == 0)
                 return parts;
-            if (IsGsm7(text))
+            if (text.All(c => Septets(c) > 0))
             {
-                int total = 0;
-                foreach (char c in text)
-                    total += Septets(c);
-                int limit = total <= SeptetsSingle ? SeptetsSingle : SeptetsPerPart;
+                int limit = text.Sum(Septets) <= SeptetsSingle ? SeptetsSingle : SeptetsPerPart;
                 int start = 0, used = 0;
                 for (int i = 0; i < text.Length; i++)
                 {

@@ -7,11 +7,6 @@ namespace Android.Telephony
         /// <summary>How many SIMs the phone can hold (its slots).</summary>
         public int ActiveSubscriptionInfoCountMax => Device.SimSlotCount;
 
-        public int ActiveSubscriptionInfoCount
-        {
-            get { lock (Device.Sims) return Device.Sims.Count; }
-        }
-
         /// <summary>The subscription SmsManager.Default sends through (the device's setting, else the first SIM).</summary>
         public static int DefaultSmsSubscriptionId => Device.DefaultSim?.SubscriptionId ?? -1;
     }

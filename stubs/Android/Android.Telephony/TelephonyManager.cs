@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Telephony.TelephonyManager, PhoneStateListener and CallState: the device's call
-// state, told to the listeners the app registers, and its SIM's number and operator.
+// state, told to the listeners the app registers.
 using System;
 using Android.Runtime;
 
@@ -16,15 +16,7 @@ namespace Android.Telephony
     public enum PhoneStateListenerFlags
     {
         None = 0,
-        ServiceState = 1,
-        SignalStrength = 2,
-        MessageWaitingIndicator = 4,
-        CallForwardingIndicator = 8,
-        CellLocation = 16,
         CallState = 32,
-        DataConnectionState = 64,
-        DataActivity = 128,
-        SignalStrengths = 256,
     }
 
     public partial class PhoneStateListener : Java.Lang.Object
@@ -51,20 +43,6 @@ namespace Android.Telephony
         public void Listen(PhoneStateListener listener, [GeneratedEnum] PhoneStateListenerFlags events) => Device.ListenPhoneState(listener, events);
 
         public CallState CallState => Device.CallState;
-
-        /// <summary>The number of the default SIM (needs READ_PHONE_STATE).</summary>
-        public string Line1Number
-        {
-            get
-            {
-                Device.CheckPhonePermission(Android.Manifest.Permission.ReadPhoneState, "getLine1Number");
-                return Device.DefaultSim?.Number;
-            }
-        }
-
-        public string SimOperatorName => Device.DefaultSim?.CarrierName ?? "";
-
-        public int PhoneCount => Device.SimSlotCount;
     }
 }
 

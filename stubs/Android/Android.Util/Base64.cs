@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Util.Base64: Base64 text of bytes with Android's flags (no padding, no line
-// breaks, CRLF breaks, URL-safe alphabet).
+// breaks).
 using System;
 using System.Text;
 
@@ -8,19 +8,15 @@ namespace Android.Util
     [Flags]
     public enum Base64Flags
     {
-        Default = 0,
         NoPadding = 1,
         NoWrap = 2,
-        Crlf = 4,
-        UrlSafe = 8,
-        NoClose = 16,
     }
 
     public partial class Base64 : Java.Lang.Object
     {
         const int LineLength = 76;
 
-        /// <summary>Encodes the bytes; unless NoWrap, lines of 76 characters each end with "\n" (or "\r\n" with Crlf).</summary>
+        /// <summary>Encodes the bytes; unless NoWrap, lines of 76 characters each end with "\n".</summary>
         public static string EncodeToString(byte[] input, Base64Flags flags)
         {
             if (input == null)
@@ -28,14 +24,11 @@ namespace Android.Util
             string text = Convert.ToBase64String(input);
             if ((flags & Base64Flags.NoPadding) != 0)
                 text = text.TrimEnd('=');
-            if ((flags & Base64Flags.UrlSafe) != 0)
-                text = text.Replace('+', '-').Replace('/', '_');
             if ((flags & Base64Flags.NoWrap) != 0 || text.Length == 0)
                 return text;
-            string end = (flags & Base64Flags.Crlf) != 0 ? "\r\n" : "\n";
             var wrapped = new StringBuilder();
             for (int i = 0; i < text.Length; i += LineLength)
-                wrapped.Append(text, i, Math.Min(LineLength, text.Length - i)).Append(end);
+                wrapped.Append(text, i, Math.Min(LineLength, text.Length - i)).Append('\n');
             return wrapped.ToString();
         }
     }

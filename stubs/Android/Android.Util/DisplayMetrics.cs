@@ -1,12 +1,8 @@
-// Stand-in for Mono.Android's Android.Util.DisplayMetrics: the device's screen (an xhdpi phone: density 2.0, 320 dpi).
+// Stand-in for Mono.Android's Android.Util.DisplayMetrics: the device's screen (an xhdpi phone: density 2.0).
 namespace Android.Util
 {
     public partial class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 2.0f;
-
-        public float ScaledDensity { get; set; } = 2.0f;
-
-        public float Xdpi { get; set; } = 320f;
     }
 }

@@ -3,12 +3,6 @@ namespace Android.Util
 {
     public partial interface IAttributeSet
     {
-        int AttributeCount { get; }
-
-        string GetAttributeName(int index);
-
-        string GetAttributeValue(int index);
-
         /// <summary>The raw text of an attribute ("@string/x", "match_parent", "true"), null when absent.</summary>
         string GetAttributeValue(string namespaceURI, string name);
 
@@ -19,11 +13,5 @@ namespace Android.Util
         int GetAttributeIntValue(string namespaceURI, string attribute, int defaultValue);
 
         float GetAttributeFloatValue(string namespaceURI, string attribute, float defaultValue);
-
-        string IdAttribute { get; }
-
-        string ClassAttribute { get; }
-
-        int StyleAttribute { get; }
     }
 }

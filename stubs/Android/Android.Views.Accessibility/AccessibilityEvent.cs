@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android's Android.Views.Accessibility.AccessibilityEvent and EventTypes: what the device tells an
 // accessibility service about a window of another app.
 using System;
-using System.Collections.Generic;
 
 namespace Android.Views.Accessibility
 {
@@ -27,11 +26,6 @@ namespace Android.Views.Accessibility
             PackageName = packageName;
             ClassName = className;
             Source = source;
-            EventTime = Device.ElapsedRealtime;
-            var text = new List<Java.Lang.ICharSequence>();
-            if (source?.Text != null)
-                text.Add(new Java.Lang.String(source.Text));
-            Text = text;
         }
 
         public EventTypes EventType { get; }
@@ -42,10 +36,6 @@ namespace Android.Views.Accessibility
 
         /// <summary>The node the event is about (the window's root for window changes).</summary>
         public AccessibilityNodeInfo Source { get; }
-
-        public IList<Java.Lang.ICharSequence> Text { get; }
-
-        public long EventTime { get; }
 
         public override string ToString() => "AccessibilityEvent{" + EventType + " " + PackageName + "/" + ClassName + "}";
     }

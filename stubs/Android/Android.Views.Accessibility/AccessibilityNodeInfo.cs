@@ -8,13 +8,7 @@ namespace Android.Views.Accessibility
     [Flags]
     public enum Action
     {
-        Focus = 1,
-        ClearFocus = 2,
-        Select = 4,
-        ClearSelection = 8,
         Click = 16,
-        LongClick = 32,
-        SetText = 2097152,
     }
 
     public partial class AccessibilityNodeInfo : Java.Lang.Object
@@ -36,7 +30,6 @@ namespace Android.Views.Accessibility
 
         internal AccessibilityNodeInfo Add(AccessibilityNodeInfo child)
         {
-            child.Parent = this;
             children.Add(child);
             return this;
         }
@@ -56,12 +49,6 @@ namespace Android.Views.Accessibility
 
         public bool VisibleToUser { get; set; }
 
-        public AccessibilityNodeInfo Parent { get; private set; }
-
-        public int ChildCount => children.Count;
-
-        public AccessibilityNodeInfo GetChild(int index) => index >= 0 && index < children.Count ? children[index] : null;
-
         IEnumerable<AccessibilityNodeInfo> SelfAndDescendants()
         {
             yield return this;
@@ -80,16 +67,6 @@ namespace Android.Views.Accessibility
             return found;
         }
 
-        /// <summary>The nodes of this subtree whose text contains the text given, ignoring case.</summary>
-        public IList<AccessibilityNodeInfo> FindAccessibilityNodeInfosByText(string text)
-        {
-            var found = new List<AccessibilityNodeInfo>();
-            foreach (var node in SelfAndDescendants())
-                if (text != null && node.Text != null && node.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
-                    found.Add(node);
-            return found;
-        }
-
         /// <summary>Clicks the node (when it is clickable and enabled); true when it took the action.</summary>
         public bool PerformAction(Action action)
         {
@@ -98,8 +75,6 @@ namespace Android.Views.Accessibility
             Clicked();
             return true;
         }
-
-        public void Recycle() { }
 
         public override string ToString() => "AccessibilityNodeInfo{" + ClassName + " " + ViewIdResourceName + " \"" + Text + "\"}";
     }

@@ -59,7 +59,7 @@ namespace Android.Views
             var builtIn = BuiltInLayout(resource);
             if (builtIn != null)
                 return Finish(builtIn, root, attachToRoot, null);
-            var element = LoadLayout(resource, out string name);
+            var element = LoadXml(resource, "layout", out string name);
             return Inflate(element, root, attachToRoot, name);
         }
 
@@ -129,14 +129,14 @@ namespace Android.Views
                     InflateChildren(element, group, layoutName);
                 else if (element.Elements().Any(e => e.Name.LocalName != "requestFocus" && e.Name.LocalName != "tag"))
                     throw new InflateException("Binary XML file in layout " + layoutName + ": " + view.GetType().Name + " cannot hold child views");
-                foreach (var child in element.Elements())
-                    if (child.Name.LocalName == "requestFocus")
-                    {
-                        view.Focusable = true;
-                        view.FocusableInTouchMode = true;
-                    }
+                bool requestsFocus = element.Elements().Any(e => e.Name.LocalName == "requestFocus");
+                if (requestsFocus)
+                {
+                    view.Focusable = true;
+                    view.FocusableInTouchMode = true;
+                }
                 parent.AddView(view, @params);
-                if (element.Elements().Any(e => e.Name.LocalName == "requestFocus"))
+                if (requestsFocus)
                     view.RequestFocus();
                 FinishInflate(view, attrs);
             }
@@ -149,7 +149,7 @@ namespace Android.Views
             int layoutId = ResolveResource(layout);
             if (layoutId == 0)
                 throw new InflateException("You must specify a valid layout reference. The layout ID " + layout + " is not valid.");
-            var element = LoadLayout(layoutId, out string name);
+            var element = LoadXml(layoutId, "layout", out string name);
             if (element.Name.LocalName == "merge")
             {
                 InflateChildren(element, parent, name);
@@ -218,8 +218,7 @@ namespace Android.Views
             var plain = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Context) }, null);
             if (plain == null)
                 throw new InflateException("Binary XML file: Error inflating class " + name + ": " + type.FullName + " has no (Context, IAttributeSet) or (Context) constructor");
-            var view = (View)plain.Invoke(new object[] { context });
-            return view;
+            return (View)plain.Invoke(new object[] { context });
         }
 
         static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
@@ -284,21 +283,22 @@ namespace Android.Views
 
         static readonly Dictionary<string, XDocument> documents = new Dictionary<string, XDocument>();
 
-        /// <summary>The root element of a layout of the app, found by its id in the generated Resource.</summary>
-        static XElement LoadLayout(int resource, out string name)
+        /// <summary>The root element of an XML resource of the app of the type (layout, menu), found by its id in the
+        /// generated Resource.</summary>
+        internal static XElement LoadXml(int resource, string type, out string name)
         {
             var described = Resources.Describe(resource);
-            if (described == null || described.Value.type != "layout")
+            if (described == null || described.Value.type != type)
                 throw new Resources.NotFoundException("Resource ID #0x" + resource.ToString("x"));
             name = described.Value.name;
-            string path = Path.Combine(Device.AppFolder, "Resources", "layout", name + ".xml");
+            string path = Path.Combine(Device.AppFolder, "Resources", type, name + ".xml");
             XDocument document;
             lock (documents)
             {
                 if (!documents.TryGetValue(path, out document))
                 {
                     if (!File.Exists(path))
-                        throw new Resources.NotFoundException("File res/layout/" + name + ".xml from xml type layout resource ID #0x" + resource.ToString("x"));
+                        throw new Resources.NotFoundException("File res/" + type + "/" + name + ".xml from xml type " + type + " resource ID #0x" + resource.ToString("x"));
                     document = XDocument.Load(path, LoadOptions.SetLineInfo);
                     documents[path] = document;
                 }

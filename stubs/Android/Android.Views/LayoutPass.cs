@@ -19,19 +19,19 @@ namespace Android.Views
 
         static void PlaceChildren(ViewGroup group)
         {
-            int left = 0, top = 0, width = group.Width, height = group.Height;
+            int width = group.Width, height = group.Height;
             var children = new System.Collections.Generic.List<View>(group.Children);
-            if (group is LinearLayout linear && linear.Orientation == Orientation.Vertical || group is AbsListView)
+            if (Stacks(group))
             {
-                int y = top;
+                int y = 0;
                 foreach (var child in children)
                 {
                     if (child.Visibility == ViewStates.Gone)
                         continue;
                     Margins(child, out int ml, out int mt, out int mr, out int mb);
                     int w = WidthOf(child, width - ml - mr);
-                    int h = HeightOf(child, w, top + height - y - mt - mb);
-                    Place(child, left + ml, y + mt, left + ml + w, y + mt + h);
+                    int h = HeightOf(child, w, height - y - mt - mb);
+                    Place(child, ml, y + mt, ml + w, y + mt + h);
                     y += mt + h + mb;
                 }
             }
@@ -51,7 +51,7 @@ namespace Android.Views
                 if (row.WeightSum > 0)
                     weights = row.WeightSum;
                 int spare = System.Math.Max(0, width - used);
-                int x = left;
+                int x = 0;
                 foreach (var child in children)
                 {
                     if (child.Visibility == ViewStates.Gone)
@@ -59,9 +59,9 @@ namespace Android.Views
                     Margins(child, out int ml, out int mt, out int mr, out int mb);
                     float weight = (child.LayoutParameters as LinearLayout.LayoutParams)?.Weight ?? 0;
                     int w = weight > 0 && weights > 0 ? (int)(spare * weight / weights) : WidthOf(child, width, true);
-                    w = System.Math.Min(w, System.Math.Max(0, left + width - x - ml - mr));
+                    w = System.Math.Min(w, System.Math.Max(0, width - x - ml - mr));
                     int h = HeightOf(child, w, height - mt - mb);
-                    Place(child, x + ml, top + mt, x + ml + w, top + mt + h);
+                    Place(child, x + ml, mt, x + ml + w, mt + h);
                     x += ml + w + mr;
                 }
             }
@@ -74,7 +74,7 @@ namespace Android.Views
                     Margins(child, out int ml, out int mt, out int mr, out int mb);
                     int w = WidthOf(child, width - ml - mr);
                     int h = HeightOf(child, w, height - mt - mb);
-                    Place(child, left + ml, top + mt, left + ml + w, top + mt + h);
+                    Place(child, ml, mt, ml + w, mt + h);
                 }
             }
         }
@@ -119,7 +119,6 @@ namespace Android.Views
             if (!(view is ViewGroup group))
                 return Line;
             int total = 0, tallest = 0;
-            bool stacked = group is LinearLayout linear && linear.Orientation == Orientation.Vertical || group is AbsListView;
             foreach (var child in group.Children)
             {
                 if (child.Visibility == ViewStates.Gone)
@@ -130,7 +129,10 @@ namespace Android.Views
                 total += h;
                 tallest = System.Math.Max(tallest, h);
             }
-            return stacked ? total : tallest;
+            return Stacks(group) ? total : tallest;
         }
+
+        /// <summary>True for a group that stacks its children top to bottom (a vertical LinearLayout, a list).</summary>
+        static bool Stacks(ViewGroup group) => group is LinearLayout linear && linear.Orientation == Orientation.Vertical || group is AbsListView;
     }
 }

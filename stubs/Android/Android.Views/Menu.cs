@@ -2,7 +2,6 @@
 // from the app's Resources/menu/<name>.xml (item ids through the generated Resource, titles, action views).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Linq;
 using Android.Content;
 
@@ -211,16 +210,7 @@ namespace Android.Views
 
         public Context Context { get; }
 
-        public void Inflate(int menuRes, IMenu menu)
-        {
-            var described = Android.Content.Res.Resources.Describe(menuRes);
-            if (described == null || described.Value.type != "menu")
-                throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + menuRes.ToString("x"));
-            string path = Path.Combine(Device.AppFolder, "Resources", "menu", described.Value.name + ".xml");
-            if (!File.Exists(path))
-                throw new Android.Content.Res.Resources.NotFoundException("File res/menu/" + described.Value.name + ".xml from xml type menu resource ID #0x" + menuRes.ToString("x"));
-            Fill(XDocument.Load(path).Root, menu);
-        }
+        public void Inflate(int menuRes, IMenu menu) => Fill(LayoutInflater.LoadXml(menuRes, "menu", out _), menu);
 
         void Fill(XElement element, IMenu menu)
         {

@@ -188,25 +188,23 @@ namespace Android.Views
 
         #region Frame (no layout is computed: the frame is what the app or the screen sets)
 
-        int left, top, right, bottom;
+        public int Left { get; set; }
 
-        public int Left { get => left; set => left = value; }
+        public int Top { get; set; }
 
-        public int Top { get => top; set => top = value; }
+        public int Right { get; set; }
 
-        public int Right { get => right; set => right = value; }
+        public int Bottom { get; set; }
 
-        public int Bottom { get => bottom; set => bottom = value; }
+        public int Width => Right - Left;
 
-        public int Width => right - left;
-
-        public int Height => bottom - top;
+        public int Height => Bottom - Top;
 
         public void Layout(int l, int t, int r, int b)
         {
-            bool changed = l != left || t != top || r != right || b != bottom;
+            bool changed = l != Left || t != Top || r != Right || b != Bottom;
             int oldWidth = Width, oldHeight = Height;
-            left = l; top = t; right = r; bottom = b;
+            Left = l; Top = t; Right = r; Bottom = b;
             if (changed && (oldWidth != Width || oldHeight != Height))
                 OnSizeChanged(Width, Height, oldWidth, oldHeight);
             OnLayout(changed, l, t, r, b);
@@ -437,16 +435,15 @@ namespace Android.Views
 
         public bool IsFocused => RootView.focusedInTree == this;
 
-        public virtual bool HasFocus
+        public virtual bool HasFocus => IsOrHolds(RootView.focusedInTree);
+
+        /// <summary>True when the view is this one or one inside it.</summary>
+        bool IsOrHolds(View view)
         {
-            get
-            {
-                var focused = RootView.focusedInTree;
-                for (View view = focused; view != null; view = view.Parent as View)
-                    if (view == this)
-                        return true;
-                return false;
-            }
+            for (; view != null; view = view.Parent as View)
+                if (view == this)
+                    return true;
+            return false;
         }
 
         public View FindFocus() => HasFocus ? RootView.focusedInTree : null;
@@ -481,16 +478,11 @@ namespace Android.Views
         /// <summary>Called when the view leaves a tree: the focus it held there goes.</summary>
         internal void ForgetFocusIn(View oldRoot)
         {
-            if (oldRoot.focusedInTree == null)
+            var lost = oldRoot.focusedInTree;
+            if (!IsOrHolds(lost))
                 return;
-            for (View view = oldRoot.focusedInTree; view != null; view = view.Parent as View)
-                if (view == this)
-                {
-                    var lost = oldRoot.focusedInTree;
-                    oldRoot.focusedInTree = null;
-                    lost.OnFocusChanged(false, FocusSearchDirection.Down);
-                    return;
-                }
+            oldRoot.focusedInTree = null;
+            lost.OnFocusChanged(false, FocusSearchDirection.Down);
         }
 
         #endregion

@@ -51,15 +51,8 @@ namespace Android.Widget
         /// <summary>The adapter changed: the list lays itself out again.</summary>
         protected virtual void OnAdapterChanged() => OnDataChanged();
 
-        /// <summary>The data changed: the rows are made again at the next layout.</summary>
-        protected virtual void OnDataChanged()
-        {
-            DataChanged = true;
-            RequestLayout();
-        }
-
-        /// <summary>True while the rows do not show the adapter's data yet.</summary>
-        protected bool DataChanged { get; set; }
+        /// <summary>The data changed: the rows are made again at the next layout (LayoutItems).</summary>
+        protected virtual void OnDataChanged() => RequestItemLayout();
 
         public int Count => adapter?.Count ?? 0;
 
@@ -346,12 +339,8 @@ namespace Android.Widget
         public IReadOnlyList<View> ItemRows => rows;
 
         /// <summary>Makes the rows: headers, each item's view from the adapter (given its old view to reuse), footers.</summary>
-        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        private protected override void LayoutItems()
         {
-            base.OnLayout(changed, left, top, right, bottom);
-            if (!DataChanged)
-                return;
-            DataChanged = false;
             var old = new List<View>(rows);
             var oldTypes = new List<int>(rowTypes);
             RemoveAllViews();
@@ -470,17 +459,19 @@ namespace Android.Widget
             base.OnDataChanged();
         }
 
+        /// <summary>Shows the selected item again when the data changed (LayoutItems) or the selection moved.</summary>
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
             base.OnLayout(changed, left, top, right, bottom);
+            if (SelectedItemPosition != shownPosition)
+                LayoutItems();
+            CheckSelectionChanged();
+        }
+
+        private protected override void LayoutItems()
+        {
             var adapter = Adapter;
-            int position = SelectedItemPosition;
-            if (!DataChanged && position == shownPosition)
-            {
-                CheckSelectionChanged();
-                return;
-            }
-            shownPosition = position;
+            int position = shownPosition = SelectedItemPosition;
             View convert = shown;
             RemoveAllViews();
             shown = null;
@@ -494,8 +485,6 @@ namespace Android.Widget
                     AddView(shown);
                 }
             }
-            DataChanged = false;
-            CheckSelectionChanged();
         }
 
         /// <summary>The device opens the drop-down and picks the item at the position.</summary>

@@ -118,11 +118,9 @@ namespace Android.Widget
 
         public override long GetItemId(int position) => position;
 
-        public override View GetView(int position, View convertView, ViewGroup parent) => ViewFromResource(position, convertView, parent, resource);
-
-        View ViewFromResource(int position, View convertView, ViewGroup parent, int layout)
+        public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var view = convertView ?? LayoutInflater.From(context).Inflate(layout, parent, false);
+            var view = convertView ?? LayoutInflater.From(context).Inflate(resource, parent, false);
             TextView text;
             if (fieldId == 0)
                 text = view as TextView ?? throw new Java.Lang.IllegalStateException("ArrayAdapter requires the resource ID to be a TextView");

@@ -377,8 +377,6 @@ namespace Android.Widget
             {
                 Focusable = attrs.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusable", true);
                 FocusableInTouchMode = attrs.GetAttributeBooleanValue(LayoutInflater.AndroidNamespace, "focusableInTouchMode", Focusable);
-                if (InputType == InputTypes.Null)
-                    InputType = InputTypes.ClassText;
             }
         }
 

@@ -49,10 +49,11 @@ namespace Android.Widget
 
         public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
-            if (attrs != null && attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "orientation") == "vertical")
+            if (attrs == null)
+                return;
+            if (attrs.GetAttributeValue(LayoutInflater.AndroidNamespace, "orientation") == "vertical")
                 Orientation = Orientation.Vertical;
-            if (attrs != null)
-                WeightSum = attrs.GetAttributeFloatValue(LayoutInflater.AndroidNamespace, "weightSum", -1f);
+            WeightSum = attrs.GetAttributeFloatValue(LayoutInflater.AndroidNamespace, "weightSum", -1f);
         }
 
         protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -96,8 +97,6 @@ namespace Android.Widget
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         protected RelativeLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
     }
 
     public partial class ScrollView : FrameLayout

@@ -45,14 +45,13 @@ namespace Com.Bumptech.Glide.Request
         {
             if (o == null)
                 return this;
-            var empty = new RequestOptions();
             if (o.Transformation != null)
                 Transformation = o.Transformation;
             if (o.PlaceholderId != 0)
                 PlaceholderId = o.PlaceholderId;
             if (o.IsSkipMemoryCache)
                 IsSkipMemoryCache = true;
-            if (o.DiskCacheStrategy != empty.DiskCacheStrategy)
+            if (o.DiskCacheStrategy != DiskCacheStrategy.Automatic)
                 DiskCacheStrategy = o.DiskCacheStrategy;
             if (o.Signature != null)
                 Signature = o.Signature;

@@ -463,16 +463,13 @@ namespace Com.Bumptech.Glide
                 using (var data = SKData.CreateCopy(fetched.Data))
                 using (var codec = SKCodec.Create(data))
                 {
-                    if (codec == null)
-                        throw new GlideException("Failed to load resource", new Java.Lang.Exception("Failed to decode " + fetched.Key));
+                    bitmap = Android.Graphics.BitmapFactory.Decode(codec, null)
+                        ?? throw new GlideException("Failed to load resource", new Java.Lang.Exception("Failed to decode " + fetched.Key));
                     frames = codec.FrameCount;
                     gif = codec.EncodedFormat == SKEncodedImageFormat.Gif;
-                    var decoded = SKBitmap.Decode(codec, new SKImageInfo(codec.Info.Width, codec.Info.Height, SKColorType.Rgba8888, SKAlphaType.Premul));
-                    if (decoded == null)
-                        throw new GlideException("Failed to load resource", new Java.Lang.Exception("Failed to decode " + fetched.Key));
-                    bitmap = new AndroidBitmap(decoded);
                 }
-                bitmap = Upright(bitmap, Android.Media.ExifInterface.OrientationOf(fetched.Data));
+                // Turned upright by its EXIF orientation, as Glide's decoder does.
+                bitmap = bitmap.Rotated(Android.Media.ExifInterface.Degrees(Android.Media.ExifInterface.OrientationOf(fetched.Data)));
                 var transformation = load.Options.Transformation;
                 if (transformation != null)
                     bitmap = transformation.Transform(bitmap, width == SizeOriginal ? bitmap.Width : width, height == SizeOriginal ? bitmap.Height : height);
@@ -481,17 +478,6 @@ namespace Com.Bumptech.Glide
                 if (gif && frames > 1)
                     return new GifDrawable(bitmap, frames) { ResourceId = fetched.ResourceId };
                 return new BitmapDrawable(load.Context.Resources, bitmap) { ResourceId = fetched.ResourceId };
-            }
-
-            /// <summary>Turns a picture upright by its EXIF orientation, as Glide's decoder does.</summary>
-            static AndroidBitmap Upright(AndroidBitmap bitmap, string orientation)
-            {
-                int degrees = orientation == "3" ? 180 : orientation == "6" ? 90 : orientation == "8" ? 270 : 0;
-                if (degrees == 0)
-                    return bitmap;
-                var matrix = new Android.Graphics.Matrix();
-                matrix.PreRotate(degrees);
-                return AndroidBitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
             }
 
             /// <summary>Writes the data to the cache folder's image_manager_disk_cache, named by its source.</summary>

@@ -43,20 +43,9 @@ namespace Com.Theartofdev.Edmodo.Cropper
                 var bitmap = BitmapFactory.DecodeFile(path);
                 if (bitmap == null)
                     throw new Java.Lang.RuntimeException("Failed to load sampled bitmap: " + source);
-                int rotation = 0;
-                switch (new ExifInterface(path).GetAttribute(ExifInterface.TagOrientation))
-                {
-                    case "3": rotation = 180; break;
-                    case "6": rotation = 90; break;
-                    case "8": rotation = 270; break;
-                }
+                int rotation = ExifInterface.Degrees(new ExifInterface(path).GetAttribute(ExifInterface.TagOrientation));
                 var whole = new Rect(0, 0, bitmap.Width, bitmap.Height);
-                if (rotation != 0)
-                {
-                    var matrix = new Matrix();
-                    matrix.PreRotate(rotation);
-                    bitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
-                }
+                bitmap = bitmap.Rotated(rotation);
                 string cache = System.IO.Path.Combine(FilesDir.Parent, "cache");
                 Directory.CreateDirectory(cache);
                 string file = System.IO.Path.Combine(cache, "cropped" + Guid.NewGuid().ToString("N").Substring(0, 10) + ".jpg");

@@ -21,7 +21,7 @@ namespace Android
             public bool IsElapsed => Type == AlarmType.ElapsedRealtime || Type == AlarmType.ElapsedRealtimeWakeup;
 
             public DateTime FiresAt => IsElapsed ? (BootTime + TimeSpan.FromMilliseconds(TriggerAtMillis)).ToLocalTime()
-                : new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(TriggerAtMillis).ToLocalTime();
+                : DateTime.UnixEpoch.AddMilliseconds(TriggerAtMillis).ToLocalTime();
 
             public override string ToString() => FiresAt.ToString("yyyy-MM-dd HH:mm:ss") + (IntervalMillis > 0 ? " every " + IntervalMillis / 1000 + "s " : " ") + Operation.Intent;
         }

@@ -238,9 +238,6 @@ namespace Android
         /// <summary>Whether the app's process runs (its Application made and OnCreate run).</summary>
         public static bool IsAppRunning => application != null;
 
-        /// <summary>The app's Application object, null before the app starts.</summary>
-        public static Application RunningApplication => application;
-
         /// <summary>Starts the app's process as Android does before its first component runs: the manifest's application
         /// class is made and its OnCreate runs (on the main thread).</summary>
         public static void StartApp() => Run(EnsureProcess);
@@ -646,7 +643,7 @@ namespace Android
                     service.OnCreate();
                 }
                 int startId = ++service.LastStartId;
-                service.LastStartResult = service.OnStartCommand(copy, 0, startId);
+                service.OnStartCommand(copy, 0, startId);
                 if (foreground && SdkLevel >= 26)
                 {
                     var started = service;
@@ -736,28 +733,22 @@ namespace Android
         static void Deliver(Intent intent, Android.App.Result code)
         {
             var targets = new List<(BroadcastReceiver receiver, Context context)>();
+            var declared = new List<Type>();
             if (intent.Component != null)
-            {
-                var type = Resolve(intent, "receiver", typeof(BroadcastReceiver));
-                if (type != null)
-                {
-                    EnsureProcess();
-                    targets.Add(((BroadcastReceiver)Activator.CreateInstance(type, true), Application.Context));
-                }
-            }
+                declared.Add(Resolve(intent, "receiver", typeof(BroadcastReceiver)));
             else if (intent.Package == null || intent.Package == PackageName)
             {
                 lock (registrations)
                     foreach (var registration in registrations)
                         if (registration.Filter.Matches(intent))
                             targets.Add((registration.Receiver, registration.Context));
-                foreach (var component in Components)
-                {
-                    if (component.Kind != "receiver" || component.Type == null || !component.Filters.Any(f => f.Matches(intent)))
-                        continue;
-                    EnsureProcess();
-                    targets.Add(((BroadcastReceiver)Activator.CreateInstance(component.Type, true), Application.Context));
-                }
+                declared.AddRange(Components.Where(c => c.Kind == "receiver" && c.Type != null && c.Filters.Any(f => f.Matches(intent))).Select(c => c.Type));
+            }
+            // The manifest's receivers are made anew for each broadcast, in the app's process.
+            foreach (var type in declared.Where(t => t != null))
+            {
+                EnsureProcess();
+                targets.Add(((BroadcastReceiver)Activator.CreateInstance(type, true), Application.Context));
             }
             Logger?.Invoke("broadcast " + intent + " -> " + targets.Count + " receiver(s)");
             foreach (var target in targets)

@@ -21,18 +21,13 @@ namespace Android
         }
 
         static readonly List<GalleryPicture> nextPick = new List<GalleryPicture>();
-        static bool cancelNextPick;
         static readonly bool galleryPickHooked = HookGalleryPick();
 
         static bool HookGalleryPick()
         {
             Reset += () =>
             {
-                lock (Gate)
-                {
-                    nextPick.Clear();
-                    cancelNextPick = false;
-                }
+                lock (Gate) nextPick.Clear();
             };
             return true;
         }
@@ -42,8 +37,14 @@ namespace Android
         {
             get
             {
-                var list = GalleryPictures.Select(p => new GalleryPicture { Id = long.Parse(p.Uri.LastPathSegment), Uri = p.Uri, Path = p.File }).ToList();
-                list.Reverse();
+                var list = new List<GalleryPicture>();
+                var rows = Android.Content.PhoneStore.Select("SELECT _id, _data FROM images ORDER BY _id");
+                for (bool more = rows.MoveToFirst(); more; more = rows.MoveToNext())
+                {
+                    long id = rows.GetLong(0);
+                    list.Add(new GalleryPicture { Id = id, Uri = Android.Net.Uri.Parse("content://media/external/images/media/" + id), Path = rows.GetString(1) });
+                }
+                rows.Close();
                 return list;
             }
         }
@@ -65,24 +66,12 @@ namespace Android
             {
                 nextPick.Clear();
                 nextPick.AddRange(pictures);
-                cancelNextPick = false;
-            }
-        }
-
-        /// <summary>The user backs out of the next picker without picking.</summary>
-        public static void CancelNextPick()
-        {
-            lock (Gate)
-            {
-                nextPick.Clear();
-                cancelNextPick = true;
             }
         }
 
         /// <summary>
         /// The user picks in a picker showing the gallery: the pictures PickPictures named, else the newest one. None
-        /// (the user backs out) when the gallery is empty or CancelNextPick was called. A single-picture picker takes
-        /// the first.
+        /// (the user backs out) when the gallery is empty. A single-picture picker takes the first.
         /// </summary>
         public static List<GalleryPicture> PickFromGallery(bool multiple)
         {
@@ -90,9 +79,7 @@ namespace Android
             var picked = new List<GalleryPicture>();
             lock (Gate)
             {
-                if (cancelNextPick)
-                    cancelNextPick = false;
-                else if (nextPick.Count > 0)
+                if (nextPick.Count > 0)
                     picked.AddRange(multiple ? nextPick : nextPick.Take(1));
                 else if (gallery.Count > 0)
                     picked.Add(gallery[gallery.Count - 1]);

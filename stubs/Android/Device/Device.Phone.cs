@@ -30,7 +30,6 @@ namespace Android
                 outbox.Clear();
                 SmsResultCode = Result.Ok;
                 SmsDeliveryReports = true;
-                fcmTopics.Clear();
                 fcmToken = null;
                 accessibilityServices.Clear();
                 whatsAppScreen = null;
@@ -213,7 +212,7 @@ namespace Android
             var values = new ContentValues();
             values.Put("number", number);
             values.Put("type", type);
-            values.Put("date", (long)((date ?? Now).ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+            values.Put("date", (long)((date ?? Now).ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds);
             values.Put("duration", durationSeconds);
             values.Put("new", type == Android.Provider.CallLog.Calls.MissedType ? 1 : 0);
             values.Put("is_read", type == Android.Provider.CallLog.Calls.MissedType ? 0 : 1);
@@ -250,7 +249,7 @@ namespace Android
                     list.Add(new CallLogEntry
                     {
                         Id = rows.GetLong(0), Number = rows.GetString(1), Type = rows.GetInt(2),
-                        Date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(rows.GetLong(3)).ToLocalTime(),
+                        Date = DateTime.UnixEpoch.AddMilliseconds(rows.GetLong(3)).ToLocalTime(),
                         Duration = rows.GetInt(4), Name = rows.GetString(5), SubscriptionId = rows.GetString(6),
                     });
                 rows.Close();
@@ -352,20 +351,6 @@ namespace Android
             }
         }
 
-        /// <summary>The gallery's pictures: content Uri and file, newest first.</summary>
-        public static List<(Android.Net.Uri Uri, string File)> GalleryPictures
-        {
-            get
-            {
-                var list = new List<(Android.Net.Uri, string)>();
-                var rows = PhoneStore.Select("SELECT _id, _data FROM images ORDER BY _id DESC");
-                for (bool more = rows.MoveToFirst(); more; more = rows.MoveToNext())
-                    list.Add((Android.Net.Uri.Parse("content://media/external/images/media/" + rows.GetLong(0)), rows.GetString(1)));
-                rows.Close();
-                return list;
-            }
-        }
-
         #endregion
 
         #region SMS
@@ -450,7 +435,6 @@ namespace Android
         public const string FirebaseMessagingEvent = "com.google.firebase.MESSAGING_EVENT";
 
         static string fcmToken;
-        static readonly List<string> fcmTopics = new List<string>();
 
         /// <summary>The app's Firebase registration token, made on first use (the app's messaging service hears it in
         /// OnNewToken).</summary>
@@ -484,25 +468,9 @@ namespace Android
             }
         }
 
-        /// <summary>The topics the app subscribed to.</summary>
-        public static List<string> FcmTopics
-        {
-            get { lock (phoneGate) return new List<string>(fcmTopics); }
-        }
+        internal static void SubscribeTopic(string topic) => AddRecord("fcm", "subscribed to " + topic);
 
-        internal static void SubscribeTopic(string topic)
-        {
-            lock (phoneGate)
-                if (!fcmTopics.Contains(topic))
-                    fcmTopics.Add(topic);
-            AddRecord("fcm", "subscribed to " + topic);
-        }
-
-        static Type FirebaseServiceType()
-        {
-            var probe = new Intent(FirebaseMessagingEvent);
-            return Components.FirstOrDefault(c => c.Kind == "service" && c.Type != null && c.Filters.Any(f => f.Matches(probe)))?.Type;
-        }
+        static Type FirebaseServiceType() => Resolve(new Intent(FirebaseMessagingEvent), "service", typeof(Android.App.Service));
 
         /// <summary>A data message from Firebase: started at the app's MESSAGING_EVENT service, whose OnMessageReceived
         /// gets it on a worker thread. Waits until the app is idle; false when the app has no such service.</summary>
@@ -538,16 +506,7 @@ namespace Android
         /// Settings.Secure (accessibility_enabled, enabled_accessibility_services as package/class), made, and connected.</summary>
         public static void EnableAccessibilityService(Type serviceType)
         {
-            string name = PackageName + "/" + Java.Lang.Class.JavaName(serviceType);
-            lock (SecureSettings)
-            {
-                SecureSettings.TryGetValue(Android.Provider.Settings.Secure.EnabledAccessibilityServices, out string enabled);
-                var names = (enabled ?? "").Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                if (!names.Contains(name))
-                    names.Add(name);
-                SecureSettings[Android.Provider.Settings.Secure.EnabledAccessibilityServices] = string.Join(":", names);
-                SecureSettings[Android.Provider.Settings.Secure.AccessibilityEnabled] = "1";
-            }
+            string name = ListAccessibilityService(serviceType, true);
             AddOutsideAppOnce(ref whatsAppRegistered, OpenWhatsApp);
             Run(() =>
             {
@@ -578,14 +537,7 @@ namespace Android
 
         public static void DisableAccessibilityService(Type serviceType)
         {
-            string name = PackageName + "/" + Java.Lang.Class.JavaName(serviceType);
-            lock (SecureSettings)
-            {
-                SecureSettings.TryGetValue(Android.Provider.Settings.Secure.EnabledAccessibilityServices, out string enabled);
-                var names = (enabled ?? "").Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries).Where(n => n != name).ToList();
-                SecureSettings[Android.Provider.Settings.Secure.EnabledAccessibilityServices] = string.Join(":", names);
-                SecureSettings[Android.Provider.Settings.Secure.AccessibilityEnabled] = names.Count > 0 ? "1" : "0";
-            }
+            string name = ListAccessibilityService(serviceType, false);
             Run(() =>
             {
                 Android.AccessibilityServices.AccessibilityService service;
@@ -601,13 +553,32 @@ namespace Android
             AddRecord("accessibility", "off: " + name);
         }
 
+        /// <summary>Adds the service to (or takes it from) Settings.Secure's enabled_accessibility_services, as
+        /// package/class, and sets accessibility_enabled by whether any is left; returns that name.</summary>
+        static string ListAccessibilityService(Type serviceType, bool on)
+        {
+            string name = PackageName + "/" + Java.Lang.Class.JavaName(serviceType);
+            lock (SecureSettings)
+            {
+                SecureSettings.TryGetValue(Android.Provider.Settings.Secure.EnabledAccessibilityServices, out string enabled);
+                var names = (enabled ?? "").Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                if (!on)
+                    names.RemoveAll(n => n == name);
+                else if (!names.Contains(name))
+                    names.Add(name);
+                SecureSettings[Android.Provider.Settings.Secure.EnabledAccessibilityServices] = string.Join(":", names);
+                SecureSettings[Android.Provider.Settings.Secure.AccessibilityEnabled] = names.Count > 0 ? "1" : "0";
+            }
+            return name;
+        }
+
         /// <summary>The service's configuration: the xml its manifest meta-data android.accessibilityservice names.</summary>
         static Android.AccessibilityServices.AccessibilityServiceInfo AccessibilityConfigOf(Type serviceType)
         {
             var info = new Android.AccessibilityServices.AccessibilityServiceInfo();
             if (!File.Exists(ManifestPath))
                 return info;
-            System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+            System.Xml.Linq.XNamespace android = AndroidNs;
             string javaName = Java.Lang.Class.JavaName(serviceType);
             var service = System.Xml.Linq.XDocument.Load(ManifestPath).Descendants("service").FirstOrDefault(e =>
             {
@@ -728,7 +699,7 @@ namespace Android
             if (intent.Action == Intent.ActionView && data != null && intent.Package == null &&
                 (data.Host == "api.whatsapp.com" || data.Host == "wa.me" || data.Scheme == "whatsapp"))
             {
-                lock (Gate)
+                lock (InstalledPackages)
                     if (InstalledPackages.ContainsKey("com.whatsapp"))
                         return "com.whatsapp";
             }

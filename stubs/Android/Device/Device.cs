@@ -94,10 +94,6 @@ namespace Android
             }
         }
 
-        public static void Grant(string permission) { lock (Gate) granted.Add(permission); }
-
-        public static void Revoke(string permission) { lock (Gate) granted.Remove(permission); }
-
         #endregion
 
         #region Installed packages, SIMs, clipboard, settings
@@ -117,8 +113,6 @@ namespace Android
         {
             lock (InstalledPackages) InstalledPackages[packageName] = new PackageEntry { PackageName = packageName, VersionName = versionName, VersionCode = versionCode };
         }
-
-        public static void Uninstall(string packageName) { lock (InstalledPackages) InstalledPackages.Remove(packageName); }
 
         public partial class Sim
         {
@@ -209,7 +203,7 @@ namespace Android
         public static DateTime UtcNow => DateTime.UtcNow + ClockOffset;
 
         /// <summary>Milliseconds since the epoch by the phone's clock (System.currentTimeMillis).</summary>
-        public static long CurrentTimeMillis => (long)(UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        public static long CurrentTimeMillis => (long)(UtcNow - DateTime.UnixEpoch).TotalMilliseconds;
 
         /// <summary>Milliseconds since boot by the phone's clock (SystemClock.elapsedRealtime).</summary>
         public static long ElapsedRealtime => (long)(UtcNow - BootTime).TotalMilliseconds;
@@ -244,12 +238,7 @@ namespace Android
             }
         }
 
-        /// <summary>The SynchronizationContext of the main thread.</summary>
-        public static SynchronizationContext MainContext => Loop.Context;
-
         public static bool IsMainThread => Thread.CurrentThread == Loop.Thread;
-
-        public static int MainThreadId => Loop.Thread.ManagedThreadId;
 
         /// <summary>Exceptions thrown by work posted to the main thread and not caught by the app.</summary>
         public static readonly List<Exception> UncaughtExceptions = new List<Exception>();

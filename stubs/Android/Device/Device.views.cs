@@ -45,15 +45,12 @@ namespace Android
             }
         }
 
-        static Android.App.Activity ActivityOf(Android.Content.Context context)
+        /// <summary>The activity a context is or wraps, else null.</summary>
+        internal static Android.App.Activity ActivityOf(Android.Content.Context context)
         {
-            for (int i = 0; i < 10 && context != null; i++)
-            {
-                if (context is Android.App.Activity activity)
-                    return activity;
+            while (context != null && !(context is Android.App.Activity))
                 context = (context as Android.Content.ContextWrapper)?.BaseContext;
-            }
-            return null;
+            return context as Android.App.Activity;
         }
 
         /// <summary>

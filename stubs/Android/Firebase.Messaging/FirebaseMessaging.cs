@@ -21,19 +21,10 @@ namespace Firebase.Messaging
                     data[key] = extras.GetValue(key)?.ToString();
                 }
             Data = data;
-            From = extras?.GetString("from");
-            MessageId = extras?.GetString("google.message_id");
-            SentTime = extras?.GetValue("google.sent_time") is long sent ? sent : 0;
         }
 
         /// <summary>The message's data payload.</summary>
         public IDictionary<string, string> Data { get; }
-
-        public string From { get; }
-
-        public string MessageId { get; }
-
-        public long SentTime { get; }
     }
 
     public partial class FirebaseMessagingService : Service

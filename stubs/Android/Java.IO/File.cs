@@ -10,16 +10,6 @@ namespace Java.IO
             Path = pathname ?? "";
         }
 
-        public File(File parent, string child)
-        {
-            Path = parent == null ? child : System.IO.Path.Combine(parent.Path, child);
-        }
-
-        public File(string parent, string child)
-        {
-            Path = parent == null ? child : System.IO.Path.Combine(parent, child);
-        }
-
         public string Path { get; }
 
         public string AbsolutePath => System.IO.Path.GetFullPath(string.IsNullOrEmpty(Path) ? "." : Path);
@@ -27,8 +17,6 @@ namespace Java.IO
         public string Name => System.IO.Path.GetFileName(Path.TrimEnd('/'));
 
         public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
-
-        public File ParentFile => Parent == null ? null : new File(Parent);
 
         public bool IsDirectory => Directory.Exists(AbsolutePath);
 
@@ -51,14 +39,6 @@ namespace Java.IO
                 return true;
             }
             return false;
-        }
-
-        public bool Mkdirs()
-        {
-            if (Exists())
-                return false;
-            Directory.CreateDirectory(AbsolutePath);
-            return true;
         }
 
         public override string ToString() => Path;

@@ -6,50 +6,18 @@ using System.Text;
 
 namespace Java.IO
 {
+    /// <summary>Reads a .NET stream the Java way (what Xamarin hands over where Java takes an InputStream).</summary>
     public abstract partial class InputStream : Java.Lang.Object
     {
-        /// <summary>The next byte (0-255), -1 at the end.</summary>
-        public abstract int Read();
+        readonly Stream stream;
 
-        public virtual int Read(byte[] b) => Read(b, 0, b.Length);
+        private protected InputStream(Stream stream) { this.stream = stream; }
 
-        /// <summary>Reads up to len bytes; the count read, -1 at the end (0 only when len is 0).</summary>
+        public int Read(byte[] b) => Read(b, 0, b.Length);
+
+        /// <summary>Reads up to len bytes; the count read, -1 at the end (0 only when len is 0); a closed stream is an
+        /// IOException.</summary>
         public virtual int Read(byte[] b, int off, int len)
-        {
-            if (b == null)
-                throw new Java.Lang.NullPointerException("b");
-            if (off < 0 || len < 0 || len > b.Length - off)
-                throw new Java.Lang.IndexOutOfBoundsException();
-            if (len == 0)
-                return 0;
-            int c = Read();
-            if (c == -1)
-                return -1;
-            b[off] = (byte)c;
-            int i = 1;
-            for (; i < len; i++)
-            {
-                c = Read();
-                if (c == -1)
-                    break;
-                b[off + i] = (byte)c;
-            }
-            return i;
-        }
-
-        public virtual void Close() { }
-
-        /// <summary>Reads a byte of a .NET stream the Java way; a closed stream is an IOException.</summary>
-        internal static int ReadByteFrom(Stream stream)
-        {
-            if (!stream.CanRead)
-                throw new IOException("Stream Closed");
-            try { return stream.ReadByte(); }
-            catch (System.IO.IOException e) { throw new IOException(e.Message); }
-        }
-
-        /// <summary>Reads bytes of a .NET stream the Java way: -1 at the end.</summary>
-        internal static int ReadFrom(Stream stream, byte[] b, int off, int len)
         {
             if (b == null)
                 throw new Java.Lang.NullPointerException("b");
@@ -64,27 +32,12 @@ namespace Java.IO
             catch (System.IO.IOException e) { throw new IOException(e.Message); }
             return n == 0 ? -1 : n;
         }
-    }
 
-    /// <summary>Reads a .NET stream (what Xamarin hands over where Java takes an InputStream).</summary>
-    public partial class FilterInputStream : InputStream
-    {
-        readonly Stream stream;
-
-        protected FilterInputStream(Stream @in)
-        {
-            stream = @in ?? throw new Java.Lang.NullPointerException("in");
-        }
-
-        public override int Read() => ReadByteFrom(stream);
-
-        public override int Read(byte[] b, int off, int len) => ReadFrom(stream, b, off, len);
-
-        public override void Close() => stream.Dispose();
+        public virtual void Close() => stream.Dispose();
     }
 
     /// <summary>Reads its stream through a buffer.</summary>
-    public partial class BufferedInputStream : FilterInputStream
+    public partial class BufferedInputStream : InputStream
     {
         public BufferedInputStream(Stream @in) : base(new BufferedStream(@in ?? throw new Java.Lang.NullPointerException("in"))) { }
     }
@@ -92,22 +45,7 @@ namespace Java.IO
     /// <summary>Reads a file of the device's storage.</summary>
     public partial class FileInputStream : InputStream
     {
-        readonly FileStream stream;
-
-        public FileInputStream(File file) : this(file?.AbsolutePath) { }
-
-        public FileInputStream(string name)
-        {
-            if (name == null)
-                throw new Java.Lang.NullPointerException("name");
-            stream = OpenFile(name, FileMode.Open, FileAccess.Read);
-        }
-
-        public override int Read() => ReadByteFrom(stream);
-
-        public override int Read(byte[] b, int off, int len) => ReadFrom(stream, b, off, len);
-
-        public override void Close() => stream.Dispose();
+        public FileInputStream(File file) : base(OpenFile(file?.AbsolutePath ?? throw new Java.Lang.NullPointerException("name"), FileMode.Open, FileAccess.Read)) { }
 
         /// <summary>Opens a file as Java does: a missing file, a folder or a refused one is a FileNotFoundException.</summary>
         internal static FileStream OpenFile(string path, FileMode mode, FileAccess access)
@@ -126,20 +64,9 @@ namespace Java.IO
 
     public abstract partial class OutputStream : Java.Lang.Object
     {
-        /// <summary>Writes the low 8 bits of b.</summary>
-        public abstract void Write(int b);
+        public void Write(byte[] b) => Write(b, 0, b.Length);
 
-        public virtual void Write(byte[] b) => Write(b, 0, b.Length);
-
-        public virtual void Write(byte[] b, int off, int len)
-        {
-            if (b == null)
-                throw new Java.Lang.NullPointerException("b");
-            if (off < 0 || len < 0 || len > b.Length - off)
-                throw new Java.Lang.IndexOutOfBoundsException();
-            for (int i = 0; i < len; i++)
-                Write(b[off + i]);
-        }
+        public abstract void Write(byte[] b, int off, int len);
 
         public virtual void Flush() { }
 
@@ -148,35 +75,21 @@ namespace Java.IO
 
     public partial class FileOutputStream : OutputStream
     {
-        FileStream stream;
+        readonly FileStream stream;
 
-        public FileOutputStream(File file) : this(file, false) { }
-
-        public FileOutputStream(File file, bool append) : this(file?.AbsolutePath, append) { }
-
-        public FileOutputStream(string name) : this(name, false) { }
-
-        public FileOutputStream(string name, bool append)
+        public FileOutputStream(File file)
         {
-            if (name == null)
-                throw new Java.Lang.NullPointerException("name");
-            stream = FileInputStream.OpenFile(name, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            stream = FileInputStream.OpenFile(file?.AbsolutePath ?? throw new Java.Lang.NullPointerException("name"), FileMode.Create, FileAccess.Write);
         }
 
         FileStream Stream
         {
             get
             {
-                if (stream == null || !stream.CanWrite)
+                if (!stream.CanWrite)
                     throw new IOException("Stream Closed");
                 return stream;
             }
-        }
-
-        public override void Write(int b)
-        {
-            try { Stream.WriteByte((byte)b); }
-            catch (System.IO.IOException e) { throw new IOException(e.Message); }
         }
 
         public override void Write(byte[] b, int off, int len)
@@ -195,7 +108,7 @@ namespace Java.IO
             catch (System.IO.IOException e) { throw new IOException(e.Message); }
         }
 
-        public override void Close() => stream?.Dispose();
+        public override void Close() => stream.Dispose();
     }
 
     public abstract partial class Reader : Java.Lang.Object
@@ -203,37 +116,19 @@ namespace Java.IO
         /// <summary>Reads up to len chars; the count read, -1 at the end.</summary>
         public abstract int Read(char[] cbuf, int off, int len);
 
-        public virtual int Read()
-        {
-            var one = new char[1];
-            return Read(one, 0, 1) == -1 ? -1 : one[0];
-        }
-
         public abstract void Close();
     }
 
-    /// <summary>Decodes a byte stream to characters (UTF-8 unless a charset is named).</summary>
+    /// <summary>Decodes a byte stream to UTF-8 characters.</summary>
     public partial class InputStreamReader : Reader
     {
         StreamReader reader;
 
-        public InputStreamReader(Stream @in) : this(@in, Encoding.UTF8) { }
-
-        public InputStreamReader(Stream @in, string charsetName) : this(@in, EncodingOf(charsetName)) { }
-
-        InputStreamReader(Stream @in, Encoding encoding)
+        public InputStreamReader(Stream @in)
         {
             if (@in == null)
                 throw new Java.Lang.NullPointerException("in");
-            reader = new StreamReader(@in, encoding, false);
-        }
-
-        static Encoding EncodingOf(string charsetName)
-        {
-            if (charsetName == null)
-                throw new Java.Lang.NullPointerException("charsetName");
-            try { return Encoding.GetEncoding(charsetName); }
-            catch (ArgumentException) { throw new UnsupportedEncodingException(charsetName); }
+            reader = new StreamReader(@in, Encoding.UTF8, false);
         }
 
         public override int Read(char[] cbuf, int off, int len)

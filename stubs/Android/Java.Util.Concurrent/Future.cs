@@ -15,14 +15,11 @@ namespace Java.Util.Concurrent
 
     public partial class ExecutionException : Java.Lang.Exception
     {
-        public ExecutionException(string message, System.Exception cause) : base(message, cause) { }
-
         public ExecutionException(System.Exception cause) : base(cause?.ToString(), cause) { }
     }
 
     public partial class CancellationException : Java.Lang.IllegalStateException
     {
         public CancellationException() { }
-        public CancellationException(string message) : base(message) { }
     }
 }

@@ -106,8 +106,8 @@ namespace Java.Util
         /// <summary>Milliseconds since the epoch of the time the fields name.</summary>
         public long TimeInMillis
         {
-            get => (long)(Utc - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
-            set => Fill(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(value));
+            get => (long)(Utc - DateTime.UnixEpoch).TotalMilliseconds;
+            set => Fill(DateTime.UnixEpoch.AddMilliseconds(value));
         }
     }
 }

@@ -3,11 +3,7 @@ namespace Java.Util
 {
     public partial class Random : Java.Lang.Object
     {
-        readonly System.Random random;
-
-        public Random() { random = new System.Random(); }
-
-        public Random(long seed) { random = new System.Random(unchecked((int)(seed ^ (seed >> 32)))); }
+        readonly System.Random random = new System.Random();
 
         /// <summary>A number from 0 up to, not including, bound (bound must be positive).</summary>
         public int NextInt(int bound)

@@ -9,12 +9,8 @@ namespace Microsoft.AppCenter
     public enum LogLevel
     {
         Verbose = 2,
-        Debug = 3,
         Info = 4,
-        Warn = 5,
-        Error = 6,
         Assert = 7,
-        None = 99,
     }
 
     public partial class AppCenter
@@ -23,24 +19,10 @@ namespace Microsoft.AppCenter
 
         public static LogLevel LogLevel { get; set; } = LogLevel.Assert;
 
-        public static bool Configured { get; private set; }
-
-        /// <summary>The services started, by type.</summary>
-        public static readonly List<Type> StartedServices = new List<Type>();
-
-        public static string UserId { get; private set; }
-
-        public static void Start(string appSecret, params Type[] services)
-        {
-            Configured = true;
-            lock (StartedServices)
-                foreach (var service in services)
-                    if (!StartedServices.Contains(service))
-                        StartedServices.Add(service);
+        public static void Start(string appSecret, params Type[] services) =>
             AppCenterLog.Info("AppCenter", "AppCenter started with " + services.Length + " service(s).");
-        }
 
-        public static void SetUserId(string userId) => UserId = userId;
+        public static void SetUserId(string userId) { }
 
         public static Task<Guid?> GetInstallIdAsync() => Task.FromResult<Guid?>(installId);
     }
@@ -69,14 +51,10 @@ namespace Microsoft.AppCenter.Crashes
         public Exception Exception { get; set; }
     }
 
-    public partial class ErrorAttachmentLog
-    {
-    }
-
     public partial class Crashes
     {
         /// <summary>Records a handled error on the device ("error" records), with its properties.</summary>
-        public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
+        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
             string text = exception?.GetType().FullName + ": " + exception?.Message;
             if (properties != null && properties.Count > 0)
@@ -105,7 +83,6 @@ namespace Microsoft.AppCenter.Distribute
 
     public partial class ReleaseDetails
     {
-        public int Id { get; set; }
         public string ShortVersion { get; set; }
         public string Version { get; set; }
         public string ReleaseNotes { get; set; }

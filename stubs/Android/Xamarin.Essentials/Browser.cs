@@ -9,14 +9,11 @@ namespace Xamarin.Essentials
     public enum BrowserLaunchMode
     {
         SystemPreferred = 0,
-        External = 1,
     }
 
     public enum BrowserTitleMode
     {
-        Default = 0,
         Show = 1,
-        Hide = 2,
     }
 
     public partial class BrowserLaunchOptions

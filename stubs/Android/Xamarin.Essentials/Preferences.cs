@@ -74,13 +74,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static bool ContainsKey(string key)
-        {
-            lock (Gate) return Load().ContainsKey(key);
-        }
-
-        public static void Remove(string key) => Put(key, null, null);
-
         public static void Set(string key, string value) => Put(key, "string", value);
 
         public static void Set(string key, bool value) => Put(key, "boolean", value ? "true" : "false");
