@@ -6,6 +6,7 @@ using Android.Telephony;
 using Android.Views;
 using Android.Widget;
 using Smart_SMS.ContactDisplay;
+using Smart_SMS.Messages.GroupContact.Adapter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,14 +58,6 @@ namespace Smart_SMS.Invitation
             this.InviteNow.SetOnClickListener(this);
         }
 
-        public class ViewHolder : Java.Lang.Object
-        {
-            public MaterialCardView ContactCircleLetter;
-            public TextView FirstLetter;
-            public TextView ContactName, ContactPhone;
-            public CheckBox ContactCheck;
-        }
-
         #region All Key override For Adapter
 
         public override ContactItemParam this[int position] { get { return ContactList[position]; } }
@@ -80,11 +73,11 @@ namespace Smart_SMS.Invitation
         {
             var item = ContactList[position];
 
-            ViewHolder holder;
+            ContactGroupAdapter.ViewHolder holder;
             if (convertView == null)
             {
                 convertView = CurrentContext.LayoutInflater.Inflate(Resource.Layout.ContactGroupCard, null);
-                holder = new ViewHolder()
+                holder = new ContactGroupAdapter.ViewHolder()
                 {
                     FirstLetter = convertView.FindViewById<TextView>(Resource.Id.FirstLetter),
                     ContactName = convertView.FindViewById<TextView>(Resource.Id.ContactName),
@@ -97,7 +90,7 @@ namespace Smart_SMS.Invitation
             }
             else
             {
-                holder = (ViewHolder)convertView.Tag;
+                holder = (ContactGroupAdapter.ViewHolder)convertView.Tag;
             }
 
             holder.ContactCircleLetter.Background.SetColorFilter(Color.ParseColor(item.Color ?? App.RandomColor), PorterDuff.Mode.Darken);
