@@ -763,7 +763,7 @@ namespace Smart_SMS
                 return;
             }
 
-            string channelId = "evroren.smartsms.notification";
+            string channelId = ChannelId;
             var notificationChannel = new NotificationChannel(channelId,
                                                               "FCM Notifications",
                                                               NotificationImportance.Default)

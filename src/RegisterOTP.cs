@@ -64,7 +64,7 @@ namespace Smart_SMS
 
             // Start listening for SMS messages
             var client = SmsRetriever.GetClient(this);
-            // The retriever only starts listening here. The message text is expected to arrive in
+            // The retriever only starts listening here. SmsRetrieverReceiver puts the message text in
             // App.PinLicenseText, which CheckStatus polls.
             var task = client.StartSmsRetriever();
 

@@ -29,13 +29,14 @@ namespace SmartSms.Tests
         [Fact]
         public void CallsAreLoggedAndAnsweredBySms()
         {
-            BehindTheLicence("MISSEDCALL = 1, MISSMSG = 'Sorry I missed your call', INCOMINGCALL = 1, INMSG = 'Thanks for calling', OUTMSG = 'Nice talking'");
+            BehindTheLicence("MISSEDCALL = 1, MISSMSG = 'Sorry I missed your call', INCOMINGCALL = 1, INMSG = 'Thanks for calling', OUTGOINGCALL = 1, OUTMSG = 'Nice talking', REPEATMODE = 2");
 
             string Output = Call("missed", "9000000001");
             Assert.Contains("sms: ", Output);
             Assert.Contains("notification: Message Processed : +919000000001: Sorry I missed your call", Output);
             Call("in", "9000000002");
-            Sql("UPDATE SETTINGS SET OUTGOINGCALL = 1");
+            // An answered incoming call gets its own message alone, also once its call-log row is read.
+            Run("wait 6");
             Call("out", "09000000003");
 
             Assert.Equal(new[] { "+919000000001: Sorry I missed your call", "+919000000002: Thanks for calling", "+919000000003: Nice talking" }, Sent());

@@ -68,6 +68,12 @@ namespace SmartSms.Tests
             Assert.Contains("toast: License Is Not Active Or Expired.", Output);
             Assert.IsType<RegisterOtp>(Device.CurrentActivity);
             Assert.True(Shown("btnRegisterNow"));
+
+            // The licence SMS that the retriever reads fills both fields, and is refused.
+            Output = Run("sms +910000000000 Your Smart SMS licence key KLMNP-QRST-VWXY-Z234-5678 is 48213; wait 4");
+            Assert.Equal("KLMNP-QRST-VWXY-Z234-5678", TextOf("txtKeyNumber"));
+            Assert.Equal("48213", TextOf("txtOtpNumber"));
+            Assert.Contains("toast: License Is Not Active Or Expired.", Output);
         }
 
         [Fact]

@@ -171,17 +171,19 @@ namespace SmartSms.Tests
         [Fact]
         public void TappedPushOpensItsPageFromTheMainScreen()
         {
-            Run("start; click AllowButton");
-            string Output = Run("push title=Offer body=\"Half price\" action=url action_destination=http://offers.example/deal");
-            Assert.Contains("notification: Offer: Half price", Output);
+            // The main screen creates the channel the pushes are shown on.
+            Run(Behind);
+            Assert.Contains("notification: Offer: Half price", Run("push title=Offer body=\"Half price\" action=url action_destination=http://offers.example/deal"));
+            string Output = Run("push title=Second body=two action=url action_destination=http://offers.example/second");
+            Assert.Contains("notification: Second: two", Output);
 
-            Output = Run("tap Offer");
+            Output = Run("tap Second");
             Assert.IsType<VerifyAccount>(Device.CurrentActivity);
-            Assert.Empty(Device.Notifications);
-            Assert.Equal("http://offers.example/deal", App.OpenWebUrl);
+            Assert.DoesNotContain(Device.Notifications, n => n.Notification.ContentTitle == "Second");
+            Assert.Equal("http://offers.example/second", App.OpenWebUrl);
 
             Output = Run("open MainActivity");
-            Assert.Contains("act=android.intent.action.VIEW dat=http://offers.example/deal", Output);
+            Assert.Contains("act=android.intent.action.VIEW dat=http://offers.example/second", Output);
             Assert.Equal("", App.OpenWebUrl);
         }
 

@@ -117,6 +117,7 @@ namespace Smart_SMS.CallDetector
                     LockscreenVisibility = NotificationVisibility.Public,
                 };
                 Android.Support.V4.App.NotificationManagerCompat Manager = Android.Support.V4.App.NotificationManagerCompat.From(CurrentContext);
+                ((NotificationManager)CurrentContext.GetSystemService(Context.NotificationService)).CreateNotificationChannel(Channel);
                 Android.Graphics.Bitmap Icon = Android.Graphics.BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Mipmap.icon);
 
                 var summaryNotification =

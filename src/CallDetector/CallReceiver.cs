@@ -127,7 +127,7 @@ namespace Smart_SMS.CallDetector
                     if (!CallDuration.Equals("0"))
                     {
                         App.CallDuration = CallDuration;
-                        ProcessMessage(CorrectNumber(CallingNumber), CallStartTime, "Outgoing End", CallingSim);
+                        if (Cursor.GetInt(Cursor.GetColumnIndex(CallLog.Calls.Type)) == CallLog.Calls.OutgoingType) ProcessMessage(CorrectNumber(CallingNumber), CallStartTime, "Outgoing End", CallingSim);
                     }
                 }
             }
@@ -934,6 +934,7 @@ namespace Smart_SMS.CallDetector
                 {
                     LockscreenVisibility = NotificationVisibility.Private
                 };
+                (CurrentContext.GetSystemService(Android.Content.Context.NotificationService) as NotificationManager).CreateNotificationChannel(channel);
                 NotificationManagerCompat notificationManager = NotificationManagerCompat.From(CurrentContext);
 
                 Bitmap LargeIcon = BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Drawable.loginsplash);
@@ -990,6 +991,7 @@ namespace Smart_SMS.CallDetector
                 {
                     LockscreenVisibility = NotificationVisibility.Public
                 };
+                (CurrentContext.GetSystemService(Android.Content.Context.NotificationService) as NotificationManager).CreateNotificationChannel(channel);
                 NotificationManagerCompat notificationManager = NotificationManagerCompat.From(CurrentContext);
 
                 Bitmap LargeIcon = BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Drawable.loginsplash);
@@ -1262,6 +1264,7 @@ namespace Smart_SMS.CallDetector
                 {
                     LockscreenVisibility = NotificationVisibility.Public
                 };
+                (CurrentContext.GetSystemService(Android.Content.Context.NotificationService) as NotificationManager).CreateNotificationChannel(channel);
                 NotificationManagerCompat notificationManager = NotificationManagerCompat.From(CurrentContext);
                 Bitmap LargeIcon = BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Drawable.loginsplash);
                 NotificationCompat.Builder notificationBuilder = new NotificationCompat.Builder(CurrentContext, channel.Id)
@@ -1332,6 +1335,7 @@ namespace Smart_SMS.CallDetector
                 {
                     LockscreenVisibility = NotificationVisibility.Public
                 };
+                (CurrentContext.GetSystemService(Android.Content.Context.NotificationService) as NotificationManager).CreateNotificationChannel(channel);
                 NotificationManagerCompat notificationManager = NotificationManagerCompat.From(CurrentContext);
                 Bitmap LargeIcon = BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Drawable.loginsplash);
                 Bitmap LocalImage = BitmapFactory.DecodeFile(ImageUrl);

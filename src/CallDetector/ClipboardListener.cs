@@ -107,6 +107,7 @@ namespace Smart_SMS.CallDetector
                     LockscreenVisibility = NotificationVisibility.Public
                 };
                 NotificationManagerCompat notificationMgr = NotificationManagerCompat.From(Android.App.Application.Context);
+                ((NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService)).CreateNotificationChannel(NotifyChannel);
 
                 Android.Graphics.Bitmap icon = Android.Graphics.BitmapFactory.DecodeResource(Android.App.Application.Context.Resources, Resource.Drawable.logo_dialer);
                 NotificationCompat.Builder builder = new NotificationCompat.Builder(Android.App.Application.Context, NotifyChannel.Id)

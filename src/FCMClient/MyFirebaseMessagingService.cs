@@ -47,9 +47,9 @@ namespace FCMClient
                 Log.Debug(key, IData[key]);
             }
             
-            // The request code is the shared NotificationId, and OneShot lets the intent fire only
-            // once, so each new push gives a fresh PendingIntent for that same slot.
-            var pendingIntent = PendingIntent.GetActivity(this, NotificationId, intent, PendingIntentFlags.OneShot);
+            // The request code is the shared NotificationId, so UpdateCurrent puts each new push's
+            // extras into the PendingIntent of that same slot; OneShot lets it fire only once.
+            var pendingIntent = PendingIntent.GetActivity(this, NotificationId, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             
             if (!string.IsNullOrEmpty(Image))
             {

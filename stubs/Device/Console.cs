@@ -46,6 +46,7 @@ namespace Phone
   accessibility on|off          turn the app's accessibility service on or off in the settings
   picture <file>                add a picture to the gallery
   push <key=value>...           a Firebase data message
+  sms <from> <text>             an SMS reaches the phone (the app's SMS Retriever reads it while it waits)
   sql <statement>               run SQL on the app's database (rows for a query)";
 
         #region Setup
@@ -237,6 +238,10 @@ namespace Phone
                 case "picture":
                     return "  gallery: " + Device.AddGalleryPicture(Path.GetFullPath(Need(rest, "picture <file>")));
                 case "push": return Push(rest);
+                case "sms":
+                    string sender = FirstWord(Need(rest, "sms <from> <text>"), out string body);
+                    Device.ReceiveSms(sender, body);
+                    return "";
                 case "sql": return Sql(Need(rest, "sql <statement>"));
                 default:
                     throw new CommandException("unknown command \"" + verb + "\" (help lists them)");

@@ -294,10 +294,9 @@ namespace evroren.smartsms
                 Intent intent = new Intent(CurrentContext, Type);
                 PendingIntent pendingIntent = PendingIntent.GetActivity(CurrentContext, 0, intent, 0);
 
-                // Creating the channel object does not register it, so posting to this id depends
-                // on the channel being created somewhere else.
                 NotificationChannel notificationChannel = new NotificationChannel(NotificationChannelId, NotificationChannelName, NotificationImportance.High);
                 notificationChannel.LockscreenVisibility = NotificationVisibility.Public;
+                ((NotificationManager)CurrentContext.GetSystemService(Context.NotificationService)).CreateNotificationChannel(notificationChannel);
 
                 NotificationManagerCompat mNotifyMgr = NotificationManagerCompat.From(CurrentContext);
 

@@ -48,6 +48,8 @@ namespace Android.OS
         /// <summary>The string under a key; a value of another type gives null (Android logs the mismatch).</summary>
         public string GetString(string key) => GetValue(key) as string;
 
+        public Java.Lang.Object Get(string key) => GetValue(key) as Java.Lang.Object;
+
         public int GetInt(string key, int defaultValue = 0) => GetValue(key) is int i ? i : defaultValue;
 
         public string[] GetStringArray(string key) => GetValue(key) as string[];

@@ -31,6 +31,7 @@ namespace Android
                 SmsResultCode = Result.Ok;
                 SmsDeliveryReports = true;
                 fcmToken = null;
+                smsRetrieverUntil = null;
                 accessibilityServices.Clear();
                 whatsAppScreen = null;
                 whatsAppSent.Clear();
@@ -489,6 +490,32 @@ namespace Android
             StartService(null, intent, false);
             WaitIdle();
             return true;
+        }
+
+        static DateTime? smsRetrieverUntil;
+
+        /// <summary>The app starts the SMS Retriever: Play services wait five minutes for one message.</summary>
+        internal static void StartSmsRetriever()
+        {
+            lock (phoneGate) smsRetrieverUntil = Now.AddMinutes(5);
+        }
+
+        /// <summary>An SMS reaches the phone. While the app's retriever waits, it hands the text to the app once, in
+        /// the SMS_RETRIEVED broadcast with status SUCCESS. Waits until idle.</summary>
+        public static void ReceiveSms(string from, string text)
+        {
+            AddRecord("sms", from + ": " + text);
+            lock (phoneGate)
+            {
+                if (!(smsRetrieverUntil >= Now))
+                    return;
+                smsRetrieverUntil = null;
+            }
+            var intent = new Intent(Android.Gms.Auth.Api.Phone.SmsRetriever.SmsRetrievedAction);
+            intent.SetPackage(PackageName);
+            intent.PutExtra(Android.Gms.Auth.Api.Phone.SmsRetriever.ExtraStatus, new Android.Gms.Common.Apis.Statuses(Android.Gms.Common.Apis.CommonStatusCodes.Success));
+            intent.PutExtra(Android.Gms.Auth.Api.Phone.SmsRetriever.ExtraSmsMessage, text);
+            Broadcast(intent);
         }
 
         #endregion

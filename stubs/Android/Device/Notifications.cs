@@ -13,8 +13,6 @@ namespace Android
             public string Tag;
             public int Id;
             public Notification Notification;
-            /// <summary>False when the channel was never created on SDK 26+ (Android then does not show it).</summary>
-            public bool ChannelExists;
             public override string ToString() => "#" + Id + " " + Notification;
         }
 
@@ -44,18 +42,21 @@ namespace Android
             lock (channels) return id != null && channels.TryGetValue(id, out var channel) ? channel : null;
         }
 
-        /// <summary>Posts (or replaces, by tag and id) a notification, and records it.</summary>
+        /// <summary>Posts (or replaces, by tag and id) a notification, and records it; on SDK 26+ one on a channel that
+        /// was never created is dropped, as Android does.</summary>
         internal static void PostNotification(string tag, int id, Notification notification)
         {
-            bool channelExists = SdkLevel < 26 || ChannelOf(notification.ChannelId) != null;
-            var posted = new PostedNotification { Tag = tag, Id = id, Notification = notification, ChannelExists = channelExists };
+            if (SdkLevel >= 26 && ChannelOf(notification.ChannelId) == null)
+            {
+                Logger?.Invoke("W/NotificationService: No Channel found for pkg=" + PackageName + ", channelId=" + notification.ChannelId + ", id=" + id);
+                return;
+            }
+            var posted = new PostedNotification { Tag = tag, Id = id, Notification = notification };
             lock (shade)
             {
                 shade.RemoveAll(n => n.Id == id && n.Tag == tag);
                 shade.Add(posted);
             }
-            if (!channelExists)
-                Logger?.Invoke("W/NotificationService: No Channel found for pkg=" + PackageName + ", channelId=" + notification.ChannelId + ", id=" + id);
             AddRecord("notification", notification.ToString(), posted);
         }
 
