@@ -51,6 +51,16 @@ namespace SmartSms.Tests
         }
 
         [Fact]
+        public void SecondPickAddsOnlyTheContactTickedInIt()
+        {
+            Run(Bulk + "; click ImportContact; item ContactListView 0 ContactCheck; click Import; back; item listView 0; " +
+                "click ImportContact; item ContactListView 1 ContactCheck");
+            Assert.Equal("1 Selected.", TextOf("SelectedCount"));
+            Assert.Contains("toast: 1 Contact(s) Added.", Run("click Import"));
+            Assert.Equal(new[] { "+919876543211" }, App.BulkItemContact.Select(c => c.Phone));
+        }
+
+        [Fact]
         public void ScheduledSmsIsSentAtItsTimeAndMarkedSent()
         {
             string Output = Run(Dashboard + "; item listView 1; click scheduleMessage");
@@ -89,8 +99,7 @@ namespace SmartSms.Tests
 
             // After the group's picker the bulk picker adds to the bulk list again.
             Run("click ImportContact; item ContactListView 0 ContactCheck; click Import");
-            // The contact ticked for the group is still ticked in the cached list.
-            Assert.Equal("Total Selected Contact : 2", TextOf("SelectedContactCount"));
+            Assert.Equal("Total Selected Contact : 1", TextOf("SelectedContactCount"));
 
             Run("click SelectGroup; type SearchContactGroup fam");
             Assert.Equal("Family", TextOf("ContactName"));

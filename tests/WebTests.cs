@@ -35,8 +35,8 @@ namespace SmartSms.Tests
             return Server.Program.Start(int.Parse(Port), null, Environment.GetEnvironmentVariable("SMARTSMS_SERVER_CA"));
         }
 
-        string AddProfile(string Name = "Ravi Kumar") =>
-            Run($"open Profile; type fullname_edt {Name}; type mobile_number_edt 9876543210; type email_edt ravi@example.com; " +
+        string AddProfile(string Name = "Ravi Kumar", string Choices = "") =>
+            Run($"open Profile; {Choices}; type fullname_edt {Name}; type mobile_number_edt 9876543210; type email_edt ravi@example.com; " +
                 $"type post_edt Senior Advisor; picture {Face}; click add_profile_photo_btn; click save_profile_btn");
 
         string Field(string Id, string Key) => Vendor.Profile(Id)?[Key]?.ToString();
@@ -53,6 +53,15 @@ namespace SmartSms.Tests
             Assert.Contains("https://weblink.example/profile/?id=1", Sql("SELECT WEBLINKURL FROM SETTINGS"));
             Assert.Equal("1", App.GetSettings("ServerId"));
             Assert.Contains("dat=https://weblink.example/profile/?id=1", Run("click live_profile_btn"));
+        }
+
+        [Fact]
+        public void DigitalCardOneIsTemplateTwo()
+        {
+            Run(OpenMain);
+            AddProfile(Choices: "check weblink_temp_two_rdo; check weblink_temp_two_one_rdo");
+            Assert.Equal("2", Field("1", "tempId"));
+            Assert.Equal(new[] { "2" }, Rows("SELECT WEBLINKTYPE FROM PROFILE"));
         }
 
         [Fact]

@@ -41,6 +41,8 @@ namespace Smart_SMS.Invitation
         {
             CurrentContext = Con;
             ContactList = ListContact;
+            // The cached contacts keep the ticks of an earlier pick, so the picker clears them.
+            ContactList.ForEach(x => { x.IsChecked = false; });
             this.ResultType = ResultType;
             TempListContact = new List<ContactItemParam>();
             SelectedList = new List<ContactItemParam>();

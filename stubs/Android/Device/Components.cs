@@ -525,9 +525,12 @@ namespace Android
             string package = target.Package ?? target.Component?.PackageName;
             bool installed;
             lock (InstalledPackages) installed = package == null || package == PackageName || InstalledPackages.ContainsKey(package);
-            if (!installed)
+            if (!installed && target == intent)
                 throw new ActivityNotFoundException("No Activity found to handle " + intent);
             AddRecord("intent", prefix + target.Describe(), target);
+            // A chooser whose app is not installed opens with no apps in it.
+            if (!installed)
+                target = intent;
             OutsideAnswer answer = null;
             foreach (var app in OutsideApps.ToArray())
                 if ((answer = app(target)) != null)
