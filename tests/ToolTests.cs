@@ -39,10 +39,12 @@ namespace SmartSms.Tests
             Assert.IsType<Smart_SMS.ContactDisplay.CallerSettings>(Device.CurrentActivity);
             Assert.Equal("0", TextOf("count_type_two"));
 
-            Output += Run("click btn_add_type2; item ContactList 0 BtnAdd; check EveryCall; type MsgTxt Hello Alice; click BtnAddConfirm; back");
+            Output += Run("click btn_add_type2; item ContactList 0 BtnAdd; check EveryCall; type MsgTxt Hello Alice; click BtnAddConfirm; item ContactList 1 BtnAdd; click BtnAddConfirm; back");
             Assert.Contains("toast: Record Has Been Added.", Output);
-            Assert.Equal("1", TextOf("count_type_two"));
+            Assert.Equal("2", TextOf("count_type_two"));
             Assert.Contains("Alice | +919876543210 | 2 | 3 | Hello Alice", Sql("SELECT CONTACTNAME, CONTACTNUMBER, EXCEPTIONTYPE, CALLTYPEFLAG, CUSMESSAGE FROM EXCEPTIONCONTACTS"));
+            // A new contact's dialog shows Incoming Calls ticked and saves that, not the previous pick.
+            Assert.Contains("Bob | 1", Sql("SELECT CONTACTNAME, CALLTYPEFLAG FROM EXCEPTIONCONTACTS"));
 
             // Manage shows the stored entry with its call type and message, and saves changes to it.
             Output = Run("click btn_manage_type2; item ContactListView 0 BtnManage");
@@ -55,8 +57,8 @@ namespace SmartSms.Tests
             Output = Run("item ContactListView 0 BtnDelete");
             Assert.Contains("toast: Record Has Been Deleted.", Output);
             Assert.IsType<Smart_SMS.ContactDisplay.CallerSettings>(Device.CurrentActivity);
-            Assert.Equal("0", TextOf("count_type_two"));
-            Assert.Contains("(0 rows)", Sql("SELECT * FROM EXCEPTIONCONTACTS"));
+            Assert.Equal("1", TextOf("count_type_two"));
+            Assert.DoesNotContain("Alice", Sql("SELECT CONTACTNAME FROM EXCEPTIONCONTACTS"));
         }
 
         [Fact]

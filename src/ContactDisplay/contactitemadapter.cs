@@ -76,9 +76,9 @@ namespace Smart_SMS.ContactDisplay
         #endregion
 
         /// <summary>
-        /// Call direction saved with an entry: 1 incoming only, 2 outgoing only, 3 every call. It
-        /// keeps the last chosen value between dialogs until one of the radio buttons or
-        /// DisplayData sets it again.
+        /// Call direction saved with an entry: 1 incoming only, 2 outgoing only, 3 every call.
+        /// DisplayData sets it for each dialog, 1 for a new contact, until one of the radio buttons
+        /// changes it.
         /// </summary>
         int CallTypeAllowed = 1;
 
@@ -476,6 +476,8 @@ namespace Smart_SMS.ContactDisplay
 
 
             }
+            else
+                CallTypeAllowed = 1;
         }
 
         public void AddContactToType()
