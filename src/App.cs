@@ -383,7 +383,7 @@ namespace Smart_SMS
             var exif = new ExifInterface(fileName);
             var orientation = exif.GetAttribute(ExifInterface.TagOrientation);
             // EXIF orientation 3, 6 and 8 are rotated 180, 90 and 270 degrees. Any other value,
-            // including a missing tag, is also rotated 90 degrees by the default branch.
+            // including a missing tag, is left as it is by the default branch.
             switch (orientation)
             {
                 case "0":
@@ -405,9 +405,6 @@ namespace Smart_SMS
                     matrix.Dispose();
                     break;
                 default:
-                    matrix.PreRotate(90);
-                    resizedBitmap = Bitmap.CreateBitmap(resizedBitmap, 0, 0, resizedBitmap.Width, resizedBitmap.Height, matrix, false);
-                    matrix.Dispose();
                     break;
             }
 
@@ -587,6 +584,7 @@ namespace Smart_SMS
                     }
                     ConCur.MoveToNext();
                 }
+                ConCur.Close();
 
                 // The list is sorted by name only after deduplication, so which duplicate survives
                 // depends on cursor order.

@@ -531,6 +531,7 @@ namespace Smart_SMS
         public void OnRefresh()
         {
             Offset = 0;
+            PreviousTotal = 0;
             var loadCalls = new FetchData(this, this, CallListSwipeView, this);
             loadCalls.Execute();
         }
@@ -611,6 +612,7 @@ namespace Smart_SMS
             private readonly ProgressBar ToolProgress;
             private readonly MainActivity Main;
             private readonly Smart_SMS.HelperClass.IOnLogLoadCompleted LoadComplete;
+            private List<CallParam> Page;
 
             public FetchData(Context CurrentContext, MainActivity Main, SwipeRefreshLayout CallListSwipeView,
                 Smart_SMS.HelperClass.IOnLogLoadCompleted LoadComplete, ProgressBar ToolProgress = null)
@@ -632,20 +634,21 @@ namespace Smart_SMS
 
             protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
             {
-                if (Main.Offset == 0)
-                {
-                    Main.CallList.Clear();
-                    Main.CallList = new List<CallParam>();
-                    Main.CallList = App.SmartDatabse.GetCallLog(CurrentContext, Main.Offset);
-                }
-                else
-                    Main.CallList.AddRange(App.SmartDatabse.GetCallLog(CurrentContext, Main.Offset));
-                Main.Offset += 50;
+                Page = App.SmartDatabse.GetCallLog(CurrentContext, Main.Offset);
                 return null;
             }
 
             protected override void OnPostExecute(Java.Lang.Object result)
             {
+                if (Main.Offset == 0)
+                {
+                    Main.CallList.Clear();
+                    Main.CallList = new List<CallParam>();
+                    Main.CallList = Page;
+                }
+                else
+                    Main.CallList.AddRange(Page);
+                Main.Offset += 50;
                 if (ToolProgress != null)
                     ToolProgress.Visibility = ViewStates.Gone;
                 else
@@ -797,7 +800,7 @@ namespace Smart_SMS
             if (requestCode == 1001 && resultCode == Result.Ok && data != null)
             {
                 Android.Net.Uri SelectedUri = data.Data;
-                string FileName = "";
+                string FileName = App.AppDatabaseFile;
                 var req = new Java.IO.File("" + FileName);
                 int size = (int)req.Length();
                 var bytes = new byte[size];
@@ -817,16 +820,20 @@ namespace Smart_SMS
             {
                 Android.Net.Uri SelectedUri = data.Data;
                 var input = ContentResolver.OpenInputStream(SelectedUri);
-                byte[] binary = new byte[input.Length];
-                var Chars = input.Read(binary);
+                var Buffer = new MemoryStream();
+                input.CopyTo(Buffer);
+                byte[] binary = Buffer.ToArray();
+                var Chars = binary.Length;
                 input.Close();
                 if (Chars > 0)
                 {
-                    string FileName = "";
+                    string FileName = App.AppDatabaseFile;
+                    App.SmartDatabse.CloseDatabase();
                     var req = new Java.IO.File("" + FileName);
                     var Output = new Java.IO.FileOutputStream(req);
                     Output.Write(binary);
                     Output.Flush(); Output.Close();
+                    App.SmartDatabse = new SmartDatabase(this);
                 }
             }
         }

@@ -246,7 +246,7 @@ namespace Smart_SMS
         /// The message is expected to read "...key &lt;licence key&gt; is &lt;code&gt;...". The
         /// text after the first "key" and before the next "is" is the key, and the first five
         /// characters after "is" are the code. A message without both words, or a code shorter than
-        /// five characters, throws an exception.
+        /// five characters, leaves the key and code to be typed.
         /// </summary>
         private async void RegisterApplication(string Key, string PinNum = "", string KeyNum = "")
         {
@@ -254,9 +254,19 @@ namespace Smart_SMS
 
             if (!String.IsNullOrEmpty(Key))
             {
-                string[] ExtractText = Key.Split(new string[] { "key" }, StringSplitOptions.None)[1].Split(new string[] { "is" }, StringSplitOptions.None);
-                PinNum = ExtractText[1].Trim().Substring(0, 5);
-                KeyNum = ExtractText[0].Trim();
+                try
+                {
+                    string[] ExtractText = Key.Split(new string[] { "key" }, StringSplitOptions.None)[1].Split(new string[] { "is" }, StringSplitOptions.None);
+                    PinNum = ExtractText[1].Trim().Substring(0, 5);
+                    KeyNum = ExtractText[0].Trim();
+                }
+                catch (Exception)
+                {
+                    Register.Visibility = ViewStates.Visible;
+                    ActionProgress.Visibility = ViewStates.Gone;
+                    OtpTimerText.Visibility = ViewStates.Gone;
+                    return;
+                }
             }
             KeyNumber.Text = KeyNum;
             OtpNumber.Text = PinNum;
@@ -300,6 +310,12 @@ namespace Smart_SMS
         protected override void OnPause()
         {
             base.OnPause();
+        }
+
+        protected override void OnDestroy()
+        {
+            State.tmr?.Dispose();
+            base.OnDestroy();
         }
 
 

@@ -253,8 +253,8 @@ namespace Smart_SMS
             }
 
         /// <summary>
-        /// Both branches retry the action without checking grantResults, so a denied permission
-        /// still calls InsertNewContact or CompleteCall.
+        /// The contact branch retries without checking grantResults, so a denied permission still
+        /// calls InsertNewContact; the call is placed only when the permission was granted.
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
         {
@@ -264,7 +264,8 @@ namespace Smart_SMS
                     InsertNewContact();
                     break;
                 case REQUEST_CALL_PHONE:
-                    CompleteCall();
+                    if (grantResults.Length > 0 && grantResults[0] == Android.Content.PM.Permission.Granted)
+                        CompleteCall();
                     break;
             }
         }

@@ -238,7 +238,8 @@ namespace Smart_SMS
                     }
                 case REQUEST_CALL_PHONE:
                     {
-                        CompleteCall();
+                        if (grantResults.Length > 0 && grantResults[0] == Android.Content.PM.Permission.Granted)
+                            CompleteCall();
                         break;
                     }
             }

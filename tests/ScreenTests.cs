@@ -74,6 +74,17 @@ namespace SmartSms.Tests
             Assert.Equal("KLMNP-QRST-VWXY-Z234-5678", TextOf("txtKeyNumber"));
             Assert.Equal("48213", TextOf("txtOtpNumber"));
             Assert.Contains("toast: License Is Not Active Or Expired.", Output);
+
+            // A screen left behind counts down no more.
+            Run("back; open RegisterOtp; back");
+            string Left = App.OtpTimer;
+            Run("wait 2.5");
+            Assert.Equal(Left, App.OtpTimer);
+
+            // A message without the key and code leaves them to be typed.
+            Output = Run("open RegisterOtp; sms +910000000000 Your Smart SMS code is ready; wait 4");
+            Assert.DoesNotContain("uncaught", Output);
+            Assert.True(Shown("btnRegisterNow"));
         }
 
         [Fact]
@@ -101,6 +112,16 @@ namespace SmartSms.Tests
             Assert.IsType<VerifyAccount>(Device.CurrentActivity);
             Run("open VerificationFailed; click IgnoreButton");
             Assert.Null(Device.CurrentActivity);
+
+            // A refused call permission places no call.
+            NewPhone();
+            Device.DeniedPermissions.Add(Manifest.Permission.CallPhone);
+            App.ServiceMessage = "Your licence has expired. You can call Ravi-9876543210 for license details.";
+            Output = Run("start; click AllowButton; open ServiceMessage; menu main_menu_make_call; open VerificationFailed; menu HelpSupport_Call");
+            Assert.Contains("permission: android.permission.CALL_PHONE", Output);
+            Assert.DoesNotContain("uncaught", Output);
+            Assert.DoesNotContain("action.CALL", Output);
+            Assert.IsType<VerificationFailed>(Device.CurrentActivity);
         }
 
         #endregion
@@ -159,6 +180,12 @@ namespace SmartSms.Tests
             Assert.Contains("snackbar: Phone Number Blocked. [Undo]", Run("swipe CallListView 1 left; dialog Undo"));
             Run("wait 5.5");
             Assert.Contains("(0 rows)", Blocked());
+
+            // After all pages were loaded, a pull starts the paging again.
+            Sql("INSERT INTO CALLLOG(DATES,TIME,CELLNUMBER,CALLTYPE,LOG,SENTBY,FLAG) WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i+1 FROM n WHERE i<100) " +
+                "SELECT '2026-10-01', printf('09:%02d:%02d', i / 60, i % 60), printf('8000000%03d', i), 'Missed Call', '', '', 0 FROM n");
+            Run("pull CallListSwipeView; scroll CallListView end; scroll CallListView end; scroll CallListView end; scroll CallListView end");
+            Assert.Contains("CallListView 162 rows", Run("pull CallListSwipeView; scroll CallListView end; scroll CallListView end; scroll CallListView end; screen"));
         }
 
         [Fact]

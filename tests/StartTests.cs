@@ -42,5 +42,23 @@ namespace SmartSms.Tests
             Assert.Contains(Device.RegisteredReceivers, r => r.receiver is evroren.smartsms.CallBroadCastReciever
                 && r.filter.HasAction("android.intent.action.PHONE_STATE") && r.filter.HasAction("android.intent.action.NEW_OUTGOING_CALL"));
         }
+
+        [Fact]
+        public void DeniedPermissionStopsTheStartAndAllowAsksAgain()
+        {
+            // The call log was granted earlier; the user refuses the phone call permission.
+            Device.AskPermission(Manifest.Permission.ReadCallLog);
+            Device.DeniedPermissions.Add(Manifest.Permission.CallPhone);
+            string Output = Run("start; click AllowButton; screen");
+            Assert.Contains("toast: Some Important Permssion Is Denied.", Output);
+            Assert.Contains("TextView #AllowTextview \"Allow\"", Output);
+            Assert.IsType<Smart_SMS.Permission.PermissionActivity>(Device.CurrentActivity);
+
+            // Allow asks again for the permission refused once, and the user grants it.
+            Device.DeniedPermissions.Clear();
+            Output = Run("click AllowButton");
+            Assert.Contains("permission: android.permission.CALL_PHONE", Output);
+            Assert.IsType<VerifyAccount>(Device.CurrentActivity);
+        }
     }
 }

@@ -139,10 +139,24 @@ namespace SmartSms.Tests
             Assert.Equal("", Numbers());
             Assert.Contains("(0 rows)", Sql("SELECT * FROM MESSAGELOG"));
             Assert.Single(Directory.GetFiles(App.AppBackupDatabaseDirectory, "*.db"));
+            // A second delete keeps the first backup beside its own; no name holds a colon.
+            Run("click DeleteSmartDatabse");
+            string[] Backups = Directory.GetFiles(App.AppBackupDatabaseDirectory, "*.db");
+            Assert.Equal(2, Backups.Length);
+            Assert.DoesNotContain(Backups, b => Path.GetFileName(b).Contains(':'));
 
             Output = Run("click AppFeedback; type appproblemtext It stops; picture " + Picture("shot.png", 200) + "; click feed_cardimagetwo; click send_feedback");
             Assert.Contains("act=android.intent.action.SEND typ=image/jpeg", Output);
             Assert.Contains("STREAM=content://evroren.smartsms.fileprovider/external/DCIM/Camera/shot.png, android.intent.extra.TEXT=It stops, jid=910000000000@s.whatsapp.net", Output);
+
+            // Without the call permission, Call asks for it and places no call.
+            NewPhone();
+            Device.DeniedPermissions.Add(Manifest.Permission.CallPhone);
+            Run("start; click AllowButton");
+            Output = Run("open About; click AppCall");
+            Assert.Contains("permission: android.permission.CALL_PHONE", Output);
+            Assert.DoesNotContain("uncaught", Output);
+            Assert.DoesNotContain("action.CALL", Output);
         }
 
         [Fact]

@@ -237,6 +237,12 @@ namespace SmartSms.Tests
             Assert.Contains("dialog: BottomSheetDialog [Update Now] [Later]", Run("open MainActivity"));
             Assert.Contains(Vendor.Requests, r => r.EndsWith("update.php?Action=Beta"));
             Assert.Contains("#ReleaseNote \"Beta seven\"", Run("back; screen"));
+
+            // The dashboard's check says so when the server fails.
+            Vendor.WriteFile("releases.json", "{");
+            string Output = Run("open Dashboard; item listView 12");
+            Assert.Contains("toast: No Response From Server. Check Again.", Output);
+            Assert.DoesNotContain("uncaught", Output);
         }
 
         [Fact]

@@ -100,6 +100,11 @@ namespace Smart_SMS.AboutPage
                     StartActivity(typeof(Activities.AppFeedback));
                     break;
                 case Resource.Id.AppCall:
+                    if (Android.Support.V4.Content.ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone) != Android.Content.PM.Permission.Granted)
+                    {
+                        Android.Support.V4.App.ActivityCompat.RequestPermissions(this, new[] { Manifest.Permission.CallPhone }, 1);
+                        break;
+                    }
                     Intent IntentCall = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + "+910000000000"));
                     IntentCall.SetFlags(ActivityFlags.NewTask);
                     StartActivity(IntentCall);
@@ -146,7 +151,7 @@ namespace Smart_SMS.AboutPage
                         App.AppBackupDatabaseDirectory = System.IO.Path.Combine(StoragePath, "Android/data/VENDOR/Smart SMS/Database/Backup");
                         if (!System.IO.Directory.Exists(App.AppBackupDatabaseDirectory))
                             System.IO.Directory.CreateDirectory(App.AppBackupDatabaseDirectory);
-                        String Rnd = System.DateTime.Now.ToString("hh:mm tt");
+                        String Rnd = System.DateTime.Now.ToString("HHmmssfff");
                         String DestinationPath = System.IO.Path.Combine(App.AppBackupDatabaseDirectory, System.DateTime.Today.ToString("ddMMyyyy") + "_" + Rnd + ".db");
                         System.IO.File.Copy(DeleteDbFile.Path, DestinationPath, true);
                         App.SmartDatabse.Sqldb.Delete("CALLLOG", null, null);

@@ -214,7 +214,14 @@ namespace Smart_SMS.Activities
                     string UpdateLink = "http://updates.example/profile/update.php?Action=Version";
                     if(App.SmartDatabse.IsBetaEnrolled)
                         UpdateLink = "http://updates.example/profile/update.php?Action=Beta";
-                    GetServerData = await Web.DownloadStringTaskAsync(UpdateLink);
+                    try
+                    {
+                        GetServerData = await Web.DownloadStringTaskAsync(UpdateLink);
+                    }
+                    catch (WebException)
+                    {
+                        GetServerData = "";
+                    }
                 }
                 if (!string.IsNullOrEmpty(GetServerData))
                 {

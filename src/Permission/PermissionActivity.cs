@@ -564,16 +564,11 @@ namespace Smart_SMS.Permission
             if (!AddPermission(PermissionList, Android.Manifest.Permission.ReadContacts))
                 PermissionsDenied.Add("Read Contact");
 
-            // The request is made only when something is missing and at least one permission will
-            // not show its explanation prompt. Otherwise pressing Allow asks for nothing and the
-            // progress bar stays visible.
+            // The request is made whenever something is missing, also when every missing permission
+            // would show its explanation prompt.
             if (PermissionList.Count > 0)
             {
-                if (PermissionsDenied.Count > 0)
-                {
-
-                    RequestPermissions(PermissionList.ToArray(), RequestCodeAskMultiplePersmisons);
-                }
+                RequestPermissions(PermissionList.ToArray(), RequestCodeAskMultiplePersmisons);
             }
         }
 
@@ -604,12 +599,16 @@ namespace Smart_SMS.Permission
                     // Results line up with the permissions by index.
                     for (int i = 0; i < permissions.Length; i++)
                         perms.Add(permissions[i], grantResults[i]);
+                    // Permissions granted earlier were not requested; their current state fills in.
+                    foreach (string Permission in new[] { Android.Manifest.Permission.ReadCallLog, Android.Manifest.Permission.WriteExternalStorage,
+                        Android.Manifest.Permission.ReadExternalStorage, Android.Manifest.Permission.ReadPhoneState, Android.Manifest.Permission.ProcessOutgoingCalls,
+                        Android.Manifest.Permission.ReceiveSms, Android.Manifest.Permission.SendSms, Android.Manifest.Permission.ReadContacts, Android.Manifest.Permission.CallPhone })
+                        if (!perms.ContainsKey(Permission))
+                            perms.Add(Permission, CheckSelfPermission(Permission));
 
                     try
                     {
-                        // Only permissions that were actually requested are in the dictionary. A
-                        // missing key throws KeyNotFoundException, and the catch then continues to
-                        // LoadMainMenu. WriteSms is not part of this check.
+                        // WriteSms is not part of this check.
                         if (perms[Android.Manifest.Permission.ReadCallLog] == Android.Content.PM.Permission.Granted
                               && perms[Android.Manifest.Permission.WriteExternalStorage] == Android.Content.PM.Permission.Granted
                               && perms[Android.Manifest.Permission.ReadExternalStorage] == Android.Content.PM.Permission.Granted
@@ -626,6 +625,8 @@ namespace Smart_SMS.Permission
                         else
                         {
                             Toast.MakeText(this, "Some Important Permssion Is Denied.", ToastLength.Short).Show();
+                            AllowTextView.Visibility = ViewStates.Visible;
+                            AllowProgressBar.Visibility = ViewStates.Gone;
                         }
                     }
                     catch (Exception ex)

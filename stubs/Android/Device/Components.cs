@@ -515,6 +515,8 @@ namespace Android
 
         static void StartOutside(Activity caller, Intent intent, int requestCode)
         {
+            if (intent.Action == Intent.ActionCall && !Holds(Android.Manifest.Permission.CallPhone))
+                throw new Java.Lang.SecurityException("Permission Denial: starting " + intent.Describe() + " with revoked permission " + Android.Manifest.Permission.CallPhone);
             var target = intent;
             string prefix = "";
             if (intent.Action == Intent.ActionChooser && intent.Extras?.GetValue(Intent.ExtraIntent) is Intent inner)
