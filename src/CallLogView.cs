@@ -137,7 +137,7 @@ namespace Smart_SMS
 
                     try
                     {
-                        Intent msgIntent = new Intent(Intent.ActionSend);
+                        Intent msgIntent = new Intent(Intent.ActionSendto);
                         msgIntent.SetData(Uri.Parse("smsto:" + App.CallList.CellNumber));
                         this.StartActivity(msgIntent);
                     }
@@ -231,13 +231,18 @@ namespace Smart_SMS
             if (requestCode == 10010)
             {
                 // A finished editor and a cancelled one take the same path: the contact list is
-                // reloaded and the buttons switch to Share in both cases.
+                // reloaded and the buttons switch to Share once the number is among the contacts.
                 if ((int)resultCode == -1 || resultCode == Android.App.Result.Canceled)
                 {
                     App.GetContactList(this, out App.ContactList);
 
-                    SaveIcon.Visibility = ViewStates.Gone;
-                    ShareIcon.Visibility = ViewStates.Visible;             
+                    if (GetContactIdFromNumber(App.CallList.CellNumber) != "0")
+                    {
+                        // Share looks the new contact up by this id.
+                        App.CallList.CellId = App.CallList.UniqueId;
+                        SaveIcon.Visibility = ViewStates.Gone;
+                        ShareIcon.Visibility = ViewStates.Visible;
+                    }
                    
                 }
             }

@@ -132,9 +132,9 @@ namespace Smart_SMS
         {
             if (item.ItemId == Android.Resource.Id.Home)
                 Finish();
-            else if (item.ItemId == Resource.Id.ActionShare)
+            else if (item.ItemId == Resource.Id.ActionShare && Offer != null)
             {
-                // Offer can still be null here if loading failed, which would throw.
+                // Like the buttons, sharing before the offer loads, or after it failed, does nothing.
                 new ShareImage(this, Offer.Blsms.Imageurl.ToString()).Execute();
             }
             return base.OnOptionsItemSelected(item);
@@ -233,19 +233,20 @@ namespace Smart_SMS
             }
             /// <summary>
             /// Blocks the worker thread until Glide finishes; 500 by 500 is the requested size. A
-            /// failed download throws here.
+            /// failed download is logged and leaves JavaFile null.
             /// </summary>
             protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
             {
-                JavaFile = Com.Bumptech.Glide.Glide.With(Current).DownloadOnly().Load(Url).Submit(500, 500).Get();
+                try { JavaFile = Com.Bumptech.Glide.Glide.With(Current).DownloadOnly().Load(Url).Submit(500, 500).Get(); }
+                catch (System.Exception Ex) { App.LogError(Ex); }
                 return null;
             }
             protected override void OnPostExecute(Java.Lang.Object result)
             {
                 base.OnPostExecute(result);
                 Current.OfferProgressbar.Visibility = ViewStates.Gone;
-                // Assumes DoInBackground returned a File; a null JavaFile would throw here.
-                if (((File)JavaFile).Exists())
+                // A failed download leaves JavaFile null and shares nothing.
+                if (JavaFile != null && ((File)JavaFile).Exists())
                 {
                     Intent shareIntent = new Intent();
                     shareIntent.SetAction(Intent.ActionSend);

@@ -383,7 +383,9 @@ namespace Smart_SMS
             }
         }
         public void DeletePhotos() {
-            File.Delete(FileImagePath);
+            if (!string.IsNullOrEmpty(FileImagePath))
+                File.Delete(FileImagePath);
+            FileImagePath = "";
             ContactProfile.SetImageBitmap(BitmapFactory.DecodeResource(Resources, Resource.Drawable.boywithterminal));
         }
         public void SetPhoto() => CropImage.Builder().SetGuidelines(CropImageView.Guidelines.On).Start(this);
@@ -564,24 +566,28 @@ namespace Smart_SMS
                 var Result = e.Result;
                 var Data = Encoding.UTF8.GetString(Result, 0, Result.Length);
                 string SqdbQuery;
-                // The local row is deleted first and recreated from the fetched record, so the
+                // The local row is deleted once the record is fetched and recreated from it, so the
                 // server stays the source for an update.
                 if (Data == AppHelper.Separator.Success) {
-                    if (App.SmartDatabse.ProfileDataCount) {
-                        SqdbQuery = "DELETE FROM PROFILE";
-                        App.SmartDatabse.Sqldb.ExecSQL(SqdbQuery);
-                    }
                     var ValuesData = new NameValueCollection {{AppHelper.Separator.ServerId, ServerId}};
                     var NameCollection = ValuesData;
                     using (var Web = new WebClient()) {
                         try {
-                            // A fetch failure is only logged, and Data keeps its previous value.
+                            // A fetch failure is logged and shown, and the local row stays.
                             var DataByte = await Web.UploadValuesTaskAsync(new Uri("https://weblink.example/profile/service.php?action=fetch"), NameCollection);
                             Data = Encoding.UTF8.GetString(DataByte, 0, DataByte.Length);
                         }
                         catch (Exception Ex) {
                             App.LogError(Ex);
+                            Toast.MakeText(this, Ex.Message, ToastLength.Long).Show();
+                            ProgressMenuItem?.SetActionView(null);
+                            CircleProgressBar.Visibility = ViewStates.Gone;
+                            return;
                         }
+                    }
+                    if (App.SmartDatabse.ProfileDataCount) {
+                        SqdbQuery = "DELETE FROM PROFILE";
+                        App.SmartDatabse.Sqldb.ExecSQL(SqdbQuery);
                     }
                     var Json = JsonConvert.DeserializeObject<RootObject>(Data);
                     SqdbQuery = "INSERT INTO PROFILE(SERVERID,USERNAME,USERMOBILE,EMAILID,DESIGNATION,WEBURL) VALUES(?,?,?,?,?,?)";
@@ -652,6 +658,7 @@ namespace Smart_SMS
                         Toast.MakeText(this, "Success : Profile Has Been Updated On Server.", ToastLength.Long).Show();
 
                         App.SaveSettings("ServerId", InsertId.ToString());
+                        ServerId = InsertId.ToString();
                         // Template and logo choices are written after the row exists, so these
                         // updates have a row to change.
                         App.SmartDatabse.UpdateDatabase("PROFILE","WEBLINKTYPE",WebTempleteId.ToString());
@@ -723,6 +730,9 @@ namespace Smart_SMS
                 if (isChecked) {
                     DigitalCardOptions.Visibility = ViewStates.Visible;
                     WebTempleteOne.Checked = false;
+                    // A card already ticked under the second template is the template chosen.
+                    WebTempleteId = WebTempleteTwoOne.Checked ? 2 : WebTempleteTwoTwo.Checked ? 3 : WebTempleteTwoThree.Checked ? 4 : WebTempleteId;
+                    App.SmartDatabse.UpdateDatabase("PROFILE", "WEBLINKTYPE", WebTempleteId.ToString());
                 }
                 else
                     DigitalCardOptions.Visibility = ViewStates.Gone;

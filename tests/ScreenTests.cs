@@ -213,7 +213,8 @@ namespace SmartSms.Tests
             Assert.Contains("typ=text/x-vcard", Output);
             Assert.Contains("STREAM=content://com.android.contacts/contacts/as_vcard/0r2, android.intent.extra.SUBJECT=Ravi", Output);
             Assert.Contains("dat=tel:9123456789", Run("back; click CallIcon"));
-            Assert.Contains("act=android.intent.action.SEND dat=smsto:9123456789", Run("back; click MessageIcon"));
+            Assert.Contains("act=android.intent.action.SENDTO dat=smsto:9123456789", Run("back; click MessageIcon"));
+            Assert.Contains("act=android.intent.action.SENDTO dat=smsto:9123456789", Run("back; click MainMessageIcon"));
             Assert.Contains("dat=https://api.whatsapp.com/send?phone=9123456789", Run("back; click WhatsappIcon"));
             Assert.Contains("dat=https://telegram.me/9123456789", Run("back; click TelegramIcon"));
             Assert.Contains("dat=content://com.android.contacts/contacts/2", Run("back; click MoreIcon"));
@@ -227,6 +228,7 @@ namespace SmartSms.Tests
             Assert.Contains(Device.Contacts, c => c.Number == "9876543210");
             Assert.True(Shown("ShareIcon"));
             Assert.False(Shown("SaveIcon"));
+            Assert.Contains("typ=text/x-vcard", Run("click ShareIcon"));
         }
 
         #endregion

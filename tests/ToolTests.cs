@@ -83,6 +83,13 @@ namespace SmartSms.Tests
             Assert.Null(Device.FindView("blackOutDateText"));
             Assert.Contains("26/12/2030 | Thursday | 1", Sql("SELECT DATE, DAY, FLAG FROM BLACKOUT"));
             Assert.Empty(App.SmartDatabse.GetBlackOut);
+
+            // A phone with month-first dates shows and edits the day-first dates stored.
+            Device.Locale = new System.Globalization.CultureInfo("en-US");
+            Output = Run("click fab; click editText; date 25/12/2030; click save_issue; item offerRecyclerView 1 editBlackOut; click blackOutDateText; date 27/12/2030; click saveBlackOutDate");
+            Assert.Contains("toast: Black Out Date Has Been Updated.", Output);
+            Assert.Equal("Fri, 27 Dec", TextOf("blackOutDateText"));
+            Assert.Contains("27/12/2030 | Friday | 0", Sql("SELECT DATE, DAY, FLAG FROM BLACKOUT"));
         }
 
         [Fact]
@@ -143,6 +150,10 @@ namespace SmartSms.Tests
             Output = Run("click AppFeedback; type appproblemtext It stops; picture " + Picture("shot.png", 200) + "; click feed_cardimagetwo; click send_feedback");
             Assert.Contains("act=android.intent.action.SEND typ=image/jpeg", Output);
             Assert.Contains("STREAM=content://evroren.smartsms.fileprovider/external/DCIM/Camera/shot.png, android.intent.extra.TEXT=It stops, jid=910000000000@s.whatsapp.net", Output);
+            // Two pictures go as a list, which only SEND_MULTIPLE carries.
+            Output = Run("back; picture " + Picture("shot2.png", 100) + "; click feed_cardimagethree; click send_feedback");
+            Assert.Contains("act=android.intent.action.SEND_MULTIPLE typ=image/jpeg", Output);
+            Assert.Contains("STREAM=[content://evroren.smartsms.fileprovider/external/DCIM/Camera/shot.png, content://evroren.smartsms.fileprovider/external/DCIM/Camera/shot2.png]", Output);
         }
 
         [Fact]
@@ -157,17 +168,20 @@ namespace SmartSms.Tests
             Assert.Contains("toast: Read Error : Not Able To Fetch Data.", Output);
             Assert.IsType<MainActivity>(Device.CurrentActivity);
 
+            // The refused licence gives no code and refuses a new one: the code kept from before stays and is sent.
+            App.SaveSettings("ReferralCode", "RAVI10");
             Output = Run("menu nav_referral; click ReferralCard; click ReferralCard; type ReferralCode NEWCODE; click UpdateRefferal");
-            Assert.Equal("NEWCODE", TextOf("ReferralCode"));
+            Assert.Contains("toast: Error : Referral Code Not Updated.", Output);
+            Assert.Equal("RAVI10", TextOf("ReferralCode"));
             Output = Run("wait 2; click ReferralCard");
             Assert.Contains("toast: Referral Code Copied.", Output);
-            Assert.Equal("NEWCODE", Device.ClipboardText);
+            Assert.Equal("RAVI10", Device.ClipboardText);
 
             Output = Run("click InviteContacts; item ContactFlyingList 0 ContactCheck; click ContactSaveButton");
             Assert.Contains("toast: Invitation Sent To 1 Contact(s).", Output);
             var Sms = Assert.Single(Device.Outbox);
             Assert.Equal("+919123456780", Sms.Number);
-            Assert.Contains("Use referral code 'NEWCODE' while registering", Sms.Text);
+            Assert.Contains("Use referral code 'RAVI10' while registering", Sms.Text);
         }
 
         [Fact]
@@ -220,6 +234,10 @@ namespace SmartSms.Tests
             Assert.Null(Device.FindView("ConName"));
             Run("type SearchItem 9123");
             Assert.Equal("Bob", TextOf("ConName"));
+
+            // A contact made from the list's new-contact button shows when the list comes back.
+            Run("back; click btn_add_type3; click AddCon; contact Zed 9000000001; back");
+            Assert.Contains("#ConName \"Zed\"", Run("screen"));
         }
 
         [Fact]

@@ -62,12 +62,18 @@ namespace SmartSms.Tests
             AddProfile(Choices: "check weblink_temp_two_rdo; check weblink_temp_two_one_rdo");
             Assert.Equal("2", Field("1", "tempId"));
             Assert.Equal(new[] { "2" }, Rows("SELECT WEBLINKTYPE FROM PROFILE"));
+
+            // Back to the digital card, whose Card One is still ticked, and saved again: the same profile takes it.
+            Run("check weblink_temp_one_rdo; check weblink_temp_two_rdo; click save_profile_btn");
+            Assert.Null(Vendor.Profile("2"));
+            Assert.Equal("2", Field("1", "tempId"));
+            Assert.Equal(new[] { "2" }, Rows("SELECT WEBLINKTYPE FROM PROFILE"));
         }
 
         [Fact]
         public void ProfileFieldChecksStopTheSaveInFormOrder()
         {
-            Run(OpenMain + "; open Profile; click save_profile_btn");
+            Assert.DoesNotContain("Exception", Run(OpenMain + "; open Profile; click delete_profile_photo_btn; click save_profile_btn"));
             Assert.Equal("Name Should Not Be Blank.", ErrorOf("fullname_edt"));
             Run("type fullname_edt Ravi; type mobile_number_edt 98765; click save_profile_btn");
             Assert.Equal("Phone Number Should Be Correct.", ErrorOf("mobile_number_edt"));
@@ -76,6 +82,8 @@ namespace SmartSms.Tests
             Run("type email_edt r@example.com; type post_edt Mgr; click save_profile_btn");
             Assert.Equal("Invalid Designation.", ErrorOf("post_edt"));
             Assert.Contains("toast: Please, Select An Image For Profile. Photo", Run("type post_edt Agent; click save_profile_btn"));
+            // A photo deleted is no photo.
+            Assert.Contains("toast: Please, Select An Image For Profile. Photo", Run($"picture {Face}; click add_profile_photo_btn; click delete_profile_photo_btn; click save_profile_btn"));
             Assert.DoesNotContain(Vendor.Requests, r => r.Contains("service.php"));
         }
 
@@ -120,6 +128,13 @@ namespace SmartSms.Tests
             Output = Run("back; back; item listView 5; screen");
             Assert.Contains("url https://profile.example/profile/DigitalCardEditor.php?id=1", Output);
             Assert.Contains("page: Digital Card Editor Digital Card Of Ravi Kumar", Output);
+
+            // An upload that cannot reach the server says so and stops its progress.
+            Run("back; item listView 0; item ImageFeedList 3; click EditImageFeed; menu CaptureImage");
+            Vendor.Stop();
+            Output = Run("menu OkayUpload; screen");
+            Assert.Contains("toast: Image Can Not Be Uploaded To Server.", Output);
+            Assert.DoesNotContain("busy", Output);
         }
 
         [Fact]
@@ -151,6 +166,20 @@ namespace SmartSms.Tests
             Assert.Contains("dat=https://vendor.example/buy?product=BLSMS&plan=yearly", Run("click btnPay"));
             Assert.Contains("dat=https://vendor.example/offers", Run("back; click offerbtnTwo"));
             Assert.False(App.ShouldOfferShown);
+
+            // Share with a banner that does not load, or with no offer at all: nothing is shared and the page stays.
+            var Offer = JsonNode.Parse(Vendor.ReadFile("offer.txt"));
+            Offer["BLSMS"]["IMAGEURL"] = "https://offers.example/images/gone.png";
+            Vendor.WriteFile("offer.txt", Offer.ToJsonString());
+            App.Offer = null;
+            Output = Run("back; open OfferAndPromotion; menu ActionShare");
+            Assert.DoesNotContain("crash", Output);
+            Assert.DoesNotContain("Share with", Output);
+            Vendor.WriteFile("offer.txt", "{");
+            App.Offer = null;
+            Run("open OfferAndPromotion");
+            Assert.DoesNotContain("Exception", Run("menu ActionShare"));
+            Assert.IsType<OfferAndPromotion>(Device.CurrentActivity);
         }
 
         [Fact]

@@ -79,13 +79,15 @@ namespace Smart_SMS.Activities
                 {
                     ImageUri = data.Data;
                     // The slot is filled only from a non-empty file path in the MediaStore data
-                    // column. A null result intent leaves the path empty, and the pick is then
-                    // ignored.
+                    // column. A null result intent or cursor, or no row, leaves the path empty,
+                    // and the pick is then ignored.
                     string[] projection = { MediaStore.MediaColumns.Data };
                     ICursor cursor = ContentResolver.Query(ImageUri, projection, null, null, null);
-                    var coloumnIndex = cursor.GetColumnIndexOrThrow(projection[0]);
-                    cursor.MoveToFirst();
-                    getExternalStorage = cursor.GetString(coloumnIndex);
+                    if (cursor != null && cursor.MoveToFirst())
+                    {
+                        var coloumnIndex = cursor.GetColumnIndexOrThrow(projection[0]);
+                        getExternalStorage = cursor.GetString(coloumnIndex);
+                    }
 
                 }
                 // The image loads into the slot matching the last tapped card, and its path is
@@ -172,7 +174,7 @@ namespace Smart_SMS.Activities
                             if (!string.IsNullOrEmpty(ImgPathOne) && !string.IsNullOrEmpty(ImgPathTwo) && !string.IsNullOrEmpty(ImgPathThree))
                             {
                                 // With two or three images, the stored paths are parsed as URIs
-                                // and sent as a list under ExtraStream.
+                                // and sent as a list under ExtraStream, which SEND_MULTIPLE carries.
                                 var UriOne = FilesProvider.GetPhotoUri(this, Android.Net.Uri.Parse(ImgPathOne));
                                 var UriTwo = FilesProvider.GetPhotoUri(this, Android.Net.Uri.Parse(ImgPathTwo));
                                 var UriThree = FilesProvider.GetPhotoUri(this, Android.Net.Uri.Parse(ImgPathThree));
@@ -181,6 +183,7 @@ namespace Smart_SMS.Activities
                                 parcelables.Add(UriTwo);
                                 parcelables.Add(UriThree);
 
+                                sendIntent.SetAction(Intent.ActionSendMultiple);
                                 sendIntent.PutParcelableArrayListExtra(Intent.ExtraStream, parcelables);
                             }
                             else if (!string.IsNullOrEmpty(ImgPathOne) && !string.IsNullOrEmpty(ImgPathTwo) && string.IsNullOrEmpty(ImgPathThree))
@@ -191,6 +194,7 @@ namespace Smart_SMS.Activities
                                 parcelables.Add(UriOne);
                                 parcelables.Add(UriTwo);
 
+                                sendIntent.SetAction(Intent.ActionSendMultiple);
                                 sendIntent.PutParcelableArrayListExtra(Intent.ExtraStream, parcelables);
                             }
                             else if (!string.IsNullOrEmpty(ImgPathOne) && string.IsNullOrEmpty(ImgPathTwo) && !string.IsNullOrEmpty(ImgPathThree))
@@ -202,6 +206,7 @@ namespace Smart_SMS.Activities
                                 parcelables.Add(UriOne);
                                 parcelables.Add(UriThree);
 
+                                sendIntent.SetAction(Intent.ActionSendMultiple);
                                 sendIntent.PutParcelableArrayListExtra(Intent.ExtraStream, parcelables);
                             }
                             else if (string.IsNullOrEmpty(ImgPathOne) && !string.IsNullOrEmpty(ImgPathTwo) && !string.IsNullOrEmpty(ImgPathThree))
@@ -214,6 +219,7 @@ namespace Smart_SMS.Activities
                                 parcelables.Add(UriTwo);
                                 parcelables.Add(UriThree);
 
+                                sendIntent.SetAction(Intent.ActionSendMultiple);
                                 sendIntent.PutParcelableArrayListExtra(Intent.ExtraStream, parcelables);
                             }
                             else  if (!string.IsNullOrEmpty(ImgPathOne) && string.IsNullOrEmpty(ImgPathTwo) && string.IsNullOrEmpty(ImgPathThree))

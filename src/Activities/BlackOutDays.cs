@@ -98,7 +98,7 @@ namespace Smart_SMS.Activities
                         DateTime _selecteDateTime = DateTime.ParseExact(BlackOutDateText.Text, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         string SaveDate = BlackOutDateText.Text;
                         string _dayOfWeek = _selecteDateTime.ToString("dddd"); //Wednesday
-                        string _timeStart = DateTime.Now.ToString("HH:mm tt"); // 12:00 TT
+                        string _timeStart = DateTime.Now.ToString("hh:mm tt"); // 12:00 TT
                         string Query = "INSERT INTO BLACKOUT(DATE,TIME,DAY) VALUES(?, ?, ?)";
                         App.SmartDatabse.Sqldb.ExecSQL(Query, new Java.Lang.Object[] { SaveDate, _timeStart, _dayOfWeek });
                         Android.Widget.Toast.MakeText(this, "Vacation Date Has Been Added.", Android.Widget.ToastLength.Short).Show();

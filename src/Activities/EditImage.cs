@@ -41,6 +41,7 @@ namespace Smart_SMS.Activities
         const int PickImageId = 1006;
         private Android.Net.Uri ImageUri;
         private string FileName, Base64;
+        private System.Threading.Tasks.Task Base64Task;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -107,7 +108,7 @@ namespace Smart_SMS.Activities
             }
             return base.OnOptionsItemSelected(item);
         }
-        private void PrepareToUpload()
+        private async void PrepareToUpload()
         {
             // This flag is set to true whenever a crop or pick succeeds and is never checked
             // against the image's size. The toast below shows only before any image is chosen.
@@ -115,6 +116,7 @@ namespace Smart_SMS.Activities
             {
                 ProgressItemOkay.SetActionView(CreateProgress());
                 ImageUploaderProgress.Visibility = ViewStates.Visible;
+                await Base64Task;
                 NameValueCollection postData = new NameValueCollection()
                     {
                         { "Action", "UpdateImage" },
@@ -134,7 +136,6 @@ namespace Smart_SMS.Activities
         }
         private void Web_UploadValuesCompleted(object sender, UploadValuesCompletedEventArgs e)
         {
-            // On error the progress views stay visible and no message is shown.
             if (e.Error == null)
             {
                 // Only the local URI is kept as the feed URL, so later loads show the local file
@@ -143,6 +144,12 @@ namespace Smart_SMS.Activities
                 ProgressItemOkay.SetActionView(null);
                 ImageUploaderProgress.Visibility = ViewStates.Gone;
                 Toast.MakeText(this, "Image Has Been Uploaded To Server.", ToastLength.Short).Show();
+            }
+            else
+            {
+                ProgressItemOkay.SetActionView(null);
+                ImageUploaderProgress.Visibility = ViewStates.Gone;
+                Toast.MakeText(this, "Image Can Not Be Uploaded To Server.", ToastLength.Short).Show();
             }
         }
 
@@ -225,8 +232,8 @@ namespace Smart_SMS.Activities
         public async void Base64EnCode(Bitmap Bmp)
         {
             // Compressing and encoding happen off the UI thread. The method is async void, so
-            // callers do not wait for it to finish.
-            await System.Threading.Tasks.Task.Run(() => SetImg64(Bmp));
+            // callers do not wait for it to finish; the upload waits for Base64Task.
+            await (Base64Task = System.Threading.Tasks.Task.Run(() => SetImg64(Bmp)));
         }
         public void SetImg64(Bitmap Bmp)
         {

@@ -88,9 +88,10 @@ namespace Smart_SMS.Activities
             public override void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
             {
                 base.OnReceivedError(view, request, error);
-                // On any load error the page is replaced with a blank page, so no error page is
-                // left showing.
-                view.LoadUrl("about:blank");
+                // When the page itself fails to load it is replaced with a blank page, so no error
+                // page is left showing; a failed image or script leaves the page.
+                if (request.IsForMainFrame)
+                    view.LoadUrl("about:blank");
             }
         }
         public override bool OnOptionsItemSelected(IMenuItem item)

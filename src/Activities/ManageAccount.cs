@@ -119,10 +119,19 @@ namespace Smart_SMS.Activities
                 // CurrentFocus may be null if no view has focus.
                 imm.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
                 ProgressItem.SetActionView(CreateProgress());
-                // Any exception from the update escapes this async void method, and the success
-                // toast is shown whether or not the server accepted the change.
-                await Task.Run(()=> Bliss.updatePINDetails(Mobile.Text, Pin.Text));
-                Toast.MakeText(this, "Account Details Updated.", ToastLength.Short).Show();
+                // Only the reply "true" counts as success; a failed call is reported like GetDetails does.
+                try
+                {
+                    string Response = await Task.Run(()=> Bliss.updatePINDetails(Mobile.Text, Pin.Text));
+                    if (Response?.Trim() == "true")
+                        Toast.MakeText(this, "Account Details Updated.", ToastLength.Short).Show();
+                    else
+                        Toast.MakeText(this, "Update Error : Not Able To Update Data.", ToastLength.Short).Show();
+                }
+                catch
+                {
+                    Toast.MakeText(this, "Network Error : Not Able To Update Data.", ToastLength.Short).Show();
+                }
                 ProgressItem.SetActionView(null);
             }
         }

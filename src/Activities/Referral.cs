@@ -105,25 +105,29 @@ namespace Smart_SMS.Activities
                 App.SaveSettings("ReferralCode", Referral);
             }
 
-            // This is set even when the server returns nothing, so in that case the shared message
-            // carries that empty or null value rather than the cached code.
-            App.ReferralCodeToSent = Referral;
+            // When the server returns nothing, the shared message carries the cached code.
+            App.ReferralCodeToSent = App.GetSettings("ReferralCode");
             ProgressBar.Visibility = ViewStates.Gone;
         }
 
         /// <summary>
-        /// The result of the server update is not checked. The new code is shown and used for
-        /// sharing whatever the server replies.
+        /// The new code is shown and used for sharing only when the server replies "true";
+        /// otherwise the current code stays.
         /// </summary>
         private async void UpdateReferralOnline(string NewReferralCode, EditText CurrentFocus)
         {
             imm.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
             ProgressBar.Visibility = ViewStates.Visible;
             var Referral = await Task.Run(() => Bliss.updateReferralCode(NewReferralCode));
-            ReferralCode.Text = NewReferralCode;
+            if (Referral?.Trim() == "true")
+            {
+                ReferralCode.Text = NewReferralCode;
+                App.ReferralCodeToSent = NewReferralCode;
+            }
+            else
+                Toast.MakeText(this, "Error : Referral Code Not Updated.", ToastLength.Short).Show();
             ProgressBar.Visibility = ViewStates.Gone;
             BottomSheetDialog?.Dismiss();
-            App.ReferralCodeToSent = NewReferralCode;
         }
 
         public void OnClick(View v)

@@ -131,12 +131,16 @@ namespace Smart_SMS.ContactDisplay
         void CreateContact() {
 
             // Reloads every contact from the phone and replaces the cache. The existing adapter
-            // keeps its own lists, so a notify alone shows the old data.
+            // is handed copies of the new list before the notify, as it keeps its own lists.
             App.GetContactList(this, out ConList);
             ConList = ConList.OrderBy(x => x.Name).ToList();
             App.ContactList = ConList;
             if (ConAdapter != null)
+            {
+                ConAdapter.ContactList = new List<ContactItemParam>(ConList);
+                ConAdapter.TempListContact = new List<ContactItemParam>(ConList);
                 ConAdapter.NotifyWhenDataSetChanged();
+            }
             else
             {
                 ConAdapter = new ContactItemAdapter(this, ConList);
@@ -215,7 +219,11 @@ namespace Smart_SMS.ContactDisplay
                     {
                         contactName = cursor.GetString(cursor.GetColumnIndex(Android.Provider.ContactsContract.Contacts.InterfaceConsts.DisplayName));
                         contactID = cursor.GetString(cursor.GetColumnIndex(Android.Provider.ContactsContract.Contacts.InterfaceConsts.Id));
-                        contactNumber = App.CorrectNumber(cursor.GetString(cursor.GetColumnIndex(Android.Provider.ContactsContract.CommonDataKinds.Phone.Number)));
+                        // The number is not a column of the contact row; it is read from the contact's phone rows.
+                        var phones = ContentResolver.Query(Android.Provider.ContactsContract.CommonDataKinds.Phone.ContentUri, new[] { Android.Provider.ContactsContract.CommonDataKinds.Phone.Number }, Android.Provider.ContactsContract.Data.InterfaceConsts.ContactId + " = ?", new[] { contactID }, null);
+                        if (phones.MoveToFirst())
+                            contactNumber = App.CorrectNumber(phones.GetString(0));
+                        phones.Close();
 
 
 

@@ -60,10 +60,9 @@ namespace Smart_SMS.HelperClass
             if (viewType == 1)
             {
                 var mholder = holder as BlackOutHolder;
-                // Item.Date must parse with DateTime.Parse under the current culture or binding
-                // throws.
-                mholder.TextYear.Text = DateTime.Parse(Item.Date).ToString("yyyy");
-                mholder.TextDate.Text = DateTime.Parse(Item.Date).ToString("ddd, dd MMM");
+                // Item.Date is stored as dd/MM/yyyy, as BlackOutDays saves it, whatever the culture.
+                mholder.TextYear.Text = DateTime.ParseExact(Item.Date, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy");
+                mholder.TextDate.Text = DateTime.ParseExact(Item.Date, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("ddd, dd MMM");
                 // Tags hold the list index, not the adapter position, so OnClick can index
                 // BlackOutList directly.
                 mholder.DeleteBlackOut.SetTag(Resource.Id.deleteBlackOut, position - 1);
@@ -136,9 +135,9 @@ namespace Smart_SMS.HelperClass
 
                     if (!string.IsNullOrEmpty(BlackOutDateText.Text))
                     {
-                        var ddate = DateTime.Parse(BlackOutDateText.Text).ToString("dddd");
+                        var ddate = DateTime.ParseExact(BlackOutDateText.Text, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("dddd");
                         // Time is the moment of editing, not a part of the chosen date.
-                        var dtime = DateTime.Now.ToString("HH:mm tt");
+                        var dtime = DateTime.Now.ToString("hh:mm tt");
                         var SQLQuery = "UPDATE BLACKOUT SET DATE = ?, TIME = ?, DAY = ? WHERE ID = ?";
                         sqldb = App.SmartDatabse.Sqldb;
 

@@ -89,16 +89,16 @@ namespace Smart_SMS.ICallLog
         public void OnViewItemClick(int position)
         {
             ViewItemClick?.Invoke(this, position);
-            // ToList makes a new list, so deleting inside the sheet removes entries from this copy
-            // and leaves CallLog and the row's count unchanged.
+            // ToList makes a new list, so a delete inside the sheet is also passed on to CallLog
+            // through RemoveLog.
             var Logger = CallLog[position].Where(x => string.IsNullOrEmpty(x.MsgLog)).ToList();
 
             var dialog = new BottomSheetDialog(this.CurrentContext, Resource.Style.SheetDialog);
             dialog.SetContentView(Resource.Layout.DisplayTextMsgLayout);
             var DisplayDates = dialog.FindViewById<TextView>(Resource.Id.ListItemDate);
-            // A group with messages but no calls leaves Logger empty, and LastOrDefault then gives
-            // null.
-            DisplayDates.Text = Logger.LastOrDefault().Dates;
+            // The date comes from the group, since a group with messages but no calls leaves
+            // Logger empty.
+            DisplayDates.Text = CallLog[position].LastOrDefault().Dates;
             var ListCount = dialog.FindViewById<TextView>(Resource.Id.ListItemCount);
             ListCount.Text = string.Format("{0} Calls", Logger.Count);
             var CloseList = dialog.FindViewById<ImageView>(Resource.Id.CloseListSmsLog);
@@ -109,6 +109,7 @@ namespace Smart_SMS.ICallLog
             DeleteAll.Click += DeleteList_View;
             var ListRecycler = dialog.FindViewById<RecyclerView>(Resource.Id.DisplayTextMsgList);
             var LogAdapter = new ViewCallLogAdapter(this.CurrentContext, Logger);
+            LogAdapter.DeleteItemClick += (sender, Index) => RemoveLog(position, LogAdapter.ICallParam[Index]);
             ListRecycler.SetAdapter(LogAdapter);
             dialog.Show();
         }
@@ -134,8 +135,25 @@ namespace Smart_SMS.ICallLog
             DeleteAll.Click += DeleteList_Sms;
             var ListRecycler = dialog.FindViewById<RecyclerView>(Resource.Id.DisplayTextMsgList);
             var LogAdapter = new ViewSmsLogAdapter(this.CurrentContext, Logger);
+            LogAdapter.DeleteItemClick += (sender, Index) => RemoveLog(position, LogAdapter.ICallParam[Index]);
             ListRecycler.SetAdapter(LogAdapter);
             dialog.Show();
+        }
+
+        /// <summary>
+        /// Takes an entry deleted in a sheet out of its date group too, so the row's count and a
+        /// reopened sheet match; an emptied group loses its row.
+        /// </summary>
+        void RemoveLog(int position, CallParam Log)
+        {
+            CallLog[position].Remove(Log);
+            if (CallLog[position].Count == 0)
+            {
+                CallLog.RemoveAt(position);
+                NotifyItemRemoved(position);
+            }
+            else
+                NotifyItemRangeChanged(position, 1);
         }
 
         void CloseList_View(object sender, EventArgs e)
@@ -237,8 +255,8 @@ namespace Smart_SMS.ICallLog
             }
 
             /// <summary>
-            /// Removes the entry only from this adapter's list, which is a filtered copy; no
-            /// removal from storage is done here.
+            /// Removes the entry from this adapter's list, which is a filtered copy; DeleteItemClick
+            /// tells the owner first. No removal from storage is done here.
             /// </summary>
             public void OnDeleteItemClick(int position)
             {

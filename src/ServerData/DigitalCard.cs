@@ -103,7 +103,8 @@ namespace Smart_SMS.ServerData
             public override void OnReceivedError(WebView view, Android.Webkit.IWebResourceRequest request, WebResourceError error)
             {
                 base.OnReceivedError(view, request, error);
-                view.LoadUrl("about:blank");
+                if (request.IsForMainFrame)
+                    view.LoadUrl("about:blank");
             }
         }
     }

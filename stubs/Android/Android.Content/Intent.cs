@@ -23,6 +23,8 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
+        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionCall = "android.intent.action.CALL";
         public const string ActionCallButton = "android.intent.action.CALL_BUTTON";
         public const string ActionDial = "android.intent.action.DIAL";

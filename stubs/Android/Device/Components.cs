@@ -525,6 +525,7 @@ namespace Android
             string package = target.Package ?? target.Component?.PackageName;
             bool installed;
             lock (InstalledPackages) installed = package == null || package == PackageName || InstalledPackages.ContainsKey(package);
+            installed &= target.Action != Intent.ActionSend || target.Data == null || target.Type != null;
             if (!installed && target == intent)
                 throw new ActivityNotFoundException("No Activity found to handle " + intent);
             AddRecord("intent", prefix + target.Describe(), target);
