@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Android;
 using Android.App;
@@ -23,14 +24,14 @@ namespace SmartSms.Tests
 
         static string Tomorrow => Device.Now.AddDays(1).ToString("dd/MM/yyyy");
 
-        static string Schedule(string Numbers, string Message, string Time = "09:00") =>
-            Run($"clip {Numbers}; click PasteContact; type MessageEditText {Message}; click DateBlock; date {Tomorrow}; " +
+        static string Schedule(string Numbers, string Message, string Time = "09:00", string Date = null) =>
+            Run($"clip {Numbers}; click PasteContact; type MessageEditText {Message}; click DateBlock; date {Date ?? Tomorrow}; " +
                 $"click TimeBlock; time {Time}; click SendMessageNow; click ConfirmAndSendMessage");
 
         [Fact]
         public void BulkSmsGoesToEachPickedContactThroughTheSim()
         {
-            Run(Bulk + "; type MessageEditText Hello all; click ImportContact; check SelecttAll");
+            Run(Bulk + "; sql UPDATE SETTINGS SET NOTIFYSMSSENT = 1; type MessageEditText Hello all; click ImportContact; check SelecttAll");
             Assert.Equal("2 Selected.", TextOf("SelectedCount"));
             Assert.Contains("toast: 2 Contact(s) Added.", Run("click Import"));
             Assert.Equal("Total Selected Contact : 2", TextOf("SelectedContactCount"));
@@ -47,6 +48,8 @@ namespace SmartSms.Tests
             Assert.Contains("+919876543211 | Message Delivered | Hello all | Airtel", Log);
             Assert.Contains("(2 rows)", Sql("SELECT * FROM MESSAGELOG WHERE MSGTYPE = 'Bulk Message' AND SENTMESSAGE = 'Hello all'"));
             Assert.Contains(Device.Notifications, n => n.Notification.ContentTitle == "Message Sent : +919876543211");
+            // One sent and one delivered alert for each number.
+            Assert.Equal(4, Device.Notifications.Count(n => n.Notification.ContentTitle == "Alert"));
             Assert.Equal("SEND", TextOf("SendText"));
         }
 
@@ -85,6 +88,20 @@ namespace SmartSms.Tests
             Assert.Contains("| 1\n  (1 row)", Sql("SELECT ID, STATUS FROM SMSSCHEDULE"));
             Run("back; item listView 1; item tabs 1");
             Assert.Equal("Meet at 5", TextOf("txtMessages"));
+
+            // On a phone with month-first dates and a 12-hour clock the row is stored the same way.
+            Device.Locale = new CultureInfo("en-US");
+            try
+            {
+                var Day = new System.DateTime(Device.Now.Year + 1, 1, 25);
+                Output = Run("back; item listView 1; click scheduleMessage") + Schedule("9876543214", "Party", "19:05", Day.ToString("dd/MM/yyyy"));
+                Assert.Contains("toast: Message Scheduling Has Been Registered.", Output);
+                Assert.Contains($"Party | +919876543214 | {Day:yyyy-MM-dd} | 19:05:00 | 0", Sql("SELECT SMS, MOBILES, SENTAT, SENTON, STATUS FROM SMSSCHEDULE"));
+            }
+            finally
+            {
+                Device.Locale = new CultureInfo("en-GB");
+            }
         }
 
         [Fact]
@@ -138,6 +155,10 @@ namespace SmartSms.Tests
             Assert.Equal("+919876543211: Happy Diwali", Sent().Last());
             Assert.Contains("2 rows", Sql("SELECT * FROM CALLLOG WHERE CELLNUMBER = '+919876543211'"));
             Assert.Contains("row 1:", Run("screen"));
+
+            // A second swipe while the first one's Undo still shows: both messages are deleted.
+            Run("swipe MessageRecyclerHistory 1 left; swipe MessageRecyclerHistory 0 left; wait 6");
+            Assert.Contains("(0 rows)", Sql("SELECT * FROM CALLLOG WHERE CELLNUMBER = '+919876543211'"));
         }
 
         [Fact]
@@ -154,6 +175,11 @@ namespace SmartSms.Tests
             Device.ClipboardText = null;
             Assert.Contains("toast: Nothing To Paste Yet. Copy Mobile No. First.", Run("click PasteContact"));
             Assert.Contains("toast: 2 Mobile Numbers Has Been Added.", Run(@"clip 98765 43216\n+919876543217; click PasteContact"));
+
+            // Numbers separated by commas on one line are each taken.
+            Assert.Contains("toast: 2 Mobile Numbers Has Been Added.", Run("clip 98765 43218, +919876543219; click PasteContact"));
+            Run("back; back; item listView 0; click PasteContact");
+            Assert.Equal(new[] { "+919876543218", "+919876543219" }, App.BulkItemContact.Select(c => c.Phone));
         }
 
         [Fact]
@@ -226,14 +252,17 @@ namespace SmartSms.Tests
         public void HistoryDeletesAndArchivesWithUndo()
         {
             Run(Bulk + "; type MessageEditText Hello all; click ImportContact; check SelecttAll; click Import; click SendMessageNow; " +
-                "click ConfirmAndSendMessage; back; click imgMsgHistory");
+                "click ConfirmAndSendMessage; back; sql UPDATE CALLLOG SET DATES = date(DATES, '-1 day') WHERE CELLNUMBER = '+919876543210'; click imgMsgHistory");
 
             Assert.Contains("snackbar: All Message Deleted. [Undo]", Run("swipe RecyclerMessageListView 1 left"));
             Assert.DoesNotContain("\"Ravi\"", Run("screen"));
             Run("dialog Undo");
             Assert.Contains("\"Ravi\"", Run("screen"));
+            // Asha's day, the next one, keeps its own heading.
+            Assert.Contains("TextView #BriefDay \"Yesterday\"", Run("screen"));
 
-            Assert.Contains("snackbar: All Message Archived. [Undo]", Run("swipe RecyclerMessageListView 1 right; wait 6"));
+            // The archive is committed when the delete's snackbar replaces its own.
+            Assert.Contains("snackbar: All Message Archived. [Undo]", Run("swipe RecyclerMessageListView 1 right"));
             Run("swipe RecyclerMessageListView 1 left; wait 6");
             Assert.Contains("+919876543211 | 1\n  (1 row)", Sql("SELECT CELLNUMBER, FLAG FROM CALLLOG"));
 

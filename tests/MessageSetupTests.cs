@@ -86,6 +86,7 @@ namespace SmartSms.Tests
 
             Assert.Contains("toast: Message Has Been Saved.", Run("type EditText Back in five minutes; click SaveMessag"));
             Assert.Contains("  Back in five minutes | USER FEED\n", Sql("SELECT MESSAGES, CATEGORY FROM MESSAGES"));
+            Assert.Contains("TextView #RMessageText \"Back in five minutes\"", Run("screen"));
 
             string Screen = Run("back; click OutgoingCallMessage; screen");
             Assert.Contains("TextView #RMessageText \"Back in five minutes\"", Screen);
@@ -97,6 +98,11 @@ namespace SmartSms.Tests
             Assert.IsType<Smart_SMS.Messages.AddMessages>(Device.CurrentActivity);
             Assert.Equal("Back in ten minutes", Setting("OUTMSG"));
             Assert.Equal("Back in ten minutes", TextOf("OutgoingCallText"));
+
+            // Back on the library from another screen, it is read again.
+            Run("click OutgoingCallMessage");
+            Library("Closed on Sunday");
+            Assert.Contains("TextView #RMessageText \"Closed on Sunday\"", Run("open About; back; screen"));
         }
 
         #endregion
@@ -131,6 +137,10 @@ namespace SmartSms.Tests
                 "Switch #SentViaSMS [ ]", "Switch #SentViaWhatsapp [x]", "RadioButton #ConfirmYes [x]", "RadioButton #ConfirmNo [ ]" })
                 Assert.Contains(Shown, Screen);
             Assert.DoesNotContain("SingleMessageLayout", Screen);
+
+            // The confirmation's example picture goes to the viewer as the app's content Uri, readable by it.
+            Assert.Contains("dat=content://evroren.smartsms.fileprovider/external/Android/data/VendorApps/Smart%20SMS/Download/Notification.png typ=image/* flg=0x1",
+                Run("click notifExample"));
         }
 
         [Fact]
@@ -238,20 +248,25 @@ namespace SmartSms.Tests
         [Fact]
         public void DeletedDynamicMessageIsGoneAfterFiveSecondsUnlessUndone()
         {
-            Run(Licensed + "; sql INSERT INTO DYNAMIC(DBID, MESSAGE, TYPES) VALUES (1, 'Apple reply', 2), (2, 'Banana reply', 2)");
+            Run(Licensed + "; sql INSERT INTO DYNAMIC(DBID, MESSAGE, TYPES) VALUES (1, 'Apple reply', 2), (2, 'Banana reply', 2), (3, 'Cherry reply', 2), (4, 'Date reply', 2)");
             string Output = Run("open AddMessages; check DynamicMessage; click btnAddOutgoingDynamic; item DynamicRecycler 1 ContentDelete");
             Assert.Contains("snackbar: Message Has Been Deleted. [Undo]", Output);
             Assert.DoesNotContain("Apple reply", Run("screen"));
-            Assert.Contains("(2 rows)", Sql("SELECT * FROM DYNAMIC"));
+            Assert.Contains("(4 rows)", Sql("SELECT * FROM DYNAMIC"));
 
             string Screen = Run("dialog Undo; screen");
             Assert.Contains("row 1:\n          TextView #MessageContent \"Apple reply\"", Screen);
-            Assert.Contains("(2 rows)", Sql("SELECT * FROM DYNAMIC"));
+            Assert.Contains("(4 rows)", Sql("SELECT * FROM DYNAMIC"));
 
             Run("item DynamicRecycler 2 ContentDelete; wait 4");
-            Assert.Contains("(2 rows)", Sql("SELECT * FROM DYNAMIC"));
+            Assert.Contains("(4 rows)", Sql("SELECT * FROM DYNAMIC"));
             Run("wait 1.5");
-            Assert.Contains("  Apple reply\n  (1 row)", Sql("SELECT MESSAGE FROM DYNAMIC"));
+            Assert.Contains("  Apple reply\n  Cherry reply\n  Date reply\n  (3 rows)", Sql("SELECT MESSAGE FROM DYNAMIC"));
+
+            // Two deletes in a row on the first row: the second snackbar commits the first delete, and the second
+            // delete takes the row that moved up.
+            Run("item DynamicRecycler 1 ContentDelete; item DynamicRecycler 1 ContentDelete; wait 5.5");
+            Assert.Contains("  Date reply\n  (1 row)", Sql("SELECT MESSAGE FROM DYNAMIC"));
         }
 
         [Fact]

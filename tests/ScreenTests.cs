@@ -159,6 +159,10 @@ namespace SmartSms.Tests
             Assert.Contains("snackbar: Phone Number Blocked. [Undo]", Run("swipe CallListView 1 left; dialog Undo"));
             Run("wait 5.5");
             Assert.Contains("(0 rows)", Blocked());
+
+            // A second block while the first one's Undo still shows: each number is blocked once.
+            Run("swipe CallListView 1 left; swipe CallListView 2 left; wait 5.5");
+            Assert.Equal(new[] { "9000000060|3", "9111111111|3" }, Rows("SELECT CONTACTNUMBER, EXCEPTIONTYPE FROM EXCEPTIONCONTACTS ORDER BY CONTACTNUMBER"));
         }
 
         [Fact]

@@ -146,6 +146,7 @@ namespace Smart_SMS.Adapter
                     RecentlyDeletedItem = DynamicMessageList[LastPosition];
                     DynamicMessageList.Remove(RecentlyDeletedItem);
                     NotifyItemRemoved(LastPosition);
+                    NotifyItemRangeChanged(LastPosition, DynamicMessageList.Count - LastPosition);
                     ShowUndoSnackbar();
                     break;
             }
@@ -190,17 +191,19 @@ namespace Smart_SMS.Adapter
         }
 
         //To Delete the message
-        private void DeleteMessage()
+        private void DeleteMessage(DynamicMessage DeletedItem)
         {
             // The id is a number formatted into the SQL text.
-            string sql = "DELETE FROM DYNAMIC WHERE ID = " + RecentlyDeletedItem.Id.ToString();
+            string sql = "DELETE FROM DYNAMIC WHERE ID = " + DeletedItem.Id.ToString();
             App.SmartDatabse.Sqldb.ExecSQL(sql);
         }
 
         private void UndoDeletedMessage()
         {
+            LastPosition = Math.Min(LastPosition, DynamicMessageList.Count);
             DynamicMessageList.Insert(LastPosition, RecentlyDeletedItem);
             NotifyItemInserted(LastPosition);
+            NotifyItemRangeChanged(LastPosition, DynamicMessageList.Count - LastPosition);
         }
 
         private void ShowUndoSnackbar()
@@ -265,9 +268,11 @@ namespace Smart_SMS.Adapter
         public class SnacksDismissed : Snackbar.Callback
         {
             public DynamicMessageAdapter @params;
+            private DynamicMessage DeletedItem;
             public SnacksDismissed(DynamicMessageAdapter @params)
             {
                 this.@params = @params;
+                DeletedItem = @params.RecentlyDeletedItem;
             }
 
             /// <summary>
@@ -281,7 +286,7 @@ namespace Smart_SMS.Adapter
 
                 if (e == DismissEventTimeout || e == DismissEventConsecutive)
                 {
-                    @params.DeleteMessage();
+                    @params.DeleteMessage(DeletedItem);
                 }
             }
 

@@ -228,14 +228,14 @@ namespace Smart_SMS.Adapter
 
         /// <summary>
         /// This reverses the day-label handover. The group now sitting at the removed group's index
-        /// loses its label, and the label returns with the reinserted group.
+        /// loses its label when it is of the same day, and the label returns with the reinserted group.
         /// </summary>
         private void UndoDelete()
         {
             if (RecentlyDeletedItem.ShouldBreifDayDisplay)
             {
                 int after = RecentlyDeletedItemPosition - 1;
-                if (after >= 0 && after < MessageSentGroup.Count)
+                if (after >= 0 && after < MessageSentGroup.Count && MessageSentGroup[after].BreifDay == RecentlyDeletedItem.BreifDay)
                 {
                     if (MessageSentGroup[after].ShouldBreifDayDisplay)
                     {
@@ -265,13 +265,13 @@ namespace Smart_SMS.Adapter
             CurrentContext.StartActivity(typeof(MessageGroupsForSingleUsers));
         }
 
-        private void ConfirmDelete(bool IsArchive)
+        private void ConfirmDelete(bool IsArchive, MessageSentGroup DeletedItem)
         {
             // This affects only rows for this number that have the four sent-message call types
             // and FLAG 0. Archive sets FLAG to 1, so the same rows are not matched again. A null
             // number is bound as an empty string.
             string sql = IsArchive ? "UPDATE CALLLOG SET FLAG = 1 WHERE (CALLTYPE = 'Message Sent' OR CALLTYPE = 'Message Failed' OR CALLTYPE = 'Message Delivered' OR CALLTYPE = 'Message Processed') AND FLAG = 0 AND CELLNUMBER = ?" : "DELETE FROM CALLLOG WHERE (CALLTYPE = 'Message Sent' OR CALLTYPE = 'Message Failed' OR CALLTYPE = 'Message Delivered' OR CALLTYPE = 'Message Processed') AND FLAG = 0 AND CELLNUMBER = ?";
-            App.SmartDatabse.Sqldb.ExecSQL(sql, new Java.Lang.Object[] { RecentlyDeletedItem.MobileNumber ?? "" });
+            App.SmartDatabse.Sqldb.ExecSQL(sql, new Java.Lang.Object[] { DeletedItem.MobileNumber ?? "" });
         }
 
         #region ViewHolders
@@ -317,10 +317,12 @@ namespace Smart_SMS.Adapter
         {
             private MessageGroupAdapter MessageGroupAdapter;
             private bool IsArchive;
+            private MessageSentGroup DeletedItem;
             public SnacksDismissed(MessageGroupAdapter MessageGroupAdapter, bool IsArchive)
             {
                 this.MessageGroupAdapter = MessageGroupAdapter;
                 this.IsArchive = IsArchive;
+                DeletedItem = MessageGroupAdapter.RecentlyDeletedItem;
             }
 
             /// <summary>
@@ -334,7 +336,7 @@ namespace Smart_SMS.Adapter
 
                 if (e == DismissEventTimeout || e == DismissEventConsecutive)
                 {
-                    MessageGroupAdapter.ConfirmDelete(IsArchive);
+                    MessageGroupAdapter.ConfirmDelete(IsArchive, DeletedItem);
                 }
             }
 

@@ -267,7 +267,7 @@ namespace Smart_SMS.ListItemViews
 
             if (PublicList.Count > 0)
             {
-                // IsAlreadyBlocked and ConfirmBlock both read this field, so it has to be set
+                // IsAlreadyBlocked and the undo snackbar both read this field, so it has to be set
                 // before either of them runs.
                 RecentlyBlockedItem = PublicList[NewPosition];
 
@@ -315,9 +315,9 @@ namespace Smart_SMS.ListItemViews
         /// Writes the pending item with EXCEPTIONTYPE 3, the same value IsAlreadyBlocked looks for.
         /// The two must stay in step.
         /// </summary>
-        public void ConfirmBlock()
+        public void ConfirmBlock(CallParam BlockedItem)
         {
-            CallParam NewCallParams = RecentlyBlockedItem;
+            CallParam NewCallParams = BlockedItem;
             App.InsertQuery = "INSERT INTO EXCEPTIONCONTACTS(CONTACTNAME,CONTACTNUMBER,CONTACTPHOTO,EXCEPTIONTYPE,CALLTYPEFLAG,CUSMESSAGE,FLAG) VALUES('" + SqlText(NewCallParams.CellName) + "', '" + SqlText(NewCallParams.CellNumber) + "','" + SqlText(NewCallParams.ContactLookUpUri) + "'," + 3.ToString() + "," + 0.ToString() + ",'', 0)";
 
             if (App.SmartDatabse.InsertData == true)
@@ -375,17 +375,19 @@ namespace Smart_SMS.ListItemViews
         public class SnacksDismissed : Snackbar.Callback
         {
             readonly CallParamRecycleAdapter params1;
+            readonly CallParam BlockedItem;
 
             public SnacksDismissed(CallParamRecycleAdapter @params)
             {
                 params1 = @params;
+                BlockedItem = @params.RecentlyBlockedItem;
             }
 
             public override void OnDismissed(Snackbar transientBottomBar, int e)
             {
                 if (e == Snackbar.Callback.DismissEventTimeout || e == Snackbar.Callback.DismissEventConsecutive)
                 {
-                    params1.ConfirmBlock();
+                    params1.ConfirmBlock(BlockedItem);
                 }
 
             }

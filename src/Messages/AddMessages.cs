@@ -582,9 +582,10 @@ namespace Smart_SMS.Messages
                 case Resource.Id.notifExample:
                     var intent = new Intent();
                     intent.SetAction(Intent.ActionView);
-                    // The local file path is passed as the Uri data, and the chooser lets the user
-                    // pick a viewer.
-                    intent.SetDataAndType(Uri.Parse(App.NotificationImagePath), "image/*");
+                    // The local file is passed as the provider's content Uri, readable by the viewer
+                    // the user picks in the chooser.
+                    intent.SetDataAndType(FilesProvider.GetPhotoUri(this, new Java.IO.File(App.NotificationImagePath)), "image/*");
+                    intent.AddFlags(ActivityFlags.GrantReadUriPermission);
                     StartActivity(Intent.CreateChooser(intent, "Open With"));
                     break;
                 // Each picker starts with a fresh selection list. The request code here,

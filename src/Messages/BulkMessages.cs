@@ -57,6 +57,7 @@ namespace Smart_SMS.Messages
         public bool IsTouched = false;
         public string ScheduleId = "";
         public int LastInsertId = 1;
+        static Context SentRecieverContext;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -805,8 +806,13 @@ namespace Smart_SMS.Messages
                 IList<PendingIntent> sentPendingIntents = new List<PendingIntent> { sentPI };
                 IList<PendingIntent> deliveredPendingIntents = new List<PendingIntent> { deliveredPI };
 
-                ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SENT));
-                ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(DELIVERED));
+                // The receivers are registered once for the app, not once per message.
+                if (SentRecieverContext != ApplicationContext)
+                {
+                    ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SENT));
+                    ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(DELIVERED));
+                    SentRecieverContext = ApplicationContext;
+                }
 
                 bool IsMessageSent;
                 SmsManager smsManager = SmsManager.Default;
@@ -873,13 +879,13 @@ namespace Smart_SMS.Messages
         #endregion
 
         /// <summary>
-        /// Stores a schedule row: date as yyyy-MM-dd and time as HH:mm:ss, by adding ":00" to the
-        /// picker's HH:mm.
+        /// Stores a schedule row: date as yyyy-MM-dd from the picker's dd/MM/yyyy and time as
+        /// HH:mm:ss from the picker's short time (HH:mm, or h:mm tt on a 12-hour phone).
         /// </summary>
         public void WriteSchedule(string ScheduleId, string Msg, string Numbers)
         {
-            string date = DateTime.Parse(DateBlock.Text).ToString("yyyy'-'MM'-'dd");
-            string _time = TimeBlock.Text + ":00";
+            string date = DateTime.ParseExact(DateBlock.Text, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy'-'MM'-'dd");
+            string _time = DateTime.Parse(TimeBlock.Text).ToString("HH':'mm':'ss");
 
             string query = "INSERT INTO SMSSCHEDULE(SCHEDULEID,SMS,MOBILES,SENTAT,SENTON,SIMUSED,SIMNAME) VALUES('" + Escape(ScheduleId) + "','" + Msg + "', '" + Escape(Numbers) + "', '" + date + "', '" + Escape(_time) + "'," + SimType + ", '" + Escape(App.SimName(this, SimType)) + "')";
             App.SmartDatabse.Sqldb.ExecSQL(query);
@@ -958,8 +964,9 @@ namespace Smart_SMS.Messages
         }
 
         /// <summary>
-        /// Rebuilds the recipient list from clipboard text, one number per line. Spaces and '+' are
-        /// stripped, and entries under 10 digits or not numeric are skipped.
+        /// Rebuilds the recipient list from clipboard text, one number per line, or numbers separated
+        /// by commas on a single line. Spaces and '+' are stripped, and entries under 10 digits or
+        /// not numeric are skipped.
         /// </summary>
         public void PasteContacts()
         {
@@ -977,7 +984,7 @@ namespace Smart_SMS.Messages
                 {
 
                     var MobileNumbers = Raw.Replace("\r", "").Split("\n");
-                    if (MobileNumbers.Length > 0)
+                    if (MobileNumbers.Length > 1)
                     {
                         foreach (string item in MobileNumbers)
                         {

@@ -137,6 +137,7 @@ namespace Smart_SMS.Messages
         public void ShowCaption(ImageClass Img)
         {
             BottomSheet = new Android.Support.Design.Widget.BottomSheetDialog(CurrentContext);
+            var Sheet = BottomSheet;
             BottomSheet.SetContentView(Resource.Layout.addCaptionLayout);
             // AdjustResize keeps the caption box above the keyboard, and StateHidden stops the
             // keyboard from opening on its own.
@@ -184,7 +185,7 @@ namespace Smart_SMS.Messages
                     // Leaves the confirmation view visible for three seconds before the sheet
                     // closes.
                     await Task.Delay(3000);
-                    BottomSheet.Dismiss();
+                    Sheet.Dismiss();
                 }
             };
 
@@ -200,7 +201,7 @@ namespace Smart_SMS.Messages
                     ChangeActions.Visibility = ViewStates.Gone;
                     ChangeDone.Visibility = ViewStates.Visible;
                     await Task.Delay(3000);
-                    BottomSheet.Dismiss();
+                    Sheet.Dismiss();
                 }
             };
 

@@ -30,6 +30,7 @@ namespace Smart_SMS.Messages
         TextView ProfileTitle;
         RecyclerView MessageRecyclerHistory;
         SingleMessageAdapter CallAdapter;
+        ItemTouchHelper SwipeHelper;
         protected override void OnCreate(Bundle savedInstanceState)
         {
 			base.OnCreate(savedInstanceState);
@@ -75,15 +76,16 @@ namespace Smart_SMS.Messages
 
         public void MessageOnLoadCompleted(List<MessageSentGroup> MsgList) { }
         /// <summary>
-        /// Each reload builds a new adapter and attaches another ItemTouchHelper to the same
-        /// RecyclerView, so the swipe helpers pile up across reloads.
+        /// Each reload builds a new adapter and swaps the ItemTouchHelper on the RecyclerView for
+        /// one bound to it, so swipes always reach the adapter on screen.
         /// </summary>
         public void OnUserMessageLoadCompleted(List<MessageSentSingle> MsgList)
         {
             CallAdapter = new SingleMessageAdapter(this, MsgList);
             MessageRecyclerHistory.SetAdapter(CallAdapter);
-            ItemTouchHelper itemTouchHelper = new ItemTouchHelper(new SwipeToDeleteSingle(this, CallAdapter));
-            itemTouchHelper.AttachToRecyclerView(MessageRecyclerHistory); 
+            SwipeHelper?.AttachToRecyclerView(null);
+            SwipeHelper = new ItemTouchHelper(new SwipeToDeleteSingle(this, CallAdapter));
+            SwipeHelper.AttachToRecyclerView(MessageRecyclerHistory); 
         }
 
         public void OnClick(Android.Views.View v)

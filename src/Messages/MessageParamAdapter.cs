@@ -236,7 +236,7 @@ namespace Smart_SMS.Messages
                     }
 
                     List<string> HeaderList = new List<string>();
-                    var ids = _list[0].FieldColumn?.ToString().Split(',');
+                    var ids = (_list[0].FieldColumn ?? "").Split(',');
                     foreach (string id in ids)
                         HeaderList.Add(id);
 

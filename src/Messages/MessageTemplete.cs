@@ -67,7 +67,10 @@ namespace Smart_SMS.Messages
             MessageList = App.SmartDatabse.GetAllMessages();
             MessageList.Reverse();
             if (MessageAdapter != null)
+            {
+                MessageAdapter.MessageLists = MessageList;
                 MessageAdapter.NotifyDataSetChanged();
+            }
         }
 
         private void AddNewMessages_Click(object sender, EventArgs e)
@@ -123,8 +126,12 @@ namespace Smart_SMS.Messages
                             Toast.MakeText(this, "Message Has Been Saved.", ToastLength.Short).Show();
                             NewMsgAlertDialog.Dismiss();
 
+                            MessageList = App.SmartDatabse.GetAllMessages();
                             if (MessageAdapter != null)
+                            {
+                                MessageAdapter.MessageLists = MessageList;
                                 MessageAdapter.NotifyDataSetChanged();
+                            }
 
                         }
                     }
@@ -272,6 +279,7 @@ namespace Smart_SMS.Messages
                     AbsListView = MessageListView
                 };
                 MessageListView.Adapter = AnimAdapt;
+                ((MessageTemplete)CurrentContext).MessageAdapter = MessageParamAdapter;
                 MessageParamAdapter.NotifyDataSetChanged();
                 ProgressMenuItem?.SetActionView(null);
             }

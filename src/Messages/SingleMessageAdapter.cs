@@ -123,7 +123,7 @@ namespace Smart_SMS.Messages
         /// <summary>
         /// Archive sets FLAG to 1 and delete removes the row from CALLLOG.
         /// </summary>
-        private void ConfirmDelete(bool IsArchive)
+        private void ConfirmDelete(bool IsArchive, MessageSentSingle DeletedItem)
         {
             string sql;
             if (IsArchive)
@@ -131,18 +131,20 @@ namespace Smart_SMS.Messages
             else
                 sql = "DELETE FROM CALLLOG WHERE ID = ?";
 
-            App.SmartDatabse.Sqldb.ExecSQL(sql, new Java.Lang.Object[] { RecentlyDeletedItem.Id.ToString() });
+            App.SmartDatabse.Sqldb.ExecSQL(sql, new Java.Lang.Object[] { DeletedItem.Id.ToString() });
         }
 
         public class SnacksDismissed : Snackbar.Callback
         {
             private SingleMessageAdapter SingleMessageAdapter;
             private bool IsArchive;
+            private MessageSentSingle DeletedItem;
 
             public SnacksDismissed(SingleMessageAdapter SingleMessageAdapter, bool IsArchive)
             {
                 this.SingleMessageAdapter = SingleMessageAdapter;
                 this.IsArchive = IsArchive;
+                DeletedItem = SingleMessageAdapter.RecentlyDeletedItem;
             }
 
             public override void OnDismissed(Snackbar transientBottomBar, int e)
@@ -154,7 +156,7 @@ namespace Smart_SMS.Messages
                     e == (int)Snackbar.Callback.DismissEventConsecutive
                     )
                 {
-                    SingleMessageAdapter.ConfirmDelete(IsArchive);
+                    SingleMessageAdapter.ConfirmDelete(IsArchive, DeletedItem);
                 }
             }
 

@@ -128,8 +128,9 @@ namespace Smart_SMS.Messages.GroupContact
         }
 
         /// <summary>
-        /// Parses the clipboard into phone numbers, one per line. Blank lines and entries that are
-        /// non-numeric or shorter than 10 characters are skipped silently.
+        /// Parses the clipboard into phone numbers, one per line, or separated by commas on a single
+        /// line. Blank lines and entries that are non-numeric or shorter than 10 characters are
+        /// skipped silently.
         /// </summary>
         public void PasteContacts()
         {
@@ -144,8 +145,8 @@ namespace Smart_SMS.Messages.GroupContact
                 {
                     // "\r" is removed so Windows line endings split the same way as "\n".
                     string[] data = pasteData.Replace("\r", "").Split("\n");
-                    // Split always returns at least one element, so this branch is always taken.
-                    if (data.Length > 0)
+                    // Several lines are read one number a line; a single line is split at commas below.
+                    if (data.Length > 1)
                     {
                         foreach (string Sitem in data)
                         {

@@ -1,6 +1,7 @@
 // Stand-in for the support library's Android.Support.V7.Widget.RecyclerView: a list that realises every item through
 // the app's adapter (OnCreateViewHolder + OnBindViewHolder per position) when its window lays it out, again after each
-// Notify*, and keeps the holders so the device can read, click, swipe and scroll the rows.
+// Notify* (rows only moved by NotifyItemInserted/Removed keep their binding, as on Android), and keeps the holders so
+// the device can read, click, swipe and scroll the rows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -109,9 +110,15 @@ namespace Android.Support.V7.Widget
                     Log.Error("RecyclerView", "No layout manager attached; skipping layout");
                 return;
             }
+            var kept = new Dictionary<int, ViewHolder>();
             var pool = new Dictionary<int, Queue<ViewHolder>>();
             foreach (var old in holders)
             {
+                if (old.Position != NoPosition && !old.Changed && !kept.ContainsKey(old.Position))
+                {
+                    kept[old.Position] = old;
+                    continue;
+                }
                 if (!pool.TryGetValue(old.ItemViewType, out var queue))
                     pool[old.ItemViewType] = queue = new Queue<ViewHolder>();
                 queue.Enqueue(old);
@@ -123,16 +130,20 @@ namespace Android.Support.V7.Widget
             for (int position = 0; position < count; position++)
             {
                 int type = adapter.GetItemViewType(position);
-                ViewHolder holder = pool.TryGetValue(type, out var reuse) && reuse.Count > 0 ? reuse.Dequeue() : adapter.CreateHolder(this, type);
+                bool bound = kept.TryGetValue(position, out var holder) && holder.ItemViewType == type && kept.Remove(position);
+                if (!bound)
+                    holder = pool.TryGetValue(type, out var reuse) && reuse.Count > 0 ? reuse.Dequeue() : adapter.CreateHolder(this, type);
                 holder.Owner = this;
                 holder.ItemViewType = type;
                 holder.Position = position;
                 holder.LayoutPosition = position;
-                adapter.OnBindViewHolder(holder, position);
+                holder.Changed = false;
+                if (!bound)
+                    adapter.OnBindViewHolder(holder, position);
                 holders.Add(holder);
                 AddView(holder.ItemView);
             }
-            foreach (var unused in pool.Values.SelectMany(q => q))
+            foreach (var unused in pool.Values.SelectMany(q => q).Concat(kept.Values))
                 unused.Owner = null;
             foreach (var decor in decorations)
                 foreach (var holder in holders)
@@ -169,6 +180,14 @@ namespace Android.Support.V7.Widget
                 else if (holder.Position >= start)
                     holder.Position = NoPosition;
             }
+            RequestItemLayout();
+        }
+
+        internal void OnItemsChanged(int start, int count)
+        {
+            foreach (var holder in holders)
+                if (holder.Position >= start && holder.Position < start + count)
+                    holder.Changed = true;
             RequestItemLayout();
         }
 
@@ -277,7 +296,7 @@ namespace Android.Support.V7.Widget
             public void NotifyItemRangeChanged(int positionStart, int itemCount)
             {
                 foreach (var view in observers.ToList())
-                    view.RequestItemLayout();
+                    view.OnItemsChanged(positionStart, itemCount);
             }
         }
 
@@ -292,6 +311,7 @@ namespace Android.Support.V7.Widget
 
             internal RecyclerView Owner;
             internal int Position = NoPosition;
+            internal bool Changed;
 
             /// <summary>The item's position in the adapter; NoPosition once removed or while a full change is pending.</summary>
             public int AdapterPosition => Owner == null ? NoPosition : Position;
