@@ -181,6 +181,10 @@ namespace SmartSms.Tests
             Run("wait 5.5");
             Assert.Contains("(0 rows)", Blocked());
 
+            // A second block while the first one's Undo still shows: each number is blocked once.
+            Run("swipe CallListView 1 left; swipe CallListView 2 left; wait 5.5");
+            Assert.Equal(new[] { "9000000060|3", "9111111111|3" }, Rows("SELECT CONTACTNUMBER, EXCEPTIONTYPE FROM EXCEPTIONCONTACTS ORDER BY CONTACTNUMBER"));
+
             // After all pages were loaded, a pull starts the paging again.
             Sql("INSERT INTO CALLLOG(DATES,TIME,CELLNUMBER,CALLTYPE,LOG,SENTBY,FLAG) WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i+1 FROM n WHERE i<100) " +
                 "SELECT '2026-10-01', printf('09:%02d:%02d', i / 60, i % 60), printf('8000000%03d', i), 'Missed Call', '', '', 0 FROM n");
