@@ -288,6 +288,8 @@ namespace Smart_SMS
         }
 
         public static int BroadcastId = 2070;
+        const string OwnBroadcastPermission = "evroren.smartsms.permission.OWN_BROADCAST";
+        static readonly Dictionary<string, Context> RegisteredActions = new Dictionary<string, Context>();
 
         public static bool TestOtp = false;
 
@@ -803,6 +805,22 @@ namespace Smart_SMS
                 LogError(Ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Registers the receiver of one action of the app's own broadcasts, once in the app's process; only a sender
+        /// holding the app's signature permission reaches it, so other apps can neither send nor (as the app's intents
+        /// name its package) receive these.
+        /// </summary>
+        public static void RegisterReceiver(Context Con, BroadcastReceiver Receiver, string Action)
+        {
+            lock (RegisteredActions)
+            {
+                if (RegisteredActions.TryGetValue(Action, out Context RegisteredOn) && RegisteredOn == Con.ApplicationContext)
+                    return;
+                RegisteredActions[Action] = Con.ApplicationContext;
+            }
+            Con.ApplicationContext.RegisterReceiver(Receiver, new IntentFilter(Action), OwnBroadcastPermission, null);
         }
 
         public static bool IsAccessibilityOn(Java.Lang.Class Class)

@@ -138,6 +138,8 @@ namespace SmartSms.Tests
             Assert.Equal("+919876543211: Happy Diwali", Sent().Last());
             Assert.Contains("2 rows", Sql("SELECT * FROM CALLLOG WHERE CELLNUMBER = '+919876543211'"));
             Assert.Contains("row 1:", Run("screen"));
+            // One receiver each for the sent and delivered reports, however many messages went.
+            Assert.Equal(2, Device.RegisteredReceivers.Count(r => r.receiver is evroren.smartsms.SentReciever));
         }
 
         [Fact]

@@ -50,6 +50,17 @@ namespace SmartSms.Tests
                 Rows("SELECT MSGTYPE, SENTTO, SENTBY FROM MESSAGELOG ORDER BY ID"));
             // The answered call's length is kept on its row.
             Assert.Equal(new[] { "30" }, Rows("SELECT CALLDURATION FROM CALLLOG WHERE CALLTYPE = 'Call Recieved'"));
+
+            // A hidden caller's call is logged; there is no number to answer.
+            Device.Call("missed", "");
+            Assert.Equal(new[] { "|Call Incoming", "|Missed Call" }, Rows("SELECT CELLNUMBER, CALLTYPE FROM CALLLOG WHERE CELLNUMBER = ''"));
+            Assert.Equal(3, Device.Outbox.Count);
+
+            // Two replies within one second: each one's reports reach its own row.
+            System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond + 20);
+            Run("call missed 9000000004; call missed 9000000005");
+            Assert.Equal(new[] { "+919000000004|Message Delivered", "+919000000005|Message Delivered" },
+                Rows("SELECT CELLNUMBER, CALLTYPE FROM CALLLOG WHERE CALLTYPE LIKE 'Message%' AND CELLNUMBER > '+919000000003' ORDER BY ID"));
         }
 
         [Fact]
@@ -173,11 +184,18 @@ namespace SmartSms.Tests
             Run("tap Confirm Action DECLINE");
             Call("missed", "9000000003");
             Run("dismiss Confirm Action");
+            // Two messages allowed within one second: each goes once, and its reports reach its own row.
+            Call("missed", "9000000004");
+            Call("missed", "9000000005");
+            System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond + 20);
+            Run("tap Confirm Action ALLOW; tap Confirm Action ALLOW");
 
-            Assert.Equal(new[] { "+919000000001: Sorry" }, Sent());
+            Assert.Equal(new[] { "+919000000001: Sorry", "+919000000004: Sorry", "+919000000005: Sorry" }, Sent());
             Assert.DoesNotContain(Device.Notifications, n => n.Notification.ContentTitle == "Confirm Action");
-            Assert.Equal(new[] { "+919000000001|Message Delivered", "+919000000002|Confirmation Denied", "+919000000003|Confirmation Denied" },
+            Assert.Equal(new[] { "+919000000001|Message Delivered", "+919000000002|Confirmation Denied", "+919000000003|Confirmation Denied",
+                "+919000000004|Message Delivered", "+919000000005|Message Delivered" },
                 Rows("SELECT CELLNUMBER, CALLTYPE FROM CALLLOG WHERE CALLTYPE NOT IN ('Call Incoming', 'Missed Call') ORDER BY ID"));
+            Assert.Equal(2, Device.RegisteredReceivers.Count(r => r.receiver is SentReciever));
         }
 
         [Fact]
@@ -190,7 +208,10 @@ namespace SmartSms.Tests
 
             Assert.Contains("failed (1): Sorry", Output);
             Assert.Contains("Send Result : First User.", Output);
-            Assert.Equal(new[] { "Message Failed" }, Rows("SELECT CALLTYPE FROM CALLLOG WHERE CALLTYPE LIKE 'Message%'"));
+            // SmsManager.RESULT_ERROR_RADIO_OFF
+            Device.SmsResultCode = (Android.App.Result)2;
+            Call("missed", "9000000002");
+            Assert.Equal(new[] { "Message Failed", "Message Failed" }, Rows("SELECT CALLTYPE FROM CALLLOG WHERE CALLTYPE LIKE 'Message%'"));
         }
 
         [Fact]
@@ -227,6 +248,9 @@ namespace SmartSms.Tests
             // The service listens to the call state.
             Call("missed", "9000000031");
             Assert.Equal("9000000031", App.PhoneNumber);
+            Assert.True(App.IsCallMissed);
+            Call("out", "9000000032");
+            Assert.False(App.IsCallMissed);
 
             string Output = Run("clock +1d");
             Assert.Contains("Scheduled Message Sent To 1 Number(s).", Output);
@@ -256,7 +280,7 @@ namespace SmartSms.Tests
             Device.WaitIdle();
 
             Assert.True(Running);
-            Assert.Equal(Receivers + 1, Device.RegisteredReceivers.Count(r => r.receiver is CallBroadCastReciever));
+            Assert.Equal(Receivers, Device.RegisteredReceivers.Count(r => r.receiver is CallBroadCastReciever));
             Assert.Contains(Device.Alarms, a => a.ToString().Contains("AlarmReceiver"));
         }
 
@@ -273,7 +297,13 @@ namespace SmartSms.Tests
             string Output = Run("tap Start Chat in WhatsApp");
 
             Assert.Contains("act=android.intent.action.VIEW dat=https://api.whatsapp.com/send?phone=+919876543212", Output);
+            Assert.Single(Device.RecordsOf("intent"), r => r.Text.Contains("api.whatsapp.com"));
             Assert.DoesNotContain(Device.Notifications, n => n.Notification.ContentTitle == "Start Chat in WhatsApp" && n.Notification.ContentText.EndsWith("43212"));
+
+            // A cleared clipboard has no clip.
+            Device.ClipboardText = null;
+            Device.WaitIdle();
+            Assert.Empty(Device.UncaughtExceptions);
         }
 
         [Fact]

@@ -187,6 +187,10 @@ namespace SmartSms.Tests
             Output = Run("open MainActivity");
             Assert.Contains("act=android.intent.action.VIEW dat=http://offers.example/second", Output);
             Assert.Equal("", App.OpenWebUrl);
+
+            // A picture that fails to load leaves the push without one.
+            Assert.Contains("notification: Third: three", Run("push title=Third body=three image=http://offers.example/missing.png"));
+            Assert.Empty(Device.UncaughtExceptions);
         }
 
         #endregion

@@ -1140,12 +1140,14 @@ namespace Smart_SMS.CallDetector
                 string CALLID = "CALL_IDS";
                 int LogId = InputAppLogWithId(Number, "Message Processed", Message, App.SimName(CurrentContext, Sim));
                 var sentIntent = new Intent(SENT);
+                sentIntent.SetPackage(CurrentContext.PackageName);
                 sentIntent.PutExtra(NUMBER, Number);
                 sentIntent.PutExtra(MSG, Message);
                 sentIntent.PutExtra(CALLSIM, CallType + "_" + Sim.ToString());
                 sentIntent.PutExtra(CALLID, LogId.ToString());
 
                 var deliveryIntent = new Intent(DELIVERED);
+                deliveryIntent.SetPackage(CurrentContext.PackageName);
                 deliveryIntent.PutExtra(NUMBER, Number);
                 deliveryIntent.PutExtra(MSG, Message);
                 deliveryIntent.PutExtra(CALLSIM, CallType + "_" + Sim.ToString());
@@ -1153,14 +1155,15 @@ namespace Smart_SMS.CallDetector
 
                 SubscriptionManager subscriptionManager = (SubscriptionManager)CurrentContext.GetSystemService(Context.TelephonySubscriptionService);
 
-                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, NotificationId, sentIntent, 0);
-                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, NotificationId, deliveryIntent, 0);
+                // The request code is the message's own log id, so each message keeps its own extras.
+                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, LogId, sentIntent, 0);
+                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, LogId, deliveryIntent, 0);
 
                 var SentPendingIntents = new List<PendingIntent> { sentPI };
                 var DelPendingIntents = new List<PendingIntent> { deliveredPI };
 
-                CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SENT));
-                CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(DELIVERED));
+                App.RegisterReceiver(CurrentContext, new SentReciever(), SENT);
+                App.RegisterReceiver(CurrentContext, new SentReciever(), DELIVERED);
 
                 var Manager = SmsManager.Default;
                 var Messages = Manager.DivideMessage(Message);
@@ -1228,6 +1231,7 @@ namespace Smart_SMS.CallDetector
         {
             Intent Yintent = new Intent();
             Yintent.SetAction("MESSAGE_CONFIRMATION_YES");
+            Yintent.SetPackage(CurrentContext.PackageName);
             Yintent.PutExtra("MsgId", MsgId);
             Yintent.PutExtra("Sim", Sim);
             Yintent.PutExtra("CallType", CallType);
@@ -1242,20 +1246,22 @@ namespace Smart_SMS.CallDetector
 
             Intent Nintent = new Intent();
             Nintent.SetAction("MESSAGE_CONFIRMATION_NO");
+            Nintent.SetPackage(CurrentContext.PackageName);
             Nintent.PutExtra("MsgId", MsgId);
             Nintent.PutExtra("NotificationId", NotificationId);
 
             Intent Dintent = new Intent();
             Dintent.SetAction("MESSAGE_CONFIRMATION_DELETE");
+            Dintent.SetPackage(CurrentContext.PackageName);
             Dintent.PutExtra("MsgId", MsgId);
             Dintent.PutExtra("NotificationId", NotificationId);
 
             PendingIntent Ypi = PendingIntent.GetBroadcast(CurrentContext, App.NotificationId, Yintent, PendingIntentFlags.CancelCurrent);
             PendingIntent Npi = PendingIntent.GetBroadcast(CurrentContext, App.NotificationId, Nintent, PendingIntentFlags.CancelCurrent);
             PendingIntent Dpi = PendingIntent.GetBroadcast(CurrentContext, App.NotificationId, Dintent, PendingIntentFlags.CancelCurrent);
-            CurrentContext.ApplicationContext.RegisterReceiver(new AllowMessage(), new IntentFilter("MESSAGE_CONFIRMATION_YES"));
-            CurrentContext.ApplicationContext.RegisterReceiver(new AllowMessage(), new IntentFilter("MESSAGE_CONFIRMATION_NO"));
-            CurrentContext.ApplicationContext.RegisterReceiver(new DeleteMessages(), new IntentFilter("MESSAGE_CONFIRMATION_DELETE"));
+            App.RegisterReceiver(CurrentContext, new AllowMessage(), "MESSAGE_CONFIRMATION_YES");
+            App.RegisterReceiver(CurrentContext, new AllowMessage(), "MESSAGE_CONFIRMATION_NO");
+            App.RegisterReceiver(CurrentContext, new DeleteMessages(), "MESSAGE_CONFIRMATION_DELETE");
             Android.Net.Uri AlerSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
             if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
@@ -1307,6 +1313,7 @@ namespace Smart_SMS.CallDetector
         {
             Intent Yintent = new Intent();
             Yintent.SetAction("IMAGE_CONFIRMATION_YES");
+            Yintent.SetPackage(CurrentContext.PackageName);
             Yintent.PutExtra("LocalPath", ImageUrl);
             Yintent.PutExtra("Number", Number);
             Yintent.PutExtra("Caption", App.SelectedImageCaption);
@@ -1318,14 +1325,15 @@ namespace Smart_SMS.CallDetector
 
             Intent Nintent = new Intent();
             Nintent.SetAction("IMAGE_CONFIRMATION_NO");
+            Nintent.SetPackage(CurrentContext.PackageName);
             Nintent.PutExtra("LocalPath", ImageUrl);
             Nintent.PutExtra("NotificationId", NotificationId);
 
 
             PendingIntent Ypi = PendingIntent.GetBroadcast(CurrentContext, App.NotificationId, Yintent, PendingIntentFlags.CancelCurrent);
             PendingIntent Npi = PendingIntent.GetBroadcast(CurrentContext, App.NotificationId, Nintent, PendingIntentFlags.CancelCurrent);
-            CurrentContext.ApplicationContext.RegisterReceiver(new AllowImages(), new IntentFilter("IMAGE_CONFIRMATION_YES"));
-            CurrentContext.ApplicationContext.RegisterReceiver(new AllowImages(), new IntentFilter("IMAGE_CONFIRMATION_NO"));
+            App.RegisterReceiver(CurrentContext, new AllowImages(), "IMAGE_CONFIRMATION_YES");
+            App.RegisterReceiver(CurrentContext, new AllowImages(), "IMAGE_CONFIRMATION_NO");
             Android.Net.Uri AlerSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
 

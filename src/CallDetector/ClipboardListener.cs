@@ -20,9 +20,10 @@ namespace Smart_SMS.CallDetector
             ClipboardManager clipboard = Android.App.Application.Context.GetSystemService(Android.Content.Context.ClipboardService) as ClipboardManager;
 
             // Only the first clip item is read; further items in the same clip are ignored.
-            if (clipboard.PrimaryClip.ItemCount > 0)
+            // A cleared clipboard has no clip, and an item that is not text (a URI, an image) has no text.
+            if (clipboard.PrimaryClip?.ItemCount > 0)
             {
-                string CopiedText = clipboard.PrimaryClip.GetItemAt(0).Text.ToString();
+                string CopiedText = clipboard.PrimaryClip.GetItemAt(0).Text?.ToString() ?? "";
                 string CopiedNumber = "";
 
                 // A leading "+" means the country code is already present, so only spaces are
@@ -86,15 +87,15 @@ namespace Smart_SMS.CallDetector
         {
             Intent GoWhatsApp = new Intent();
             GoWhatsApp.SetAction("OPEN_WHATSAPP");
+            GoWhatsApp.SetPackage(Android.App.Application.Context.PackageName);
             GoWhatsApp.PutExtra("Number", Number);
             GoWhatsApp.PutExtra("NotificationId", NotificationId);
             // UpdateCurrent with the same request code replaces the extras of an earlier pending
             // intent, so only the latest copied number is delivered.
             var pendingIntentForSend = PendingIntent.GetBroadcast(Android.App.Application.Context, App.NotificationId, GoWhatsApp, PendingIntentFlags.UpdateCurrent);
 
-            // A new receiver is registered on the application context on every call, so repeated
-            // copies add more registrations for the same action.
-            Android.App.Application.Context.ApplicationContext.RegisterReceiver(new AllowImages(), new IntentFilter("OPEN_WHATSAPP"));
+            // The receiver is registered once in the app's process, for this app's own broadcast only.
+            App.RegisterReceiver(Android.App.Application.Context, new AllowImages(), "OPEN_WHATSAPP");
 
             var alarmUri = Android.Media.RingtoneManager.GetDefaultUri(Android.Media.RingtoneType.Notification);
 

@@ -35,20 +35,21 @@ namespace Smart_SMS.CallDetector
                     case CallState.Offhook:
                         IsCallRecieved = true;
                         break;
-                    // Idle after Ringing with no Offhook counts as missed; Idle after an answered
-                    // call only resets the received flag.
+                    // Idle after Ringing with no Offhook counts as missed; Idle after any other
+                    // call clears the missed flag. Every Idle ends the call, so all flags reset.
                     case CallState.Idle:
 
                         //Missed
                         if (IsRinging == true && IsCallRecieved == false)
                         {
                             IsCallMissed = true;
-                            // IsRinging is cleared only on the missed path, so after an answered
-                            // call it stays true, and IsCallMissed is never reset here.
                             IsRinging = false;
                         }
+                        else
+                            IsCallMissed = false;
 
                         IsCallRecieved = false;
+                        IsRinging = false;
 
                         break;
                     default:

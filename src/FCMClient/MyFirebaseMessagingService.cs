@@ -56,8 +56,17 @@ namespace FCMClient
                 //WithImage.............
                 var futureTarget = Glide.With(Android.App.Application.Context).AsBitmap().Load(Image).Submit();
                 // Get() blocks until Glide has fetched and decoded the image, which makes this
-                // call synchronous on the messaging service's worker thread.
-                var bitmap = (Bitmap)futureTarget.Get();
+                // call synchronous on the messaging service's worker thread. An image that fails to
+                // load leaves the notification without a picture.
+                Bitmap bitmap = null;
+                try
+                {
+                    bitmap = (Bitmap)futureTarget.Get();
+                }
+                catch (ExecutionException Ex)
+                {
+                    Log.Debug("MyFirebaseMessagingService", Ex.Message);
+                }
                 // The later BigPictureStyle replaces the earlier BigTextStyle, because a builder
                 // keeps only one style.
                 var notificationBuilder = new NotificationCompat.Builder(this, ChannelId)

@@ -782,12 +782,14 @@ namespace Smart_SMS.Messages
                 int MID = InputAppLogWithId(Number, "Message Processed", Message, App.SimName(this, Sim));
 
                 var SentPI = new Intent(SENT);
+                SentPI.SetPackage(PackageName);
                 SentPI.PutExtra(M_DEMO, Number);
                 SentPI.PutExtra(M_MESSAGE, Message);
                 SentPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
                 SentPI.PutExtra(M_MESSAGEID, MID.ToString());
 
                 var DeliveredPI = new Intent(DELIVERED);
+                DeliveredPI.SetPackage(PackageName);
                 DeliveredPI.PutExtra(M_DEMO, Number);
                 DeliveredPI.PutExtra(M_MESSAGE, Message);
                 DeliveredPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
@@ -805,8 +807,8 @@ namespace Smart_SMS.Messages
                 IList<PendingIntent> sentPendingIntents = new List<PendingIntent> { sentPI };
                 IList<PendingIntent> deliveredPendingIntents = new List<PendingIntent> { deliveredPI };
 
-                ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SENT));
-                ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(DELIVERED));
+                App.RegisterReceiver(this, new SentReciever(), SENT);
+                App.RegisterReceiver(this, new SentReciever(), DELIVERED);
 
                 bool IsMessageSent;
                 SmsManager smsManager = SmsManager.Default;

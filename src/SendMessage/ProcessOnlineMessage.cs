@@ -188,12 +188,14 @@ namespace Smart_SMS.SendMessage
             int LastInsertId = InputAppLogWithId(MobileNumber, "Message Processed", Message, App.SimName(CurrentContext, Sim));
 
             Android.Content.Intent SentIntent = new Android.Content.Intent(SENT);
+            SentIntent.SetPackage(CurrentContext.PackageName);
             SentIntent.PutExtra(NUMBER, MobileNumber);
             SentIntent.PutExtra(MESSAGE, Message);
             SentIntent.PutExtra(SIM, CallType + "_" + Sim.ToString());
             SentIntent.PutExtra(RECORDS, LastInsertId.ToString());
 
             Android.Content.Intent DeliverIntent = new Android.Content.Intent(DELIVERED);
+            DeliverIntent.SetPackage(CurrentContext.PackageName);
             DeliverIntent.PutExtra(NUMBER, MobileNumber);
             DeliverIntent.PutExtra(MESSAGE, Message);
             DeliverIntent.PutExtra(SIM, CallType + "_" + Sim.ToString());
@@ -211,8 +213,8 @@ namespace Smart_SMS.SendMessage
             DeliverPIList.Add(DeliverPI);
             IList<Android.App.PendingIntent> DelPIList = DeliverPIList;
 
-            CurrentContext.ApplicationContext.RegisterReceiver(new evroren.smartsms.SentReciever(), new Android.Content.IntentFilter(SENT));
-            CurrentContext.ApplicationContext.RegisterReceiver(new evroren.smartsms.SentReciever(), new Android.Content.IntentFilter(DELIVERED));
+            App.RegisterReceiver(CurrentContext, new evroren.smartsms.SentReciever(), SENT);
+            App.RegisterReceiver(CurrentContext, new evroren.smartsms.SentReciever(), DELIVERED);
 
             SmsManager SmsManager = Android.Telephony.SmsManager.Default;
             IList<string> IMessageParts = SmsManager.DivideMessage(Message);

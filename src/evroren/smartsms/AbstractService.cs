@@ -5,8 +5,7 @@ using Smart_SMS.Database;
 namespace evroren.smartsms
 {
     /// <summary>
-    /// A work queue that restarts the persistent service from a stored context once the device has
-    /// booted.
+    /// A work queue that restarts the persistent service once the device has booted.
     /// </summary>
     public class AbstractService : Android.Support.V4.App.JobIntentService
     {
@@ -20,8 +19,8 @@ namespace evroren.smartsms
         {
             try
             {
-                // The context is kept in a static because OnHandleWork has no caller context to
-                // use, so it stays null until EnqueueWork has run in this process.
+                // The caller's context is kept in a static, which stays null until EnqueueWork has
+                // run in this process; OnHandleWork uses the service itself.
                 Con = context;
                 ComponentName componentName = new ComponentName(context, Class.FromType(typeof(AbstractService)));
                 EnqueueWork(context, componentName, JobId, work);
@@ -41,14 +40,18 @@ namespace evroren.smartsms
                 // The database is opened lazily, since this job can run in a fresh process where
                 // no database has been opened yet.
                 if (Smart_SMS.App.SmartDatabse == null)
-                    Smart_SMS.App.SmartDatabse = new SmartDatabase(Con);
+                    Smart_SMS.App.SmartDatabse = new SmartDatabase(this);
 
                 if (Smart_SMS.App.SmartDatabse.IsSmartServiceRunning)
                 {
-                    Intent intentNew = new Intent(Con, typeof(PersistService));
+                    Intent intentNew = new Intent(this, typeof(PersistService));
                     intentNew.AddFlags(ActivityFlags.NewTask);
-                    // The service type is passed to StartActivity.
-                    Con.StartActivity(intentNew);
+                    // PersistService is a service; from API 26 a start from the background goes
+                    // through StartForegroundService.
+                    if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                        StartForegroundService(intentNew);
+                    else
+                        StartService(intentNew);
                     Smart_SMS.App.ProcessLog("Service Has Been Started On Restart Of Device.");
                 }
                 else

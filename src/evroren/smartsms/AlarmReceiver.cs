@@ -16,9 +16,11 @@ namespace evroren.smartsms
         public override void OnReceive(Context Context, Intent intent)
         {            
             Smart_SMS.App.ProcessLog("AlarmReceiver Recieved : " + System.DateTime.Now);
-            // Each alarm registers one more receiver on the application context, and none of them
-            // is ever unregistered.
-            CallBroadCastReciever callBroadCastReceiver = new CallBroadCastReciever ();
+            // The receiver registered before (at the app's start or by the last alarm) is replaced,
+            // so one stays registered.
+            if (MainApplication.CallStateReceiver != null)
+                Android.App.Application.Context.UnregisterReceiver(MainApplication.CallStateReceiver);
+            CallBroadCastReciever callBroadCastReceiver = MainApplication.CallStateReceiver = new CallBroadCastReciever ();
             IntentFilter intentFilter = new IntentFilter();
             intentFilter.AddAction ("android.intent.action.NEW_OUTGOING_CALL");
             intentFilter.AddAction ("android.intent.action.PHONE_STATE");

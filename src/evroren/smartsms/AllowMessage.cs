@@ -137,12 +137,14 @@ namespace evroren.smartsms
                 int idd = MsgId;
 
                 Intent SmsSntDilaog = new Intent(SMS_SENT);
+                SmsSntDilaog.SetPackage(CurrentContext.PackageName);
                 SmsSntDilaog.PutExtra(SMS_NUMBER, Number);
                 SmsSntDilaog.PutExtra(SMS_MESSAGE, Message);
                 SmsSntDilaog.PutExtra(CALL_SIM, CallType + "_" + Sim);
                 SmsSntDilaog.PutExtra(CALL_IDS, idd.ToString());
 
                 Intent SmsDlvrdDilaog = new Intent(SMS_DELIVERED);
+                SmsDlvrdDilaog.SetPackage(CurrentContext.PackageName);
                 SmsDlvrdDilaog.PutExtra(SMS_NUMBER, Number);
                 SmsDlvrdDilaog.PutExtra(SMS_MESSAGE, Message);
                 SmsDlvrdDilaog.PutExtra(CALL_SIM, CallType + "_" + Sim);
@@ -150,10 +152,11 @@ namespace evroren.smartsms
 
                 SubscriptionManager SmsSubManager = (SubscriptionManager)CurrentContext.GetSystemService(Context.TelephonySubscriptionService);
 
-                // The sent and delivered intents share the request code but have different
-                // actions, so they stay two separate PendingIntents.
-                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, NotificationId, SmsSntDilaog, 0);
-                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, NotificationId, SmsDlvrdDilaog, 0);
+                // The request code is the message's own id, so an earlier message's PendingIntents
+                // (and extras) are not reused. The sent and delivered intents share it but have
+                // different actions, so they stay two separate PendingIntents.
+                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsSntDilaog, 0);
+                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsDlvrdDilaog, 0);
 
 
                 List<PendingIntent> sIntentList = new List<PendingIntent>();
@@ -166,10 +169,9 @@ namespace evroren.smartsms
                 dIntentList.Add(deliveredPI);
                 IList<PendingIntent> deliveryIntent = dIntentList;
 
-                // Two new receivers are registered on the application context for every send, and
-                // none is unregistered, so they pile up.
-                CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SMS_SENT));
-                CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SMS_DELIVERED));
+                // The receivers are registered once in the app's process.
+                Smart_SMS.App.RegisterReceiver(CurrentContext, new SentReciever(), SMS_SENT);
+                Smart_SMS.App.RegisterReceiver(CurrentContext, new SentReciever(), SMS_DELIVERED);
 
                 SmsManager SMS = SmsManager.Default;
                 IList<string> Parts = SMS.DivideMessage(Message);

@@ -65,9 +65,10 @@ namespace evroren.smartsms
                 {
                     string state = intent.Extras.GetString(TelephonyManager.ExtraState);
                     string incomingNumber = intent.Extras.GetString(TelephonyManager.ExtraIncomingNumber);
-                    // Broadcasts that carry no number are dropped, for example those sent without
-                    // call-log permission, so the state machine does not move forward for them.
-                    if (string.IsNullOrEmpty(incomingNumber)) return;
+                    // From Android 9 each state comes twice, and only the copy for apps that may read
+                    // the call log has the number extra (empty for a hidden caller); the bare copy is
+                    // dropped. Other broadcasts without a number still move the state machine.
+                    if (!intent.HasExtra(TelephonyManager.ExtraIncomingNumber) && (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.P) return;
                     CallState CT = CallState.Idle;
                     if (state.Equals(TelephonyManager.ExtraStateIdle))
                         CT = CallState.Idle;
@@ -99,7 +100,9 @@ namespace evroren.smartsms
             if (LastState == state)
                 return;
 
-            SavedNumber = number;
+            // A ring starts a call with its number (none for a hidden caller); a later state
+            // without one keeps the number of its call.
+            if (state == CallState.Ringing || !string.IsNullOrEmpty(number)) SavedNumber = number ?? "";
             IProcessCalls Pro = new CallReceiver(context);
 
             switch (state)
@@ -145,6 +148,7 @@ namespace evroren.smartsms
                         //The Outgoing Call Has Been Made.
                         Pro.OnOutgoingCallEnded(context, SavedNumber, CallStartTime, DateTime.Now, SimId, LookUpUri);
                     }
+                    SavedNumber = "";
                     break;
             }
 

@@ -10,6 +10,7 @@ namespace evroren.smartsms
     public class MainApplication : Android.App.Application
     {
         public static Android.Content.Context AppContext = null;
+        public static CallBroadCastReciever CallStateReceiver = null;
 
         public MainApplication() : base()
         { }
@@ -61,7 +62,7 @@ namespace evroren.smartsms
 
         public void RegisterBroadcast()
         {
-            CallBroadCastReciever callBroadCastReceiver = new CallBroadCastReciever();
+            CallBroadCastReciever callBroadCastReceiver = CallStateReceiver = new CallBroadCastReciever();
             IntentFilter intentFilter = new IntentFilter();
             intentFilter.AddAction("android.intent.action.NEW_OUTGOING_CALL");
             intentFilter.AddAction("android.intent.action.PHONE_STATE");

@@ -68,8 +68,8 @@ namespace evroren.smartsms
             string SMS_SENT = "SMS_SENT";
             string SMS_DELIVERED = "SMS_DELIVERED";
 
-            CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SMS_SENT));
-            CurrentContext.ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SMS_DELIVERED));
+            App.RegisterReceiver(CurrentContext, new SentReciever(), SMS_SENT);
+            App.RegisterReceiver(CurrentContext, new SentReciever(), SMS_DELIVERED);
 
             SmsManager Manager = SmsManager.GetSmsManagerForSubscriptionId(SimInfo.SubscriptionId);
             IList<string> Parts = Manager.DivideMessage(Schedule.ScheduleMessages);
@@ -85,6 +85,7 @@ namespace evroren.smartsms
                 IList<PendingIntent> ResultIntents(string Action)
                 {
                     Intent StatusIntent = new Intent(Action);
+                    StatusIntent.SetPackage(CurrentContext.PackageName);
                     StatusIntent.PutExtra("SMS_NUMBER", Number);
                     StatusIntent.PutExtra("SMS_MESSAGE", Schedule.ScheduleMessages);
                     StatusIntent.PutExtra("CALL_SIM", "Scheduled Message_" + Sim);

@@ -24,8 +24,8 @@ namespace evroren.smartsms
         {
             if (intent.Action.Equals("SMS_SENT"))
             {
-                // Results other than Ok, Canceled and FirstUser fall through with no log, alert or
-                // status update.
+                // Ok is sent; Canceled, FirstUser (the generic failure) and every other error code
+                // (radio off, no service, null PDU, ...) are failures.
                 switch ((int)ResultCode)
                 {
                     case (int)Android.App.Result.Ok:
@@ -57,6 +57,7 @@ namespace evroren.smartsms
                         App.ProcessLog(Result);
                         break;
                     case (int)Android.App.Result.FirstUser:
+                    default:
                         Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nSend Result : {4}\n\n",
                                 intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
                                 intent.GetStringExtra("CALL_SIM").Split('_')[0],

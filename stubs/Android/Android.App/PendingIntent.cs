@@ -22,6 +22,11 @@ namespace Android.App
 
         static readonly List<PendingIntent> active = new List<PendingIntent>();
 
+        static PendingIntent()
+        {
+            Device.Reset += () => { lock (active) active.Clear(); };
+        }
+
         readonly Kind kind;
 
         PendingIntent(Kind kind, int requestCode, Intent intent, bool oneShot)

@@ -56,6 +56,13 @@ namespace Android.Content
             return null;
         }
 
+        /// <summary>Registers a receiver that only senders holding the permission reach.</summary>
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, string broadcastPermission, Android.OS.Handler scheduler)
+        {
+            Device.RegisterReceiver(this, receiver, filter, broadcastPermission);
+            return null;
+        }
+
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Device.UnregisterReceiver(receiver);
 
         #endregion

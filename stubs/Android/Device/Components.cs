@@ -74,6 +74,7 @@ namespace Android
         static List<Component> components;
         static string applicationName;
         static string applicationLabel;
+        static readonly HashSet<string> ownPermissions = new HashSet<string>();
 
         public static List<Component> Components
         {
@@ -92,12 +93,18 @@ namespace Android
             var list = new List<Component>();
             applicationName = null;
             applicationLabel = null;
+            ownPermissions.Clear();
             if (File.Exists(ManifestPath))
             {
                 var manifest = XDocument.Load(ManifestPath).Root;
                 string package = (string)manifest.Attribute("package");
                 if (!string.IsNullOrEmpty(package))
                     PackageName = package;
+                // A signature permission the app declares and uses is granted to it at install.
+                var used = manifest.Elements("uses-permission").Select(e => (string)e.Attribute(XName.Get("name", AndroidNs))).ToList();
+                foreach (var permission in manifest.Elements("permission"))
+                    if ((string)permission.Attribute(XName.Get("protectionLevel", AndroidNs)) == "signature" && used.Contains((string)permission.Attribute(XName.Get("name", AndroidNs))))
+                        ownPermissions.Add((string)permission.Attribute(XName.Get("name", AndroidNs)));
                 var application = manifest.Element("application");
                 if (application != null)
                 {
@@ -697,6 +704,7 @@ namespace Android
             public Context Context;
             public BroadcastReceiver Receiver;
             public IntentFilter Filter;
+            public string Permission;
         }
 
         static readonly List<Registration> registrations = new List<Registration>();
@@ -707,11 +715,15 @@ namespace Android
             get { lock (registrations) return registrations.Select(r => (r.Receiver, r.Filter)).ToList(); }
         }
 
-        internal static void RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
+        internal static void RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter, string permission = null)
         {
             lock (registrations)
-                registrations.Add(new Registration { Context = context, Receiver = receiver, Filter = filter });
+                registrations.Add(new Registration { Context = context, Receiver = receiver, Filter = filter, Permission = permission });
         }
+
+        /// <summary>Whether the sender of a broadcast (null: the system) holds the permission a receiver asks of it.</summary>
+        static bool SenderHolds(Context from, string permission) =>
+            permission == null || from == null || Holds(permission) || ownPermissions.Contains(permission);
 
         internal static void UnregisterReceiver(BroadcastReceiver receiver)
         {
@@ -723,7 +735,7 @@ namespace Android
         internal static void SendBroadcast(Context from, Intent intent, Android.App.Result code)
         {
             var copy = new Intent(intent);
-            Post(() => Deliver(copy, code));
+            Post(() => Deliver(from, copy, code));
         }
 
         /// <summary>A broadcast from the system (phone state, boot, ...): delivered on the main thread; waits until idle.</summary>
@@ -733,7 +745,7 @@ namespace Android
             WaitIdle();
         }
 
-        static void Deliver(Intent intent, Android.App.Result code)
+        static void Deliver(Context from, Intent intent, Android.App.Result code)
         {
             var targets = new List<(BroadcastReceiver receiver, Context context)>();
             var declared = new List<Type>();
@@ -743,7 +755,7 @@ namespace Android
             {
                 lock (registrations)
                     foreach (var registration in registrations)
-                        if (registration.Filter.Matches(intent))
+                        if (registration.Filter.Matches(intent) && SenderHolds(from, registration.Permission))
                             targets.Add((registration.Receiver, registration.Context));
                 declared.AddRange(Components.Where(c => c.Kind == "receiver" && c.Type != null && c.Filters.Any(f => f.Matches(intent))).Select(c => c.Type));
             }

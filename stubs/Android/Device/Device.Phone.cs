@@ -135,15 +135,16 @@ namespace Android
             {
                 string name = state == CallState.Ringing ? TelephonyManager.ExtraStateRinging
                     : state == CallState.Offhook ? TelephonyManager.ExtraStateOffhook : TelephonyManager.ExtraStateIdle;
-                // From Android 9 the broadcast comes twice: bare, and with the number for apps that may read the call log.
+                // From Android 9 the broadcast comes twice: bare, and with the number extra always there (empty for a
+                // hidden caller) for apps that may read the call log. Before, the number is there when there is one.
                 if (SdkLevel >= 28)
                 {
                     SendBroadcast(null, PhoneStateIntent(name, null, sim), Result.Ok);
                     if (Holds(Android.Manifest.Permission.ReadCallLog))
-                        SendBroadcast(null, PhoneStateIntent(name, number, sim), Result.Ok);
+                        SendBroadcast(null, PhoneStateIntent(name, number ?? "", sim), Result.Ok);
                 }
                 else
-                    SendBroadcast(null, PhoneStateIntent(name, number, sim), Result.Ok);
+                    SendBroadcast(null, PhoneStateIntent(name, string.IsNullOrEmpty(number) ? null : number, sim), Result.Ok);
             }
             WaitIdle();
         }
@@ -152,7 +153,7 @@ namespace Android
         {
             var intent = new Intent(TelephonyManager.ActionPhoneStateChanged);
             intent.PutExtra(TelephonyManager.ExtraState, state);
-            if (!string.IsNullOrEmpty(number))
+            if (number != null)
                 intent.PutExtra(TelephonyManager.ExtraIncomingNumber, number);
             if (sim != null)
             {
