@@ -155,6 +155,8 @@ namespace SmartSms.Tests
             Assert.Equal("+919876543211: Happy Diwali", Sent().Last());
             Assert.Contains("2 rows", Sql("SELECT * FROM CALLLOG WHERE CELLNUMBER = '+919876543211'"));
             Assert.Contains("row 1:", Run("screen"));
+            // One receiver each for the sent and delivered reports, however many messages went.
+            Assert.Equal(2, Device.RegisteredReceivers.Count(r => r.receiver is evroren.smartsms.SentReciever));
 
             // A second swipe while the first one's Undo still shows: both messages are deleted.
             Run("swipe MessageRecyclerHistory 1 left; swipe MessageRecyclerHistory 0 left; wait 6");

@@ -57,7 +57,6 @@ namespace Smart_SMS.Messages
         public bool IsTouched = false;
         public string ScheduleId = "";
         public int LastInsertId = 1;
-        static Context SentRecieverContext;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -783,12 +782,14 @@ namespace Smart_SMS.Messages
                 int MID = InputAppLogWithId(Number, "Message Processed", Message, App.SimName(this, Sim));
 
                 var SentPI = new Intent(SENT);
+                SentPI.SetPackage(PackageName);
                 SentPI.PutExtra(M_DEMO, Number);
                 SentPI.PutExtra(M_MESSAGE, Message);
                 SentPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
                 SentPI.PutExtra(M_MESSAGEID, MID.ToString());
 
                 var DeliveredPI = new Intent(DELIVERED);
+                DeliveredPI.SetPackage(PackageName);
                 DeliveredPI.PutExtra(M_DEMO, Number);
                 DeliveredPI.PutExtra(M_MESSAGE, Message);
                 DeliveredPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
@@ -806,13 +807,8 @@ namespace Smart_SMS.Messages
                 IList<PendingIntent> sentPendingIntents = new List<PendingIntent> { sentPI };
                 IList<PendingIntent> deliveredPendingIntents = new List<PendingIntent> { deliveredPI };
 
-                // The receivers are registered once for the app, not once per message.
-                if (SentRecieverContext != ApplicationContext)
-                {
-                    ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(SENT));
-                    ApplicationContext.RegisterReceiver(new SentReciever(), new IntentFilter(DELIVERED));
-                    SentRecieverContext = ApplicationContext;
-                }
+                App.RegisterReceiver(this, new SentReciever(), SENT);
+                App.RegisterReceiver(this, new SentReciever(), DELIVERED);
 
                 bool IsMessageSent;
                 SmsManager smsManager = SmsManager.Default;
