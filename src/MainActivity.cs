@@ -562,9 +562,9 @@ namespace Smart_SMS
             }
             CallAdapter.NotifyDataSetChanged();
             var CallLogActions = new CallLogSwipeActions(this, CallAdapter);
+            ItemTouchHelper?.AttachToRecyclerView(null);
             ItemTouchHelper = new ItemTouchHelper(CallLogActions);
             CallLogActions.SetItemTouchHelper(ItemTouchHelper);
-            ItemTouchHelper.AttachToRecyclerView(null);
             ItemTouchHelper.AttachToRecyclerView(CallListView);
             App.CallsList = CallList;
         }

@@ -196,6 +196,8 @@ namespace SmartSms.Tests
             Assert.Equal("FILENAME | TYPEID\n  a.png | 102\n  b.png | 102\n  (2 rows)",
                 Sql("SELECT FILENAME, TYPEID FROM IMAGES ORDER BY ID").Trim());
             Assert.Contains("RecyclerView #RecyclerMissedImages 2 rows", Run("screen"));
+            // A tapped picture goes to the viewer as the app's content Uri, readable by it.
+            Assert.Contains("dat=content://evroren.smartsms.fileprovider/external/", Run("item RecyclerMissedImages 0; back"));
 
             Run("item RecyclerMissedImages 1 addcaption; type captionText Our shop; click saveMsg");
             Assert.Equal("Our shop", Sql("SELECT IMAGECAPTION FROM IMAGES WHERE ID = 2").Split('\n')[1].Trim());

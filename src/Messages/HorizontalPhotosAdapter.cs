@@ -63,14 +63,15 @@ namespace Smart_SMS.Messages
         }
         /// <summary>
         /// Called from the view holder with the adapter position; the chooser lets the user pick
-        /// which app opens the image.
+        /// which app opens the image, given as the provider's content Uri.
         /// </summary>
         public void ImageClicked(int Position)
         {
             ImageClass item = ImagePath?[Position];
             Intent Imagee = new Intent();
             Imagee.SetAction(Intent.ActionView);
-            Imagee.SetDataAndType(Android.Net.Uri.Parse(item.FilePath), "image/*");
+            Imagee.SetDataAndType(evroren.smartsms.FilesProvider.GetPhotoUri(CurrentContext, new Java.IO.File(item.FilePath)), "image/*");
+            Imagee.AddFlags(ActivityFlags.GrantReadUriPermission);
             CurrentContext.StartActivity(Intent.CreateChooser(Imagee, "Open With"));
         }
         public class MissedHorizontalPhotosAdapterViewHolder : RecyclerView.ViewHolder, View.IOnClickListener

@@ -27,11 +27,9 @@ namespace Android.Support.V7.Widget.Helper
         {
             if (this.recyclerView == recyclerView)
                 return;
-            if (this.recyclerView != null && this.recyclerView.TouchHelper == this)
-                this.recyclerView.TouchHelper = null;
+            this.recyclerView?.TouchHelpers.Remove(this);
             this.recyclerView = recyclerView;
-            if (recyclerView != null)
-                recyclerView.TouchHelper = this;
+            recyclerView?.TouchHelpers.Add(this);
         }
 
         /// <summary>Starts a swipe of the row as if the finger were down on it (the device's swipe moves it); logs as

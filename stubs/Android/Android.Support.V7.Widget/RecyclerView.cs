@@ -26,7 +26,7 @@ namespace Android.Support.V7.Widget
         readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
         readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
         readonly List<ViewHolder> holders = new List<ViewHolder>();
-        internal Helper.ItemTouchHelper TouchHelper;
+        internal readonly List<Helper.ItemTouchHelper> TouchHelpers = new List<Helper.ItemTouchHelper>();
         int firstVisible;
         int lastFirst = -1, lastCount = -1;
 
@@ -229,13 +229,14 @@ namespace Android.Support.V7.Widget
         /// <summary>The user scrolls to the last row.</summary>
         public void ScrollToEnd() => ScrollRows(holders.Count);
 
-        /// <summary>The user swipes a row left or right (ItemTouchHelper.Left / Right), through the attached ItemTouchHelper.</summary>
+        /// <summary>The user swipes a row left or right (ItemTouchHelper.Left / Right), through the ItemTouchHelper
+        /// attached first, which takes the touch as on Android.</summary>
         public bool SwipeRow(int position, int direction)
         {
             var holder = HolderAt(position) ?? throw new ArgumentException("No row " + position);
-            if (TouchHelper == null)
+            if (TouchHelpers.Count == 0)
                 return false;
-            return TouchHelper.Swipe(holder, direction);
+            return TouchHelpers[0].Swipe(holder, direction);
         }
 
         void SetScrollState(int state)

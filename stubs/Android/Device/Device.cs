@@ -457,6 +457,7 @@ namespace Android
                 refused.Clear();
             }
             lock (InstalledPackages) InstalledPackages.Clear();
+            Locale = new System.Globalization.CultureInfo("en-GB");
             Reset?.Invoke();
         }
 
