@@ -91,17 +91,10 @@ namespace SmartSms.Tests
 
             // On a phone with month-first dates and a 12-hour clock the row is stored the same way.
             Device.Locale = new CultureInfo("en-US");
-            try
-            {
-                var Day = new System.DateTime(Device.Now.Year + 1, 1, 25);
-                Output = Run("back; item listView 1; click scheduleMessage") + Schedule("9876543214", "Party", "19:05", Day.ToString("dd/MM/yyyy"));
-                Assert.Contains("toast: Message Scheduling Has Been Registered.", Output);
-                Assert.Contains($"Party | +919876543214 | {Day:yyyy-MM-dd} | 19:05:00 | 0", Sql("SELECT SMS, MOBILES, SENTAT, SENTON, STATUS FROM SMSSCHEDULE"));
-            }
-            finally
-            {
-                Device.Locale = new CultureInfo("en-GB");
-            }
+            var Day = new System.DateTime(Device.Now.Year + 1, 1, 25);
+            Output = Run("back; item listView 1; click scheduleMessage") + Schedule("9876543214", "Party", "19:05", Day.ToString("dd/MM/yyyy"));
+            Assert.Contains("toast: Message Scheduling Has Been Registered.", Output);
+            Assert.Contains($"Party | +919876543214 | {Day:yyyy-MM-dd} | 19:05:00 | 0", Sql("SELECT SMS, MOBILES, SENTAT, SENTON, STATUS FROM SMSSCHEDULE"));
         }
 
         [Fact]

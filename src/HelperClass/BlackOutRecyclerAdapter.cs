@@ -61,8 +61,9 @@ namespace Smart_SMS.HelperClass
             {
                 var mholder = holder as BlackOutHolder;
                 // Item.Date is stored as dd/MM/yyyy, as BlackOutDays saves it, whatever the culture.
-                mholder.TextYear.Text = DateTime.ParseExact(Item.Date, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy");
-                mholder.TextDate.Text = DateTime.ParseExact(Item.Date, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("ddd, dd MMM");
+                var Day = DateTime.ParseExact(Item.Date, "dd'/'MM'/'yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                mholder.TextYear.Text = Day.ToString("yyyy");
+                mholder.TextDate.Text = Day.ToString("ddd, dd MMM");
                 // Tags hold the list index, not the adapter position, so OnClick can index
                 // BlackOutList directly.
                 mholder.DeleteBlackOut.SetTag(Resource.Id.deleteBlackOut, position - 1);
