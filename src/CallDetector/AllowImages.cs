@@ -107,7 +107,7 @@ namespace Smart_SMS.CallDetector
             if (Type == null)
                 Type = typeof(SplashActivity);
             // From API 26 a notification must name a channel, so this branch builds one.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 var resultIntent = new Intent(CurrentContext, Type);
 

@@ -111,7 +111,7 @@ namespace Smart_SMS.CallDetector
             Bundle QueryBundle = new Bundle();
             QueryBundle.PutStringArray(ContentResolver.QueryArgSortColumns, new string[] { CallLog.Calls.Date });
             QueryBundle.PutInt(ContentResolver.QueryArgLimit, 1);
-            QueryBundle.PutInt(ContentResolver.QueryArgSortDirection, 1);
+            QueryBundle.PutInt(ContentResolver.QueryArgSortDirection, ContentResolver.QuerySortDirectionDescending);
             ICursor Cursor = CurrentContext.ContentResolver.Query(CallLog.Calls.ContentUri, null, QueryBundle, null);
             Cursor.MoveToFirst();
             CallingNumber = CallingNumber.Replace(" ", "");
@@ -412,7 +412,7 @@ namespace Smart_SMS.CallDetector
                     else if (Type == "MISSMSG") Query = "SELECT * FROM DYNAMIC WHERE TYPES = 3";
                     Cursor = App.SmartDatabse.Sqldb.RawQuery(Query, null);
                     Cursor.MoveToFirst();
-                    List<DynamicMessage> Dynms = new List<DynamicMessage>();
+                    List<DynamicMessage> DynamicMessages = new List<DynamicMessage>();
                     if (Cursor.Count > 0)
                     {
                         while (!Cursor.IsAfterLast)
@@ -425,15 +425,15 @@ namespace Smart_SMS.CallDetector
                                 Types = Cursor.GetInt(Cursor.GetColumnIndex("TYPES")),
                                 Flag = Cursor.GetInt(Cursor.GetColumnIndex("FLAG"))
                             };
-                            Dynms.Add(DynModel);
+                            DynamicMessages.Add(DynModel);
                             Cursor.MoveToNext();
                         }
                         int LastMessageIndex = App.GetIntSettings(this.LastMessageIndex);
                         int NextMessageIndex = LastMessageIndex + 1;
-                        if (NextMessageIndex >= Dynms.Count) NextMessageIndex = 0;
-                        if (Dynms.Count > 0)
+                        if (NextMessageIndex >= DynamicMessages.Count) NextMessageIndex = 0;
+                        if (DynamicMessages.Count > 0)
                         {
-                            Message = Dynms[NextMessageIndex].MessageText;
+                            Message = DynamicMessages[NextMessageIndex].MessageText;
                             App.SaveSettings(this.LastMessageIndex, NextMessageIndex);
                         }
                         else Message = "";
@@ -599,16 +599,16 @@ namespace Smart_SMS.CallDetector
         {
             if (!String.IsNullOrEmpty(App.SimDumpDirectoryPath))
             {
-                string Departments = "";
+                string DumpText = "";
                 string[] Headers = Cur.GetColumnNames();
                 foreach (var Header in Headers)
                 {
-                    Departments += Header + " = " + Cur.GetString(Cur.GetColumnIndex(Header)) + "\n";
+                    DumpText += Header + " = " + Cur.GetString(Cur.GetColumnIndex(Header)) + "\n";
                 }
-                Departments += "-----------------------------------------------------\n";
+                DumpText += "-----------------------------------------------------\n";
                 if (!Directory.Exists(App.SimDumpDirectoryPath)) Directory.CreateDirectory(App.SimDumpDirectoryPath);
                 if (!System.IO.File.Exists(App.SimDumpFilePath)) System.IO.File.Create(App.SimDumpFilePath).Dispose();
-                System.IO.File.AppendAllText(App.SimDumpFilePath, Departments);
+                System.IO.File.AppendAllText(App.SimDumpFilePath, DumpText);
             }
         }
         public string GetLookUpUri(ICursor Cur)
@@ -808,7 +808,7 @@ namespace Smart_SMS.CallDetector
                         {
                             if (Item.Phone == MobileNumber)
                             {
-                                if (RepeatMode == 1 && (Item.CallTypeFlag == GetFlag(CallType) || Item.CallTypeFlag == 3))
+                                if (RepeatMode == 1 && (Item.CallTypeFlag == GetFlag(CallType) || Item.CallTypeFlag == (int)App.Preference.CallType.Both))
                                 {
                                     if (!IsMessageProcessdAlreadyToday(MobileNumber))
                                     {
@@ -830,7 +830,7 @@ namespace Smart_SMS.CallDetector
                                     ShowNotification("Alert", "", "Message Has Already Been Sent On " + MobileNumber + ". Turn On Repeat Mode To Send Messages Every Time.", PrevNotificationId);
                                     return;
                                 }
-                                if (Item.CallTypeFlag == GetFlag(CallType) || Item.CallTypeFlag == 3)
+                                if (Item.CallTypeFlag == GetFlag(CallType) || Item.CallTypeFlag == (int)App.Preference.CallType.Both)
                                 {
                                     string rsltmsg = Item.CustomMessage;
                                     if (!String.IsNullOrEmpty(rsltmsg))
@@ -926,7 +926,7 @@ namespace Smart_SMS.CallDetector
                 if (!Force)
                     return;
             }
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
             {
                 Intent resultIntent = new Intent(CurrentContext, typeof(SplashActivity));
                 PendingIntent resultPendingIntent = PendingIntent.GetActivity(CurrentContext, 0, resultIntent, 0);
@@ -983,7 +983,7 @@ namespace Smart_SMS.CallDetector
         {
             if (!IsNotificationOnForMessage && !Force) return;
             if (Type == null) Type = typeof(SplashActivity);
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
             {
                 Intent resultIntent = new Intent(CurrentContext, Type);
                 PendingIntent resultPendingIntent = PendingIntent.GetActivity(CurrentContext, 0, resultIntent, 0);
@@ -1064,8 +1064,8 @@ namespace Smart_SMS.CallDetector
                     }
                     return;
                 }
-                int SendType = SendVia;
-                if (SendType == 1)
+                int SendOption = SendVia;
+                if (SendOption == 1)
                 {
                     if (App.IsAccessibilityOn(Java.Lang.Class.FromType(typeof(WhatsappAccessibilityService))))
                     {
@@ -1113,7 +1113,7 @@ namespace Smart_SMS.CallDetector
                     }
                     return;
                 }
-                if (SendType == 2)
+                if (SendOption == 2)
                 {
                     int DbId = InputAppLogWithId(Number, "Message Processed", Message, "Online");
                     ProcessOnlineMessage OM = new ProcessOnlineMessage(CurrentContext);
@@ -1209,8 +1209,7 @@ namespace Smart_SMS.CallDetector
                 Dictionary<string, string> ExceptionalPair = new Dictionary<string, string>();
                 ExceptionalPair.Add("AppClass", "CallReceiver");
                 ExceptionalPair.Add("Function", "SendMessage");
-                IDictionary<string, string> ExceptionalParams = ExceptionalPair;
-                App.LogError(Ex, ExceptionalParams);
+                App.LogError(Ex, ExceptionalPair);
                 Log.Debug("AppClass : CallReceiver\nFunction : SendMessage", Ex.ToString());
                 ShowNotification("Message Exception", "", "Error : " + Ex.Message, NotificationId + 1);
             }
@@ -1264,7 +1263,7 @@ namespace Smart_SMS.CallDetector
             App.RegisterReceiver(CurrentContext, new DeleteMessages(), "MESSAGE_CONFIRMATION_DELETE");
             Android.Net.Uri AlerSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
             {
                 NotificationChannel channel = new NotificationChannel(NotificationChannelId, NotificationChannelName, Android.App.NotificationImportance.High)
                 {
@@ -1337,7 +1336,7 @@ namespace Smart_SMS.CallDetector
             Android.Net.Uri AlerSound = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
 
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 26)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
             {
                 NotificationChannel channel = new NotificationChannel(NotificationChannelId, NotificationChannelName, Android.App.NotificationImportance.High)
                 {

@@ -101,7 +101,7 @@ namespace Smart_SMS.CallDetector
 
             // API 26 and above need a notification channel; older releases ignore the channel
             // argument.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 NotificationChannel NotifyChannel = new NotificationChannel(NotificationChannelId, NotificationChannelName, NotificationImportance.High)
                 {
@@ -132,7 +132,7 @@ namespace Smart_SMS.CallDetector
             {
                 Android.Graphics.Bitmap AppIcon = Android.Graphics.BitmapFactory.DecodeResource(Android.App.Application.Context.Resources, Resource.Drawable.logo_dialer);
 
-                Android.App.Notification AccountUpdatedNofify = new NotificationCompat.Builder(Android.App.Application.Context, NotificationChannelName)
+                Android.App.Notification notification = new NotificationCompat.Builder(Android.App.Application.Context, NotificationChannelName)
                                           .SetContentTitle(Heading)
                                           .SetContentText(SubHeading)
                                           .SetSmallIcon(Resource.Drawable.ic_whatsapp)
@@ -142,8 +142,8 @@ namespace Smart_SMS.CallDetector
                                           .SetVibrate(new long[] { 1000, 1000 })
                                           .Build();
 
-                Android.App.NotificationManager AccountUpdatedNotification = (Android.App.NotificationManager)Android.App.Application.Context.GetSystemService(Android.App.Application.NotificationService);
-                AccountUpdatedNotification.Notify(NotificationId, AccountUpdatedNofify);
+                Android.App.NotificationManager notificationManager = (Android.App.NotificationManager)Android.App.Application.Context.GetSystemService(Android.App.Application.NotificationService);
+                notificationManager.Notify(NotificationId, notification);
             }
 
         }

@@ -40,26 +40,26 @@ namespace Smart_SMS.HelperClass
 
 		public override void OnNestedScroll(CoordinatorLayout coordinatorLayout, Object child, Android.Views.View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed, int type)
 		{
-            // A positive dyConsumed runs SlideDown, which moves the bar to translation 0; any
-            // other value, including 0, runs SlideUp.
-            if (dyConsumed > 0) SlideDown(child);
-            else SlideUp(child);
+            // A positive dyConsumed runs SlideIn, which brings the bar back into view; any other
+            // value, including 0, runs SlideOut.
+            if (dyConsumed > 0) SlideIn(child);
+            else SlideOut(child);
         }
 
-        private void SlideDown(Object child)
+        private void SlideIn(Object child)
         {
-            var chil = child.JavaCast<CurvedBottomNavigationView>();
+            var navigationView = child.JavaCast<CurvedBottomNavigationView>();
 
-            chil.ClearAnimation();
-            chil.Animate().TranslationY(0).SetDuration(200);
+            navigationView.ClearAnimation();
+            navigationView.Animate().TranslationY(0).SetDuration(200);
         }
 
-        private void SlideUp(Object child)
+        private void SlideOut(Object child)
         {
-            var chil = child.JavaCast<CurvedBottomNavigationView>();
+            var navigationView = child.JavaCast<CurvedBottomNavigationView>();
 
-            chil.ClearAnimation();
-            chil.Animate().TranslationY(Height).SetDuration(200);
+            navigationView.ClearAnimation();
+            navigationView.Animate().TranslationY(Height).SetDuration(200);
         }
 
     }

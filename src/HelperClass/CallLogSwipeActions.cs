@@ -54,8 +54,8 @@ namespace Smart_SMS.HelperClass
         {
             var position = viewHolder.AdapterPosition;
 
-            // 4 is ItemTouchHelper.Left, so a left swipe blocks and any other direction calls.
-            if (direction == 4)
+            // A left swipe blocks and any other direction calls.
+            if (direction == ItemTouchHelper.Left)
 
                 CallParamRecycleAdapter.BlockUser(position);
             else

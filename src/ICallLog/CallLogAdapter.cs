@@ -102,11 +102,11 @@ namespace Smart_SMS.ICallLog
             var ListCount = dialog.FindViewById<TextView>(Resource.Id.ListItemCount);
             ListCount.Text = string.Format("{0} Calls", Logger.Count);
             var CloseList = dialog.FindViewById<ImageView>(Resource.Id.CloseListSmsLog);
-            // In this sheet the close and delete icons are wired to calling the contact and
-            // opening a WhatsApp chat, through the handlers below.
-            CloseList.Click += CloseList_View;
+            // In this sheet the close icon calls the contact and the delete icon opens a
+            // WhatsApp chat.
+            CloseList.Click += CallContact_View;
             var DeleteAll = dialog.FindViewById<ImageView>(Resource.Id.DeleteTextMsgLog);
-            DeleteAll.Click += DeleteList_View;
+            DeleteAll.Click += OpenWhatsApp_View;
             var ListRecycler = dialog.FindViewById<RecyclerView>(Resource.Id.DisplayTextMsgList);
             var LogAdapter = new ViewCallLogAdapter(this.CurrentContext, Logger);
             LogAdapter.DeleteItemClick += (sender, Index) => RemoveLog(position, LogAdapter.ICallParam[Index]);
@@ -130,9 +130,9 @@ namespace Smart_SMS.ICallLog
             var ListCount = dialog.FindViewById<TextView>(Resource.Id.ListItemCount);
             ListCount.Text = string.Format("{0} Message", Logger.Count);
             var CloseList = dialog.FindViewById<ImageView>(Resource.Id.CloseListSmsLog);
-            CloseList.Click += CloseList_Sms;
+            CloseList.Click += CallContact_Sms;
             var DeleteAll = dialog.FindViewById<ImageView>(Resource.Id.DeleteTextMsgLog);
-            DeleteAll.Click += DeleteList_Sms;
+            DeleteAll.Click += OpenWhatsApp_Sms;
             var ListRecycler = dialog.FindViewById<RecyclerView>(Resource.Id.DisplayTextMsgList);
             var LogAdapter = new ViewSmsLogAdapter(this.CurrentContext, Logger);
             LogAdapter.DeleteItemClick += (sender, Index) => RemoveLog(position, LogAdapter.ICallParam[Index]);
@@ -156,7 +156,7 @@ namespace Smart_SMS.ICallLog
                 NotifyItemRangeChanged(position, 1);
         }
 
-        void CloseList_View(object sender, EventArgs e)
+        void CallContact_View(object sender, EventArgs e)
         {
             // ActionCall dials right away instead of opening the dialer, so the app needs the
             // call-phone permission when this runs.
@@ -165,7 +165,7 @@ namespace Smart_SMS.ICallLog
             this.CurrentContext.StartActivity(intent);
         }
 
-        void DeleteList_View(object sender, EventArgs e)
+        void OpenWhatsApp_View(object sender, EventArgs e)
         {
             // The number is put into the link as stored, with no reformatting or escaping.
             string waurl = $"https://api.whatsapp.com/send?phone={App.CallList.CellNumber}";
@@ -174,14 +174,14 @@ namespace Smart_SMS.ICallLog
             this.CurrentContext.StartActivity(intentW);
         }
 
-        void CloseList_Sms(object sender, EventArgs e)
+        void CallContact_Sms(object sender, EventArgs e)
         {
             var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + App.CallList.CellNumber));
             intent.SetFlags(ActivityFlags.ClearTop);
             this.CurrentContext.StartActivity(intent);
         }
 
-        void DeleteList_Sms(object sender, EventArgs e)
+        void OpenWhatsApp_Sms(object sender, EventArgs e)
         {
             string waurl = $"https://api.whatsapp.com/send?phone={App.CallList.CellNumber}";
             var intentW = new Intent(Intent.ActionView);

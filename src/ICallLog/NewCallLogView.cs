@@ -74,9 +74,9 @@ namespace Smart_SMS.ICallLog
 
             // Comes back as date groups, the List<List<CallParam>> shape that CallLogAdapter
             // binds.
-            var ICallLog = App.SmartDatabse.GetCallLog(App.CallList.CellNumber);
+            var DateGroups = App.SmartDatabse.GetCallLog(App.CallList.CellNumber);
 
-            var LogAdapter = new CallLogAdapter(this, ICallLog);
+            var LogAdapter = new CallLogAdapter(this, DateGroups);
             CallLogRecycler.SetAdapter(LogAdapter);
         }
 

@@ -317,8 +317,7 @@ namespace Smart_SMS.ListItemViews
         /// </summary>
         public void ConfirmBlock(CallParam BlockedItem)
         {
-            CallParam NewCallParams = BlockedItem;
-            App.InsertQuery = "INSERT INTO EXCEPTIONCONTACTS(CONTACTNAME,CONTACTNUMBER,CONTACTPHOTO,EXCEPTIONTYPE,CALLTYPEFLAG,CUSMESSAGE,FLAG) VALUES('" + SqlText(NewCallParams.CellName) + "', '" + SqlText(NewCallParams.CellNumber) + "','" + SqlText(NewCallParams.ContactLookUpUri) + "'," + 3.ToString() + "," + 0.ToString() + ",'', 0)";
+            App.InsertQuery = "INSERT INTO EXCEPTIONCONTACTS(CONTACTNAME,CONTACTNUMBER,CONTACTPHOTO,EXCEPTIONTYPE,CALLTYPEFLAG,CUSMESSAGE,FLAG) VALUES('" + SqlText(BlockedItem.CellName) + "', '" + SqlText(BlockedItem.CellNumber) + "','" + SqlText(BlockedItem.ContactLookUpUri) + "'," + ((int)Activities.ExceptionType.BlackListed).ToString() + "," + 0.ToString() + ",'', 0)";
 
             if (App.SmartDatabse.InsertData == true)
             { }
@@ -374,20 +373,20 @@ namespace Smart_SMS.ListItemViews
 
         public class SnacksDismissed : Snackbar.Callback
         {
-            readonly CallParamRecycleAdapter params1;
+            readonly CallParamRecycleAdapter Adapter;
             readonly CallParam BlockedItem;
 
-            public SnacksDismissed(CallParamRecycleAdapter @params)
+            public SnacksDismissed(CallParamRecycleAdapter adapter)
             {
-                params1 = @params;
-                BlockedItem = @params.RecentlyBlockedItem;
+                Adapter = adapter;
+                BlockedItem = adapter.RecentlyBlockedItem;
             }
 
             public override void OnDismissed(Snackbar transientBottomBar, int e)
             {
                 if (e == Snackbar.Callback.DismissEventTimeout || e == Snackbar.Callback.DismissEventConsecutive)
                 {
-                    params1.ConfirmBlock(BlockedItem);
+                    Adapter.ConfirmBlock(BlockedItem);
                 }
 
             }

@@ -173,9 +173,9 @@ namespace Smart_SMS.SendMessage
 
         public void ProcessMessage(string MobileNumber, string Message, string CallTime, string CallType, int Sim, int NotificationId)
         {
-            int SentOrDelivered = 0;
+            int SimSlot = 0;
             if (Sim == 2)
-                SentOrDelivered = 1;
+                SimSlot = 1;
 
             var SENT = "SMS_SENT";
             var DELIVERED = "SMS_DELIVERED";
@@ -218,7 +218,7 @@ namespace Smart_SMS.SendMessage
 
             SmsManager SmsManager = Android.Telephony.SmsManager.Default;
             IList<string> IMessageParts = SmsManager.DivideMessage(Message);
-            Android.Telephony.SubscriptionInfo SubscriptionInfo = SubsrcriptionManager.GetActiveSubscriptionInfoForSimSlotIndex(SentOrDelivered);
+            Android.Telephony.SubscriptionInfo SubscriptionInfo = SubsrcriptionManager.GetActiveSubscriptionInfoForSimSlotIndex(SimSlot);
             bool IsMessageSent;
             if (SubscriptionInfo == null)
                 IsMessageSent = false;
@@ -238,21 +238,21 @@ namespace Smart_SMS.SendMessage
         private void ShowNotification(string Heading, string Message, int NotificationId = 0, bool Force = false, Type Type = null)
         {
             Type ??= typeof(Messages.MessageHistory);
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 var ResultIntent = new Android.Content.Intent(CurrentContext, Type);
-                var stackBuilder = Android.App.PendingIntent.GetActivity(CurrentContext, 0, ResultIntent, 0);
+                var ResultPendingIntent = Android.App.PendingIntent.GetActivity(CurrentContext, 0, ResultIntent, 0);
                 var Mchannel = new Android.App.NotificationChannel(NotificationChannelId, NotificationChannelName, Android.App.NotificationImportance.High);
                 Mchannel.LockscreenVisibility = Android.App.NotificationVisibility.Public;
                 Android.App.NotificationManager Manager = (Android.App.NotificationManager)CurrentContext.GetSystemService(Context.NotificationService);
                 Manager.CreateNotificationChannel(Mchannel);
 
-                var BigPictureBuilder = new Android.Support.V4.App.NotificationCompat.Builder(CurrentContext, NotificationChannelId);
+                var Builder = new Android.Support.V4.App.NotificationCompat.Builder(CurrentContext, NotificationChannelId);
                 Android.Graphics.Bitmap LargeIcon = Android.Graphics.BitmapFactory.DecodeResource(CurrentContext.Resources, Resource.Mipmap.icon);
 
-                var Notification = BigPictureBuilder.SetOngoing(false).SetSmallIcon(Resource.Drawable.logo_ol)
+                var Notification = Builder.SetOngoing(false).SetSmallIcon(Resource.Drawable.logo_ol)
                         .SetLargeIcon(LargeIcon).SetContentTitle(Heading).SetContentText(Message)
-                        .SetPriority((int)Android.App.NotificationImportance.High).SetContentIntent(stackBuilder)
+                        .SetPriority((int)Android.App.NotificationImportance.High).SetContentIntent(ResultPendingIntent)
                         .SetAutoCancel(true)
                         .SetStyle(new Android.Support.V4.App.NotificationCompat.BigTextStyle())
                         .SetGroup(NotificationChannelGroupKey).SetColor(Android.Support.V4.Content.ContextCompat.GetColor(CurrentContext, Resource.Color.colorPrimary)).Build();

@@ -48,7 +48,7 @@ namespace evroren.smartsms
                     intentNew.AddFlags(ActivityFlags.NewTask);
                     // PersistService is a service; from API 26 a start from the background goes
                     // through StartForegroundService.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                         StartForegroundService(intentNew);
                     else
                         StartService(intentNew);

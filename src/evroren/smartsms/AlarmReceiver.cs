@@ -30,7 +30,7 @@ namespace evroren.smartsms
             bool Running = IsMyServiceRunning (Context, Class.FromType (typeof (PersistService)));
             if (!Running) {
                 Intent service = new Intent(Context, typeof (PersistService));
-                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                     Context.StartForegroundService (service);
                 else
                     Context.StartService (service);

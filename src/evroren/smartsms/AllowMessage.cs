@@ -134,29 +134,27 @@ namespace evroren.smartsms
                 string CALL_SIM = "CALL_SIM";
                 string CALL_IDS = "CALL_IDS";
 
-                int idd = MsgId;
+                Intent SmsSentIntent = new Intent(SMS_SENT);
+                SmsSentIntent.SetPackage(CurrentContext.PackageName);
+                SmsSentIntent.PutExtra(SMS_NUMBER, Number);
+                SmsSentIntent.PutExtra(SMS_MESSAGE, Message);
+                SmsSentIntent.PutExtra(CALL_SIM, CallType + "_" + Sim);
+                SmsSentIntent.PutExtra(CALL_IDS, MsgId.ToString());
 
-                Intent SmsSntDilaog = new Intent(SMS_SENT);
-                SmsSntDilaog.SetPackage(CurrentContext.PackageName);
-                SmsSntDilaog.PutExtra(SMS_NUMBER, Number);
-                SmsSntDilaog.PutExtra(SMS_MESSAGE, Message);
-                SmsSntDilaog.PutExtra(CALL_SIM, CallType + "_" + Sim);
-                SmsSntDilaog.PutExtra(CALL_IDS, idd.ToString());
-
-                Intent SmsDlvrdDilaog = new Intent(SMS_DELIVERED);
-                SmsDlvrdDilaog.SetPackage(CurrentContext.PackageName);
-                SmsDlvrdDilaog.PutExtra(SMS_NUMBER, Number);
-                SmsDlvrdDilaog.PutExtra(SMS_MESSAGE, Message);
-                SmsDlvrdDilaog.PutExtra(CALL_SIM, CallType + "_" + Sim);
-                SmsDlvrdDilaog.PutExtra(CALL_IDS, idd.ToString());
+                Intent SmsDeliveredIntent = new Intent(SMS_DELIVERED);
+                SmsDeliveredIntent.SetPackage(CurrentContext.PackageName);
+                SmsDeliveredIntent.PutExtra(SMS_NUMBER, Number);
+                SmsDeliveredIntent.PutExtra(SMS_MESSAGE, Message);
+                SmsDeliveredIntent.PutExtra(CALL_SIM, CallType + "_" + Sim);
+                SmsDeliveredIntent.PutExtra(CALL_IDS, MsgId.ToString());
 
                 SubscriptionManager SmsSubManager = (SubscriptionManager)CurrentContext.GetSystemService(Context.TelephonySubscriptionService);
 
                 // The request code is the message's own id, so an earlier message's PendingIntents
                 // (and extras) are not reused. The sent and delivered intents share it but have
                 // different actions, so they stay two separate PendingIntents.
-                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsSntDilaog, 0);
-                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsDlvrdDilaog, 0);
+                PendingIntent sentPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsSentIntent, 0);
+                PendingIntent deliveredPI = PendingIntent.GetBroadcast(CurrentContext, MsgId, SmsDeliveredIntent, 0);
 
 
                 List<PendingIntent> sIntentList = new List<PendingIntent>();
@@ -291,7 +289,7 @@ namespace evroren.smartsms
             if (Type == null)
                 Type = typeof(Smart_SMS.SplashActivity);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 Intent intent = new Intent(CurrentContext, Type);
                 PendingIntent pendingIntent = PendingIntent.GetActivity(CurrentContext, 0, intent, 0);

@@ -43,7 +43,7 @@ namespace evroren.smartsms
 
                 if (Smart_SMS.App.SmartDatabse.IsSmartServiceRunning)
                 {
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                         CurrentContext.StartForegroundService(new Intent(CurrentContext, typeof(PersistService)));
                     else
                         CurrentContext.StartService(new Intent(CurrentContext, typeof(PersistService)));

@@ -39,7 +39,7 @@ namespace evroren.smartsms
         public static readonly string LookUpUri;
 
         //Outgoing Holder, Not IN SIM Specified, Will Be Processed By Device Holder But Will Send From Sim Specified
-        private static readonly string SimIntent = "android.intent.extra.PHONE_NUMBER";
+        private static readonly string PhoneNumberExtra = "android.intent.extra.PHONE_NUMBER";
         private static readonly string OutgoingCallIntent = "android.intent.action.NEW_OUTGOING_CALL";
         //-------------Variables, Initializers, Constructors ................END
 
@@ -47,7 +47,6 @@ namespace evroren.smartsms
         {
             try
             {
-                string action = intent.Action;
                 Smart_SMS.App.ProcessLog("Brodcast Recieved : " + System.DateTime.Now);
 
                 if (Smart_SMS.App.SmartDatabse == null)
@@ -57,7 +56,7 @@ namespace evroren.smartsms
                 {
                     // Outgoing calls are reported as soon as they are dialled, without going
                     // through the state machine.
-                    SavedNumber = intent.Extras.GetString(SimIntent);
+                    SavedNumber = intent.Extras.GetString(PhoneNumberExtra);
                     IProcessCalls Pro = new CallReceiver(context);
                     Pro.OnOutgoingCallStarted(context, SavedNumber, DateTime.Now, CallingSim, LookUpUri);
                 }
@@ -68,7 +67,7 @@ namespace evroren.smartsms
                     // From Android 9 each state comes twice, and only the copy for apps that may read
                     // the call log has the number extra (empty for a hidden caller); the bare copy is
                     // dropped. Other broadcasts without a number still move the state machine.
-                    if (!intent.HasExtra(TelephonyManager.ExtraIncomingNumber) && (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.P) return;
+                    if (!intent.HasExtra(TelephonyManager.ExtraIncomingNumber) && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.P) return;
                     CallState CT = CallState.Idle;
                     if (state.Equals(TelephonyManager.ExtraStateIdle))
                         CT = CallState.Idle;
@@ -158,9 +157,9 @@ namespace evroren.smartsms
         public bool IsSingleSim(Android.Content.Context CurrentContext)
         {
             SubscriptionManager SmsSubManager = (SubscriptionManager)CurrentContext.GetSystemService(Context.TelephonySubscriptionService);
-            IList<SubscriptionInfo> IList = SmsSubManager.ActiveSubscriptionInfoList;
+            IList<SubscriptionInfo> Subscriptions = SmsSubManager.ActiveSubscriptionInfoList;
             // A null list, which happens with no active SIM, or more than one SIM both give false.
-            if (IList != null && IList.Count == 1)
+            if (Subscriptions != null && Subscriptions.Count == 1)
                 return true;
             else
                 return false;

@@ -31,13 +31,11 @@ namespace evroren.smartsms
             // call receiver gets registered.
             if (Smart_SMS.App.ConfigurePath)
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.M)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
                 {
                     // Below API 23 the storage permission is granted at install time, so the check
                     // only runs on M and later.
-                    int permCheck = (int)CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage);
-
-                    if (permCheck != (int)Android.Content.PM.Permission.Granted)
+                    if (CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) != Android.Content.PM.Permission.Granted)
                     {
                         // Without storage permission the database is not opened, but calls are
                         // still listened for, so the receiver is registered before leaving.
@@ -51,7 +49,7 @@ namespace evroren.smartsms
                     Intent intent = new Intent(AppContext, typeof(PersistService));
                     // From API 26 a background start must go through StartForegroundService, and
                     // the service must then call StartForeground soon after.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                         AppContext.StartForegroundService(intent);
                     else
                         AppContext.StartService(intent);

@@ -26,9 +26,9 @@ namespace evroren.smartsms
             {
                 // Ok is sent; Canceled, FirstUser (the generic failure) and every other error code
                 // (radio off, no service, null PDU, ...) are failures.
-                switch ((int)ResultCode)
+                switch (ResultCode)
                 {
-                    case (int)Android.App.Result.Ok:
+                    case Android.App.Result.Ok:
                         // CALL_SIM must hold at least one underscore, as "callType_simKey"; if it
                         // is missing or has no underscore, the indexing throws.
                         String Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nSend Result : {4}\n\n",
@@ -44,7 +44,7 @@ namespace evroren.smartsms
                         // entry exists even if the update fails.
                         UpdateDetails(intent.GetStringExtra("CALL_IDS"), "Message Sent",intent);
                         break;
-                    case (int)Android.App.Result.Canceled:
+                    case Android.App.Result.Canceled:
                         Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nSend Result : {4}\n\n",
                                         intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
                                         intent.GetStringExtra("CALL_SIM").Split('_')[0],
@@ -56,7 +56,7 @@ namespace evroren.smartsms
                         UpdateDetails(intent.GetStringExtra("CALL_IDS"), "Message Failed",intent);
                         App.ProcessLog(Result);
                         break;
-                    case (int)Android.App.Result.FirstUser:
+                    case Android.App.Result.FirstUser:
                     default:
                         Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nSend Result : {4}\n\n",
                                 intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
@@ -73,11 +73,11 @@ namespace evroren.smartsms
             }
             else if(intent.Action.Equals("SMS_DELIVERED"))
             {
-                switch ((int)ResultCode)
+                switch (ResultCode)
                 {
                     // Every delivery result is filed as sent or delivered, never as failed, so a
                     // schedule is only marked sent here.
-                    case (int)Android.App.Result.Ok:
+                    case Android.App.Result.Ok:
                         String Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nDelivery Result : {4}\n\n",
                                         intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
                                         intent.GetStringExtra("CALL_SIM").Split('_')[0],
@@ -90,7 +90,7 @@ namespace evroren.smartsms
                         App.ProcessLog(Result);
                         UpdateDetails(intent.GetStringExtra("CALL_IDS"), "Message Delivered",intent);
                         break;
-                    case (int)Android.App.Result.Canceled:
+                    case Android.App.Result.Canceled:
                         Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nDelivery Result : {4}\n\n",
                                         intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
                                         intent.GetStringExtra("CALL_SIM").Split('_')[0],
@@ -102,7 +102,7 @@ namespace evroren.smartsms
                         App.ProcessLog(Result);
                         UpdateDetails(intent.GetStringExtra("CALL_IDS"), "Message Sent",intent);
                         break;
-                    case (int)Android.App.Result.FirstUser:
+                    case Android.App.Result.FirstUser:
                         Result = string.Format("Mobile : {0}\nMessage : {1}\nCall Type : {2}\nVia Sim : {3}\nDelivery Result : {4}\n\n",
                                 intent.GetStringExtra("SMS_NUMBER"), intent.GetStringExtra("SMS_MESSAGE"),
                                 intent.GetStringExtra("CALL_SIM").Split('_')[0],
