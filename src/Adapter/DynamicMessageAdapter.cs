@@ -59,7 +59,6 @@ namespace Smart_SMS.Adapter
 
             if (viewType == 1)
             {
-                position = position == 0 ? 0 : position;
                 var DynamicMessageData = DynamicMessageList[position];
 
                 DynamicMessageBinder BindHolder = holder as DynamicMessageBinder;
@@ -104,7 +103,6 @@ namespace Smart_SMS.Adapter
             }
             else
             {
-                position = position == 0 ? 0 : position;
                 var DynamicMessageData = DynamicMessageList?[position];
 
                 DynamicMessageHolder Holder = holder as DynamicMessageHolder;

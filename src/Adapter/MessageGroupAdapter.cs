@@ -112,7 +112,7 @@ namespace Smart_SMS.Adapter
             {
                 ScaleAnimation ScaleAnim = new ScaleAnimation(0f, 1f, 0f, 1f, Dimension.RelativeToSelf, 0.5f, Dimension.RelativeToSelf, 0.5f);
 
-                ScaleAnim.Duration = (long)(new Java.Util.Random()).NextInt(501);
+                ScaleAnim.Duration = (new Java.Util.Random()).NextInt(501);
                 ViewToAnimate.StartAnimation(ScaleAnim);
                 LastPosition = Position;
             }

@@ -116,8 +116,7 @@ namespace Smart_SMS.Messages
             Window.SetSoftInputMode(SoftInput.StateHidden);
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             // The SmsManager is kept only to count how many SMS parts each message text will split
-            // into. ReadSettings declares a local of the same name, so it has to reach this field
-            // through "this.IManager".
+            // into.
             IManager = SmsManager.Default;
             IncomingEditText = FindViewById<EditText>(Resource.Id.IncomingText);
             OutgoingCallEditText = FindViewById<EditText>(Resource.Id.OutgoingCallText);
@@ -250,23 +249,23 @@ namespace Smart_SMS.Messages
         {
             try
             {
-                string[] IManager = App.SmartDatabse.Settings;
+                string[] SettingsRow = App.SmartDatabse.Settings;
                 // Each call type has three switches, one per message-type layout. All three mirror
                 // the same stored flag, and any value other than "0" counts as on.
-                if (IManager[7] == "0") { IncomingCall.Checked = false; IncomingCallDynamic.Checked = false; IncomingCallImages.Checked = false; }
+                if (SettingsRow[7] == "0") { IncomingCall.Checked = false; IncomingCallDynamic.Checked = false; IncomingCallImages.Checked = false; }
                 else { IncomingCall.Checked = true; IncomingCallDynamic.Checked = true; IncomingCallImages.Checked = true; }
-                if (IManager[8] == "0") { OutgoingCall.Checked = false; OutgoingCallDynamic.Checked = false; OutgoingCallImages.Checked = false; }
+                if (SettingsRow[8] == "0") { OutgoingCall.Checked = false; OutgoingCallDynamic.Checked = false; OutgoingCallImages.Checked = false; }
                 else { OutgoingCall.Checked = true; OutgoingCallDynamic.Checked = true; OutgoingCallImages.Checked = true; }
-                if (IManager[9] == "0") { MissedCall.Checked = false; MissedCallDynamic.Checked = false; MissedCallImages.Checked = false; }
+                if (SettingsRow[9] == "0") { MissedCall.Checked = false; MissedCallDynamic.Checked = false; MissedCallImages.Checked = false; }
                 else { MissedCall.Checked = true; MissedCallDynamic.Checked = true; MissedCallImages.Checked = true; }
-                string PrefixMessage = IManager[19];
-                string SuffixMessage = IManager[20];
-                string _IncomingMessage = IManager[10];
-                string _OutgoingMessage = IManager[11];
-                string _MissedMessage = IManager[12];
-                string _Dynamic = IManager[22];
-                string _SentVia = IManager[23];
-                string _IfAsk = IManager[24];
+                string PrefixMessage = SettingsRow[19];
+                string SuffixMessage = SettingsRow[20];
+                string _IncomingMessage = SettingsRow[10];
+                string _OutgoingMessage = SettingsRow[11];
+                string _MissedMessage = SettingsRow[12];
+                string _Dynamic = SettingsRow[22];
+                string _SentVia = SettingsRow[23];
+                string _IfAsk = SettingsRow[24];
                 // With no prefix or suffix, the stored texts are shown as they are, even when
                 // empty. The part count is recomputed for each editor.
                 if (string.IsNullOrEmpty(PrefixMessage) && string.IsNullOrEmpty(SuffixMessage))
@@ -766,8 +765,8 @@ namespace Smart_SMS.Messages
                 IList<Image> NewUploads = new List<Image>();
                 foreach (Image _Image in Images)
                 {
-                   Image Exis =  SelectedImages.Where(x => x.Id == _Image.Id).FirstOrDefault();
-                    if (Exis==null) NewUploads.Add(_Image);
+                   Image existing =  SelectedImages.Where(x => x.Id == _Image.Id).FirstOrDefault();
+                    if (existing==null) NewUploads.Add(_Image);
                 }
                 foreach (Image _Image in NewUploads)
                 {

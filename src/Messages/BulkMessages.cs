@@ -150,10 +150,10 @@ namespace Smart_SMS.Messages
         /// </summary>
         public void RedoListing()
         {
-            IEnumerable<ContactItemParam> GetAnything = App.ContactList?.Where(x => x.IsAdded);
-            if (GetAnything == null)
+            IEnumerable<ContactItemParam> AddedContacts = App.ContactList?.Where(x => x.IsAdded);
+            if (AddedContacts == null)
                 return;
-            foreach (ContactItemParam item in GetAnything)
+            foreach (ContactItemParam item in AddedContacts)
             {
                 item.IsAdded = false;
             }
@@ -209,8 +209,7 @@ namespace Smart_SMS.Messages
                         string Numbers = "Selected Mobile Numbers:\n";
                         foreach (var item in App.BulkItemContact)
                             Numbers += item.Phone + ",";
-                        string Num = Numbers;
-                        Numbers = Num.Substring(0, Num.Length - 1);
+                        Numbers = Numbers.Substring(0, Numbers.Length - 1);
 
                         Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(this);
                         Android.Support.V7.App.AlertDialog IAlert = null;
@@ -324,10 +323,8 @@ namespace Smart_SMS.Messages
                     Current.Set(Java.Util.CalendarField.Second, 0);
                     Current.Set(Java.Util.CalendarField.Millisecond, 0);
 
-                    // Despite the name, this is epoch milliseconds, the unit AlarmManager.Set
-                    // expects.
-                    long timeInMinutes = Current.TimeInMillis;
-                    alarmManager.Set(AlarmType.RtcWakeup, timeInMinutes, broadcast);
+                    long timeInMillis = Current.TimeInMillis;
+                    alarmManager.Set(AlarmType.RtcWakeup, timeInMillis, broadcast);
 
                     int id = Convert.ToInt32(ScheduleId);
 
@@ -772,7 +769,7 @@ namespace Smart_SMS.Messages
 
                 string SENT = "SMS_SENT";
                 string DELIVERED = "SMS_DELIVERED";
-                string M_DEMO = "SMS_NUMBER";
+                string M_NUMBER = "SMS_NUMBER";
                 string M_MESSAGE = "SMS_MESSAGE";
                 string M_CALLTYPE = "CALL_SIM";
                 string M_MESSAGEID = "CALL_IDS";
@@ -783,14 +780,14 @@ namespace Smart_SMS.Messages
 
                 var SentPI = new Intent(SENT);
                 SentPI.SetPackage(PackageName);
-                SentPI.PutExtra(M_DEMO, Number);
+                SentPI.PutExtra(M_NUMBER, Number);
                 SentPI.PutExtra(M_MESSAGE, Message);
                 SentPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
                 SentPI.PutExtra(M_MESSAGEID, MID.ToString());
 
                 var DeliveredPI = new Intent(DELIVERED);
                 DeliveredPI.SetPackage(PackageName);
-                DeliveredPI.PutExtra(M_DEMO, Number);
+                DeliveredPI.PutExtra(M_NUMBER, Number);
                 DeliveredPI.PutExtra(M_MESSAGE, Message);
                 DeliveredPI.PutExtra(M_CALLTYPE, CallType + "_" + Sim);
                 DeliveredPI.PutExtra(M_MESSAGEID, MID.ToString());
@@ -926,12 +923,12 @@ namespace Smart_SMS.Messages
                 if (v == TimeBlock)
                 {
                     TimePickerFragment.ShowTimeDialog(this, TimeBlock);
-                    Input.HideSoftInputFromWindow(DateBlock.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(DateBlock.WindowToken, HideSoftInputFlags.None);
                 }
                 else if (v == DateBlock)
                 {
                     DatePickerFragment.ShowDateDialog(this, DateBlock, "dd'/'MM'/'yyyy", "dd'/'MM'/'yyyy");
-                    Input.HideSoftInputFromWindow(DateBlock.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(DateBlock.WindowToken, HideSoftInputFlags.None);
                 }
 
                 IsTouched = true;

@@ -62,7 +62,6 @@ namespace Smart_SMS.Messages
 
             SupportActionBar.Title = App.MessageType + " Messages";
 
-            DynamicNewList = new List<DynamicMessage>();
             // The list is loaded once here. OnResume reloads it only from the second resume on, so
             // the first resume right after OnCreate does not query twice.
             DynamicNewList = App.SmartDatabse.GetDynamicList(MessageType, 2, 0);

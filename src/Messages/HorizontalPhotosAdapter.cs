@@ -42,7 +42,7 @@ namespace Smart_SMS.Messages
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             ImageClass item = ImagePath?[position];
-            var photoViewHolder = holder as MissedHorizontalPhotosAdapterViewHolder;
+            var photoViewHolder = holder as HorizontalPhotosViewHolder;
             Glide.With(CurrentContext).Load(item.FilePath).Into(photoViewHolder.HorizontalImageView);
             // The position is stored under the same id as the view, so OnClick can read it back
             // with v.GetTag(v.Id).
@@ -57,7 +57,7 @@ namespace Smart_SMS.Messages
         {
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.row_horizontal_photos, parent, false);
 
-            var viewHolder = new MissedHorizontalPhotosAdapterViewHolder(itemView, this);
+            var viewHolder = new HorizontalPhotosViewHolder(itemView, this);
 
             return viewHolder;
         }
@@ -68,20 +68,20 @@ namespace Smart_SMS.Messages
         public void ImageClicked(int Position)
         {
             ImageClass item = ImagePath?[Position];
-            Intent Imagee = new Intent();
-            Imagee.SetAction(Intent.ActionView);
-            Imagee.SetDataAndType(evroren.smartsms.FilesProvider.GetPhotoUri(CurrentContext, new Java.IO.File(item.FilePath)), "image/*");
-            Imagee.AddFlags(ActivityFlags.GrantReadUriPermission);
-            CurrentContext.StartActivity(Intent.CreateChooser(Imagee, "Open With"));
+            Intent intent = new Intent();
+            intent.SetAction(Intent.ActionView);
+            intent.SetDataAndType(evroren.smartsms.FilesProvider.GetPhotoUri(CurrentContext, new Java.IO.File(item.FilePath)), "image/*");
+            intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+            CurrentContext.StartActivity(Intent.CreateChooser(intent, "Open With"));
         }
-        public class MissedHorizontalPhotosAdapterViewHolder : RecyclerView.ViewHolder, View.IOnClickListener
+        public class HorizontalPhotosViewHolder : RecyclerView.ViewHolder, View.IOnClickListener
         {
             public ImageView HorizontalImageView { get; set; }
             public IOnImageClicked Listner { get; set; }
             public Android.Support.V7.Widget.CardView AddCaption { get; set; }
             public Android.Support.V7.Widget.CardView DeletePhoto { get; set; }
 
-            public MissedHorizontalPhotosAdapterViewHolder(View itemView, IOnImageClicked Listner) : base(itemView)
+            public HorizontalPhotosViewHolder(View itemView, IOnImageClicked Listner) : base(itemView)
             {
                 HorizontalImageView = itemView.FindViewById<ImageView>(Resource.Id.horizontalImageView);
                 AddCaption = itemView.FindViewById<Android.Support.V7.Widget.CardView>(Resource.Id.addcaption);

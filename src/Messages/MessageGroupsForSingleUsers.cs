@@ -51,7 +51,7 @@ namespace Smart_SMS.Messages
             var requestOptions = new RequestOptions();
             requestOptions.CircleCrop();
             requestOptions.Placeholder(Resource.Mipmap.DefaultAvatar);
-            Com.Bumptech.Glide.Glide.With(this).Load((Java.Lang.Object)Resource.Mipmap.UserAvatar).Apply(requestOptions).Into(ProfileIcon);
+            Com.Bumptech.Glide.Glide.With(this).Load(Resource.Mipmap.UserAvatar).Apply(requestOptions).Into(ProfileIcon);
 
             ProfileTitle = (TextView)FindViewById(Resource.Id.ChatProfileName);
             // A contact saved only as a number has MessageTo equal to MobileNumber, so the number
@@ -160,7 +160,6 @@ namespace Smart_SMS.Messages
 
             protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
             {
-                MessageSentSingle = new List<MessageSentSingle>();
                 // Messages are filtered by both number and Flags, so current and archived messages
                 // of one contact stay apart.
                 MessageSentSingle = App.SmartDatabse.SingleMessages(MsgSent.MobileNumber,MsgSent.Flags);

@@ -79,7 +79,6 @@ namespace Smart_SMS.Messages
 
             protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
             {
-                MsgList = new List<MessageSentGroup>();
                 MsgList = App.SmartDatabse.GroupMessages(0);
                 return null;
             }
@@ -101,8 +100,8 @@ namespace Smart_SMS.Messages
     {
         TabLayout MessageTabLayout;
         ViewPager MessagePager;
-        IMessageHistory MsgHistory;
-        IArchivedMessageHistory ArchiveMsgHistory;
+        MessageHistoryFragment MsgHistory;
+        ArchivedMessageHistoryFragment ArchiveMsgHistory;
         /// <summary>
         /// Fragments must be added through AddFragment before the adapter is set on the pager,
         /// because Count and the titles come from these lists.
@@ -153,7 +152,7 @@ namespace Smart_SMS.Messages
         /// <summary>
         /// Tab of current message groups; it loads its data every time its view is created.
         /// </summary>
-        public class IMessageHistory : Android.Support.V4.App.Fragment, IOnMessageLoadComplete
+        public class MessageHistoryFragment : Android.Support.V4.App.Fragment, IOnMessageLoadComplete
         {
             MessageGroupAdapter ItemAdapter;
             RecyclerView MessageRecyclerHistory;
@@ -202,7 +201,6 @@ namespace Smart_SMS.Messages
 
                 protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
                 {
-                    MsgList = new List<MessageSentGroup>();
                     MsgList = App.SmartDatabse.GroupMessages(0);
                     return null;
                 }
@@ -217,9 +215,9 @@ namespace Smart_SMS.Messages
 
         /// <summary>
         /// Tab of archived message groups; apart from loading and passing flag 1, it is the same as
-        /// IMessageHistory.
+        /// MessageHistoryFragment.
         /// </summary>
-        public class IArchivedMessageHistory : Android.Support.V4.App.Fragment, IOnMessageLoadComplete
+        public class ArchivedMessageHistoryFragment : Android.Support.V4.App.Fragment, IOnMessageLoadComplete
         {
             MessageGroupAdapter ItemAdapter;
             RecyclerView MessageRecyclerHistory;
@@ -266,7 +264,6 @@ namespace Smart_SMS.Messages
 
                 protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
                 {
-                    MsgList = new List<MessageSentGroup>();
                     MsgList = App.SmartDatabse.GroupMessages(1);
                     return null;
                 }
@@ -286,8 +283,8 @@ namespace Smart_SMS.Messages
             MessageTabLayout = FindViewById<TabLayout>(Resource.Id.MessageTabLayout);
             MessagePager = FindViewById<ViewPager>(Resource.Id.MessagePager);
             ViewPagerAdapter pagerAdapter = new ViewPagerAdapter(SupportFragmentManager);
-            MsgHistory = new IMessageHistory();
-            ArchiveMsgHistory = new IArchivedMessageHistory();
+            MsgHistory = new MessageHistoryFragment();
+            ArchiveMsgHistory = new ArchivedMessageHistoryFragment();
             pagerAdapter.AddFragment(MsgHistory, "MESSAGE");
             pagerAdapter.AddFragment(ArchiveMsgHistory, "ARCHIVED");
             MessagePager.Adapter = pagerAdapter;

@@ -119,15 +119,13 @@ namespace Smart_SMS.Messages
 
         public string Escape(string Raw)
         {
-            string result = Raw.Replace("'", "''");
-            return result;
+            return Raw.Replace("'", "''");
         }
 
         public void OnClick(View v)
         {
             int Position;
-            var id = v.Id;
-            switch (id)
+            switch (v.Id)
             {
                 case Resource.Id.SelectBtn:
                     Position = (int)v.GetTag(v.Id);
@@ -243,11 +241,11 @@ namespace Smart_SMS.Messages
                     List<SmsList> _lists = new List<SmsList>();
                     foreach (SmsPlans pack in _list)
                     {
-                        var values = pack.ValueColumn?.ToString().Split(',');
+                        var values = pack.ValueColumn?.Split(',');
 
                         SmsList mm = new SmsList
                         {
-                            ISmsList = values
+                            Values = values
                         };
                         _lists.Add(mm);
                     }
@@ -328,7 +326,7 @@ namespace Smart_SMS.Messages
         }
         public class SmsList
         {
-            public string[] ISmsList { get; set; }
+            public string[] Values { get; set; }
         }
 
         public Canvas CreateImages(Canvas Canvas, List<string> HeaderList, List<SmsList> FooterList)
@@ -382,7 +380,7 @@ namespace Smart_SMS.Messages
                 };
 
                 int Count = 0;
-                foreach (string val in List2.ISmsList)
+                foreach (string val in List2.Values)
                 {
                     Canvas.DrawText(val, left + 5 + (moreLeft * Count), top - 15, textPaint2);
                     Count++;

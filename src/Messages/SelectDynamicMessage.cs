@@ -110,7 +110,7 @@ namespace Smart_SMS.Messages
             else if (id == Resource.Id.action_done)
             {
                 // Closes the keyboard before the screen finishes from the done action.
-                Input.HideSoftInputFromWindow(SearchView.WindowToken, 0);
+                Input.HideSoftInputFromWindow(SearchView.WindowToken, HideSoftInputFlags.None);
                 SaveMessages();
             }
             return base.OnOptionsItemSelected(item);

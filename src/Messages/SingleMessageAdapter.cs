@@ -152,8 +152,8 @@ namespace Smart_SMS.Messages
                 // Only timeout and replacement by a newer snackbar commit; an undo, a swipe away
                 // or a manual dismiss keeps the database row.
                 if (
-                    e == (int)Snackbar.Callback.DismissEventTimeout ||
-                    e == (int)Snackbar.Callback.DismissEventConsecutive
+                    e == Snackbar.Callback.DismissEventTimeout ||
+                    e == Snackbar.Callback.DismissEventConsecutive
                     )
                 {
                     SingleMessageAdapter.ConfirmDelete(IsArchive, DeletedItem);

@@ -37,7 +37,6 @@ namespace Smart_SMS.Scheduled
             var IconImage = view.FindViewById<RelativeLayout>(Resource.Id.IconImage);
             var RecyclerProgress = view.FindViewById<ProgressBar>(Resource.Id.RecyclerProgress);
 
-            ItemList = new List<ScheduleItemParam>();
             ItemList = App.SmartDatabse.GetScheduledList(2);
             ItemAdapter = new RecyclerFailedItemAdapter(Activity, ItemList);
             RecycleView.SetAdapter(ItemAdapter);
@@ -97,17 +96,17 @@ namespace Smart_SMS.Scheduled
     public class RecyclerFailedItemAdapter : RecyclerView.Adapter, View.IOnClickListener
     {
         Android.App.Activity CurrentContext;
-        List<ScheduleItemParam> FragmentList;
+        List<ScheduleItemParam> ItemList;
 
-        public RecyclerFailedItemAdapter(Android.App.Activity act, List<ScheduleItemParam> FragList)
+        public RecyclerFailedItemAdapter(Android.App.Activity act, List<ScheduleItemParam> items)
         {
             CurrentContext = act;
-            FragmentList = FragList;
+            ItemList = items;
         }
 
         public override int ItemCount
         {
-            get { return FragmentList.Count; }
+            get { return ItemList.Count; }
         }
 
         public override int GetItemViewType(int position)
@@ -117,7 +116,7 @@ namespace Smart_SMS.Scheduled
 
         public override void OnBindViewHolder(Android.Support.V7.Widget.RecyclerView.ViewHolder holder, int position)
         {
-            var Item = FragmentList[position];
+            var Item = ItemList[position];
             var ScheduleHolder = holder as ScheduleFailedViewHolder;
             ScheduleHolder.ScheduledTime.Text = DateFormat(Item.ScheduleDate) + " - " + TimeFormat(Item.ScheduleTime);
             ScheduleHolder.ScheduledMessages.Text = Item.ScheduleMessages;
@@ -163,13 +162,13 @@ namespace Smart_SMS.Scheduled
             {
                 case Resource.Id.DeleteSchedule:
                     int position = (int)v.GetTag(Resource.Id.DeleteSchedule);
-                    var Item = FragmentList[position];
+                    var Item = ItemList[position];
                     DeleteScheduledMessage(Item);
                     break;
 
                 case Resource.Id.ReSendNow:
                     position = (int)v.GetTag(Resource.Id.ReSendNow);
-                    Item = FragmentList[position];
+                    Item = ItemList[position];
                     string SqldbQuery = "UPDATE SMSSCHEDULE SET STATUS = 0 WHERE ID = ?";
                     App.SmartDatabse.Sqldb.ExecSQL(SqldbQuery, new Java.Lang.Object[] { Item.Id });
                     Intent Alarm_Intent = new Intent(CurrentContext, typeof(evroren.smartsms.SMSSchedulerReceiver));
@@ -185,7 +184,7 @@ namespace Smart_SMS.Scheduled
             string SqldbQuery = "DELETE FROM SMSSCHEDULE WHERE ID = ?";
             App.SmartDatabse.Sqldb.ExecSQL(SqldbQuery, new Java.Lang.Object[] { itm.Id });
 
-            FragmentList.Remove(itm);
+            ItemList.Remove(itm);
             NotifyDataSetChanged();
             Toast.MakeText(CurrentContext, "Record Deleted.", ToastLength.Long).Show();
         }

@@ -10,17 +10,17 @@ namespace Smart_SMS.Scheduled
     public class RecyclerScheduledItemAdapter : RecyclerView.Adapter, View.IOnClickListener
     {
         Android.App.Activity CurrentContext;
-        List<ScheduleItemParam> FragmentList;
+        List<ScheduleItemParam> ItemList;
         
-        public RecyclerScheduledItemAdapter(Android.App.Activity act, List<ScheduleItemParam> FragList)
+        public RecyclerScheduledItemAdapter(Android.App.Activity act, List<ScheduleItemParam> items)
         {
             CurrentContext = act;
-            FragmentList = FragList;
+            ItemList = items;
         }
 
         public override int ItemCount
         {
-            get { return FragmentList.Count; }
+            get { return ItemList.Count; }
         }
 
         public override int GetItemViewType(int position)
@@ -30,7 +30,7 @@ namespace Smart_SMS.Scheduled
 
         public override void OnBindViewHolder(Android.Support.V7.Widget.RecyclerView.ViewHolder holder, int position)
         {
-            var Item = FragmentList[position];
+            var Item = ItemList[position];
             var ScheduleHolder = holder as ScheduleViewHolder;
             ScheduleHolder.ScheduledTime.Text = DateFormat(Item.ScheduleDate) + " - " + TimeFormat(Item.ScheduleTime);
             ScheduleHolder.ScheduledMessages.Text = Item.ScheduleMessages;
@@ -76,17 +76,17 @@ namespace Smart_SMS.Scheduled
             {
                 case Resource.Id.DeleteSchedule:
                     int position = (int)v.GetTag(Resource.Id.DeleteSchedule);
-                    var Item = FragmentList[position];
+                    var Item = ItemList[position];
                     DeleteScheduledMessage(Item);
                     break;
 
                 case Resource.Id.SendNow:
                     position = (int)v.GetTag(Resource.Id.SendNow);
-                    Item = FragmentList[position];
+                    Item = ItemList[position];
                     Intent Alarm_Intent = new Intent(CurrentContext, typeof(evroren.smartsms.SMSSchedulerReceiver));
                     Alarm_Intent.PutExtra("SCHEDULE_ID", Item.ScheduleId);
                     CurrentContext.SendBroadcast(Alarm_Intent);
-                    FragmentList.Remove(Item);
+                    ItemList.Remove(Item);
                     NotifyDataSetChanged();
                     Toast.MakeText(CurrentContext, "Message Has Been Processed Again.", ToastLength.Long).Show();
                     break;
@@ -104,7 +104,7 @@ namespace Smart_SMS.Scheduled
             if (Alarm_Manager != null)
                 Alarm_Manager.Cancel(Pending_Intent);
             
-            FragmentList.Remove(itm);
+            ItemList.Remove(itm);
             NotifyDataSetChanged();
             Toast.MakeText(CurrentContext, "Record Deleted.", ToastLength.Long).Show();
         }

@@ -15,24 +15,24 @@ namespace Smart_SMS.Scheduled
     public class RecyclerSentItemAdapter : RecyclerView.Adapter, View.IOnClickListener
     {
         Android.App.Activity CurrentContext;
-        List<ScheduleItemParam> FragmentList;
+        List<ScheduleItemParam> ItemList;
 
-        public RecyclerSentItemAdapter(Android.App.Activity act, List<ScheduleItemParam> FragList)
+        public RecyclerSentItemAdapter(Android.App.Activity act, List<ScheduleItemParam> items)
         {
             CurrentContext = act;
-            FragmentList = FragList;
+            ItemList = items;
         }
 
         public override int ItemCount
         {
-            get { return FragmentList.Count; }
+            get { return ItemList.Count; }
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             // The position indexes straight into the shared list, so the list and the adapter must
             // change together.
-            ScheduleItemParam itm = FragmentList[position];
+            ScheduleItemParam itm = ItemList[position];
             SentViewHolder scheduleviewholder = holder as SentViewHolder;
 
             scheduleviewholder.ScheduledTime.Text = DateFormat(itm.ScheduleDate) + " - " + TimeFormat (itm.ScheduleTime);
@@ -105,14 +105,14 @@ namespace Smart_SMS.Scheduled
                 case Resource.Id.DeleteButton:
                     // The tag holds a boxed int set in OnBindViewHolder, so the unboxing cast only
                     // works while that key and type stay the same.
-                    int PositionTouse = (int)v.GetTag(Resource.Id.DeleteButton);
-                    ScheduleItemParam itm = FragmentList[PositionTouse];
+                    int position = (int)v.GetTag(Resource.Id.DeleteButton);
+                    ScheduleItemParam itm = ItemList[position];
 
                     DeleteScheduledMessage(itm);
                     return;
                 case Resource.Id.CallButton:
-                    PositionTouse = (int)v.GetTag(Resource.Id.CallButton);
-                    itm = FragmentList[PositionTouse];
+                    position = (int)v.GetTag(Resource.Id.CallButton);
+                    itm = ItemList[position];
 
                     // Setting STATUS back to 0 moves the row to the scheduled list; the row stays
                     // in this adapter until the fragment reloads.
@@ -137,7 +137,7 @@ namespace Smart_SMS.Scheduled
 
             App.SmartDatabse.Sqldb.ExecSQL(SqlToExec, new Java.Lang.Object[] { itm.Id });
 
-            FragmentList.Remove(itm);
+            ItemList.Remove(itm);
             // A full refresh also rebinds every row, which rewrites the position tags after an
             // item is removed.
             NotifyDataSetChanged();

@@ -41,10 +41,7 @@ namespace Smart_SMS.Scheduled
             RelativeLayout Ic = V.FindViewById<RelativeLayout>(Resource.Id.ListContainer);
             ProgressBar PrgBar = V.FindViewById<ProgressBar>(Resource.Id.loading);
 
-            ItemList = new List<ScheduleItemParam>();
-
-            // Status 0 selects messages still waiting to be sent; this replaces the empty list
-            // made just above.
+            // Status 0 selects messages still waiting to be sent.
             ItemList = App.SmartDatabse.GetScheduledList(0);
 
             ItemAdapter = new RecyclerScheduledItemAdapter(Activity, ItemList);

@@ -40,10 +40,7 @@ namespace Smart_SMS.Scheduled
             RelativeLayout Ic = V.FindViewById<RelativeLayout>(Resource.Id.ListContainer);
             ProgressBar PrgBar = V.FindViewById<ProgressBar>(Resource.Id.loading);
 
-            ItemList = new List<ScheduleItemParam>();
-
-            // Status 1 selects messages that have already been sent; this replaces the empty list
-            // made just above.
+            // Status 1 selects messages that have already been sent.
             ItemList = App.SmartDatabse.GetScheduledList(1);
 
             ItemAdapter = new RecyclerSentItemAdapter(Activity, ItemList);

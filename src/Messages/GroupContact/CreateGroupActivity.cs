@@ -140,7 +140,7 @@ namespace Smart_SMS.Messages.GroupContact
                 ClipboardManager clipboard = (ClipboardManager)GetSystemService(ClipboardService);
                 // Pasting discards any earlier picked or pasted numbers.
                 ContactItemParamList = new List<ContactItemParam>();
-                var pasteData = (string)clipboard.Text;
+                var pasteData = clipboard.Text;
                 if (!string.IsNullOrEmpty(pasteData))
                 {
                     // "\r" is removed so Windows line endings split the same way as "\n".

@@ -35,7 +35,6 @@ namespace Smart_SMS.Messages.GroupContact
             ContactHeader.Visibility = ViewStates.Gone;
 
             ContactGroupListView = FindViewById<ListView>(Resource.Id.ContactGroupListView);
-            ContactGroupItemsList = new List<ContactGroupItems>();
 
             var SendAction = FindViewById<LinearLayout>(Resource.Id.SendAction);
             var InviteCount = FindViewById<TextView>(Resource.Id.InviteCount);
