@@ -19,7 +19,7 @@ namespace Smart_SMS.Activities
     public class AddHeaderFooter : AppCompatActivity, View.IOnClickListener, IDialogInterfaceOnClickListener, RadioGroup.IOnCheckedChangeListener
     {
         private EditText HeaderEditText, FooterEditText;
-        private Button ImportHeader, ImportFooter, PreviewHeader, SaveHeader, ExitHeader, FetchLicense;
+        private Button DeleteHeader, DeleteFooter, PreviewHeader, SaveHeader, ExitHeader, FetchLicense;
         private string HeaderFooterId;
         public RadioGroup DynamicGroup, LicenseFetchGroup;
         public RadioButton DynamicGroupYes, DynamicGroupNo;
@@ -32,8 +32,8 @@ namespace Smart_SMS.Activities
             HeaderEditText = FindViewById<EditText>(Resource.Id.headerInput);
             FooterEditText = FindViewById<EditText>(Resource.Id.footerInput);
 
-            ImportHeader = FindViewById<Button>(Resource.Id.bt_delheader);
-            ImportFooter = FindViewById<Button>(Resource.Id.bt_delfooter);
+            DeleteHeader = FindViewById<Button>(Resource.Id.bt_delheader);
+            DeleteFooter = FindViewById<Button>(Resource.Id.bt_delfooter);
             PreviewHeader = FindViewById<Button>(Resource.Id.bt_preview);
             SaveHeader = FindViewById<Button>(Resource.Id.bt_save);
             ExitHeader = FindViewById<Button>(Resource.Id.bt_cancel);
@@ -63,13 +63,13 @@ namespace Smart_SMS.Activities
             // control for a blank header.
             if (!string.IsNullOrEmpty(HeaderEditText.Text))
             {
-                ImportHeader.Visibility = ViewStates.Visible;
+                DeleteHeader.Visibility = ViewStates.Visible;
             }
 
             FooterEditText.Text = HeaderFooter[2];
             if (!string.IsNullOrEmpty(FooterEditText.Text))
             {
-                ImportFooter.Visibility = ViewStates.Visible;
+                DeleteFooter.Visibility = ViewStates.Visible;
             }
 
             if (HeaderFooter[3].Equals("0"))
@@ -92,8 +92,8 @@ namespace Smart_SMS.Activities
         {
             get
             {
-                ImportHeader.SetOnClickListener(this);
-                ImportFooter.SetOnClickListener(this);
+                DeleteHeader.SetOnClickListener(this);
+                DeleteFooter.SetOnClickListener(this);
                 PreviewHeader.SetOnClickListener(this);
                 SaveHeader.SetOnClickListener(this);
                 ExitHeader.SetOnClickListener(this);
@@ -126,10 +126,10 @@ namespace Smart_SMS.Activities
                         // every row of that table.
                         var updateStatements = "UPDATE HEADERFOOTER SET HEADER = '' WHERE ID = ?";
                         App.SmartDatabse.Sqldb.ExecSQL(updateStatements, new Java.Lang.Object[] { HeaderFooterId });
-                        var statement = $"UPDATE SETTINGS SET HEADERTEXT = ''";
+                        var statement = "UPDATE SETTINGS SET HEADERTEXT = ''";
                         App.SmartDatabse.Sqldb.ExecSQL(statement);
                         Toast.MakeText(this, "Header Has Been Deleted.", ToastLength.Short).Show();
-                        ImportHeader.Visibility = ViewStates.Gone;
+                        DeleteHeader.Visibility = ViewStates.Gone;
                     }
                     break;
                 case Resource.Id.bt_delfooter:
@@ -140,10 +140,10 @@ namespace Smart_SMS.Activities
                         // row.
                         var updateStatements = "UPDATE HEADERFOOTER SET FOOTER = '' WHERE ID = ?";
                         App.SmartDatabse.Sqldb.ExecSQL(updateStatements, new Java.Lang.Object[] { HeaderFooterId });
-                        var stementSetting = $"UPDATE SETTINGS SET FOOTERTEXT = ''";
+                        var stementSetting = "UPDATE SETTINGS SET FOOTERTEXT = ''";
                         App.SmartDatabse.Sqldb.ExecSQL(stementSetting);
                         Toast.MakeText(this, "Footer Has Been Deleted.", ToastLength.Short).Show();
-                        ImportFooter.Visibility = ViewStates.Gone;
+                        DeleteFooter.Visibility = ViewStates.Gone;
                     }
                     break;
                 case Resource.Id.bt_preview:
@@ -170,7 +170,7 @@ namespace Smart_SMS.Activities
                             IsDynamic = 1;
                         else
                         {
-                            IsDynamic = 0; ;
+                            IsDynamic = 0;
                         }
 
                         // Existing rows are deleted first. The new row is added, and the screen

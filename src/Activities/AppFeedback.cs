@@ -70,11 +70,11 @@ namespace Smart_SMS.Activities
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            // -1 is the value of Result.Ok. A cancelled pick, or a result for another request
+            // Only Result.Ok is handled. A cancelled pick, or a result for another request
             // code, changes nothing.
-            if (requestCode == PickImageId && (int)resultCode == -1)
+            if (requestCode == PickImageId && resultCode == Result.Ok)
             {
-                string getExternalStorage = "";
+                string imagePath = "";
                 if (data != null)
                 {
                     ImageUri = data.Data;
@@ -86,18 +86,18 @@ namespace Smart_SMS.Activities
                     if (cursor != null && cursor.MoveToFirst())
                     {
                         var coloumnIndex = cursor.GetColumnIndexOrThrow(projection[0]);
-                        getExternalStorage = cursor.GetString(coloumnIndex);
+                        imagePath = cursor.GetString(coloumnIndex);
                     }
 
                 }
                 // The image loads into the slot matching the last tapped card, and its path is
                 // kept for sending.
-                if (!string.IsNullOrEmpty(getExternalStorage))
+                if (!string.IsNullOrEmpty(imagePath))
                 {
                     if (PickImageId == 1001)
                     {
-                        Glide.With(this).Load(getExternalStorage).Into(ImageOne);
-                        ImgPathOne = getExternalStorage;
+                        Glide.With(this).Load(imagePath).Into(ImageOne);
+                        ImgPathOne = imagePath;
                         // Wrap-content height with adjusted view bounds lets the image span the
                         // card width while its height follows the picture.
                         ImageOne.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
@@ -107,8 +107,8 @@ namespace Smart_SMS.Activities
                     }
                     else if (PickImageId == 1002)
                     {
-                        Glide.With(this).Load(getExternalStorage).Into(ImageTwo);
-                        ImgPathTwo = getExternalStorage;
+                        Glide.With(this).Load(imagePath).Into(ImageTwo);
+                        ImgPathTwo = imagePath;
                         ImageTwo.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
                         ImageTwo.LayoutParameters.Width = ViewGroup.LayoutParams.MatchParent;
                         ImageTwo.SetScaleType(ImageView.ScaleType.FitXy);
@@ -116,8 +116,8 @@ namespace Smart_SMS.Activities
                     }
                     else if (PickImageId == 1003)
                     {
-                        Glide.With(this).Load(getExternalStorage).Into(ImageThree);
-                        ImgPathThree = getExternalStorage;
+                        Glide.With(this).Load(imagePath).Into(ImageThree);
+                        ImgPathThree = imagePath;
                         ImageThree.LayoutParameters.Height = ViewGroup.LayoutParams.WrapContent;
                         ImageThree.LayoutParameters.Width = ViewGroup.LayoutParams.MatchParent;
                         ImageThree.SetScaleType(ImageView.ScaleType.FitXy);
@@ -227,20 +227,20 @@ namespace Smart_SMS.Activities
 
                                 // With one image, the path is wrapped as a file and a single URI
                                 // is passed, not a list.
-                                var UriOne = new Java.IO.File(ImgPathOne);
-                                sendIntent.PutExtra(Intent.ExtraStream, FilesProvider.GetPhotoUri(this, UriOne));
+                                var FileOne = new Java.IO.File(ImgPathOne);
+                                sendIntent.PutExtra(Intent.ExtraStream, FilesProvider.GetPhotoUri(this, FileOne));
                             }
                             else if (string.IsNullOrEmpty(ImgPathOne) && !string.IsNullOrEmpty(ImgPathTwo) && string.IsNullOrEmpty(ImgPathThree))
                             {
 
-                                var UriTwo =  new Java.IO.File(ImgPathTwo);
-                                sendIntent.PutExtra(Intent.ExtraStream,FilesProvider.GetPhotoUri(this, UriTwo));
+                                var FileTwo =  new Java.IO.File(ImgPathTwo);
+                                sendIntent.PutExtra(Intent.ExtraStream,FilesProvider.GetPhotoUri(this, FileTwo));
                             }
                             else if (string.IsNullOrEmpty(ImgPathOne) && string.IsNullOrEmpty(ImgPathTwo) && !string.IsNullOrEmpty(ImgPathThree))
                             {
 
-                                var UriThree = new Java.IO.File(ImgPathThree);
-                                sendIntent.PutExtra(Intent.ExtraStream, FilesProvider.GetPhotoUri(this, UriThree));
+                                var FileThree = new Java.IO.File(ImgPathThree);
+                                sendIntent.PutExtra(Intent.ExtraStream, FilesProvider.GetPhotoUri(this, FileThree));
                             }
 
 

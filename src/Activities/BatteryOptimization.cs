@@ -22,11 +22,10 @@ namespace Smart_SMS.Activities
             btn_settings.Click += (c, e) =>
             {
                 Intent intent = new Intent();
-                var packageName = PackageName;
                 intent.SetAction(
                     Android.Provider.Settings
                         .ActionRequestIgnoreBatteryOptimizations);
-                intent.SetData(Android.Net.Uri.Parse("package:" + packageName));
+                intent.SetData(Android.Net.Uri.Parse("package:" + PackageName));
                 // 101 identifies this request in OnActivityResult.
                 StartActivityForResult(intent, 101);
             };

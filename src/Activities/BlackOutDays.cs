@@ -132,7 +132,7 @@ namespace Smart_SMS.Activities
                 if (v == BlackOutDateText)
                 {
                     ShowDateDialog(this, BlackOutDateText, "dd'/'MM'/'yyyy", "dd'/'MM'/'yyyy");
-                    Input.HideSoftInputFromWindow(BlackOutDateText.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(BlackOutDateText.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
                 }
                 IsTouched = true;
             }

@@ -37,10 +37,8 @@ namespace Smart_SMS.Activities
             MsgSentToday.Text = $"Total Message Sent Today : {App.SmartDatabse.SmsCountOfTheDay}";
             MsgHistory = header.FindViewById<ImageView>(Resource.Id.imgMsgHistory);
 
-            ListM = new List<MenuItem>();
             ListM = GetMenuList;
-            MenuItemHelperAdapter AL = new MenuItemHelperAdapter(this, ListM);
-            listView.Adapter = AL;
+            listView.Adapter = new MenuItemHelperAdapter(this, ListM);
             listView.AddHeaderView(header);
             listView.OnItemClickListener = this;
             MsgHistory.Click += (s, e) =>
@@ -146,11 +144,11 @@ namespace Smart_SMS.Activities
             }
         }
 
-        bool CheckIfAppInstalled(Intent PackageName)
+        bool CheckIfAppInstalled(Intent intent)
         {
             Android.Content.PM.PackageManager pm = PackageManager;
             Android.Content.PM.PackageInfoFlags flags = Android.Content.PM.PackageInfoFlags.MatchDefaultOnly;
-            IList<Android.Content.PM.ResolveInfo> activities = pm.QueryIntentActivities(PackageName, flags);
+            IList<Android.Content.PM.ResolveInfo> activities = pm.QueryIntentActivities(intent, flags);
             return activities.Count > 0;
         }
 
@@ -184,13 +182,13 @@ namespace Smart_SMS.Activities
         void DownloadFile(string Url,bool IsBeta=false)
         {
             DownloadManager downloadManager = (DownloadManager)GetSystemService(Context.DownloadService);
-            Android.Net.Uri Uri = Android.Net.Uri.Parse($"{Url}");
+            Android.Net.Uri Uri = Android.Net.Uri.Parse(Url);
             DownloadManager.Request Request = new DownloadManager.Request(Uri);
             Request.SetAllowedNetworkTypes(DownloadNetwork.Wifi | DownloadNetwork.Mobile);
             Request.SetAllowedOverRoaming(false);
             Request.SetTitle("Downloading Smart Message...");
             Request.SetVisibleInDownloadsUi(true);
-            Request.SetDestinationInExternalPublicDir("/Android/data/BLISS/Smart SMS", $"{(IsBeta?"NewSmartSms.apk":"NewSmartSms.apk")}");
+            Request.SetDestinationInExternalPublicDir("/Android/data/BLISS/Smart SMS", "NewSmartSms.apk");
             if (System.IO.File.Exists(App.NewApkPath))
                 System.IO.File.Delete(App.NewApkPath);
             long downloadId = downloadManager.Enqueue(Request);
@@ -206,9 +204,9 @@ namespace Smart_SMS.Activities
             if (App.IsInternet==NetworkAccess.Internet)
             {
                 Toast.MakeText(this,"Checking For Update. Please Wait.",ToastLength.Short).Show();
-                PackageInfo Pm = PackageManager.GetPackageInfo(PackageName, 0);
-                int LocalVersion = Pm.VersionCode;
-                string GetServerData;
+                PackageInfo packageInfo = PackageManager.GetPackageInfo(PackageName, 0);
+                int LocalVersion = packageInfo.VersionCode;
+                string serverResponse;
                 using (WebClient Web = new WebClient())
                 {
                     string UpdateLink = "http://updates.example/profile/update.php?Action=Version";
@@ -216,16 +214,16 @@ namespace Smart_SMS.Activities
                         UpdateLink = "http://updates.example/profile/update.php?Action=Beta";
                     try
                     {
-                        GetServerData = await Web.DownloadStringTaskAsync(UpdateLink);
+                        serverResponse = await Web.DownloadStringTaskAsync(UpdateLink);
                     }
                     catch (WebException)
                     {
-                        GetServerData = "";
+                        serverResponse = "";
                     }
                 }
-                if (!string.IsNullOrEmpty(GetServerData))
+                if (!string.IsNullOrEmpty(serverResponse))
                 {
-                    string[] ServerData = GetServerData.Split(NoStringsAttach.Pipe);
+                    string[] ServerData = serverResponse.Split(NoStringsAttach.Pipe);
                     if (ServerData.Length > 2)
                     {
                         int ServerVersion = Convert.ToInt32(ServerData[0]);

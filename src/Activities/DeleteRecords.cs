@@ -222,12 +222,12 @@ namespace Smart_SMS.Activities
                     // Both format arguments are yyyy-MM-dd, so dates reach the BETWEEN queries in
                     // the form they compare against.
                     evroren.smartsms.DatePickerFragment.ShowDateDialog(this, FromDate, "yyyy'-'MM'-'dd","yyyy'-'MM'-'dd");
-                    Input.HideSoftInputFromWindow(FromDate.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(FromDate.WindowToken, HideSoftInputFlags.None);
                 }
                 else if (v == ToDate)
                 {
                     evroren.smartsms.DatePickerFragment.ShowDateDialog(this, ToDate, "yyyy'-'MM'-'dd", "yyyy'-'MM'-'dd");
-                    Input.HideSoftInputFromWindow(ToDate.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(ToDate.WindowToken, HideSoftInputFlags.None);
                 }
                 IsTouched = true;
             }

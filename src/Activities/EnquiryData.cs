@@ -72,10 +72,9 @@ namespace Smart_SMS.Activities
             }
             public override void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
             {
-                string CurrentRequestedLink = url;
                 // The base call is skipped for the same links that ShouldOverrideUrlLoading sends
                 // out of the app.
-                if (CurrentRequestedLink.Contains("whatsapp") || CurrentRequestedLink.Contains("tel:") || CurrentRequestedLink.Contains("mailto:"))
+                if (url.Contains("whatsapp") || url.Contains("tel:") || url.Contains("mailto:"))
                 {
                 }
                 else

@@ -141,16 +141,16 @@ namespace Smart_SMS.Activities
                         App.GetContactList(this, out App.ContactList);
 
                     BottomSheetDialog = new BottomSheetDialog(this);
-                    var View1 = LayoutInflater.Inflate(Resource.Layout.BottomSheetContacts, null);
-                    BottomSheetDialog.SetContentView(View1);
-                    ListView ContactListView = View1.FindViewById<ListView>(Resource.Id.ContactFlyingList);
-                    LinearLayout ContactLayout = View1.FindViewById<LinearLayout>(Resource.Id.ContactLayout);
-                    TextView NoValues = View1.FindViewById<TextView>(Resource.Id.ContactNoValues);
-                    Button ContactSaveButton = View1.FindViewById<Button>(Resource.Id.ContactSaveButton);
-                    ProgressBar PorgressC = View1.FindViewById<ProgressBar>(Resource.Id.ContactProgressBar);
-                    CheckBox checktogglec = View1.FindViewById<CheckBox>(Resource.Id.ContactSelectAllCheck);
-                    ImageView BottomSheetClose = View1.FindViewById<ImageView>(Resource.Id.BottomsheetClose);
-                    SearchContact = View1.FindViewById<EditText>(Resource.Id.SearchFlyingContacts);
+                    var sheetView = LayoutInflater.Inflate(Resource.Layout.BottomSheetContacts, null);
+                    BottomSheetDialog.SetContentView(sheetView);
+                    ListView ContactListView = sheetView.FindViewById<ListView>(Resource.Id.ContactFlyingList);
+                    LinearLayout ContactLayout = sheetView.FindViewById<LinearLayout>(Resource.Id.ContactLayout);
+                    TextView NoValues = sheetView.FindViewById<TextView>(Resource.Id.ContactNoValues);
+                    Button ContactSaveButton = sheetView.FindViewById<Button>(Resource.Id.ContactSaveButton);
+                    ProgressBar contactProgress = sheetView.FindViewById<ProgressBar>(Resource.Id.ContactProgressBar);
+                    CheckBox selectAllCheck = sheetView.FindViewById<CheckBox>(Resource.Id.ContactSelectAllCheck);
+                    ImageView BottomSheetClose = sheetView.FindViewById<ImageView>(Resource.Id.BottomsheetClose);
+                    SearchContact = sheetView.FindViewById<EditText>(Resource.Id.SearchFlyingContacts);
                     SearchContact.SetOnTouchListener(this);
                     // The deduplicated, name-sorted list is built only on the first opening. Later
                     // openings reuse ConList.
@@ -164,14 +164,13 @@ namespace Smart_SMS.Activities
                     }
 
                     var ConAdapter = new InvitationAdapter(this, ConList, 1);
-                    ConAdapter.InitilizeControls(ContactLayout, NoValues, ContactSaveButton, PorgressC, checktogglec);
+                    ConAdapter.InitilizeControls(ContactLayout, NoValues, ContactSaveButton, contactProgress, selectAllCheck);
                     var animAdapter = new SwingBottomInAnimationAdapter(ConAdapter);
                     animAdapter.AbsListView = ContactListView;
-                    var animAdapterNew = animAdapter;
                     // A new handler is attached each time the sheet opens, but it belongs to that
                     // sheet's own EditText. The filter text is lowercased before it is passed on.
                     SearchContact.TextChanged += (c, e) => ConAdapter.Filter(SearchContact.Text.ToLower());
-                    ContactListView.Adapter = animAdapterNew;
+                    ContactListView.Adapter = animAdapter;
                     BottomSheetClose.SetOnClickListener(this);
 
                     BottomSheetDialog.Show();

@@ -54,12 +54,12 @@ namespace Smart_SMS.AppHub
                     //Check Image Either Download Or Open
                     ChangeImageInCaseItIsEitherDownloadOrOpen(IsAppInstalled(item.Store.AppPackageName), itemHolder.DownloadOrOpen);
 
-                    TextView OpenTextview = itemHolder.DownloadOrOpen as TextView;
+                    TextView OpenTextview = itemHolder.DownloadOrOpen;
                     // The tag key is the view's own id, which is why OnClick reads the tag with
                     // v.Id.
                     OpenTextview.SetTag(Resource.Id.txtOpen, position);
 
-                    TextView ShareTextview = itemHolder.Share as TextView;
+                    TextView ShareTextview = itemHolder.Share;
                     ShareTextview.SetTag(Resource.Id.txtShare, position);
 
                     OpenTextview.SetOnClickListener(this);
@@ -69,7 +69,6 @@ namespace Smart_SMS.AppHub
 
                 default:
                     // The header binds nothing; its content comes from the layout alone.
-                    var headerHolder = holder as AppHubHeaderHolder;   
                     break;
             }
         }

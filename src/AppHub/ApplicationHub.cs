@@ -46,7 +46,6 @@ namespace Smart_SMS.AppHub
             // The null-conditional makes a null cache compare as false, so a fetch is started.
             if (App.AppHubData?.Count > 0)
             {
-                ItemList = new List<AppHubItem>();
                 ItemList = App.AppHubData;
                 AppHubAdapter = new AppHubRecyclerViewAdapter(this, ItemList);
                 AppHubRecycler.SetAdapter(AppHubAdapter);
@@ -68,7 +67,6 @@ namespace Smart_SMS.AppHub
                 // The cache is replaced on every successful load, including each pull-to-refresh.
                 App.AppHubData = JsonConvert.DeserializeObject<List<AppHubItem>>(AppData).ToList();                
 
-                ItemList = new List<AppHubItem>();
                 ItemList = App.AppHubData;
                 AppHubAdapter = new AppHubRecyclerViewAdapter(this, ItemList);
                 AppHubRecycler.SetAdapter(AppHubAdapter);

@@ -158,7 +158,7 @@ namespace Smart_SMS.ContactDisplay
 					AddContactToType ();
 					// The keyboard is hidden after a successful add as well, although that path
 					// has already called Finish.
-					imm.HideSoftInputFromWindow (MsgForUser.WindowToken, 0);
+					imm.HideSoftInputFromWindow (MsgForUser.WindowToken, HideSoftInputFlags.None);
 					break;
 				case Resource.Id.edit_type_confirm:
 					EditContactToType ();

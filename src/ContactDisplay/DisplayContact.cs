@@ -74,7 +74,6 @@ namespace Smart_SMS.ContactDisplay
 
 
 
-            ConList = new List<ContactItemParam>();
             if (App.ContactList?.Count > 0)
             {
 
@@ -91,7 +90,7 @@ namespace Smart_SMS.ContactDisplay
                 ContactListView.Adapter = AnimAdapt;
             }
             else
-                CreateContact();
+                ReloadContacts();
 
                 // Set in both branches, so the new-contact button works even when the list was
                 // loaded fresh.
@@ -107,7 +106,7 @@ namespace Smart_SMS.ContactDisplay
             {                
                 // SearchView is set in OnCreateOptionsMenu; this assumes the menu was created
                 // before a menu item can be chosen.
-                Input.HideSoftInputFromWindow(SearchView.WindowToken, 0);
+                Input.HideSoftInputFromWindow(SearchView.WindowToken, HideSoftInputFlags.None);
                 Finish();
             }
 
@@ -115,7 +114,7 @@ namespace Smart_SMS.ContactDisplay
             {
                 if (App.IsMultiColumnPicker)
                 {
-                    Input.HideSoftInputFromWindow(SearchView.WindowToken, 0);
+                    Input.HideSoftInputFromWindow(SearchView.WindowToken, HideSoftInputFlags.None);
                     // In bulk mode the screen closes only when at least one contact has been
                     // picked.
                     if (App.BulkItemContact.Count == 0)
@@ -128,7 +127,7 @@ namespace Smart_SMS.ContactDisplay
             return base.OnOptionsItemSelected(item);
         }
 
-        void CreateContact() {
+        void ReloadContacts() {
 
             // Reloads every contact from the phone and replaces the cache. The existing adapter
             // is handed copies of the new list before the notify, as it keeps its own lists.
@@ -234,7 +233,7 @@ namespace Smart_SMS.ContactDisplay
 
                 // The list is reloaded whatever the result, so a contact just created appears; the
                 // values read above are not used.
-                CreateContact();
+                ReloadContacts();
 
                 
 

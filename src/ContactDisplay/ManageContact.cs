@@ -30,13 +30,12 @@ namespace Smart_SMS.ContactDisplay
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.ManageContact);
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            // An ExceptionType of 2 shows the selected list; any other value shows the blocked
-            // list.
-            if (App.ExceptionType == 2) SupportActionBar.Title = "Selected Contact";
+            // A WhiteListed ExceptionType shows the selected list; any other value shows the
+            // blocked list.
+            if (App.ExceptionType == (int)Activities.ExceptionType.WhiteListed) SupportActionBar.Title = "Selected Contact";
             else SupportActionBar.Title = "Blocked Contact";
             ContactListView = FindViewById<ListView>(Resource.Id.ContactListView);
             NewContact = FindViewById<Android.Support.Design.Widget.FloatingActionButton>(Resource.Id.NewContact);
-            ConList = new List<ContactItemParam>();
             // The list reference from the database is shared by the adapter and by the search
             // filter below, which uses it as the full source to filter from.
             ConList = App.SmartDatabse.GetExceptionData(App.ExceptionType);

@@ -76,11 +76,11 @@ namespace Smart_SMS.ContactDisplay
         #endregion
 
         /// <summary>
-        /// Call direction saved with an entry: 1 incoming only, 2 outgoing only, 3 every call.
-        /// DisplayData sets it for each dialog, 1 for a new contact, until one of the radio buttons
+        /// Call direction saved with an entry, as an App.Preference.CallType value. DisplayData
+        /// sets it for each dialog, Incoming for a new contact, until one of the radio buttons
         /// changes it.
         /// </summary>
-        int CallTypeAllowed = 1;
+        int CallTypeAllowed = (int)App.Preference.CallType.Incoming;
 
         #region Constructor
         public ContactItemAdapter(Activity Con, List<ContactItemParam> ListContact)
@@ -160,15 +160,15 @@ namespace Smart_SMS.ContactDisplay
                 Glide.With(CurrentContext).Load(Resource.Drawable.account).Apply(reqOptions).Into(holder.ProfilePic);
 
 
-            // ExceptionType 3 allows only removal and type 2 allows management and removal; any
+            // BlackListed allows only removal and WhiteListed allows management and removal; any
             // other value lets the contact be added.
-            if (Con.ExceptionType == 3)
+            if (Con.ExceptionType == (int)Activities.ExceptionType.BlackListed)
             {
                 holder.DeletePreference.Visibility = ViewStates.Visible;
                 holder.AddToPreference.Visibility = ViewStates.Gone;
                 holder.ManagePreference.Visibility = ViewStates.Gone;
             }
-            else if (Con.ExceptionType == 2)
+            else if (Con.ExceptionType == (int)Activities.ExceptionType.WhiteListed)
             {
                 holder.DeletePreference.Visibility = ViewStates.Visible;
                 holder.AddToPreference.Visibility = ViewStates.Gone ;
@@ -201,7 +201,7 @@ namespace Smart_SMS.ContactDisplay
             }
             else
             {
-                if ( Con.ExceptionType == 2 || Con.ExceptionType == 3) {
+                if ( Con.ExceptionType == (int)Activities.ExceptionType.WhiteListed || Con.ExceptionType == (int)Activities.ExceptionType.BlackListed) {
                     holder.AddToPreference.Visibility = ViewStates.Gone;
                 }
                 else
@@ -231,15 +231,15 @@ namespace Smart_SMS.ContactDisplay
 
                     App.ItemContact = ContactList[position];
 
-                    // What Add does depends on the screen mode in App. Type 2 opens the dialog to
-                    // choose a direction and message, type 3 saves at once, and the bulk picker
-                    // only gathers contacts in memory.
-                    if ((App.ExceptionType == 2) && (!App.IsMultiColumnPicker))
+                    // What Add does depends on the screen mode in App. WhiteListed opens the dialog
+                    // to choose a direction and message, BlackListed saves at once, and the bulk
+                    // picker only gathers contacts in memory.
+                    if ((App.ExceptionType == (int)Activities.ExceptionType.WhiteListed) && (!App.IsMultiColumnPicker))
 
                     {
                         ShowExceptionDialog(App.ExceptionType);
                     }
-                    else if ((App.ExceptionType == 3) && (!App.IsMultiColumnPicker))
+                    else if ((App.ExceptionType == (int)Activities.ExceptionType.BlackListed) && (!App.IsMultiColumnPicker))
                     {
                         AddContactToType(App.ItemContact);
                     }
@@ -283,7 +283,7 @@ namespace Smart_SMS.ContactDisplay
                     AddContactToType();
                     // The keyboard is hidden after the save, even when the save fails and the
                     // dialog stays open.
-                    Imm.HideSoftInputFromWindow(MsgForUser.WindowToken, 0);
+                    Imm.HideSoftInputFromWindow(MsgForUser.WindowToken, HideSoftInputFlags.None);
                     break;
 
                 case Resource.Id.BtnSaveConfirm:
@@ -332,7 +332,7 @@ namespace Smart_SMS.ContactDisplay
             {
                 // InsertData runs whatever sits in App.InsertQuery, so this assignment must come
                 // straight before it.
-                App.InsertQuery = "INSERT INTO EXCEPTIONCONTACTS(CONTACTNAME,CONTACTNUMBER,CONTACTPHOTO,EXCEPTIONTYPE,CALLTYPEFLAG,CUSMESSAGE,FLAG) VALUES('" + Param.Name?.Replace("'", "''") + "', '" + Param.Phone?.Replace("'", "''") + "','" + Param.PhotoUri?.Replace("'", "''") + "'," + App.ExceptionType.ToString() + "," + 0.ToString() + ",'', 0)";
+                App.InsertQuery = "INSERT INTO EXCEPTIONCONTACTS(CONTACTNAME,CONTACTNUMBER,CONTACTPHOTO,EXCEPTIONTYPE,CALLTYPEFLAG,CUSMESSAGE,FLAG) VALUES('" + Param.Name?.Replace("'", "''") + "', '" + Param.Phone?.Replace("'", "''") + "','" + Param.PhotoUri?.Replace("'", "''") + "'," + App.ExceptionType.ToString() + ",0,'', 0)";
                 if (App.SmartDatabse.InsertData)
                 {
                     App.ItemContact.IsAdded = true;
@@ -444,27 +444,27 @@ namespace Smart_SMS.ContactDisplay
                 BtnEditConfirm.Visibility = ViewStates.Visible;
                 BtnAddConfirm.Visibility = ViewStates.Gone;
 
-                // A CallTypeFlag outside 1 to 3 leaves every radio unchecked and keeps the
-                // previous CallTypeAllowed.
-                if (Param.CallTypeFlag == 1)
+                // A CallTypeFlag other than Incoming, Outgoing or Both leaves every radio unchecked
+                // and keeps the previous CallTypeAllowed.
+                if (Param.CallTypeFlag == (int)App.Preference.CallType.Incoming)
                 {
-                    CallTypeAllowed = 1;
+                    CallTypeAllowed = (int)App.Preference.CallType.Incoming;
                     IncomingOnly.Checked = true;
                     OutgoingOnly.Checked = false;
                     EveryType.Checked = false;
                 }
 
-                else if (Param.CallTypeFlag == 2)
+                else if (Param.CallTypeFlag == (int)App.Preference.CallType.Outgoing)
                 {
-                    CallTypeAllowed = 2;
+                    CallTypeAllowed = (int)App.Preference.CallType.Outgoing;
                     OutgoingOnly.Checked = true;
                     IncomingOnly.Checked = false;
                     EveryType.Checked = false;
                 }
 
-                else if (Param.CallTypeFlag == 3)
+                else if (Param.CallTypeFlag == (int)App.Preference.CallType.Both)
                 {
-                    CallTypeAllowed = 3;
+                    CallTypeAllowed = (int)App.Preference.CallType.Both;
                     EveryType.Checked = true;
                     OutgoingOnly.Checked = false;
                     IncomingOnly.Checked = false;
@@ -477,7 +477,7 @@ namespace Smart_SMS.ContactDisplay
 
             }
             else
-                CallTypeAllowed = 1;
+                CallTypeAllowed = (int)App.Preference.CallType.Incoming;
         }
 
         public void AddContactToType()
@@ -531,7 +531,7 @@ namespace Smart_SMS.ContactDisplay
             {
                 if (IncomingOnly.Checked)
                 {
-                    CallTypeAllowed = 1;
+                    CallTypeAllowed = (int)App.Preference.CallType.Incoming;
                     OutgoingOnly.Checked = false;
                     EveryType.Checked = false;
                 }
@@ -540,7 +540,7 @@ namespace Smart_SMS.ContactDisplay
             {
                 if (OutgoingOnly.Checked)
                 {
-                    CallTypeAllowed = 2;
+                    CallTypeAllowed = (int)App.Preference.CallType.Outgoing;
                     IncomingOnly.Checked = false;
                     EveryType.Checked = false;
                 }
@@ -551,7 +551,7 @@ namespace Smart_SMS.ContactDisplay
             {
                 if (EveryType.Checked)
                 {
-                    CallTypeAllowed = 3;
+                    CallTypeAllowed = (int)App.Preference.CallType.Both;
                     OutgoingOnly.Checked = false;
                     IncomingOnly.Checked = false;
                 }

@@ -86,8 +86,7 @@ namespace Smart_SMS.ServerData
 
             public override void OnPageStarted(WebView view, string url, Bitmap favicon)
             {
-                string url2 = url;
-                if (url2.Contains("whatsapp") || url2.Contains("tel:") || url2.Contains("mailto:"))
+                if (url.Contains("whatsapp") || url.Contains("tel:") || url.Contains("mailto:"))
                 {
                 }
                 else

@@ -27,10 +27,8 @@ namespace Smart_SMS.ServerData
             ListView LvContent = FindViewById<ListView>(Resource.Id.listView);
             View HeaderView = LayoutInflater.Inflate(Resource.Layout.ListInfoViews, null);
 
-            ListM = new List<MenuItem>();
             ListM = GetMenuList;
-            MenuItemHelperAdapter Items = new MenuItemHelperAdapter(this, ListM);
-            LvContent.Adapter = Items;
+            LvContent.Adapter = new MenuItemHelperAdapter(this, ListM);
             LvContent.AddHeaderView(HeaderView);
             LvContent.OnItemClickListener = this;
             UserId = App.GetSettings("ServerId");

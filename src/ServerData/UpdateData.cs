@@ -30,8 +30,8 @@ namespace Smart_SMS.ServerData
     public class UpdateData : AppCompatActivity, View.IOnClickListener, IRequestListener
     {
         TextView WhatToUpdate;
-        EditText WhereToUpdate;
-        Button HowToUpdate;
+        EditText UpdateText;
+        Button OkToUpdate;
         IMenuItem ProgressMenuItem;
         InputMethodManager Input;
         LinearLayout ProfileImageView;
@@ -49,20 +49,20 @@ namespace Smart_SMS.ServerData
             Input = (InputMethodManager)GetSystemService(InputMethodService);
             SupportActionBar.Title = App.EditServerData.Title;
             WhatToUpdate = FindViewById<TextView>(Resource.Id.WhatToUpdate);
-            WhereToUpdate = FindViewById<EditText>(Resource.Id.UpdateText);
-            HowToUpdate = FindViewById<Button>(Resource.Id.OkToUpdate);
+            UpdateText = FindViewById<EditText>(Resource.Id.UpdateText);
+            OkToUpdate = FindViewById<Button>(Resource.Id.OkToUpdate);
             ProfileImageView = FindViewById<LinearLayout>(Resource.Id.ProfilePhotoView);
             AddPhoto = FindViewById<FloatingActionButton>(Resource.Id.AddPhotos);
             CircleProgressBar = FindViewById<ProgressBar>(Resource.Id.progressBarCircleIn);
             ContactProfile = FindViewById<ImageView>(Resource.Id.ProfilePhoto);
             WhatToUpdate.Text = App.EditServerData.Title.ToUpper();
-            WhereToUpdate.Text = App.EditServerData.Text;
-            HowToUpdate.SetOnClickListener(this);
+            UpdateText.Text = App.EditServerData.Text;
+            OkToUpdate.SetOnClickListener(this);
             AddPhoto.SetOnClickListener(this);
 
             if (App.EditServerData.ShortCode == "TL")
             {
-                WhereToUpdate.Visibility = ViewStates.Gone;
+                UpdateText.Visibility = ViewStates.Gone;
                 ProfileImageView.Visibility = ViewStates.Visible;
                 CircleProgressBar.Visibility = ViewStates.Visible;
 
@@ -148,19 +148,19 @@ namespace Smart_SMS.ServerData
                 {
                     Host = "http://profiles.example/profile/blsms.php?action=UpdateTagLine";
                     Data.Add("action", "UpdateTagLine");
-                    Data.Add("Slogan", WhereToUpdate.Text);
+                    Data.Add("Slogan", UpdateText.Text);
                 }
                 else if (App.EditServerData.ShortCode == "TH")
                 {
                     Host = "http://profiles.example/profile/blsms.php?action=UpdateTagHeading";
                     Data.Add("action", "UpdateTagHeading");
-                    Data.Add("Heading", WhereToUpdate.Text);
+                    Data.Add("Heading", UpdateText.Text);
                 }
                 else if (App.EditServerData.ShortCode == "TSH")
                 {
                     Host = "http://profiles.example/profile/blsms.php?action=UpdateTagSubHeading";
                     Data.Add("action", "UpdateTagSubHeading");
-                    Data.Add("SubHeading", WhereToUpdate.Text);
+                    Data.Add("SubHeading", UpdateText.Text);
                 }
                 else if (App.EditServerData.ShortCode == "TL")
                 {
@@ -191,11 +191,11 @@ namespace Smart_SMS.ServerData
             if (e.Error == null)
             {
                 byte[] ResponseArray = e.Result;
-                string ResultSponseStr = Encoding.UTF8.GetString(ResponseArray, 0, ResponseArray.Length);
-                if (ResultSponseStr.Equals("Success"))
+                string ResponseText = Encoding.UTF8.GetString(ResponseArray, 0, ResponseArray.Length);
+                if (ResponseText.Equals("Success"))
                 {
-                    if (!string.IsNullOrEmpty(WhereToUpdate.Text))
-                        App.EditServerData.Text = WhereToUpdate.Text;
+                    if (!string.IsNullOrEmpty(UpdateText.Text))
+                        App.EditServerData.Text = UpdateText.Text;
                     Toast.MakeText(this, "Requested Data Has Been Updated.", ToastLength.Short).Show();
                     ProgressMenuItem?.SetActionView(null);
                 }
@@ -230,7 +230,7 @@ namespace Smart_SMS.ServerData
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if (requestCode == 203)
+            if (requestCode == CropImage.CropImageActivityRequestCode)
             {
                 var result = CropImage.GetActivityResult(data);
                 ImageUri = result?.Uri;
