@@ -303,9 +303,7 @@ namespace Smart_SMS
             {
                 using (WebClient Web = new WebClient())
                 {
-                    string Response = await Web.DownloadStringTaskAsync(Url);
-
-                    return Response;
+                    return await Web.DownloadStringTaskAsync(Url);
                 }
             }
             catch (Exception Ex)
@@ -429,9 +427,7 @@ namespace Smart_SMS
             else
                 Index = 1;
 
-            var ProSimName = TitleCase(simList[Index].CarrierName);
-
-            return ProSimName;
+            return TitleCase(simList[Index].CarrierName);
         }
 
         public static String SimName(Context Con, String Index)
@@ -448,9 +444,7 @@ namespace Smart_SMS
             else
                 IntIndex = 1;
 
-            var ProSimName = TitleCase(simList[IntIndex].CarrierName);
-
-            return ProSimName;
+            return TitleCase(simList[IntIndex].CarrierName);
         }
 
         public static String TitleCase(String RawCase)
@@ -509,7 +503,7 @@ namespace Smart_SMS
         /// Fills ten fixed entries with phones "9999999000" to "9999999009". Each i is a single
         /// digit, so Substring(0, 1) is the whole digit.
         /// </summary>
-        public static void GetContactList_(out List<ContactItemParam> ConList)
+        public static void GetDummyContactList(out List<ContactItemParam> ConList)
         {
             ConList = new List<ContactItemParam>();
 
@@ -535,8 +529,7 @@ namespace Smart_SMS
                 Random Ran = new Random();
                 // The upper bound 0x1000000 is exclusive, so the result ranges from "#000000" to
                 // "#FFFFFF", six hex digits each.
-                var Color = String.Format("#{0:X6}", Ran.Next(0x1000000));
-                return Color;
+                return String.Format("#{0:X6}", Ran.Next(0x1000000));
             }
         }
 

@@ -232,7 +232,7 @@ namespace Smart_SMS
             {
                 // A finished editor and a cancelled one take the same path: the contact list is
                 // reloaded and the buttons switch to Share once the number is among the contacts.
-                if ((int)resultCode == -1 || resultCode == Android.App.Result.Canceled)
+                if (resultCode == Android.App.Result.Ok || resultCode == Android.App.Result.Canceled)
                 {
                     App.GetContactList(this, out App.ContactList);
 

@@ -388,14 +388,14 @@ namespace Smart_SMS
             BottomDialog = new BottomSheetDialog(this, Resource.Style.MaterialDialogSheet);
             BottomDialog.SetContentView(Resource.Layout.InstallationDialog);
             BottomDialog.Show();
-            new Handler().PostDelayed(new Runnable(BottomDialog), 2000);
+            new Handler().PostDelayed(new DismissDialogRunnable(BottomDialog), 2000);
         }
 
-        public class Runnable : Java.Lang.Object, Java.Lang.IRunnable
+        public class DismissDialogRunnable : Java.Lang.Object, Java.Lang.IRunnable
         {
-            public BottomSheetDialog IView;
-            public Runnable(BottomSheetDialog IView) { this.IView = IView; }
-            public void Run() { IView.Dismiss(); }
+            public BottomSheetDialog Dialog;
+            public DismissDialogRunnable(BottomSheetDialog Dialog) { this.Dialog = Dialog; }
+            public void Run() { Dialog.Dismiss(); }
         }
 
         private async void ProcessUpdate(bool IsAppCenter = true)
@@ -746,8 +746,7 @@ namespace Smart_SMS
                         Toast.MakeText(this, GoogleApiAvailability.Instance.GetErrorString(resultCode), ToastLength.Short).Show();
                     else
                     {
-                        String value = "This Device Is Not Supported.";
-                        Toast.MakeText(this, value, ToastLength.Short).Show();
+                        Toast.MakeText(this, "This Device Is Not Supported.", ToastLength.Short).Show();
                     }
                     return false;
                 }
@@ -766,8 +765,7 @@ namespace Smart_SMS
                 return;
             }
 
-            string channelId = ChannelId;
-            var notificationChannel = new NotificationChannel(channelId,
+            var notificationChannel = new NotificationChannel(ChannelId,
                                                               "FCM Notifications",
                                                               NotificationImportance.Default)
             {

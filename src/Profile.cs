@@ -253,16 +253,15 @@ namespace Smart_SMS
             try {
                 ProgressMenuItem?.SetActionView(CreateProgress());
                 var ValuesData = new NameValueCollection { { AppHelper.Separator.ServerId, ServerId } };
-                var NameCollection = ValuesData;
                 using (var Web = new WebClient()) {
                     
-                    var ServerData = await Web.UploadValuesTaskAsync(new Uri("https://weblink.example/profile/service.php?action=fetch"), NameCollection);
+                    var ServerData = await Web.UploadValuesTaskAsync(new Uri("https://weblink.example/profile/service.php?action=fetch"), ValuesData);
                     var Data = Encoding.UTF8.GetString(ServerData, 0, ServerData.Length);
                     if (Data != "failed") {
                         string SqdbQuery;
                         // The row is deleted before insert, so any local edits not yet uploaded
                         // are lost.
-                        if (App.SmartDatabse.ProfileDataCount) {
+                        if (App.SmartDatabse.HasProfileData) {
                             SqdbQuery = "DELETE FROM PROFILE";
                             App.SmartDatabse.Sqldb.ExecSQL(SqdbQuery);
                         }
@@ -390,11 +389,10 @@ namespace Smart_SMS
         }
         public void SetPhoto() => CropImage.Builder().SetGuidelines(CropImageView.Guidelines.On).Start(this);
         /// <summary>
-        /// Handles two sources: the gallery pick (request 1000) and the cropper. A result code of
-        /// -1 is Activity.RESULT_OK.
+        /// Handles two sources: the gallery pick (request 1000) and the cropper.
         /// </summary>
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data) {
-            if (requestCode == PickImageId && (int) resultCode == -1) {
+            if (requestCode == PickImageId && resultCode == Android.App.Result.Ok) {
                 if (data != null) {
                     ImageUri = data.Data;
                     // Resolves the content URI to a file path through the MediaStore data column.
@@ -412,7 +410,7 @@ namespace Smart_SMS
             }
             else if (requestCode == CropImage.CropImageActivityRequestCode) {
                 var Result = CropImage.GetActivityResult(data);
-                if ((int)resultCode == -1) {
+                if (resultCode == Android.App.Result.Ok) {
                     var CropResultUri = Result.Uri;
                     Bitmap CroppedBitmap = MediaStore.Images.Media.GetBitmap(ContentResolver, CropResultUri);
                     // The old picture is deleted first, then the new one is written to the same
@@ -541,15 +539,14 @@ namespace Smart_SMS
                     {AppHelper.Separator.Flag, Flag.ToString()},
                     {AppHelper.Separator.WebFlag, WebTempleteId.ToString()}
                 };
-                var NameCollection = ValuesData;
                 using (var Web = new WebClient()) {
                     // The reply is handled in Web_UploadValuesCompletedAsync; the form state at
                     // that moment is what gets stored locally for a new insert.
                     Web.UploadValuesCompleted += Web_UploadValuesCompletedAsync;
                     if (Action == AppHelper.Separator.Update)
-                        Web.UploadValuesAsync(new Uri("https://weblink.example/profile/service.php?action=update"), NameCollection);
+                        Web.UploadValuesAsync(new Uri("https://weblink.example/profile/service.php?action=update"), ValuesData);
                     else
-                        Web.UploadValuesAsync(new Uri("https://weblink.example/profile/service.php?action=add"), NameCollection);
+                        Web.UploadValuesAsync(new Uri("https://weblink.example/profile/service.php?action=add"), ValuesData);
                 }
                 }
                 else
@@ -570,11 +567,10 @@ namespace Smart_SMS
                 // server stays the source for an update.
                 if (Data == AppHelper.Separator.Success) {
                     var ValuesData = new NameValueCollection {{AppHelper.Separator.ServerId, ServerId}};
-                    var NameCollection = ValuesData;
                     using (var Web = new WebClient()) {
                         try {
                             // A fetch failure is logged and shown, and the local row stays.
-                            var DataByte = await Web.UploadValuesTaskAsync(new Uri("https://weblink.example/profile/service.php?action=fetch"), NameCollection);
+                            var DataByte = await Web.UploadValuesTaskAsync(new Uri("https://weblink.example/profile/service.php?action=fetch"), ValuesData);
                             Data = Encoding.UTF8.GetString(DataByte, 0, DataByte.Length);
                         }
                         catch (Exception Ex) {
@@ -585,7 +581,7 @@ namespace Smart_SMS
                             return;
                         }
                     }
-                    if (App.SmartDatabse.ProfileDataCount) {
+                    if (App.SmartDatabse.HasProfileData) {
                         SqdbQuery = "DELETE FROM PROFILE";
                         App.SmartDatabse.Sqldb.ExecSQL(SqdbQuery);
                     }
@@ -682,12 +678,10 @@ namespace Smart_SMS
         public string ImageAsBase64 {
             get {
                 if (!string.IsNullOrEmpty(FileName)) {
-                    var File = System.IO.File.ReadAllBytes(FileName);
-                    return Convert.ToBase64String(File);
+                    return Convert.ToBase64String(System.IO.File.ReadAllBytes(FileName));
                 }
                 else {
-                    var Bytes = System.IO.File.ReadAllBytes(FileImagePath);
-                    return Convert.ToBase64String(Bytes);
+                    return Convert.ToBase64String(System.IO.File.ReadAllBytes(FileImagePath));
                 }
             }
         }
@@ -780,8 +774,8 @@ namespace Smart_SMS
         /// </summary>
         public async Task<bool> DownloadImage(string ImageName) {
             try {
-                using (var IClient = new WebClient()) {
-                    var ImageData = await IClient.DownloadDataTaskAsync(string.Format("{0}{1}", "https://weblink.example/profile/user_profile_images/", ImageName));
+                using (var Web = new WebClient()) {
+                    var ImageData = await Web.DownloadDataTaskAsync(string.Format("{0}{1}", "https://weblink.example/profile/user_profile_images/", ImageName));
                     var Bitmap = BitmapFactory.DecodeStream(new MemoryStream(ImageData));
                     if (File.Exists(App.RightPicturePath))
                         File.Delete(App.RightPicturePath);

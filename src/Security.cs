@@ -14,14 +14,14 @@ namespace Smart_SMS
     {
         private string FirstPinCode = "";
         private string SecondPinCode = "";
-        private EditText IPasswordText;
+        private EditText PasswordText;
         private TextView AlertText;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.security_layout);
-            IPasswordText = FindViewById<EditText>(Resource.Id.InputPasswordText);
+            PasswordText = FindViewById<EditText>(Resource.Id.InputPasswordText);
             AlertText = FindViewById<TextView>(Resource.Id.textAlert);
             SetLockText(1);
         }
@@ -94,7 +94,7 @@ namespace Smart_SMS
         {
             if(item.ItemId == Resource.Id.SecurityOkay)
             {
-                string PinCode = IPasswordText.Text;
+                string PinCode = PasswordText.Text;
                 if (!string.IsNullOrEmpty(PinCode))
                 {
                     if (App.SecurityCalls == App.SecurityProtocall.Lock)
@@ -102,7 +102,7 @@ namespace Smart_SMS
                         if (string.IsNullOrEmpty(FirstPinCode))
                         {
                             FirstPinCode = PinCode;
-                            IPasswordText.Text = "";
+                            PasswordText.Text = "";
                             SetLockText(2);
                         }
                         else if (string.IsNullOrEmpty(SecondPinCode))
@@ -116,7 +116,7 @@ namespace Smart_SMS
                             {
                                 Toast.MakeText(this, "Pin Does Not Match.", ToastLength.Long).Show();
                                 SecondPinCode = "";
-                                ShakeAnimation(IPasswordText);
+                                ShakeAnimation(PasswordText);
                             }
                         }
                     }
@@ -129,7 +129,7 @@ namespace Smart_SMS
                         else
                         {
                             Toast.MakeText(this, "Pin Does Not Match.", ToastLength.Long).Show();
-                            ShakeAnimation(IPasswordText);
+                            ShakeAnimation(PasswordText);
                         }
                     }
                     else if (App.SecurityCalls == App.SecurityProtocall.Open)
@@ -141,14 +141,14 @@ namespace Smart_SMS
                         else
                         {
                             Toast.MakeText(this, "Pin Does Not Match.", ToastLength.Long).Show();
-                            ShakeAnimation(IPasswordText);
+                            ShakeAnimation(PasswordText);
                         }
                     }
                 }
                 else
                 {
                     Toast.MakeText(this, "Please Enter The Pin To Continue.", ToastLength.Long).Show();
-                    ShakeAnimation(IPasswordText);
+                    ShakeAnimation(PasswordText);
                 }
             }
             return base.OnOptionsItemSelected(item);

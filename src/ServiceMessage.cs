@@ -103,7 +103,7 @@ namespace Smart_SMS
         {
             // Runtime permission requests only exist from API 23 on; older versions hold the
             // permission from install.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone) != Android.Content.PM.Permission.Granted)
                 {
@@ -198,7 +198,7 @@ namespace Smart_SMS
 
         void AddContacts()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteContacts) != Android.Content.PM.Permission.Granted)
                 {
@@ -235,8 +235,8 @@ namespace Smart_SMS
             op3.WithValueBackReference(ContactsContract.Data.InterfaceConsts.RawContactId, 0);
             op3.WithValue(ContactsContract.Data.InterfaceConsts.Mimetype, ContactsContract.CommonDataKinds.Phone.ContentItemType);
             op3.WithValue(ContactsContract.CommonDataKinds.BaseTypes.InterfaceConsts.Data1, "+910000000000");
-            // Phone type 0 is the custom type, so Data3 supplies its label.
-            op3.WithValue(ContactsContract.CommonDataKinds.BaseTypes.InterfaceConsts.Data2, 0);
+            // The custom phone type takes its label from Data3.
+            op3.WithValue(ContactsContract.CommonDataKinds.BaseTypes.InterfaceConsts.Data2, (int)PhoneDataKind.Custom);
             op3.WithValue(ContactsContract.CommonDataKinds.BaseTypes.InterfaceConsts.Data3, "Work");
             ops.Add(op3.Build());
 

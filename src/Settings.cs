@@ -221,7 +221,7 @@ namespace Smart_SMS
                         // From API 26 a background start of a service must use
                         // StartForegroundService, so that call is used there instead of
                         // StartService.
-                        if ((int)Build.VERSION.SdkInt >= 26)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                             this.StartForegroundService(ServiceIntent);
                         else this.StartService(ServiceIntent);
                     }
@@ -439,30 +439,27 @@ namespace Smart_SMS
                     MultipleSim2.Visibility = ViewStates.Gone;
                 }
                 int Slot = 0;
-                string str = "";
-                string aa = "";
+                string CarrierShortName = "";
                 foreach (var SubInfo in Details)
                 {
                     if (Slot == 0)
                     {
                         // The label keeps only the first word of the carrier name, title-cased.
                         // For example "foo mobile ltd" becomes "Foo".
-                        aa = SubInfo.CarrierName.Split(' ')[0];
-                        Sim1.Text = Smart_SMS.App.TitleCase(aa);
-                        MultipleSim1.Text = App.TitleCase(aa); 
+                        CarrierShortName = SubInfo.CarrierName.Split(' ')[0];
+                        Sim1.Text = Smart_SMS.App.TitleCase(CarrierShortName);
+                        MultipleSim1.Text = App.TitleCase(CarrierShortName); 
                     }
                     else if (Slot == 1)
                     {
-                        aa = SubInfo.CarrierName.Split(' ')[0];
-                        Sim2.Text = Smart_SMS.App.TitleCase(aa);
-                        MultipleSim2.Text = Smart_SMS.App.TitleCase(aa);
+                        CarrierShortName = SubInfo.CarrierName.Split(' ')[0];
+                        Sim2.Text = Smart_SMS.App.TitleCase(CarrierShortName);
+                        MultipleSim2.Text = Smart_SMS.App.TitleCase(CarrierShortName);
                     }
                     else
                         Toast.MakeText(this, Smart_SMS.App.TitleCase(SubInfo.CarrierName), ToastLength.Long).Show();
-                    str = str + Slot.ToString() + " : " + Smart_SMS.App.TitleCase(SubInfo.CarrierName) + "\n";
                     Slot++;
                 }
-                str = str + Slot.ToString() + " :: " + DefaultSim.ToString() + "\n" + (Slot + 1).ToString() + " : " + Build.Manufacturer;
                 if (DefaultSim == 1)
                 {
                     Sim1.Checked = true;
@@ -679,9 +676,8 @@ namespace Smart_SMS
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int Selected = item.ItemId;
             // The action bar up arrow just closes this screen.
-            if (Selected == Android.Resource.Id.Home)
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 this.Finish();
             }
@@ -813,11 +809,11 @@ namespace Smart_SMS
         /// </summary>
         public class SnacksDismissed : Snackbar.Callback
         {
-            private readonly Settings @params;
+            private readonly Settings Screen;
 
-            public SnacksDismissed(Settings @params)
+            public SnacksDismissed(Settings screen)
             {
-                this.@params = @params;
+                this.Screen = screen;
             }
 
             public override void OnDismissed(Snackbar transientBottomBar, int e)
@@ -825,7 +821,7 @@ namespace Smart_SMS
                 // A swipe, a manual dismiss or the Undo action all skip the reset.
                 if (e == Snackbar.Callback.DismissEventTimeout || e == Snackbar.Callback.DismissEventConsecutive)
                 {
-                    @params.ResetMessageSettings();
+                    Screen.ResetMessageSettings();
                 }
             }
 

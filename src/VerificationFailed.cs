@@ -89,9 +89,9 @@ namespace Smart_SMS
 
         private void MakeCall()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
-                if (((int)ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.CallPhone)) != 0)
+                if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.CallPhone) != Android.Content.PM.Permission.Granted)
                 {
                     ActivityCompat.RequestPermissions(this, PERMISSIONS_CALL_PHONE, REQUEST_CALL_PHONE);
                 }
@@ -148,36 +148,36 @@ namespace Smart_SMS
 
         private void CompleteCall()
         {
-            var gravAlertDialogEvent = new Intent(Intent.ActionCall);
+            var callIntent = new Intent(Intent.ActionCall);
             try
             {
                 if (App.ServiceMessage.Contains("You can call"))
                 {
-                    var CSplitted = App.ServiceMessage.Split(new[] { "You can call" }, StringSplitOptions.None)[1].Replace("for license details.", "").Trim().Split('-');
-                    string ContactName = CSplitted[0];
-                    string ContactNumber = CSplitted[1];
+                    var Parts = App.ServiceMessage.Split(new[] { "You can call" }, StringSplitOptions.None)[1].Replace("for license details.", "").Trim().Split('-');
+                    string ContactName = Parts[0];
+                    string ContactNumber = Parts[1];
                     if (ContactNumber.Length == 10)
-                        gravAlertDialogEvent.SetData(Android.Net.Uri.Parse("tel:+91" + ContactNumber));
+                        callIntent.SetData(Android.Net.Uri.Parse("tel:+91" + ContactNumber));
                     else
-                        gravAlertDialogEvent.SetData(Android.Net.Uri.Parse("tel:" + ContactNumber));
+                        callIntent.SetData(Android.Net.Uri.Parse("tel:" + ContactNumber));
                 }
                 else
                 {
-                    gravAlertDialogEvent.SetData(Android.Net.Uri.Parse("tel:+910000000000"));
+                    callIntent.SetData(Android.Net.Uri.Parse("tel:+910000000000"));
                 }
             }
             catch
             {
-                gravAlertDialogEvent.SetData(Android.Net.Uri.Parse("tel:+910000000000"));
+                callIntent.SetData(Android.Net.Uri.Parse("tel:+910000000000"));
             }
-            this.StartActivity(gravAlertDialogEvent);
+            this.StartActivity(callIntent);
         }
 
         private void AddContacts()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
-                if (((int)ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteContacts)) != 0)
+                if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteContacts) != Android.Content.PM.Permission.Granted)
                 {
                     ActivityCompat.RequestPermissions(this, PERMISSIONS_WRITE_CONTACT, REQUEST_WRITE_CONTACT);
                 }
@@ -218,8 +218,7 @@ namespace Smart_SMS
             try
             {
                 var res = this.ContentResolver.ApplyBatch(ContactsContract.Authority, ops);
-                string numberWithCode = string.Format("https://api.whatsapp.com/send?phone={0}", "+910000000000");
-                Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(numberWithCode));
+                Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(string.Format("https://api.whatsapp.com/send?phone={0}", "+910000000000")));
                 this.StartActivity(intent);
             }
             catch (Exception)

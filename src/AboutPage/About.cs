@@ -66,8 +66,8 @@ namespace Smart_SMS.AboutPage
                     {
                         Intent SimSharingIntent = new Intent(Intent.ActionSend);
                         SimSharingIntent.SetType("*/*");
-                        Android.Net.Uri SimPhotoURI = evroren.smartsms.FilesProvider.GetPhotoUri(this, SimLogFile);
-                        SimSharingIntent.PutExtra(Intent.ExtraStream, SimPhotoURI);
+                        Android.Net.Uri SimLogUri = evroren.smartsms.FilesProvider.GetPhotoUri(this, SimLogFile);
+                        SimSharingIntent.PutExtra(Intent.ExtraStream, SimLogUri);
                         SimSharingIntent.PutExtra("jid", "910000000000" + "@s.whatsapp.net");
                         SimSharingIntent.SetPackage("com.whatsapp");
                         SimSharingIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
@@ -84,8 +84,8 @@ namespace Smart_SMS.AboutPage
                     {
                         Intent SharingIntent = new Intent(Intent.ActionSend);
                         SharingIntent.SetType("*/*");
-                        Android.Net.Uri PhotoURI = evroren.smartsms.FilesProvider.GetPhotoUri(this, LogFile);
-                        SharingIntent.PutExtra(Intent.ExtraStream, PhotoURI);
+                        Android.Net.Uri FileUri = evroren.smartsms.FilesProvider.GetPhotoUri(this, LogFile);
+                        SharingIntent.PutExtra(Intent.ExtraStream, FileUri);
                         SharingIntent.PutExtra("jid", "910000000000" + "@s.whatsapp.net");
                         SharingIntent.SetPackage("com.whatsapp");
                         SharingIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
@@ -122,13 +122,13 @@ namespace Smart_SMS.AboutPage
                     StartActivity(typeof(AppHub.ApplicationHub));
                     break;
                 case Resource.Id.SendSmartDatabse:
-                    Java.IO.File GetDbFile = new Java.IO.File(App.AppDatabaseFile);
-                    if (GetDbFile.Exists())
+                    Java.IO.File DbFile = new Java.IO.File(App.AppDatabaseFile);
+                    if (DbFile.Exists())
                     {
                         Intent SharingIntent = new Intent(Intent.ActionSend);
                         SharingIntent.SetType("*/*");
-                        Android.Net.Uri PhotoURI = evroren.smartsms.FilesProvider.GetPhotoUri(this, GetDbFile);
-                        SharingIntent.PutExtra(Intent.ExtraStream, PhotoURI);
+                        Android.Net.Uri FileUri = evroren.smartsms.FilesProvider.GetPhotoUri(this, DbFile);
+                        SharingIntent.PutExtra(Intent.ExtraStream, FileUri);
                         SharingIntent.PutExtra("jid", "910000000000" + "@s.whatsapp.net");
                         SharingIntent.SetPackage("com.whatsapp");
                         SharingIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
@@ -151,8 +151,8 @@ namespace Smart_SMS.AboutPage
                         App.AppBackupDatabaseDirectory = System.IO.Path.Combine(StoragePath, "Android/data/VENDOR/Smart SMS/Database/Backup");
                         if (!System.IO.Directory.Exists(App.AppBackupDatabaseDirectory))
                             System.IO.Directory.CreateDirectory(App.AppBackupDatabaseDirectory);
-                        String Rnd = System.DateTime.Now.ToString("HHmmssfff");
-                        String DestinationPath = System.IO.Path.Combine(App.AppBackupDatabaseDirectory, System.DateTime.Today.ToString("ddMMyyyy") + "_" + Rnd + ".db");
+                        String TimeStamp = System.DateTime.Now.ToString("HHmmssfff");
+                        String DestinationPath = System.IO.Path.Combine(App.AppBackupDatabaseDirectory, System.DateTime.Today.ToString("ddMMyyyy") + "_" + TimeStamp + ".db");
                         System.IO.File.Copy(DeleteDbFile.Path, DestinationPath, true);
                         App.SmartDatabse.Sqldb.Delete("CALLLOG", null, null);
                         App.SmartDatabse.Sqldb.Delete("MESSAGELOG", null, null);

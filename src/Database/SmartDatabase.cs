@@ -736,7 +736,7 @@ namespace Smart_SMS.Database
         /// </summary>
         public string[] Profile => FirstRow("PROFILE", ProfileColumns);
 
-        public bool ProfileDataCount => Count("SELECT COUNT(*) FROM PROFILE") > 0;
+        public bool HasProfileData => Count("SELECT COUNT(*) FROM PROFILE") > 0;
 
         #endregion
     }

@@ -71,9 +71,9 @@ namespace Smart_SMS.Database
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "SETTINGS", "NOTIFYSMSSENT")) {
-                string NewSchedulecolumn = "ALTER TABLE SETTINGS ADD `NOTIFYSMSSENT`	INTEGER DEFAULT 1";
+                string NewNotifySmsSentcolumn = "ALTER TABLE SETTINGS ADD `NOTIFYSMSSENT`	INTEGER DEFAULT 1";
 
-                App.SmartDatabse.Sqldb.ExecSQL (NewSchedulecolumn);
+                App.SmartDatabse.Sqldb.ExecSQL (NewNotifySmsSentcolumn);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "SETTINGS", "SECURITYLOCK")) {
@@ -142,13 +142,13 @@ namespace Smart_SMS.Database
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "CALLLOG", "BYSIM")) {
-                string callLogTable = "ALTER TABLE CALLLOG ADD `BYSIM` INTEGER DEFAULT 0";
-                App.SmartDatabse.Sqldb.ExecSQL (callLogTable);
+                string callLogBySim = "ALTER TABLE CALLLOG ADD `BYSIM` INTEGER DEFAULT 0";
+                App.SmartDatabse.Sqldb.ExecSQL (callLogBySim);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "CALLLOG", "LOOKUP")) {
-                string callLogTable = "ALTER TABLE CALLLOG ADD `LOOKUP` TEXT";
-                App.SmartDatabse.Sqldb.ExecSQL (callLogTable);
+                string callLogLookup = "ALTER TABLE CALLLOG ADD `LOOKUP` TEXT";
+                App.SmartDatabse.Sqldb.ExecSQL (callLogLookup);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "CALLLOG", "CALLDURATION")) {
@@ -201,8 +201,8 @@ namespace Smart_SMS.Database
             }
 
             if (!IsTableExists (App.SmartDatabse.Sqldb, "SERIES")) {
-                string SeriesName = "CREATE TABLE `SERIES` (`INCOMING` INTEGER DEFAULT 0, `OUTGOING` INTEGER DEFAULT 0, `MISSED` INTEGER DEFAULT 0)";
-                App.SmartDatabse.Sqldb.ExecSQL (SeriesName);
+                string SeriesTable = "CREATE TABLE `SERIES` (`INCOMING` INTEGER DEFAULT 0, `OUTGOING` INTEGER DEFAULT 0, `MISSED` INTEGER DEFAULT 0)";
+                App.SmartDatabse.Sqldb.ExecSQL (SeriesTable);
             }
 
             if (!IsTableExists (App.SmartDatabse.Sqldb, "IMAGES")) {

@@ -45,7 +45,7 @@ namespace Smart_SMS.Permission
             {
                 // Runtime permissions only exist from API 23; older devices were granted them at
                 // install.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     List<string> PermissionsDenied = new List<string>();
                     List<string> PermissionList = new List<string>();
