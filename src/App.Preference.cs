@@ -12,16 +12,10 @@ namespace Smart_SMS
         }
 
         /// <summary>
-        /// Values stored in EXCEPTIONCONTACTS: EXCEPTIONTYPE (2 selected, 3 blocked) and CALLTYPEFLAG.
+        /// Values stored in EXCEPTIONCONTACTS.CALLTYPEFLAG.
         /// </summary>
         public class Preference
         {
-            public enum ExceptionType
-            {
-                Two = 2,
-                Three = 3
-            }
-
             public enum CallType
             {
                 Incoming = 1,

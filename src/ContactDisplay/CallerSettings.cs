@@ -59,12 +59,12 @@ namespace Smart_SMS.ContactDisplay
 
 			// Any other exception type changes neither card, so both keep the visibility set in
 			// the layout.
-			if (App.ExceptionType == (int)App.Preference.ExceptionType.Two) {
+			if (App.ExceptionType == (int)Activities.ExceptionType.WhiteListed) {
 				TypeTwo.Visibility = ViewStates.Visible;
 				TypeThree.Visibility = ViewStates.Gone;
 
 			} 
-			else if (App.ExceptionType == (int)App.Preference.ExceptionType.Three) {
+			else if (App.ExceptionType == (int)Activities.ExceptionType.BlackListed) {
 				
 				TypeThree.Visibility = ViewStates.Visible;
 				TypeTwo.Visibility = ViewStates.Gone;
@@ -90,8 +90,8 @@ namespace Smart_SMS.ContactDisplay
 			
 		void GetHeadCount(int Type)
 		{
-			// Every type other than Two writes its count into the type-three counter.
-			if (Type == (int)App.Preference.ExceptionType.Two)
+			// Every type other than WhiteListed writes its count into the type-three counter.
+			if (Type == (int)Activities.ExceptionType.WhiteListed)
 				TypeTwoCount.Text = App.SmartDatabse.HeadCount.ToString ();
 			else
 				TypeThreeCount.Text = App.SmartDatabse.HeadCount.ToString ();
