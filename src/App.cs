@@ -149,7 +149,7 @@ namespace Smart_SMS
 
         public static string SelectedMessage = "";
 
-        public static CallParam CallList;
+        public static CallParam SelectedCall;
         public static string RightPicturePath = "";
         public static List<DynamicMessage> SelectedList;
         public static ContactItemParam ItemContact;

@@ -95,12 +95,12 @@ namespace Smart_SMS
         {
             // Only the displayed text is reformatted. The raw CellNumber stays in use for calls,
             // messages and lookups.
-            MobileNumber.Text = App.ReFormatMobile(App.CallList.CellNumber);
-            NameId.Text = App.CallList.CellName;
+            MobileNumber.Text = App.ReFormatMobile(App.SelectedCall.CellNumber);
+            NameId.Text = App.SelectedCall.CellName;
 
             // A missing lookup key means the number is not a saved contact, so Save is offered and
             // Share is hidden. Exactly one of the two buttons is ever visible.
-            if (string.IsNullOrEmpty(ContactLookupKey(App.CallList.CellId)))
+            if (string.IsNullOrEmpty(ContactLookupKey(App.SelectedCall.CellId)))
             {
                 SaveIcon.Visibility = ViewStates.Visible;
                 ShareIcon.Visibility = ViewStates.Gone;
@@ -113,9 +113,9 @@ namespace Smart_SMS
 
             // The message line is hidden when there is no message log, so an empty box never
             // shows.
-            if (!string.IsNullOrEmpty(App.CallList.MsgLog))
+            if (!string.IsNullOrEmpty(App.SelectedCall.MsgLog))
             {
-                MainMessageSent.Text = App.CallList.MsgLog;
+                MainMessageSent.Text = App.SelectedCall.MsgLog;
                 MainMessageSent.Visibility = ViewStates.Visible;
             }
             else
@@ -128,7 +128,7 @@ namespace Smart_SMS
                 case Resource.Id.CallIcon:
                     // ActionCall places the call directly instead of opening the dialer, so the
                     // app needs the CALL_PHONE permission.
-                    Intent callIntent = new Intent(Intent.ActionCall, Uri.Parse("tel:" + App.CallList.CellNumber));
+                    Intent callIntent = new Intent(Intent.ActionCall, Uri.Parse("tel:" + App.SelectedCall.CellNumber));
                     callIntent.SetFlags(ActivityFlags.ClearTop);
                     StartActivity(callIntent);
                     break;
@@ -138,7 +138,7 @@ namespace Smart_SMS
                     try
                     {
                         Intent msgIntent = new Intent(Intent.ActionSendto);
-                        msgIntent.SetData(Uri.Parse("smsto:" + App.CallList.CellNumber));
+                        msgIntent.SetData(Uri.Parse("smsto:" + App.SelectedCall.CellNumber));
                         this.StartActivity(msgIntent);
                     }
                     catch (Exception ex)
@@ -149,18 +149,18 @@ namespace Smart_SMS
                 case Resource.Id.WhatsappIcon:
                    // The number goes into the phone parameter exactly as stored, with no
                    // reformatting.
-                   string Url = string.Format("https://api.whatsapp.com/send?phone={0}", App.CallList.CellNumber);
+                   string Url = string.Format("https://api.whatsapp.com/send?phone={0}", App.SelectedCall.CellNumber);
                    Intent intentW = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Url));
                    StartActivity(intentW);
                     break;
                 case Resource.Id.TelegramIcon:
-                    Intent intentUrl = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://telegram.me/" + App.CallList.CellNumber));
+                    Intent intentUrl = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://telegram.me/" + App.SelectedCall.CellNumber));
                     StartActivity(intentUrl);                   
                     break;
                 case Resource.Id.SaveIcon:
                     Intent intentSave = new Intent(Intent.ActionInsert);
                     intentSave.SetType(ContactsContract.RawContacts.ContentType);
-                    intentSave.PutExtra(ContactsContract.Intents.Insert.Phone, App.CallList.CellNumber);
+                    intentSave.PutExtra(ContactsContract.Intents.Insert.Phone, App.SelectedCall.CellNumber);
                     // 10010 is the request code that OnActivityResult checks for, so change both
                     // places together.
                     StartActivityForResult(intentSave, 10010);//Invoke  add contact view and wait for this result.
@@ -171,21 +171,21 @@ namespace Smart_SMS
                   
                     // With no stored lookup value, the contact id is found from the number
                     // instead. That lookup yields "0" when no contact has this number.
-                    if (string.IsNullOrEmpty(App.CallList.ContactLookUpUri))
+                    if (string.IsNullOrEmpty(App.SelectedCall.ContactLookUpUri))
                     {
-                        var uri = Uri.WithAppendedPath(ContactsContract.Contacts.ContentUri, GetContactIdFromNumber(App.CallList.CellNumber));
+                        var uri = Uri.WithAppendedPath(ContactsContract.Contacts.ContentUri, GetContactIdFromNumber(App.SelectedCall.CellNumber));
                         intent.SetData(uri);
                     }
                     else
                     {   
-                        var uri = Uri.WithAppendedPath(ContactsContract.Contacts.ContentUri, App.CallList.ContactLookUpUri);
+                        var uri = Uri.WithAppendedPath(ContactsContract.Contacts.ContentUri, App.SelectedCall.ContactLookUpUri);
                         intent.SetData(uri);
                     }
                     StartActivity(intent);
 
                     break;
                 case Resource.Id.ShareIcon:
-                    string lookupKey = ContactLookupKey(App.CallList.CellId);
+                    string lookupKey = ContactLookupKey(App.SelectedCall.CellId);
                     // Sharing needs a lookup key to build the vCard URI, so an unsaved number gets
                     // a toast and the method returns early.
                     if (string.IsNullOrEmpty(lookupKey))
@@ -200,7 +200,7 @@ namespace Smart_SMS
                     Intent shareIntent = new Intent(Intent.ActionSend);
                     shareIntent.SetType("text/x-vcard");
                     shareIntent.PutExtra(Intent.ExtraStream, shareUri);
-                    shareIntent.PutExtra(Intent.ExtraSubject, App.CallList.CellName);
+                    shareIntent.PutExtra(Intent.ExtraSubject, App.SelectedCall.CellName);
                     StartActivity(shareIntent);
                     break;
             }
@@ -236,10 +236,10 @@ namespace Smart_SMS
                 {
                     App.GetContactList(this, out App.ContactList);
 
-                    if (GetContactIdFromNumber(App.CallList.CellNumber) != "0")
+                    if (GetContactIdFromNumber(App.SelectedCall.CellNumber) != "0")
                     {
                         // Share looks the new contact up by this id.
-                        App.CallList.CellId = App.CallList.UniqueId;
+                        App.SelectedCall.CellId = App.SelectedCall.UniqueId;
                         SaveIcon.Visibility = ViewStates.Gone;
                         ShareIcon.Visibility = ViewStates.Visible;
                     }
@@ -253,7 +253,7 @@ namespace Smart_SMS
 
         /// <summary>
         /// Finds the contact id for a phone number through the PhoneLookup filter URI. On a match
-        /// it also stores the id in App.CallList.UniqueId, and it returns "0" when nothing matches.
+        /// it also stores the id in App.SelectedCall.UniqueId, and it returns "0" when nothing matches.
         /// </summary>
         private string GetContactIdFromNumber(string Number)
         {
@@ -265,8 +265,8 @@ namespace Smart_SMS
             {
                 var _id = cursor.GetLong(cursor.GetColumnIndexOrThrow(ContactsContract.PhoneLookup.InterfaceConsts.Id));
                 cursor.Close();
-                App.CallList.UniqueId = _id.ToString();
-                return App.CallList.UniqueId;
+                App.SelectedCall.UniqueId = _id.ToString();
+                return App.SelectedCall.UniqueId;
             }
             else
             {

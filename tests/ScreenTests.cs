@@ -156,7 +156,7 @@ namespace SmartSms.Tests
 
             Run("item CallListView 3");
             Assert.IsType<CallLogView>(Device.CurrentActivity);
-            Assert.Equal("9876543210", App.CallList.CellNumber);
+            Assert.Equal("9876543210", App.SelectedCall.CellNumber);
         }
 
         [Fact]

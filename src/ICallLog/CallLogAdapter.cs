@@ -160,7 +160,7 @@ namespace Smart_SMS.ICallLog
         {
             // ActionCall dials right away instead of opening the dialer, so the app needs the
             // call-phone permission when this runs.
-            var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + App.CallList.CellNumber));
+            var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + App.SelectedCall.CellNumber));
             intent.SetFlags(ActivityFlags.ClearTop);
             this.CurrentContext.StartActivity(intent);
         }
@@ -168,7 +168,7 @@ namespace Smart_SMS.ICallLog
         void OpenWhatsApp_View(object sender, EventArgs e)
         {
             // The number is put into the link as stored, with no reformatting or escaping.
-            string waurl = $"https://api.whatsapp.com/send?phone={App.CallList.CellNumber}";
+            string waurl = $"https://api.whatsapp.com/send?phone={App.SelectedCall.CellNumber}";
             var intentW = new Intent(Intent.ActionView);
             intentW.SetData(Android.Net.Uri.Parse(waurl));
             this.CurrentContext.StartActivity(intentW);
@@ -176,14 +176,14 @@ namespace Smart_SMS.ICallLog
 
         void CallContact_Sms(object sender, EventArgs e)
         {
-            var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + App.CallList.CellNumber));
+            var intent = new Intent(Intent.ActionCall, Android.Net.Uri.Parse("tel:" + App.SelectedCall.CellNumber));
             intent.SetFlags(ActivityFlags.ClearTop);
             this.CurrentContext.StartActivity(intent);
         }
 
         void OpenWhatsApp_Sms(object sender, EventArgs e)
         {
-            string waurl = $"https://api.whatsapp.com/send?phone={App.CallList.CellNumber}";
+            string waurl = $"https://api.whatsapp.com/send?phone={App.SelectedCall.CellNumber}";
             var intentW = new Intent(Intent.ActionView);
             intentW.SetData(Android.Net.Uri.Parse(waurl));
             this.CurrentContext.StartActivity(intentW);

@@ -13,7 +13,7 @@ using Com.Bumptech.Glide.Request;
 namespace Smart_SMS.ICallLog
 {
     /// <summary>
-    /// Screen for a single contact, App.CallList, showing the photo, name and number, and the
+    /// Screen for a single contact, App.SelectedCall, showing the photo, name and number, and the
     /// grouped history.
     /// </summary>
     [Activity(Label = "", Theme = "@style/AppTheme.NoActionBar")]
@@ -64,17 +64,17 @@ namespace Smart_SMS.ICallLog
             options.Apply(RequestOptions.SignatureOf(new Com.Bumptech.Glide.Signature.ObjectKey(System.DateTime.Now.Millisecond)));
 
             // An empty PhotoId falls back to the app logo.
-            if (!string.IsNullOrEmpty(App.CallList.PhotoId)) { Glide.With(this).Load(App.CallList.PhotoId).Apply(options).Into(ProfileImage); }
+            if (!string.IsNullOrEmpty(App.SelectedCall.PhotoId)) { Glide.With(this).Load(App.SelectedCall.PhotoId).Apply(options).Into(ProfileImage); }
             else Glide.With(this).Load(Resource.Drawable.MyLogo).Apply(options).Into(ProfileImage);
 
             // The name goes above the formatted number only when one is stored; otherwise only the
             // number is shown.
-            if (!string.IsNullOrEmpty(App.CallList.CellName)) { ProfileTitle.Text = App.CallList.CellName + "\n" + App.ReFormatMobile(App.CallList.CellNumber); }
-            else ProfileTitle.Text = App.ReFormatMobile(App.CallList.CellNumber);
+            if (!string.IsNullOrEmpty(App.SelectedCall.CellName)) { ProfileTitle.Text = App.SelectedCall.CellName + "\n" + App.ReFormatMobile(App.SelectedCall.CellNumber); }
+            else ProfileTitle.Text = App.ReFormatMobile(App.SelectedCall.CellNumber);
 
             // Comes back as date groups, the List<List<CallParam>> shape that CallLogAdapter
             // binds.
-            var DateGroups = App.SmartDatabse.GetCallLog(App.CallList.CellNumber);
+            var DateGroups = App.SmartDatabse.GetCallLog(App.SelectedCall.CellNumber);
 
             var LogAdapter = new CallLogAdapter(this, DateGroups);
             CallLogRecycler.SetAdapter(LogAdapter);

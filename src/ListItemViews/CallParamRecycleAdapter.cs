@@ -186,13 +186,13 @@ namespace Smart_SMS.ListItemViews
         }
 
         /// <summary>
-        /// Position includes the header, hence the -1. The selected call goes through App.CallList
+        /// Position includes the header, hence the -1. The selected call goes through App.SelectedCall
         /// for CallLogView to read.
         /// </summary>
         public void OnClick(int position)
         {
             ItemClick?.Invoke(this, position);
-            App.CallList = PublicList[position - 1];
+            App.SelectedCall = PublicList[position - 1];
             CurrentContext.StartActivity(typeof(CallLogView));
         }
 
