@@ -112,8 +112,8 @@ namespace Smart_SMS.Database
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "SETTINGS", "SENTVIA")) {
-                string NewSentVCcolumn = "ALTER TABLE SETTINGS ADD `SENTVIA` INTEGER DEFAULT 0";
-                App.SmartDatabse.Sqldb.ExecSQL (NewSentVCcolumn);
+                string NewSentViacolumn = "ALTER TABLE SETTINGS ADD `SENTVIA` INTEGER DEFAULT 0";
+                App.SmartDatabse.Sqldb.ExecSQL (NewSentViacolumn);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "SETTINGS", "IFASK")) {
@@ -191,8 +191,8 @@ namespace Smart_SMS.Database
             // The same order applies to DYNAMIC. A freshly created table already has DBID, so the
             // ALTER below runs only on an older table that lacks it.
             if (!IsTableExists (App.SmartDatabse.Sqldb, "DYNAMIC")) {
-                string DynamicDynamicAccept = "CREATE TABLE `DYNAMIC` (`ID` INTEGER PRIMARY KEY AUTOINCREMENT, `DBID` INTEGER UNIQUE, `MESSAGE` TEXT, `TYPES` INTEGER, `FLAG` INTEGER DEFAULT 0)";
-                App.SmartDatabse.Sqldb.ExecSQL (DynamicDynamicAccept);
+                string DynamicAccept = "CREATE TABLE `DYNAMIC` (`ID` INTEGER PRIMARY KEY AUTOINCREMENT, `DBID` INTEGER UNIQUE, `MESSAGE` TEXT, `TYPES` INTEGER, `FLAG` INTEGER DEFAULT 0)";
+                App.SmartDatabse.Sqldb.ExecSQL (DynamicAccept);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "DYNAMIC", "DBID")) {
@@ -216,8 +216,8 @@ namespace Smart_SMS.Database
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "PROFILE", "LOGOTYPE")) {
-                string ProfileLogoCat = "ALTER TABLE PROFILE ADD `LOGOTYPE` INTEGER DEFAULT 1";
-                App.SmartDatabse.Sqldb.ExecSQL (ProfileLogoCat);
+                string ProfileLogoType = "ALTER TABLE PROFILE ADD `LOGOTYPE` INTEGER DEFAULT 1";
+                App.SmartDatabse.Sqldb.ExecSQL (ProfileLogoType);
             }
 
             if (!IsColumnExist (App.SmartDatabse.Sqldb, "PROFILE", "WEBLINKTYPE")) {
