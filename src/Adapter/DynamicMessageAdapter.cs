@@ -265,12 +265,12 @@ namespace Smart_SMS.Adapter
 
         public class SnacksDismissed : Snackbar.Callback
         {
-            public DynamicMessageAdapter @params;
+            public DynamicMessageAdapter Adapter;
             private DynamicMessage DeletedItem;
-            public SnacksDismissed(DynamicMessageAdapter @params)
+            public SnacksDismissed(DynamicMessageAdapter adapter)
             {
-                this.@params = @params;
-                DeletedItem = @params.RecentlyDeletedItem;
+                Adapter = adapter;
+                DeletedItem = adapter.RecentlyDeletedItem;
             }
 
             /// <summary>
@@ -284,7 +284,7 @@ namespace Smart_SMS.Adapter
 
                 if (e == DismissEventTimeout || e == DismissEventConsecutive)
                 {
-                    @params.DeleteMessage(DeletedItem);
+                    Adapter.DeleteMessage(DeletedItem);
                 }
             }
 
