@@ -643,7 +643,6 @@ namespace Smart_SMS
                 if (Main.Offset == 0)
                 {
                     Main.CallList.Clear();
-                    Main.CallList = new List<CallParam>();
                     Main.CallList = Page;
                 }
                 else
